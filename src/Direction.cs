@@ -1,0 +1,9 @@
+using Utility;
+using UnityEngine;
+
+/// <summary>
+/// 方向處理類別
+/// </summary>
+public class Direction {
+
+}

@@ -1,0 +1,19 @@
+//----------------------------------------------------------------------------
+// Macro
+//----------------------------------------------------------------------------
+public enum ENUM_OffenseTroopsState
+{
+    /// <summary>
+    /// Values run 0 to 7 without explicit numbers, so inserting a member shifts every later one.
+    /// Max equals the count, 8.
+    /// </summary>
+    ENUM_OffenseTroopsState_MoveToBuilding = 0,
+    ENUM_OffenseTroopsState_AttackBuilding,
+    ENUM_OffenseTroopsState_MoveToTargetTroops,
+    ENUM_OffenseTroopsState_AttackTargetTroops,
+    ENUM_OffenseTroopsState_SeekingPartner,
+    ENUM_OffenseTroopsState_Stop,
+    ENUM_OffenseTroopsState_Dead,
+    ENUM_OffenseTroopsState_Polymorph, // 封存時使用
+    ENUM_OffenseTroopsState_Max
+};

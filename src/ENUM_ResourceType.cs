@@ -1,0 +1,11 @@
+//----------------------------------------------------------------------------
+// Macro
+//----------------------------------------------------------------------------
+public enum ENUM_ResourceType
+{
+    /// <summary>
+    /// No values are given, so Developer is 0 and RunTime is 1.
+    /// </summary>
+    Developer,
+    RunTime
+};

@@ -1,0 +1,9 @@
+namespace VoxelBusters.NativePlugins.Demo
+{
+	/// <summary>
+	/// Empty: this feature's demo is disabled.
+	/// </summary>
+	public class CloudServicesDemo : NPDisabledFeatureDemo
+	{
+	}
+}

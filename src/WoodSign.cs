@@ -1,0 +1,6 @@
+public class WoodSign : Unit
+{
+    public WoodSign()
+    {
+    }
+}
