@@ -1215,7 +1215,7 @@ public class AIOffenseTroops : AITroops
 			// Full cycle length in seconds, scaled by attack speed as a percentage: delay 500 ms ×
 			// count 2 = 1.0 s; at attackSpeed 125 it becomes 1.0 × (100/125) = 0.8 s. A speed of 0
 			// or less skips scaling to avoid dividing by zero.
-			invokeTime = m_SkillCurrent.Touch_AttackDelay * m_SkillCurrent.Touch_AttackCount / 1000.0f * (100f / m_TempCitizenData.citizenAttr.final.attackSpeed);
+			invokeTime = m_SkillCurrent.Touch_AttackDelay * m_SkillCurrent.Touch_AttackCount / 1000.0f * (100f / (float)m_TempCitizenData.citizenAttr.final.attackSpeed);
 		}
 		else
 		{
@@ -1466,7 +1466,7 @@ public class AIOffenseTroops : AITroops
 				// Same cycle formula as EndAttackBuilding, so buildings and troops are attacked at
 				// the same rate: delay 400 ms × count 3 = 1.2 s, at attackSpeed 200 it becomes 0.6
 				// s.
-				invokeTime = m_SkillCurrent.Touch_AttackDelay * m_SkillCurrent.Touch_AttackCount / 1000.0f * (100f / m_TempCitizenData.citizenAttr.final.attackSpeed);
+				invokeTime = m_SkillCurrent.Touch_AttackDelay * m_SkillCurrent.Touch_AttackCount / 1000.0f * (100f / (float)m_TempCitizenData.citizenAttr.final.attackSpeed);
 			}
 			else
 			{
@@ -2165,7 +2165,7 @@ public class AIOffenseTroops : AITroops
 
 			if (m_TempCitizenData.citizenAttr.final.attackSpeed > 0)
 			{
-				temp = m_SkillCurrent.Touch_AttackDelay * m_SkillCurrent.Touch_AttackCount / 1000.0f * (100f / m_TempCitizenData.citizenAttr.final.attackSpeed);
+				temp = m_SkillCurrent.Touch_AttackDelay * m_SkillCurrent.Touch_AttackCount / 1000.0f * (100f / (float)m_TempCitizenData.citizenAttr.final.attackSpeed);
 
 				// Rescales the remaining wait by the ratio of the new cycle to the old one: 0.6 s
 				// left, old cycle 1.0 s, new cycle 0.5 s gives 0.3 s.

@@ -841,7 +841,7 @@ public class AITroops : MonoBehaviour
     /// true  -- 有死亡
     /// false -- 沒死亡
     /// </returns>
-    public bool BeAttack(ENUM_AttackerType attackerType, int attackerGUID, int skillID, bool isAreaDamage, float damageScale)
+    public bool BeAttack(ENUM_AttackerType attackerType, int attackerGUID, int skillID, bool isAreaDamage, float damageScale = 1.0f)
     {
         // Hits on a unit whose renderer is off are ignored and reported as not fatal.
         if (!this.gameObject.renderer.enabled)

@@ -1597,9 +1597,20 @@ public class Building : Unit
         guiHPBar.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// Called once when this building is destroyed in combat (the tutorials set it).
+    /// </summary>
+    public Action OnBeDestroyCallBack;
+
     private void NotifyBuildingBeDestroy()
     {
         Project2App.instance.combatManager.OnBuildingBeDestroy(m_GUID);
+        if (OnBeDestroyCallBack != null)
+        {
+            Action callBack = OnBeDestroyCallBack;
+            OnBeDestroyCallBack = null;
+            callBack();
+        }
     }
 
     public void PlayTouchEffect(int skillID)

@@ -835,7 +835,7 @@ public class C_RoleDataEx : S_RoleData
     // 建築—防禦力
     public int CalFinalDefense_Building(int guid, int skillTmpID, Boolean isGround)
     {
-        if (!buildingData.ContainsKey(guid))
+        if (!this.buildingData.ContainsKey(guid))
             return 0;
 
         S_BuildingData buildingData = this.buildingData[guid];
@@ -1448,7 +1448,7 @@ public class C_RoleDataEx : S_RoleData
     }
 
     // 神殿: 全部神力還需花費多少時間完成
-    public int CalTotalGPCreateRemainTime(int type)
+    public int CalTotalGPCreateRemainTime(int type = 0)
     {
         // Type 0 counts only queued items, type 1 counts every slot up to capacity; any other type
         // returns 0.

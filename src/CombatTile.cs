@@ -11,7 +11,7 @@ public class CombatTile : MonoBehaviour
 	public bool occupy {get; private set;}
 	public GameObject layer0 {get; private set;}
 
-	public void Init(int pIndex, int px, int py, bool isPKTile)
+	public void Init(int pIndex, int px, int py, bool isPKTile = false)
 	{
 		index = pIndex;
 		x = px;

@@ -22,9 +22,12 @@ public enum ENUM_FixSystemMsgType
     ENUM_FixSysMsg_ServerShutdown10,
     ENUM_FixSysMsg_ServerShutdown1,
     ENUM_FixSysMsg_DisconnectBySelf,
+    // Types before this one are system broadcasts.
+    ENUM_FixSysMsg_FirstObtainEquipmentAmount,
 
     ENUM_FixSysMsg_Gacha = 10,
     ENUM_FixSysMsg_CitizenEvolution = 20,
     ENUM_FixSysMsg_PVEPass = 30,
     ENUM_FixSysMsg_EventPass = 40,
+    ENUM_FixSysMsg_Quest = 50,
 }

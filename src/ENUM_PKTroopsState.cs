@@ -4,7 +4,7 @@
 public enum ENUM_PKTroopsState
 {
     /// <summary>
-    /// Explicit values 0 to 5 keep states stable. Max is 6, the count.
+    /// Explicit values 0 to 6 keep states stable. Max is 7, the count.
     /// </summary>
     ENUM_PKTroopsState_Seeking = 0,
 
@@ -16,6 +16,8 @@ public enum ENUM_PKTroopsState
     ENUM_PKTroopsState_Pause = 4,
 
     ENUM_PKTroopsState_Dead = 5,
+
+    ENUM_PKTroopsState_MoveToCombatCenter = 6,
 
     ENUM_PKTroopsState_Max
 };

@@ -1,7 +1,7 @@
 public enum ENUM_PrepareEventGameResult
 {
 	/// <summary>
-	/// Failures run 10 to 18, the gate server uses 100 and 101, the time check is 110, and the
+	/// Failures run 10 to 19, the gate server uses 100 and 101, the time check is 110, and the
 	/// start condition is 200.
 	/// </summary>
 	ENUM_PrepareEventGameRs_NULL = 0,
@@ -16,6 +16,10 @@ public enum ENUM_PrepareEventGameResult
     ENUM_PrepareEventGameRs_ChargeFail = 16,
     ENUM_PrepareEventGameRs_SetCombatDataFail = 17,
     ENUM_PrepareEventGameRs_CombatDataExist = 18,
+    ENUM_PrepareEventGameRs_FoodNotEnough = 19,
+
+    // The failures before the game starts, GetRoleFail to FoodNotEnough, show their number.
+    ENUM_PrepareEventGameRs_PreFailed = ENUM_PrepareEventGameRs_GetRoleFail,
 
     //Gate Server
     ENUM_PrepareEventGameRs_SysShutdown = 100,

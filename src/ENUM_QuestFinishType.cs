@@ -9,6 +9,9 @@ public enum ENUM_QuestFinishType
     // Pve導致的Special daily quest type，不計入這個范圍
     ENUM_QFType_Pve = 1,                                // 解關
 
+    // Quests from KillCitizen00 up to (not including) ClearStageHard show a progress bar.
+    ENUM_QFType_KillCitizen00 = 100,
+
     /// <summary>
     /// Config files refer to these values, so they must not change. The counters after Pve use 500
     /// to 512.
@@ -28,6 +31,7 @@ public enum ENUM_QuestFinishType
     ENUM_QFType_CitizenLevelUp = 510,                           // 角精英升等 （配置表的ParmeterB指現在等1-on-1合成時增加的exp）
     ENUM_QFType_BuildingUpgrade = 511,                          // 每升一級不看建築類型都是增加一 
     ENUM_QFType_PveNewPass = 512,                               // 從進入Pve關卡動作開始,經過New才有的過關動作
+    ENUM_QFType_ClearStageHard = 513,
 
     /// <summary>
     /// From 1000 on, codes are spaced by group: 1000 to 1002 for PVP and god power, 1100 for

@@ -14,6 +14,7 @@ public enum ENUM_QuestState
 
     // 關閉
     ENUM_QuestState_Close,
+    ENUM_QuestState_Closed = ENUM_QuestState_Close,
 
     /// <summary>
     /// States run 0 to 3 without explicit numbers, so Max is 4, the count.

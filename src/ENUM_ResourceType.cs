@@ -7,5 +7,8 @@ public enum ENUM_ResourceType
     /// No values are given, so Developer is 0 and RunTime is 1.
     /// </summary>
     Developer,
-    RunTime
+    RunTime,
+
+    // An asset that is packed in Resources, i.e. read locally as in Developer.
+    Resource = Developer,
 };

@@ -50,6 +50,7 @@ public enum ENUM_RoleSyncType
 		ENUM_RoleSyncType_EvolutionPoint1 = 211,					// 进军点2
 		ENUM_RoleSyncType_EvolutionPoint2 = 212,					// 进军点3
 		ENUM_RoleSyncType_EvolutionPoint3 = 213,					// 进军点4
+		ENUM_RoleSyncType_HitBlueKing = ENUM_RoleSyncType_EvolutionPoint0,	// 进军点的起点（职业顺序）
 		ENUM_RoleSyncType_MapExpandLv = 214,						// 地图扩建等级
 		ENUM_RoleSyncType_GameLv = 215,								// 游戏等级
 		ENUM_RoleSyncType_GameExp = 216,							// 游戏经验
@@ -74,6 +75,8 @@ public enum ENUM_RoleSyncType
 		ENUM_RoleSyncType_GachaScore_SP_2 = 311,					// 体力扭蛋(类型2）积分
 		ENUM_RoleSyncType_GachaScore_SP_3 = 312,					// 体力扭蛋(类型3）积分
 		ENUM_RoleSyncType_GachaScore_SP_4 = 313,					// 体力扭蛋(类型4）积分
+		ENUM_RoleSyncType_TotalPoints_IM = ENUM_RoleSyncType_GachaScore_IM_0,	// 星钻扭蛋积分的起点
+		ENUM_RoleSyncType_TotalPoints_SP = ENUM_RoleSyncType_GachaScore_SP_0,	// 体力扭蛋积分的起点
 		ENUM_RoleSyncType_VisitorGift_Total = 314,					// 访客礼物总量
 		ENUM_RoleSyncType_VisitorGift_IM = 315,						// 访客礼物星钻
 		ENUM_RoleSyncType_VisitorEmployTmpID = 316,					// 访客雇佣道具ID

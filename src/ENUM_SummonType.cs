@@ -9,5 +9,6 @@ public enum ENUM_SummonType
     Soul = 0,
     Gem = 1,
     Ticket = 2,
-    Max
+    Max,
+    MAX = Max
 }

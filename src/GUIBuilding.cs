@@ -801,7 +801,7 @@ public class GUIBuilding : Singleton<GUIBuilding>
 		m_Building.UpgradeCancel();
 	}
 	
-	public static bool CheckCanEdit(int UnitGUID,bool bShowMessage)
+	public static bool CheckCanEdit(int UnitGUID,bool bShowMessage = true)
 	{
 		if(!Project2App.instance.roleSystem.GetRoleData().buildingData.ContainsKey(UnitGUID))
 		{

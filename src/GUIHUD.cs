@@ -114,6 +114,7 @@ public class GUIHUD : MonoBehaviour {
 	public GameObject m_RCClearAllRoadButtonDisableMask;
 	public TextMesh m_RCClearAllRoadButtonText;
 	public GameObject m_MiddleCenterAnchor;
+	public GameObject m_MiddleRightAnchor;
 	public GameObject m_TransferMask;
 	public GameObject m_MapMask;
 	public PopMsgManager m_PopMsgManager;

@@ -3447,6 +3447,26 @@ public class GUIHUDFight : MonoBehaviour
         Destroy(m_TargetingTutorial);
     }
 
+    /// <summary>
+    /// 教學: 以兵營格子的按鈕派出市民，與玩家按下相同
+    /// </summary>
+    public void DoDispatchCitizenTutorial(tk2dUIItem citizenButton)
+    {
+        OnCitizenButtonClick(citizenButton);
+    }
+
+    /// <summary>
+    /// 教學: 打開各兵營列的整列派兵按鈕
+    /// </summary>
+    public void OpenSendRowButton()
+    {
+        for (int i = 0; i < m_BarrackSubMenus.Count; i++)
+        {
+            if (m_BarrackSubMenus[i].sendRowButton != null)
+                m_BarrackSubMenus[i].sendRowButton.enabled = true;
+        }
+    }
+
     public void StartAdvanceTutorial() {
         Invoke("AdvanceTutorialStep1", 1.8f);
     }

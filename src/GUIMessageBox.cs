@@ -177,11 +177,11 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
         
     }
 
-    public void Show(string message, string caption, ENUM_MessageBoxType type)
+    public void Show(string message, string caption, ENUM_MessageBoxType type = ENUM_MessageBoxType.OK)
     {
         Show(message, caption, type, null);
     }
-    public void DebugShow(string message, string caption, ENUM_MessageBoxType type)
+    public void DebugShow(string message, string caption, ENUM_MessageBoxType type = ENUM_MessageBoxType.OK)
     {
         if (Debug.isDebugBuild)
         {

@@ -41,7 +41,7 @@ public class GUISlideEffect
 	/// and UtoD it runs from y=100 to 0. If ElementName is not found, it returns false and nothing
 	/// is queued.
 	/// </summary>
-	public bool AddMoveIn(int ID, GameObject BaseGUI, string ElementName, ENUM_MoveType emMoveType, float Offset, float EffectTime, float DealySecond, bool LinkNext, Ease TweenMethod, string SoundEffect, GUIEffectCallBack FinishCallBack)
+	public bool AddMoveIn(int ID, GameObject BaseGUI, string ElementName, ENUM_MoveType emMoveType, float Offset, float EffectTime, float DealySecond = 0f, bool LinkNext = false, Ease antEaseType = Ease.Linear, string SoundEffect = null, GUIEffectCallBack callBack_EffectID = null)
 	{
 		GameObject TargetObj = GameFramework.MitCustomTools.GetGameObject(BaseGUI, ElementName);
 		if (TargetObj == null)
@@ -49,7 +49,7 @@ public class GUISlideEffect
 			return false;
 		}
 		GUI_EffectElement tempElement = new GUI_EffectElement();							// 初始化相關資訊
-		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,TweenMethod,SoundEffect,FinishCallBack);
+		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,antEaseType,SoundEffect,callBack_EffectID);
 
 		tempElement.emEffectType = ENUM_GUIEffectType.Move;
 		tempElement.emMoveType = emMoveType;
@@ -72,7 +72,7 @@ public class GUISlideEffect
 	/// Starts at the current local position and ends Offset away in the given direction. With x=0,
 	/// Offset 50 and LtoR it runs from x=0 to 50.
 	/// </summary>
-	public bool AddMoveOut(int ID, GameObject BaseGUI, string ElementName, ENUM_MoveType emMoveType, float Offset, float EffectTime, float DealySecond, bool LinkNext, Ease TweenMethod, string SoundEffect, GUIEffectCallBack FinishCallBack)
+	public bool AddMoveOut(int ID, GameObject BaseGUI, string ElementName, ENUM_MoveType emMoveType, float Offset, float EffectTime, float DealySecond = 0f, bool LinkNext = false, Ease antEaseType = Ease.Linear, string SoundEffect = null, GUIEffectCallBack callBack_EffectID = null)
 	{
 		GameObject TargetObj = GameFramework.MitCustomTools.GetGameObject(BaseGUI, ElementName);
 		if (TargetObj == null)
@@ -80,7 +80,7 @@ public class GUISlideEffect
 			return false;
 		}
 		GUI_EffectElement tempElement = new GUI_EffectElement();							// 初始化相關資訊
-		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,TweenMethod,SoundEffect,FinishCallBack);
+		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,antEaseType,SoundEffect,callBack_EffectID);
 
 		tempElement.emEffectType = ENUM_GUIEffectType.Move;
 		tempElement.emMoveType = emMoveType;
@@ -98,7 +98,7 @@ public class GUISlideEffect
 		return true;
 	}
 
-	public bool AddScale(int ID, GameObject BaseGUI, string ElementName, Vector3 FromScale, Vector3 ToScale, float EffectTime, float DealySecond, bool LinkNext, Ease TweenMethod, string SoundEffect, GUIEffectCallBack FinishCallBack)
+	public bool AddScale(int ID, GameObject BaseGUI, string ElementName, Vector3 FromScale, Vector3 ToScale, float EffectTime, float DealySecond = 0f, bool LinkNext = false, Ease antEaseType = Ease.Linear, string SoundEffect = null, GUIEffectCallBack callBack_EffectID = null)
 	{
 		GameObject TargetObj = GameFramework.MitCustomTools.GetGameObject(BaseGUI, ElementName);
 		if (TargetObj == null)
@@ -106,7 +106,7 @@ public class GUISlideEffect
 			return false;
 		}
 		GUI_EffectElement tempElement = new GUI_EffectElement();							// 初始化相關資訊
-		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,TweenMethod,SoundEffect,FinishCallBack);
+		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,antEaseType,SoundEffect,callBack_EffectID);
 
 		tempElement.emEffectType = ENUM_GUIEffectType.Scale;
 		tempElement.FromScale = FromScale;
@@ -116,7 +116,7 @@ public class GUISlideEffect
 		return true;
 	}
 
-	public bool AddAlpha(int ID, GameObject BaseGUI, string ElementName, float FromAlpha, float ToAlpha, float EffectTime, float DealySecond, bool LinkNext, Ease TweenMethod, string SoundEffect, GUIEffectCallBack FinishCallBack)
+	public bool AddAlpha(int ID, GameObject BaseGUI, string ElementName, float FromAlpha, float ToAlpha, float EffectTime, float DealySecond = 0f, bool LinkNext = false, Ease antEaseType = Ease.Linear, string SoundEffect = null, GUIEffectCallBack callBack_EffectID = null)
 	{
 		GameObject TargetObj = GameFramework.MitCustomTools.GetGameObject(BaseGUI, ElementName);
 		if (TargetObj == null)
@@ -124,7 +124,7 @@ public class GUISlideEffect
 			return false;
 		}
 		GUI_EffectElement tempElement = new GUI_EffectElement();							// 初始化相關資訊
-		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,TweenMethod,SoundEffect,FinishCallBack);
+		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,antEaseType,SoundEffect,callBack_EffectID);
 
 		tempElement.emEffectType = ENUM_GUIEffectType.Alpha;
 		tempElement.FromAlpha = FromAlpha;
@@ -134,7 +134,7 @@ public class GUISlideEffect
 		return true;
 	}
 
-	public bool AddColor(int ID, GameObject BaseGUI, string ElementName, Color FromColor, Color ToColor, float EffectTime, float DealySecond, bool LinkNext, Ease TweenMethod, string SoundEffect, GUIEffectCallBack FinishCallBack)
+	public bool AddColor(int ID, GameObject BaseGUI, string ElementName, Color FromColor, Color ToColor, float EffectTime, float DealySecond = 0f, bool LinkNext = false, Ease antEaseType = Ease.Linear, string SoundEffect = null, GUIEffectCallBack callBack_EffectID = null)
 	{
 		GameObject TargetObj = GameFramework.MitCustomTools.GetGameObject(BaseGUI, ElementName);
 		if (TargetObj == null)
@@ -142,7 +142,7 @@ public class GUISlideEffect
 			return false;
 		}
 		GUI_EffectElement tempElement = new GUI_EffectElement();							// 初始化相關資訊
-		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,TweenMethod,SoundEffect,FinishCallBack);
+		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,antEaseType,SoundEffect,callBack_EffectID);
 
 		tempElement.emEffectType = ENUM_GUIEffectType.Color;
 		tempElement.FromColor = FromColor;
@@ -152,7 +152,7 @@ public class GUISlideEffect
 		return true;
 	}
 
-	public bool AddText(int ID, GameObject BaseGUI, string ElementName, string ShowText, float EffectTime, float DealySecond, bool LinkNext, string SoundEffect, GUIEffectCallBack FinishCallBack)
+	public bool AddText(int ID, GameObject BaseGUI, string ElementName, string ShowText, float EffectTime, float DealySecond = 0f, bool LinkNext = false, string SoundEffect = null, GUIEffectCallBack callBack_EffectID = null)
 	{
 		GameObject TargetObj = GameFramework.MitCustomTools.GetGameObject(BaseGUI, ElementName);
 		if (TargetObj == null)
@@ -161,7 +161,7 @@ public class GUISlideEffect
 		}
 		GUI_EffectElement tempElement = new GUI_EffectElement();							// 初始化相關資訊
 		// Text effects always use a linear ease.
-		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,Ease.Linear,SoundEffect,FinishCallBack);
+		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,Ease.Linear,SoundEffect,callBack_EffectID);
 
 		tempElement.emEffectType = ENUM_GUIEffectType.Text;
 		tempElement.ShowText = ShowText;
@@ -171,7 +171,7 @@ public class GUISlideEffect
 		return true;
 	}
 
-	public bool AddShake(int ID, GameObject BaseGUI, string ElementName, Vector3 ShakeAmount, float EffectTime, float DealySecond, bool LinkNext, Ease TweenMethod, string SoundEffect, GUIEffectCallBack FinishCallBack)
+	public bool AddShake(int ID, GameObject BaseGUI, string ElementName, Vector3 ShakeAmount, float EffectTime, float DealySecond = 0f, bool LinkNext = false, Ease antEaseType = Ease.Linear, string SoundEffect = null, GUIEffectCallBack callBack_EffectID = null)
 	{
 		GameObject TargetObj = GameFramework.MitCustomTools.GetGameObject(BaseGUI, ElementName);
 		if (TargetObj == null)
@@ -179,7 +179,7 @@ public class GUISlideEffect
 			return false;
 		}
 		GUI_EffectElement tempElement = new GUI_EffectElement();							// 初始化相關資訊
-		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,TweenMethod,SoundEffect,FinishCallBack);
+		SetCommonParam(tempElement,ID,TargetObj,EffectTime,DealySecond,LinkNext,antEaseType,SoundEffect,callBack_EffectID);
 
 		tempElement.emEffectType = ENUM_GUIEffectType.Shake;
 		tempElement.ShakeAmount = ShakeAmount;

@@ -4,12 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-public enum ENUM_TempleShowType
-{
-    Create,
-    Upgrade
-}
-
 [PrefabAttribute("Prefabs/HUD/Menu/TempleMenu")]
 public class GUITemple : Singleton<GUITemple>
 {
@@ -1640,9 +1634,9 @@ public class GUITemple : Singleton<GUITemple>
         m_InfoLVValueText.text = string.Format("<sub>{0}</sub>{1}", GameDataDB.StrID(164), god.lv);
         m_InfoNameText.text = godPower.Name_CH;
         m_InfoNameText.gameObject.GetComponent<MitShadowText>().UpdateFont();
-        m_InfoSkillSprite.SetSprite((int)godPower.SkillIconResID);
+        m_InfoSkillSprite.SetSprite(godPower.SkillIconResID);
 
-        m_GodPowerCountIcon.SetSprite((int)godPower.SkillIconResID);
+        m_GodPowerCountIcon.SetSprite(godPower.SkillIconResID);
 
         if (godPower.Note_CH != null)
         {

@@ -196,7 +196,7 @@ public class GUIUserGuide : Singleton<GUIUserGuide>
         {
             if (Project2App.instance.mapManager.GameMode == ENUM_GameMode.ENUM_GameMode_City)
             {
-                GUIHUD.instance.EnableHUDMenu(enable: true);
+                GUIHUD.instance.EnableHUDMenu(true);
             }
             else if (Project2App.instance.mapManager.GameMode == ENUM_GameMode.ENUM_GameMode_Combat)
             {
@@ -883,7 +883,7 @@ public class GUIUserGuide : Singleton<GUIUserGuide>
             {
                 if (!Singleton<GUIInfoAndUpgrade>.instance.gameObject.activeInHierarchy)
                 {
-                    Singleton<GUIInfoAndUpgrade>.instance.CustomOpen(relativeHome: false, ENUM_InfoAndUpgradeShowType.Upgrade);
+                    Singleton<GUIInfoAndUpgrade>.instance.CustomOpen(false, ENUM_InfoAndUpgradeShowType.Upgrade);
                 }
                 Singleton<GUIInfoAndUpgrade>.instance.SetDataByBuildingGUID(this.m_Building.m_GUID);
             }
@@ -1011,7 +1011,7 @@ public class GUIUserGuide : Singleton<GUIUserGuide>
                     Mit2DUtility.ChangeLayersRecursively(this.m_MapGuideUIGameObj.transform, "Default");
                     if (Project2App.instance.mapManager.GameMode == ENUM_GameMode.ENUM_GameMode_City)
                     {
-                        GUIHUD.instance.EnableHUDMenu(enable: false);
+                        GUIHUD.instance.EnableHUDMenu(false);
                     }
                     else if (Project2App.instance.mapManager.GameMode == ENUM_GameMode.ENUM_GameMode_Combat)
                     {

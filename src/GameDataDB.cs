@@ -52,6 +52,9 @@ public class GameDataDB
     public static T_GameDB<S_LoadingTip_Tmp> LoadingTip = null;
     public static T_GameDB<S_Texture_Tmp> TextureDB = null;
     public static T_GameDB<S_AD_Tmp> AdDB = null;
+    public static T_GameDB<S_SlotBonusBox_Tmp> SlotBonusBoxDB = null;
+    public static T_GameDB<S_NameRule_Tmp> NameRuleDB = null;
+    public static T_GameDB<S_MsgRule_Tmp> MsgRuleDB = null;
 
 
 
@@ -145,6 +148,9 @@ public class GameDataDB
         LoadingTip = new T_GameDB<S_LoadingTip_Tmp>("LoadingTip");
         TextureDB = new T_GameDB<S_Texture_Tmp>("Texture");
         AdDB = new T_GameDB<S_AD_Tmp>("AD");
+        SlotBonusBoxDB = new T_GameDB<S_SlotBonusBox_Tmp>("SlotBonusBox");
+        NameRuleDB = new T_GameDB<S_NameRule_Tmp>("NameRule");
+        MsgRuleDB = new T_GameDB<S_MsgRule_Tmp>("MsgRule");
     }
 
     /// <summary> 這個函式在ReSource Level中有用到不要搬到AB 因為AB的callback 會是一個有問題的routine </summary>
@@ -222,6 +228,10 @@ public class GameDataDB
         LoadFrom_ResourceFile<S_Texture_Tmp>(TextureDB, GetResourcePath_DBF("Texture"), true);
         yield return 0;
         LoadFrom_ResourceFile<S_AD_Tmp>(AdDB, GetResourcePath_DBF("AD"), true);
+        yield return 0;
+        LoadFrom_ResourceFile<S_SlotBonusBox_Tmp>(SlotBonusBoxDB, GetResourcePath_DBF("SlotBonusBox"), true);
+        LoadFrom_ResourceFile<S_NameRule_Tmp>(NameRuleDB, GetResourcePath_DBF("NameRule"), true);
+        LoadFrom_ResourceFile<S_MsgRule_Tmp>(MsgRuleDB, GetResourcePath_DBF("MsgRule"), true);
         yield return 0;
 
 
@@ -612,6 +622,11 @@ public class GameDataDB
             return LanguageDB[id];
         }
         return string.Empty;
+    }
+
+    public static string StrID(uint id)
+    {
+        return StrID((int)id);
     }
 
     public static string TransStringByLanguageType(string OrgString, params object[] OtherString)

@@ -18,6 +18,7 @@ public class GameDefine
     //-------------------------------------------------------------------------------------
     #region GameSystem
     public const int MAX_ROLE_NAME = 64;
+    public const int USERGUIDE_40 = 40;   // 資源已滿的使用者引導
     public const int IDLE_DISCONNECT_TIME = 600;  // seconds 閒置多久會被踢出(閒置就是不會送任何Request給server, server不會重建timer)
     #endregion
     #region Unit

@@ -909,7 +909,7 @@ public class JsonSlot_Combat : BaseHandler
   /// position that is not marked -1 for attack times. Practice needs one of item 13001. Revenge
   /// needs a matching, not yet revenged defense history entry. Any other mode is refused.
   /// </summary>
-  public static bool PrepareCombat(int type, ENUM_PrepareCombatMode mode, int pos, int rivalRoleDBID, UInt64 combatDBID, uint lastLogoutTime)
+  public static bool PrepareCombat(int type, ENUM_PrepareCombatMode mode, int pos, int rivalRoleDBID, UInt64 combatDBID = 0, uint lastLogoutTime = 0)
   {
     switch (mode)
     {

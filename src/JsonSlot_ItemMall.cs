@@ -398,7 +398,7 @@ public class JsonSlot_ItemMall : BaseHandler
     }
 
     // 向服務器購買道具
-    public static bool ItemMallBuy(int itemDBFID, int count, int value1, int value2, int value3, int value4)
+    public static bool ItemMallBuy(int itemDBFID, int count, int value1, int value2 = 0, int value3 = 0, int value4 = 0)
     {
         if (!ItemMallManager.CheckCanItemMallBuy(itemDBFID, count, value1, value2, (ENUM_ItemMallUseType)(value3)))
         {

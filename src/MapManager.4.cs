@@ -311,8 +311,8 @@ public partial class MapManager : MonoBehaviour
 														   attackRangeCollider.transform.localPosition.y, 
 														   0.0001f);
 		// Collider scale is the final attack range divided by 8; e.g. a range of 24 gives scale 3.
-		attackRangeCollider.transform.localScale = new Vector3(tempCitizenData.citizenAttr.final.attackRange/8f,
-															   tempCitizenData.citizenAttr.final.attackRange/8f,
+		attackRangeCollider.transform.localScale = new Vector3((float)tempCitizenData.citizenAttr.final.attackRange/8f,
+															   (float)tempCitizenData.citizenAttr.final.attackRange/8f,
 															   1);
 		
 		// The in-memory value and the JSON slot are always written together so that both stay the

@@ -289,6 +289,30 @@ public class MinoLinUtility
         return new Color((float)r / 255f, (float)g / 255f, (float)b / 255f, (float)a / 255f);
     }
     // 根據 ENUM_MoneyType 轉成 對應的字串
+    /// <summary>
+    /// 獎勵的名稱: 金幣/體力/元寶用貨幣名稱，道具與抽卡券用商城名稱，市民用職業名稱
+    /// </summary>
+    public static string GetRewardName(ENUM_GiftType giftType, int giftID)
+    {
+        switch (giftType)
+        {
+            case ENUM_GiftType.ENUM_GiftType_Gold:
+                return GetMoneyStringByType(ENUM_MoneyType.ENUM_MoneyType_Gold);
+            case ENUM_GiftType.ENUM_GiftType_SP:
+                return GetMoneyStringByType(ENUM_MoneyType.ENUM_MoneyType_SP);
+            case ENUM_GiftType.ENUM_GiftType_ItemmallPoint:
+                return GetMoneyStringByType(ENUM_MoneyType.ENUM_MoneyType_ItemMallPoint);
+            case ENUM_GiftType.ENUM_GiftType_Item:
+            case ENUM_GiftType.ENUM_GiftType_GachaTicket:
+                S_ItemMall_Tmp itemMallTmp = GameDataDB.ItemMallDB.GetData(giftID);
+                return itemMallTmp != null ? itemMallTmp.Name_CH : string.Empty;
+            case ENUM_GiftType.ENUM_GiftType_Citizen:
+                S_Citizen_Tmp citizenTmp = GameDataDB.CitizenDB.GetData(giftID);
+                return citizenTmp != null ? citizenTmp.VocName_CH : string.Empty;
+        }
+        return string.Empty;
+    }
+
     public static string GetMoneyStringByType(ENUM_MoneyType emType)
     {
         string strT = string.Empty;

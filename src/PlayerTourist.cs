@@ -1,11 +1,5 @@
 using UnityEngine;
 
-public enum ENUM_PlayerTouristState {
-    ENUM_PlayerTouristState_None,
-    ENUM_PlayerTouristState_Responing,
-    ENUM_PlayerTouristState_Exiting
-}
-
 /// <summary>
 /// Friend's avatar that strolls around the map with a name and photo panel, and leaves after
 /// EXIST_TIME seconds.

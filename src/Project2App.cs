@@ -964,7 +964,7 @@ public class Project2App : NetGameApplication
         return AudioSource_BackMusic;
     }
 
-    public void PlayBGMusicByGUID(int GUID, float CoolDown)
+    public void PlayBGMusicByGUID(int GUID, float CoolDown = -1f)
     {
         S_Sound_Tmp tmpData = GameDataDB.SoundDB.GetData(GUID);
         if (tmpData == null)

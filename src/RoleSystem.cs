@@ -449,6 +449,16 @@ public class RoleSystem
         }
     }
 
+    /// <summary>
+    /// 幸運洗牌: 第 index 格的獎勵已領取 (狀態 2)
+    /// </summary>
+    public void SetRoleSlotBonusData_state(int index)
+    {
+        if (index < 0 || index >= m_PlayerRoleData.slotBonusData.state.Length)
+            return;
+        m_PlayerRoleData.slotBonusData.state[index] = 2;
+    }
+
     public void UpdateRoleMapExpandLv(int roleDBID, int mapExpandLv)
     {
         if (m_PlayerRoleData.roleDBID == roleDBID)

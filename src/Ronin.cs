@@ -1,12 +1,6 @@
 using System;
 using UnityEngine;
 
-public enum ENUM_RoninState {
-    ENUM_RoninState_None,
-    ENUM_RoninState_BeHired,
-    ENUM_RoninState_Exiting
-}
-
 /// <summary>
 /// Wandering mercenary with a hire icon; it leaves only when hired or turned away, having no timer.
 /// </summary>

@@ -23,6 +23,8 @@ public class S_CombatHistory{
     public int rivalGuildIcon3;
     public int rivalGameLv;
     public int rivalPvpExp;
+    public int iGameLv;     // 自己 (攻方) 當時的等級
+    public int iPvpExp;     // 自己 (攻方) 當時的 PVP 經驗
     public int[] atkTroopTmpID = new int[10];
     /// <summary>
     /// This is always allocated, so its flags can be read without a null check.

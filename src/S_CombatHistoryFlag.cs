@@ -9,8 +9,8 @@ public class S_CombatHistoryFlag{
     public bool Revenge;
     public bool Replay;
     public bool FromRevenge;
-    public bool option_4;
-    public bool option_5;
+    public bool Practice;       // 練習戰
+    public bool SharedReplay;   // 重播已分享到頻道
     public bool option_6;
     public bool option_7;
     public bool option_8;

@@ -29,6 +29,8 @@ public class S_GiftBox_Tmp : I_BaseDBF
 
     public List<S_GiftData> Gifts = new List<S_GiftData>();
 
+    public int CitizenGUID;   // 禮包代表的市民 (大於 0 時圖示以市民顯示)
+
     //=====[函式宣告區]=================================================================
     public S_GiftBox_Tmp()
     {

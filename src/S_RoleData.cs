@@ -17,6 +17,7 @@ public class S_RoleData{
     public S_PveData pveData = new S_PveData();
     public S_EventData eventData = new S_EventData();              //event混醋資料
     public S_LoginBonusData loginBonusData = new S_LoginBonusData(); //登入獎勵資料
+    public S_SlotBonusData slotBonusData = new S_SlotBonusData();    //幸運洗牌資料
     public Dictionary<int, S_RoadData> roadData = new Dictionary<int, S_RoadData>();        //道路資料::KEY:roadIndex
     public Dictionary<int, S_BuildingData> buildingData = new Dictionary<int, S_BuildingData>();        //建築資料::KEY:buildingIndex
     public Dictionary<int, S_DecoData> decoData = new Dictionary<int, S_DecoData>();   //佈置物資料::KEY:decoIndex

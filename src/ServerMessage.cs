@@ -1,7 +1,7 @@
 using GameFramework;
 public class ServerMessage : Message
 {
-    public ServerMessage(ENUM_MessageID emMessageID, object sender, object data)
+    public ServerMessage(ENUM_MessageID emMessageID, object sender, object data = null)
         : base(emMessageID, sender)
     {
         this.data = data;

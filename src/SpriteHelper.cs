@@ -496,6 +496,29 @@ using System.Collections.Generic;
         }
 
         /// <summary>
+        /// 設定掉落物圖片；citizenGUID 大於 0 時以該市民的頭像顯示。回傳市民星等 (不是市民為 0)。
+        /// </summary>
+        public static int SetGiftIconSprite(tk2dBaseSprite iconSprite, tk2dBaseSprite starSprite, ENUM_GiftType giftType,
+            int giftID, int citizenGUID)
+        {
+            int citizenID = 0;
+            if (citizenGUID > 0)
+            {
+                SetGiftIconSprite(iconSprite, starSprite, ENUM_GiftType.ENUM_GiftType_Citizen, citizenGUID);
+                citizenID = citizenGUID;
+            }
+            else
+            {
+                SetGiftIconSprite(iconSprite, starSprite, giftType, giftID);
+                if (giftType == ENUM_GiftType.ENUM_GiftType_Citizen)
+                    citizenID = giftID;
+            }
+
+            S_Citizen_Tmp citizenBaseData = citizenID > 0 ? GameDataDB.CitizenDB.GetData(citizenID) : null;
+            return citizenBaseData != null ? citizenBaseData.StarLV : 0;
+        }
+
+        /// <summary>
         /// 設定建築物的圖片
         /// </summary>
         public static void SetBuildingSprite(tk2dBaseSprite tk2dSprite, S_Unit_Tmp unitTemplete)
@@ -819,7 +842,7 @@ using System.Collections.Generic;
         /// <summary>
         /// 透過Tween讓Object去目標位置，回到起點位置，然後不斷地重複
         /// </summary>
-        public static void MoveToRestart(Transform TargetTransform, Vector3 TargetPos, float Duration, float DelayTime)
+        public static void MoveToRestart(Transform TargetTransform, Vector3 TargetPos, float Duration, float DelayTime = 0f)
         {
             MoveToRestart(TargetTransform, TargetPos, Duration, DelayTime, string.Empty);
         }

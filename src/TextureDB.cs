@@ -13,7 +13,7 @@ public class TextureDB : TResourceDB<ITexture>
 
         // Fills in whether textures ship in local resources and the pack time used when each entry
         // is created.
-        this.PackingInfoMgr.GetNowPackingInfo(ENUM_GameResourceType.Texture, ref m_bInResource, ref m_ResourcePackTime);
+        PackingInfoMgr.GetNowPackingInfo(ENUM_GameResourceType.Texture, ref m_bInResource, ref m_ResourcePackTime);
 
         GameDataDB.TextureDB.ResetByOrder();
         int iDataSize = GameDataDB.TextureDB.GetDataSize();

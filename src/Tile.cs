@@ -1311,7 +1311,7 @@ public class Tile : MonoBehaviour
     /// step on the other. For example, a 2x2 unit with main index 500 and MapSizeY 60 also frees
     /// 499, 440 and 439. Sizes other than those listed only free the main tile.
     /// </summary>
-    public bool Clear(bool isDestroyLayer1)
+    public bool Clear(bool bDelete)
     {
         S_Unit_Tmp data = GameDataDB.UnitDB.GetData(m_TempleteID);
         ENUM_UnitType TempType = m_MainPartTile.GetTileType();
@@ -1405,7 +1405,7 @@ public class Tile : MonoBehaviour
 
 
         // Pass false while moving, so the lifted object survives as the dragged unit.
-        if (isDestroyLayer1)
+        if (bDelete)
         {
             Destroy(m_MainPartTile.m_Layer1);
         }
@@ -1759,9 +1759,9 @@ public class Tile : MonoBehaviour
     /// Trap IDs are cleared on the main tile. Layer 2 is destroyed only when asked, so a moving
     /// trap keeps its object.
     /// </summary>
-    public void ClearTrap(bool isDestroyLayer2)
+    public void ClearTrap(bool bDelete)
     {
-        if (isDestroyLayer2 && m_MainPartTile.m_Layer2 != null)
+        if (bDelete && m_MainPartTile.m_Layer2 != null)
         {
             UnityEngine.Object.Destroy(m_MainPartTile.m_Layer2);
             m_MainPartTile.m_Layer2 = null;

@@ -69,7 +69,7 @@ public class VELDAVELConfigReader
 	//取得伺服器的設定檔
 	private VELDAVELServerSetting GetServerSetting(string str)
 	{
-		VELDAVELServerSetting result;
+		VELDAVELServerSetting result = new VELDAVELServerSetting();
 		XmlDocument xmlDoc = new XmlDocument ();
 		xmlDoc.XmlResolver = null;
 		xmlDoc.LoadXml(str);

@@ -1,0 +1,10 @@
+//----------------------------------------------------------------------------
+// Macro
+//----------------------------------------------------------------------------
+/// <summary>
+/// Pages of the soul summon list.
+/// </summary>
+public enum ENUM_SummonPageCount
+{
+    ENUM_SummonPageCount_SoulGify = 2,
+}

@@ -1,0 +1,11 @@
+//----------------------------------------------------------------------------
+// Macro
+//----------------------------------------------------------------------------
+public enum ENUM_UserGuideType
+{
+    CheckFlag = 0,
+    BuildingCompleted,
+    FirstPreviewStage,
+    FirstTimeEnterStage,
+    FirstTimeFinishStage,
+}

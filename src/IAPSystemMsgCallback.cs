@@ -1,0 +1,4 @@
+/// <summary>
+/// IAPSystem message report.
+/// </summary>
+public delegate void IAPSystemMsgCallback(string Msg);

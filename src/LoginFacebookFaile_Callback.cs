@@ -1,0 +1,4 @@
+/// <summary>
+/// FacebookSystem login failure.
+/// </summary>
+public delegate void LoginFacebookFaile_Callback();

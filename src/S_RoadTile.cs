@@ -1,0 +1,6 @@
+/// <summary>
+/// A road entry of TileMapData.
+/// </summary>
+public class S_RoadTile
+{
+}

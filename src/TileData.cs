@@ -1,0 +1,6 @@
+/// <summary>
+/// A tile entry of UnitManager's tile tables.
+/// </summary>
+public class TileData
+{
+}
