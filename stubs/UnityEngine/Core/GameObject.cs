@@ -163,12 +163,14 @@ namespace UnityEngine
 			if (name == null) return null;
 			if (name.Contains("/"))
 			{
+				// "/A/B" starts at a root object, "A/B" at any object named A.
+				bool fromRoot = name.StartsWith("/");
 				string path = name.TrimStart('/');
 				int slash = path.IndexOf('/');
-				string rootName = slash < 0 ? path : path.Substring(0, slash);
+				string first = slash < 0 ? path : path.Substring(0, slash);
 				foreach (GameObject go in Player.Objects())
 				{
-					if (go.transform.m_Parent != null || go.name != rootName || !go.activeInHierarchy) continue;
+					if ((fromRoot && go.transform.m_Parent != null) || go.name != first || !go.activeInHierarchy) continue;
 					if (slash < 0) return go;
 					Transform t = go.transform.Find(path.Substring(slash + 1));
 					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;

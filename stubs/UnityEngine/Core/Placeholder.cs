@@ -20,13 +20,20 @@ namespace UnityEngine.StandIn
 		internal static void Fill(Component c)
 		{
 			GameObject go = c.gameObject;
-			if (go.m_PlaceholderDepth >= MaxDepth) return;
+			bool deep = go.m_PlaceholderDepth >= MaxDepth;
 			for (Type type = c.GetType(); type != null && !Player.IsCoreType(type); type = type.BaseType)
 			{
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!Serialized(f) || (f.GetValue(c) as Object)) continue;
+					if (!Serialized(f)) continue;
 					Type ft = f.FieldType;
+					// Serialized arrays and lists are empty, not null.
+					if (f.GetValue(c) == null && (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))))
+					{
+						f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+						continue;
+					}
+					if (deep || (f.GetValue(c) as Object)) continue;
 					if (ft != typeof(GameObject) && ft != typeof(Transform) && !CanAdd(ft)) continue;
 					if (GameBehaviour(ft) && !go.m_IsAsset)
 					{
@@ -54,10 +61,10 @@ namespace UnityEngine.StandIn
 		}
 
 		// The child of that name, or a new blank one (a prefab's children are assets too).
-		static GameObject Child(GameObject parent, string name)
+		internal static GameObject Child(GameObject parent, string name)
 		{
-			Transform found = parent.transform.Find(name);
-			if (found != null && found.gameObject.m_Placeholder) return found.gameObject;
+			foreach (Transform found in parent.transform.m_Children)
+				if (found.name == name && !found.m_Destroyed && found.gameObject.m_Placeholder) return found.gameObject;
 			var child = new GameObject(name, !parent.m_IsAsset)
 			{
 				m_IsAsset = parent.m_IsAsset,

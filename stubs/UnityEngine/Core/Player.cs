@@ -18,7 +18,7 @@ namespace UnityEngine.StandIn
 		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		static readonly List<KeyValuePair<Object, double>> s_Destroys = new List<KeyValuePair<Object, double>>();
 		static readonly List<AsyncOperation> s_Loads = new List<AsyncOperation>();
-		static readonly Dictionary<string, MethodInfo> s_Messages = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> s_Messages = new Dictionary<(Type, string, int), MethodInfo>();
 		static bool s_QuitSent;
 
 		class InvokeEntry
@@ -126,7 +126,7 @@ namespace UnityEngine.StandIn
 		// A method of that name on the type or a base type, private ones too; args = parameter count or -1 for 0 or 1.
 		internal static MethodInfo FindMessage(Type type, string name, int args)
 		{
-			string key = type.FullName + ":" + name + ":" + args;
+			var key = (type, name, args);
 			lock (s_Messages)
 			{
 				if (s_Messages.TryGetValue(key, out MethodInfo found)) return found;
@@ -352,8 +352,8 @@ namespace UnityEngine.StandIn
 				try { build(); }
 				catch (Exception e) { Debug.LogException(e); }
 			}
-			int index = LevelIndex(name);
 			if (additive) return;
+			int index = LevelIndex(name);
 			Application.s_LoadedLevelName = name;
 			Application.s_LoadedLevel = index;
 			Broadcast("OnLevelWasLoaded", index);

@@ -60,6 +60,8 @@ namespace UnityEngine
 				Transform next = null;
 				foreach (Transform child in t.m_Children)
 					if (child.name == part && !child.m_Destroyed) { next = child; break; }
+				// A placeholder (blank prefab) stands for a prefab whose children are there too.
+				if (next == null && t.gameObject.m_Placeholder) next = Placeholder.Child(t.gameObject, part).transform;
 				if (next == null) return null;
 				t = next;
 			}

@@ -1,0 +1,396 @@
+// Stand-in for the game's login ("policy") and game servers: what they answer. Packet ids and classes are
+// the client's own (PacketID and the JSONPG_* classes of Project2, found by reflection), written and read
+// with the client's converter (SwdJsonCovertor, LitJson). A request is answered by its result packet,
+// success, with the request's fields copied onto the same-named fields; login by the role sync the client
+// needs to reach the town; the preview of a PVE or PVP battle and a visit also by the other role's data.
+// No game rules of its own.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Xml;
+using LitJson;
+using UnityEngine;
+
+namespace GameServer
+{
+	public class Answers
+	{
+		// The player's account and role (one starting role for every account; the server keeps no accounts).
+		const int ACCOUNT_DBID = 1;
+		const int ROLE_DBID = 1;
+		// A PVE stage's defender role: PVE_ROLE_DBID + stage id.
+		const int PVE_ROLE_DBID = 1000000;
+		const string TIME_FORMAT = "yyyy/MM/dd HH:mm:ss";
+
+		static readonly SwdJsonCovertor s_Converter = new SwdJsonCovertor();
+		static readonly Dictionary<int, Type> s_Requests = new Dictionary<int, Type>();   // CtoS classes by PKID
+		static readonly Dictionary<int, Type> s_Packets = new Dictionary<int, Type>();    // StoC classes by PKID
+		static readonly Dictionary<string, Type> s_ByName = new Dictionary<string, Type>();
+
+		readonly int m_GamePort;
+		readonly string m_ClientVersion = "";
+		readonly JsonData m_Castle;
+		readonly JsonData m_Teleport;
+		readonly List<int> m_PveStages = new List<int>();
+
+		static Answers()
+		{
+			// Every JSONPG_* class of the game with a PKID field set by its initialiser.
+			foreach (Type type in typeof(PacketID).Assembly.GetTypes())
+			{
+				if (!type.IsClass || type.IsAbstract || !type.Name.TrimStart('_').StartsWith("JSONPG_"))
+					continue;
+				FieldInfo pkid = type.GetField("PKID");
+				if (pkid == null || pkid.FieldType != typeof(int) || type.GetConstructor(Type.EmptyTypes) == null)
+					continue;
+				int id = (int)pkid.GetValue(Activator.CreateInstance(type));
+				s_ByName[type.Name.TrimStart('_')] = type;
+				if (id <= 0)
+					continue;
+				Dictionary<int, Type> table = type.Name.Contains("_CtoS_") ? s_Requests : s_Packets;
+				if (!table.ContainsKey(id))
+					table[id] = type;
+			}
+		}
+
+		/// <summary>Reads what the answers need from the game's data (Resources): the client version in Setting,
+		/// the castle and teleport rows of the Unit table, the stages of the Pve table.</summary>
+		public Answers(int gamePort, Action<string> log)
+		{
+			m_GamePort = gamePort;
+			XmlDocument setting = ReadSetting();
+			if (setting != null)
+			{
+				XmlNode node = setting.SelectSingleNode("descendant::ClientVersion");
+				m_ClientVersion = node != null ? node.InnerText.Trim() : "";
+			}
+			m_Castle = FirstUnit(ENUM_UnitType.ENUM_UnitType_Castle);
+			m_Teleport = FirstUnit(ENUM_UnitType.ENUM_UnitType_Teleport);
+			foreach (JsonData row in ReadTable("Pve"))
+				m_PveStages.Add(ToInt(row, "GUID"));
+			if (m_Castle == null)
+				log?.Invoke("Resources/Assetbundles/DBF/Unit has no castle row: the client drops the starting castle");
+		}
+
+		public static string Serialize(object packet)
+		{
+			return s_Converter.serializeObject(packet);
+		}
+
+		#region login server
+		public List<object> Login(int pkid, string json)
+		{
+			var answers = new List<object>();
+			object request = Read(pkid, json);
+			if (request is JSONPG_CtoS_RequestLogin login)
+			{
+				answers.Add(new JSONPG_StoC_GameServerInfo
+				{
+					Version_Android = m_ClientVersion,
+					Version_IOS = m_ClientVersion,
+					ServerName = "StandIn",
+					WorldID = 1,
+					IP = "127.0.0.1",
+					Port = m_GamePort,
+					AccountID = login.Account ?? "",
+					SID = "standin",
+				});
+				return answers;
+			}
+			object result = Result(pkid, request);
+			if (result is JSONPG_StoC_CreateAccountResult created)
+				created.AccountName = ((JSONPG_CtoS_CreateAccount)request).AccontName ?? "";
+			if (result != null)
+				answers.Add(result);
+			return answers;
+		}
+		#endregion
+
+		#region game server
+		public List<object> Game(int pkid, string json)
+		{
+			var answers = new List<object>();
+			object request = Read(pkid, json);
+			if (request is JSONPG_CtoS_RequestLogin login)
+			{
+				answers.Add(new JSONPG_StoC_LoginResult { LoginResult = (int)ENUM_PlayerLogin_Result.ENUM_PlayerLogin_Success });
+				answers.Add(Blank(new JSONPG_StoC_AccountData
+				{
+					iAccountDBID = ACCOUNT_DBID,
+					emAccountType = ENUM_AccountType.ENUM_AccountType_Null,
+					strAccountName = login.Account,
+					iMaxRoleCount = 1,
+					iRoleSize = 1,
+					iMainPlayer = 1,
+				}));
+				answers.Add(new JSONPG_StoC_LoadRoleDataResult { emResult = ENUM_LoadRoleDataResult.ENUM_LoadRoleDataRs_Success, iTimeZone = 0 });
+				answers.Add(Blank(new JSONPG_StoC_RoleLoginData { iAccountDBID = ACCOUNT_DBID, iRoleDBID = ROLE_DBID, strRoleName = login.Account, iWorldID = 1 }));
+				answers.Add(new JSONPG_StoC_RoleSync_OpenID { iRoleDBID = ROLE_DBID, strOpenID = "" });
+				answers.AddRange(StartingRole(ROLE_DBID, login.Account));
+				answers.Add(Blank(new JSONPG_StoC_RoleSync_RolePveData_All { iRoleDBID = ROLE_DBID }));
+				foreach (int stage in m_PveStages)
+					answers.Add(new JSONPG_StoC_RoleSync_RolePveLevelData { iRoleDBID = ROLE_DBID, iIndex = stage, iScore = -1 });
+				answers.Add(new JSONPG_StoC_RoleSync_Done { iRoleDBID = ROLE_DBID, emGameState = ENUM_RoleGameState.ENUM_RoleGameState_Farm });
+				return answers;
+			}
+
+			object result = Result(pkid, request);
+			if (result != null)
+				answers.Add(result);
+
+			// A PVE preview: the stage's defender, then "data done" (the attack itself needs only the result).
+			if (request is JSONPG_CtoS_StartPveGame pve && result is JSONPG_StoC_StartPveGameResult pveResult)
+			{
+				pveResult.iPveRoleDBID = PVE_ROLE_DBID + pve.iTmpID;
+				if (pve.iType == 0)
+				{
+					string name = "PVE_" + (pve.iTmpID / 10 + 1) + "-" + (pve.iTmpID % 10 + 1) + "-1";
+					answers.AddRange(Defender(pveResult.iPveRoleDBID, name, ENUM_AccountType.ENUM_AccountType_PVE));
+					answers.Add(new JSONPG_StoC_SendPveGameDataDone { iPveRoleDBID = pveResult.iPveRoleDBID });
+				}
+			}
+
+			// A PVP (or practice, revenge) battle: the rival's data on the preview, then "data done".
+			if (request is JSONPG_CtoS_PrepareCombat prepare && result is JSONPG_StoC_PrepareCombatResult prepared)
+			{
+				prepared.iAtkRoleDBID = ROLE_DBID;
+				prepared.iDefRoleDBID = prepare.iRivalRoleDBID;
+				prepared.iRivalPos = prepare.iPos;
+				if (prepare.iType == 0)
+					answers.AddRange(Defender(prepare.iRivalRoleDBID, "Rival" + prepare.iRivalRoleDBID, ENUM_AccountType.ENUM_AccountType_Null));
+				answers.Add(new JSONPG_StoC_SendCombatDataDone { iDefRoleDBID = prepare.iRivalRoleDBID });
+			}
+
+			// A visit: the host's data comes before the result (the result starts the visit).
+			if (request is JSONPG_CtoS_VisitSomeone visit && result != null)
+			{
+				int host = visit.iRoleDBID > 0 ? visit.iRoleDBID : ROLE_DBID + 1;
+				answers.InsertRange(0, Defender(host, "Host" + host, ENUM_AccountType.ENUM_AccountType_Null));
+			}
+			return answers;
+		}
+
+		// A role's base data and buildings: the castle (building index 0) and the teleport (index 1), both built.
+		List<object> StartingRole(int roleDBID, string roleName)
+		{
+			var packets = new List<object>();
+			packets.Add(Blank(new JSONPG_StoC_RoleSync_BaseRoleData
+			{
+				iRoleDBID = roleDBID,
+				strRoleName = roleName,
+				iGold = 5000,
+				iSP = 5000,
+				iItemMallPointP = 500,
+				iMapExpandLv = 1,
+				iGameLv = 1,
+				iPvpLv = 1,
+				iCastleLv = 1,
+				iGachaLv_IM = 1,
+				iGachaLv_SP = 1,
+			}));
+			packets.Add(Building(roleDBID, 0, m_Castle, 30, 14));
+			packets.Add(Building(roleDBID, 1, m_Teleport, 30, 4));
+			return packets;
+		}
+
+		// A building of a Unit table row, at full HP.
+		object Building(int roleDBID, int index, JsonData unit, int x, int y)
+		{
+			return Blank(new JSONPG_StoC_RoleSync_RoleBuildingData
+			{
+				iRoleDBID = roleDBID,
+				iIndex = index,
+				iGUID = index,
+				iBuildingID = ToInt(unit, "GUID"),
+				iHP = ToInt(unit, "MaxHP"),
+				x = x,
+				y = y,
+				bRoadConnect = 1,
+				emState = ENUM_BuildingState.ENUM_BuildingState_Normal,
+			});
+		}
+
+		List<object> Defender(int roleDBID, string accountName, ENUM_AccountType accountType)
+		{
+			var packets = new List<object>();
+			packets.Add(Blank(new JSONPG_StoC_AccountData
+			{
+				iAccountDBID = roleDBID,
+				emAccountType = accountType,
+				strAccountName = accountName,
+				iMaxRoleCount = 1,
+				iRoleSize = 1,
+				iMainPlayer = 0,
+			}));
+			packets.AddRange(StartingRole(roleDBID, accountName));
+			packets.Add(new JSONPG_StoC_RoleSync_Done { iRoleDBID = roleDBID, emGameState = ENUM_RoleGameState.ENUM_RoleGameState_Farm });
+			return packets;
+		}
+		#endregion
+
+		#region the generic answer
+		// The request as its packet class, or null when the PKID names no request class.
+		static object Read(int pkid, string json)
+		{
+			Type type;
+			if (!s_Requests.TryGetValue(pkid, out type))
+				return null;
+			return s_Converter.deserializeObject(json, type);
+		}
+
+		/// <summary>The result class of a request class JSONPG_CtoS_X: JSONPG_StoC_XResult, JSONPG_StoC_XRs, else
+		/// the StoC class whose PKID is the request's + 1; null when the request has none.</summary>
+		public static Type ResultType(int pkid)
+		{
+			Type request;
+			if (!s_Requests.TryGetValue(pkid, out request))
+				return null;
+			string name = request.Name.TrimStart('_').Replace("_CtoS_", "_StoC_");
+			Type result;
+			if (s_ByName.TryGetValue(name + "Result", out result) || s_ByName.TryGetValue(name + "Rs", out result))
+				return result;
+			s_Packets.TryGetValue(pkid + 1, out result);
+			return result;
+		}
+
+		// The result packet: success, the request's fields copied onto same-named fields, the rest left blank.
+		static object Result(int pkid, object request)
+		{
+			if (request == null)
+				return null;
+			Type type = ResultType(pkid);
+			if (type == null)
+				return null;
+			object result = Activator.CreateInstance(type);
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (field.Name == "PKID")
+					continue;
+				FieldInfo from = request.GetType().GetField(field.Name, BindingFlags.Public | BindingFlags.Instance);
+				if (from != null)
+				{
+					object value = Convert(from.GetValue(request), field.FieldType);
+					if (value != null)
+						field.SetValue(result, value);
+				}
+				else if (IsResultField(field))
+				{
+					field.SetValue(result, Success(field.FieldType));
+				}
+			}
+			return Blank(result);
+		}
+
+		static bool IsResultField(FieldInfo field)
+		{
+			return field.Name.EndsWith("Result") || field.Name.EndsWith("Rs");
+		}
+
+		// The enum's success member (all are 1 in the game), or 1.
+		static object Success(Type type)
+		{
+			if (type.IsEnum)
+			{
+				foreach (string name in Enum.GetNames(type))
+					if (name.EndsWith("_Success"))
+						return Enum.Parse(type, name);
+				return Enum.ToObject(type, 1);
+			}
+			return System.Convert.ChangeType(1, type);
+		}
+
+		static object Convert(object value, Type type)
+		{
+			if (value == null || type.IsInstanceOfType(value))
+				return value;
+			if (type.IsEnum && (value is Enum || value is IConvertible))
+				return Enum.ToObject(type, System.Convert.ToInt64(value));
+			if (type.IsPrimitive && value is IConvertible)
+				return System.Convert.ChangeType(value is Enum ? System.Convert.ToInt64(value) : value, type);
+			return null;
+		}
+
+		/// <summary>Fills the fields the client reads without a null check: strings (a time, named ...Time or
+		/// ...CD, gets the server's time now) and arrays (empty).</summary>
+		static object Blank(object packet)
+		{
+			string now = DateTime.UtcNow.ToString(TIME_FORMAT, CultureInfo.InvariantCulture);
+			foreach (FieldInfo field in packet.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (field.GetValue(packet) != null)
+					continue;
+				if (field.FieldType == typeof(string))
+					field.SetValue(packet, field.Name.EndsWith("Time") || field.Name.EndsWith("CD") ? now : "");
+				else if (field.FieldType.IsArray)
+					field.SetValue(packet, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+			}
+			return packet;
+		}
+		#endregion
+
+		#region game data
+		static XmlDocument ReadSetting()
+		{
+			TextAsset text = Resources.Load("Setting", typeof(TextAsset)) as TextAsset;
+			if (text == null || text.text.Length == 0)
+				return null;
+			var doc = new XmlDocument();
+			doc.XmlResolver = null;
+			doc.LoadXml(text.text);
+			return doc;
+		}
+
+		/// <summary>The login and game server ports in Resources/Setting: PolicyServerSetting/ServerPort, and
+		/// GameServerSetting/ServerPort (else the login port + 1); 0 where there is none.</summary>
+		public static void ReadPorts(out int loginPort, out int gamePort)
+		{
+			loginPort = 0;
+			gamePort = 0;
+			XmlDocument doc = ReadSetting();
+			if (doc == null)
+				return;
+			XmlNode login = doc.SelectSingleNode("descendant::PolicyServerSetting/ServerPort");
+			XmlNode game = doc.SelectSingleNode("descendant::GameServerSetting/ServerPort");
+			if (login != null)
+				int.TryParse(login.InnerText.Trim(), out loginPort);
+			if (game == null || !int.TryParse(game.InnerText.Trim(), out gamePort))
+				gamePort = loginPort > 0 ? loginPort + 1 : 0;
+		}
+
+		// A DBF table as the client reads it: one flat JSON object a line.
+		static List<JsonData> ReadTable(string name)
+		{
+			var rows = new List<JsonData>();
+			TextAsset text = Resources.Load("Assetbundles/DBF/" + name, typeof(TextAsset)) as TextAsset;
+			if (text == null)
+				return rows;
+			foreach (string line in text.text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+				if (line.Trim().Length > 0)
+					rows.Add(JsonMapper.ToObject(line));
+			return rows;
+		}
+
+		// The Unit table row of a type with the lowest GUID (its first level); null when there is none.
+		static JsonData FirstUnit(ENUM_UnitType type)
+		{
+			JsonData found = null;
+			foreach (JsonData row in ReadTable("Unit"))
+				if (ToInt(row, "Type") == (int)type && (found == null || ToInt(row, "GUID") < ToInt(found, "GUID")))
+					found = row;
+			return found;
+		}
+
+		static int ToInt(JsonData row, string key)
+		{
+			if (row == null || !row.IsObject || !row.ContainsKey(key))
+				return 0;
+			JsonData value = row[key];
+			if (value.IsInt) return (int)value;
+			if (value.IsLong) return (int)(long)value;
+			int parsed;
+			return value.IsString && int.TryParse((string)value, out parsed) ? parsed : 0;
+		}
+		#endregion
+	}
+}
