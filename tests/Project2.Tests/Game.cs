@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using GameFramework;
+using UnityEngine.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Project2.Tests
+{
+	// The game as the program starts it: the server stand-in in-process on free loopback ports, the host
+	// example's scenes on the Unity stand-in, frames run until the role is logged in and the town is entered.
+	// The engine's state is one per process, so every test that needs the game shares this one.
+	public class GameFixture : IDisposable
+	{
+		public readonly GameServer.StandInServer Server = new GameServer.StandInServer();
+		public readonly string DataPath;
+
+		public GameFixture()
+		{
+			string root = Path.Combine(Path.GetTempPath(), "project2-tests-" + Process.GetCurrentProcess().Id);
+			DataPath = Path.Combine(root, "data");
+			CopyDirectory(Path.Combine(RepoRoot(), "Resources"), Path.Combine(DataPath, "Resources"));
+			Environment.SetEnvironmentVariable("PROJECT2_DATA", DataPath);
+			Environment.SetEnvironmentVariable("PROJECT2_SAVE", Path.Combine(root, "save"));
+
+			Server.Start(0, 0);
+			string settingPath = Path.Combine(DataPath, "Resources", "Setting.txt");
+			string setting = File.ReadAllText(settingPath)
+				.Replace("<ServerPort>7001</ServerPort>", "<ServerPort>" + Server.LoginPort + "</ServerPort>")
+				.Replace("<ServerPort>7002</ServerPort>", "<ServerPort>" + Server.GamePort + "</ServerPort>");
+			File.WriteAllText(settingPath, setting);
+
+			Start.Host.Setup();
+			Assert.True(RunUntil(() => App != null && App.GetCurrentGameState() is MainState, 120), "the town was not entered");
+		}
+
+		public static Project2App App { get { return GameApplication._instance as Project2App; } }
+
+		// Runs frames until the condition holds or the (real) time is up.
+		public static bool RunUntil(Func<bool> done, double seconds = 20)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			while (clock.Elapsed.TotalSeconds < seconds)
+			{
+				Player.Frame();
+				if (done())
+					return true;
+				Thread.Sleep(2);
+			}
+			return false;
+		}
+
+		// Runs frames for the given (real) time.
+		public static void Run(double seconds)
+		{
+			RunUntil(() => false, seconds);
+		}
+
+		public void Dispose()
+		{
+			Server.Stop();
+		}
+
+		static string RepoRoot()
+		{
+			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+				if (File.Exists(Path.Combine(d.FullName, "Project2.slnx")))
+					return d.FullName;
+			throw new DirectoryNotFoundException("Project2.slnx");
+		}
+
+		static void CopyDirectory(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string file in Directory.GetFiles(from))
+				File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+			foreach (string dir in Directory.GetDirectories(from))
+				CopyDirectory(dir, Path.Combine(to, Path.GetFileName(dir)));
+		}
+	}
+
+	[CollectionDefinition("Game")]
+	public class GameCollection : ICollectionFixture<GameFixture>
+	{
+	}
+}
