@@ -32,6 +32,7 @@ namespace GameServer
 		readonly List<Thread> m_Threads = new List<Thread>();
 		Answers m_Answers;
 		volatile bool m_Running;
+		NetworkStream m_GameStream;
 
 		public int LoginPort { get; private set; }
 		public int GamePort { get; private set; }
@@ -106,6 +107,8 @@ namespace GameServer
 			try
 			{
 				NetworkStream stream = client.GetStream();
+				if (isGame)
+					m_GameStream = stream;
 				byte[] head = new byte[HEAD_SIZE];
 				while (m_Running)
 				{
@@ -136,7 +139,8 @@ namespace GameServer
 					{
 						string text = Answers.Serialize(answer);
 						Write(side + " -> " + text);
-						Send(stream, text);
+						lock (stream)
+							Send(stream, text);
 					}
 				}
 			}
@@ -151,6 +155,18 @@ namespace GameServer
 				lock (m_Clients)
 					m_Clients.Remove(client);
 			}
+		}
+
+		/// <summary>
+		/// Sends a packet to the game client connected last, as the game server pushes one (a test's own call).
+		/// </summary>
+		public void Push(object packet)
+		{
+			NetworkStream stream = m_GameStream;
+			string text = Answers.Serialize(packet);
+			Write("game -> " + text);
+			lock (stream)
+				Send(stream, text);
 		}
 
 		static bool ReadFully(Stream stream, byte[] buffer, int count)
