@@ -1189,7 +1189,7 @@ public class C_RoleDataEx : S_RoleData
     public static bool GetResourceBuyPrice(ENUM_ResourceBuyType type, int resCount, ref int price)
     {
         price = 0;
-        if (type < ENUM_ResourceBuyType.ENUM_ResourceBuy_SP || type >= ENUM_ResourceBuyType.ENUM_ResourceBuy_Max)
+        if (type < ENUM_ResourceBuyType.ENUM_ResourceBuy_Time || type >= ENUM_ResourceBuyType.ENUM_ResourceBuy_Max)
             return false;
 
         if (resCount <= 0)

@@ -2,20 +2,20 @@
 // Macro
 //----------------------------------------------------------------------------
 /// <summary>
-/// Building state (S_BuildingData.state, RoleBuildingData emState): empty lot, being built, finished.
+/// Building state (S_BuildingData.state, RoleBuildingData emState): being built, upgrading, finished.
 /// Building treats states from Upgrade on as a finished building, so Upgrade comes after Build and
 /// before Normal. The other spellings the code uses for a building under construction are aliases of Build.
 /// </summary>
 public enum ENUM_BuildingState
 {
-    ENUM_BuildingState_None = 0,
-    ENUM_BuildingState_Build,
+    ENUM_BuildingState_Build = 0,
     ENUM_BuildingState_Upgrade,
     ENUM_BuildingState_Normal,
     ENUM_BuildingState_Disable,
     ENUM_BuildingState_Destroyed,
 
-    // 建造中 under other names
+    // 建造中 under other names (GUIBuilding, C_RoleDataEx and the guide check call it None)
+    ENUM_BuildingState_None = ENUM_BuildingState_Build,
     ENUM_BuildingState_Construct = ENUM_BuildingState_Build,
     ENUM_BuildingState_Construction = ENUM_BuildingState_Build,
     ENUM_BuildingState_Constructing = ENUM_BuildingState_Build,

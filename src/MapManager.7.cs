@@ -316,7 +316,11 @@ public partial class MapManager : MonoBehaviour
 			return;
 
 		if (m_RoadEditMode)
+		{
 			PlaceSotrageUnitConfirm();
+			// 同放回陷阱: 城堡與傳送門相連 (且建築都放回) 才能確認
+			GUIHUD.instance.SwitchRCConfirmButton(CheckCastleTeleportConnect(false, -1, -1));
+		}
 		else
 			CheckLeftWorkerAndBulidNewBuildingConfirm();
 	}

@@ -2,7 +2,8 @@
 // the client's own (PacketID and the JSONPG_* classes of Project2, found by reflection), written and read
 // with the client's converter (SwdJsonCovertor, LitJson). A request is answered by its result packet,
 // success, with the request's fields copied onto the same-named fields; login by the role sync the client
-// needs to reach the town; the preview of a PVE or PVP battle and a visit also by the other role's data.
+// needs to reach the town; the preview of a PVE or PVP battle and a visit also by the other role's data,
+// the creation of a guild also by the new guild's data.
 // No game rules of its own.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,12 @@ namespace GameServer
 		const int ROLE_DBID = 1;
 		// A PVE stage's defender role: PVE_ROLE_DBID + stage id.
 		const int PVE_ROLE_DBID = 1000000;
+		// Every rival's last logout time (PrepareCombat).
+		const uint RIVAL_LOGOUT_TIME = 1;
+		// A starting role's PvP level.
+		const int PVP_LV = 1;
+		// The guild the player creates.
+		const int GUILD_DBID = 1;
 		const string TIME_FORMAT = "yyyy/MM/dd HH:mm:ss";
 
 		static readonly SwdJsonCovertor s_Converter = new SwdJsonCovertor();
@@ -128,6 +135,8 @@ namespace GameServer
 				answers.Add(Blank(new JSONPG_StoC_RoleLoginData { iAccountDBID = ACCOUNT_DBID, iRoleDBID = ROLE_DBID, strRoleName = login.Account, iWorldID = 1 }));
 				answers.Add(new JSONPG_StoC_RoleSync_OpenID { iRoleDBID = ROLE_DBID, strOpenID = "" });
 				answers.AddRange(StartingRole(ROLE_DBID, login.Account));
+				answers.Add(EmptyBarrack(ROLE_DBID));
+				answers.Add(LoginBonus(ROLE_DBID));
 				answers.Add(Blank(new JSONPG_StoC_RoleSync_RolePveData_All { iRoleDBID = ROLE_DBID }));
 				foreach (int stage in m_PveStages)
 					answers.Add(new JSONPG_StoC_RoleSync_RolePveLevelData { iRoleDBID = ROLE_DBID, iIndex = stage, iScore = -1 });
@@ -151,15 +160,49 @@ namespace GameServer
 				}
 			}
 
-			// A PVP (or practice, revenge) battle: the rival's data on the preview, then "data done".
+			// A PVP (or practice, revenge) battle: the rival's last logout time; the rival's data on the preview, and
+			// on an attack whose request carries another logout time (the client holds no or old data); the rival's
+			// castle as combat data (its buildings but the teleport; no loot, no bonus); then "data done".
 			if (request is JSONPG_CtoS_PrepareCombat prepare && result is JSONPG_StoC_PrepareCombatResult prepared)
 			{
 				prepared.iAtkRoleDBID = ROLE_DBID;
 				prepared.iDefRoleDBID = prepare.iRivalRoleDBID;
 				prepared.iRivalPos = prepare.iPos;
-				if (prepare.iType == 0)
+				prepared.uiLastLogoutTime = RIVAL_LOGOUT_TIME;
+				if (prepare.iType == 0 || prepare.uiLastLogoutTime != RIVAL_LOGOUT_TIME)
 					answers.AddRange(Defender(prepare.iRivalRoleDBID, "Rival" + prepare.iRivalRoleDBID, ENUM_AccountType.ENUM_AccountType_Null));
+				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = 0 });
 				answers.Add(new JSONPG_StoC_SendCombatDataDone { iDefRoleDBID = prepare.iRivalRoleDBID });
+			}
+
+			// A guild created: the new guild (id GUILD_DBID) and the player as its chief come before the
+			// result, which carries the guild's id.
+			if (request is JSONPG_CtoS_CreateGuild create && result is JSONPG_StoC_CreateGuildResult created)
+			{
+				created.iGuildDBID = GUILD_DBID;
+				answers.Insert(0, Blank(new JSONPG_StoC_GuildBaseData
+				{
+					iWorldID = 1,
+					iGuildDBID = GUILD_DBID,
+					uiGuildPublicID = (uint)GUILD_DBID,
+					strGuildName = create.strGuildName,
+					iChiefRoleDBID = ROLE_DBID,
+					iMemberSize = 1,
+					iGuildFlagValue = create.iGuildFlagValue,
+					strSlogan = create.strSlogan,
+					iIcon1 = create.iIcon1,
+					iIcon2 = create.iIcon2,
+					iIcon3 = create.iIcon3,
+					iJoinLimit_PvpExp = create.iJoinLimit_PvpExp,
+					iLv = 1,
+				}));
+				answers.Insert(1, Blank(new JSONPG_StoC_GuildMemberData
+				{
+					iType = 0,
+					iGuildDBID = GUILD_DBID,
+					iRoleDBID = ROLE_DBID,
+					emTitle = Enum_MemberTitle.Enum_MemberTitle_Chief,
+				}));
 			}
 
 			// A visit: the host's data comes before the result (the result starts the visit).
@@ -181,10 +224,13 @@ namespace GameServer
 				strRoleName = roleName,
 				iGold = 5000,
 				iSP = 5000,
+				// The caps the client holds gold and SP to (RoleSystem.AddGold, AddSP).
+				iResGoldMax = 20000,
+				iResSPMax = 20000,
 				iItemMallPointP = 500,
 				iMapExpandLv = 1,
 				iGameLv = 1,
-				iPvpLv = 1,
+				iPvpLv = PVP_LV,
 				iCastleLv = 1,
 				iGachaLv_IM = 1,
 				iGachaLv_SP = 1,
@@ -192,6 +238,35 @@ namespace GameServer
 			packets.Add(Building(roleDBID, 0, m_Castle, 30, 14));
 			packets.Add(Building(roleDBID, 1, m_Teleport, 30, 4));
 			return packets;
+		}
+
+		// The player's empty barrack: every slot -1. (Another role's barrack would be a PVE stage's troops.)
+		static object EmptyBarrack(int roleDBID)
+		{
+			var barrack = new JSONPG_StoC_RoleSync_RoleBarrackData_All { iRoleDBID = roleDBID };
+			foreach (FieldInfo field in barrack.GetType().GetFields())
+				if (field.Name.StartsWith("iCitizenGUID_"))
+					field.SetValue(barrack, -1);
+			return barrack;
+		}
+
+		// A new role's login bonus: day 1 (progress 1), nothing collected, the six gift boxes of its PvP level numbered as
+		// the client numbers them on a reset (C_RoleDataEx.ResetLoginBonusData: 70000 + (level - 1) * 100 + day - 1).
+		static object LoginBonus(int roleDBID)
+		{
+			int giftBox = 70000 + (PVP_LV - 1) * 100;
+			return new JSONPG_StoC_RoleSync_RoleLoginBonusData_All
+			{
+				iRoleDBID = roleDBID,
+				iPvpLv = PVP_LV,
+				iProgress = 1,
+				iGiftBoxTmpID_0 = giftBox,
+				iGiftBoxTmpID_1 = giftBox + 1,
+				iGiftBoxTmpID_2 = giftBox + 2,
+				iGiftBoxTmpID_3 = giftBox + 3,
+				iGiftBoxTmpID_4 = giftBox + 4,
+				iGiftBoxTmpID_5 = giftBox + 5,
+			};
 		}
 
 		// A building of a Unit table row, at full HP.

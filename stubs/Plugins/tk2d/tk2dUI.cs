@@ -116,7 +116,8 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 
 	public event Action<tk2dUIToggleButtonGroup> OnChange;
 
-	public tk2dUIToggleButton[] ToggleBtns { get { return toggleBtns; } }
+	// The group's buttons, as set in the editor (a host sets them on a prefab).
+	public tk2dUIToggleButton[] ToggleBtns { get { return toggleBtns; } set { toggleBtns = value ?? new tk2dUIToggleButton[0]; } }
 
 	public int SelectedIndex
 	{

@@ -93,7 +93,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = FindComponent(type);
-			if (c == null && m_Placeholder && Placeholder.CanAdd(type)) c = AddComponent(type);
+			if (c == null && m_Placeholder && Placeholder.CanAdd(type) && !Placeholder.AddedByName(type)) c = AddComponent(type);
 			return c;
 		}
 		public Component GetComponent(string type)

@@ -117,28 +117,46 @@ namespace UnityEngine
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-					f.SetValue(dst, CopyValue(f.GetValue(src), map));
+					f.SetValue(dst, CopyValue(f.GetValue(src), map, Placeholder.Serialized(f), 0));
 				}
 			}
 		}
 
-		static object CopyValue(object value, Dictionary<Object, Object> map)
+		// References into the copied hierarchy are remapped. What a serialized field holds inline is copied as Unity copies
+		// it: its arrays, lists and [Serializable] class instances (their serialized fields); other values are shared.
+		static object CopyValue(object value, Dictionary<Object, Object> map, bool serialized, int level)
 		{
 			if (value is Object o) return map.TryGetValue(o, out Object mapped) ? mapped : o;
+			if (level > 7) return value;
 			if (value is Array array)
 			{
 				Array copy = (Array)array.Clone();
 				for (int i = 0; i < copy.Length; i++)
-					if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object m)) copy.SetValue(m, i);
+					copy.SetValue(CopyElement(copy.GetValue(i), map, serialized, level), i);
 				return copy;
 			}
 			if (value is IList list && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList copy = (IList)Activator.CreateInstance(value.GetType());
-				foreach (object e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out Object m) ? m : e);
+				foreach (object e in list) copy.Add(CopyElement(e, map, serialized, level));
+				return copy;
+			}
+			if (serialized && value != null && Placeholder.SerializableClass(value.GetType()))
+			{
+				object copy = Activator.CreateInstance(value.GetType(), true);
+				for (Type type = value.GetType(); type != typeof(object); type = type.BaseType)
+					foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (Placeholder.Serialized(f))
+							f.SetValue(copy, CopyValue(f.GetValue(value), map, true, level + 1));
 				return copy;
 			}
 			return value;
+		}
+
+		static object CopyElement(object e, Dictionary<Object, Object> map, bool serialized, int level)
+		{
+			if (e is Object eo) return map.TryGetValue(eo, out Object m) ? m : e;
+			return serialized ? CopyValue(e, map, true, level + 1) : e;
 		}
 
 		// ---- Destroy ----
