@@ -346,6 +346,7 @@ public partial class MapManager : MonoBehaviour
 			ClearRoadLocatingMarker();
 			m_UnitEditorPanel.SetActive(false);
 			UpdateRoadInfo();
+			EnableRoadEditCancelButton();
 			return;
 		}
 
@@ -437,6 +438,16 @@ public partial class MapManager : MonoBehaviour
 		m_UnitEditorPanel.SetActive(false);
 		UpdateRoadInfo();
 		GUIHUD.instance.SwitchRCConfirmButton(CheckCastleTeleportConnect(false, -1, -1));
+		EnableRoadEditCancelButton();
+	}
+
+	/// <summary>
+	/// 放下第一條新道路時關掉的取消鈕 (DisableRoadEditButton)，道路放好或放棄後打開
+	/// </summary>
+	private void EnableRoadEditCancelButton()
+	{
+		GUIHUD.instance.m_RCCancelButton.enabled = true;
+		GUIHUD.instance.m_RCCancelButtonGraphics.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 	}
 
 	/// <summary>

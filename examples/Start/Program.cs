@@ -30,12 +30,27 @@ namespace Start
 			selector.m_Selector = new GameObject[5];
 			for (int i = 0; i < selector.m_Selector.Length; i++)
 				selector.m_Selector[i] = tileSelector.transform.Find("Selector" + i).gameObject;
+			// The range colliders of units and buildings: a circle of 20 points (the code samples a unit's and a
+			// building's outline at 20 points), radius 256 at scale 1; the code scales them by range / 8, so a range
+			// unit is 32, about half a tile's width, and a building's own circle (scale SpaceY / 8 * 0.9) is about its size.
+			foreach (string range in new[] { "Prefabs/Selector/RadiusIndicator", "Prefabs/Agent/SelfRangeCollider", "Prefabs/Agent/AttackRangeCollider", "Prefabs/Agent/SeekRangeCollider" })
+			{
+				var circle = new Vector2[20];
+				for (int i = 0; i < circle.Length; i++)
+					circle[i] = new Vector2(256f * Mathf.Cos(i * Mathf.PI / 10), 256f * Mathf.Sin(i * Mathf.PI / 10));
+				(Resources.Load(range) as GameObject).GetComponent<PolygonCollider2D>().points = circle;
+			}
 			// The guild menu's tabs (list, my guild, mercenaries), indexed with their "Text" labels, and
 			// its hired-mercenary slots (a guild hall level opens one; five levels).
 			GUIGuildMenu guildMenu = Menu<GUIGuildMenu>("Prefabs/HUD/Menu/GuildMenu");
 			Tabs(guildMenu.m_ToggleButtonGroupTag, 3);
 			for (int i = 0; i < 5; i++)
 				guildMenu.m_GuildMercenary.m_MercenarySlot.Add(guildMenu.m_GuildMercenary.transform.Find("Slot" + i).GetComponent<cUI_BarrackMercenarySlot>());
+			// The login reward's day tile is its own button.
+			GUILoginReward loginReward = Menu<GUILoginReward>("Prefabs/HUD/Menu/GUILoginReward");
+			loginReward.m_rewardItemRef.GetComponent<cUI_DailyRewardItem>().m_gameObject = loginReward.m_rewardItemRef;
+			// The item mall's tabs, in ENUM_ItemMallSellType order (goods, protection, gems, special offers).
+			Tabs(Menu<GUIItemMall>("Prefabs/HUD/Menu/ItemMallMenu").m_TagToggleButtonGroup, 4);
 			// The channel's tabs (zone, guild), and its inputs' text laid out into their labels.
 			GUIGuildChannel channel = Menu<GUIGuildChannel>("Prefabs/HUD/Menu/GuildChannel");
 			Tabs(channel.m_ToggleButtonGroupTag, 2);
@@ -58,8 +73,10 @@ namespace Start
 				storage.m_countContent[i] = badge.GetComponent<tk2dSlicedSprite>();
 				storage.m_countText[i] = badge.Find("Text").GetComponent<TMPro.TextMeshPro>();
 			}
-			// The message box is saved hidden: Show opens it only when it is not showing already.
-			(Resources.Load("Prefabs/HUD/Menu/MessageBox") as GameObject).SetActive(false);
+			// The message box is saved hidden: Show opens it only when it is not showing already. It and the
+			// OK/cancel box have their texts as their own parts (made with the prefab, not another box's).
+			Menu<GUIMessageBox>("Prefabs/HUD/Menu/MessageBox").gameObject.SetActive(false);
+			Menu<GUIOKCancelBox>("Prefabs/HUD/Menu/OKCancelBox");
 			// Saved hidden too: the message bar (Show opens it only when hidden) and the guild channel
 			// (GUIHUD.OnChannelButtonClick opens it only when hidden).
 			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel" })
@@ -74,6 +91,9 @@ namespace Start
 			for (int i = 0; i < 5; i++)
 				layout.m_RefPosList.Add(temple.transform.Find("RefPos" + i).GetComponent<tk2dSprite>());
 			temple.m_RefTypeList.Add(layout);
+			// Its info panel's part for each god power, in slot order (GUITemple.SetInfoData shows the slot's one).
+			for (int i = 0; i < 5; i++)
+				temple.m_InfoGodPowerContent.Add(temple.transform.Find("InfoGodPowerContent" + i).gameObject);
 
 			// The build menu's "not built yet" badges, one for each of the first five tabs (GUIBuildNew.UpdateCountContent).
 			GUIBuildNew buildNew = Menu<GUIBuildNew>("Prefabs/HUD/Menu/BuildNewMenu");
@@ -87,17 +107,19 @@ namespace Start
 			}
 			// Its tabs, in ENUM_BuildNewType order (gold, soul, defence, function, traps, decoration, roads).
 			Tabs(buildNew.m_TagToggleButtonGroup, 7);
-			// The confirm boxes are saved hidden too: they show when a question is asked.
-			foreach (string hidden in new[] { "Prefabs/HUD/Menu/ItemMallConfirmBox", "Prefabs/HUD/Menu/OKCancelBox" })
+			// Saved hidden as well: the intensify screen's citizen list (GUICitizenIntensify.Open shows it; a citizen's
+			// sync refreshes it only while it shows) and the guild menu (closing the small citizen list asks
+			// whether the guild menu shows, which makes one; it shows on OpenEX).
+			foreach (string hidden in new[] { "Prefabs/HUD/Menu/CitizenList_MinMenu", "Prefabs/HUD/Menu/GuildMenu" })
 				(Resources.Load(hidden) as GameObject).SetActive(false);
 
-			// The citizen lists' scroll areas show ten slots (a slot's collider is 1 unit long, spaced 14): a view shorter
-			// than one slot would scroll the list past its end.
+			// The citizen lists' scroll areas show twenty slots (a slot's collider is 1 unit long, spaced 14), more than a
+			// town holds citizens: a view shorter than one slot would scroll the list past its end.
 			foreach (DynamicListController list in new DynamicListController[] {
 				Menu<GUICitizenListNew_Full>("Prefabs/HUD/Menu/CitizenListNew_FullMenu").m_CitizenListDynamicListController,
 				Menu<GUICitizenList_Min>("Prefabs/HUD/Menu/CitizenList_MinMenu").m_CitizenListDynamicListController,
 				Menu<GUICitizenListNew_Mini>("Prefabs/HUD/Menu/CitizenListNew_MiniMenu").m_CitizenListDynamicListController })
-				list.m_ScrollableArea.VisibleAreaLength = 150;
+				list.m_ScrollableArea.VisibleAreaLength = 300;
 
 			// The PVE menu's stage balls: one layout of eight ball positions (GUIPVE.CreateSlot places up to eight).
 			GUIPVE pve = Menu<GUIPVE>("Prefabs/HUD/Menu/PVEMenu");
@@ -105,6 +127,34 @@ namespace Start
 			for (int i = 0; i < GUIPVE.m_PVE_MAPLEVEL_SHOWMAX; i++)
 				stages.m_RefPosList.Add(pve.transform.Find("RefPos" + i).GetComponent<tk2dSprite>());
 			pve.m_RefTypeList.Add(stages);
+			// The PVP menu's rival balls: one layout of eight ball positions (GUIPVP.CreateSlot places one a rival).
+			GUIPVP pvp = Menu<GUIPVP>("Prefabs/HUD/Menu/PVPMenu");
+			var rivals = new GUIPVP.S_RefPosContent();
+			for (int i = 0; i < 8; i++)
+				rivals.m_RefPosList.Add(pvp.transform.Find("RefPos" + i).GetComponent<tk2dSprite>());
+			pvp.m_RefTypeList.Add(rivals);
+
+			// The summon menu's tabs (soul, gem, ticket), indexed with their "Text" labels.
+			Tabs(Menu<GUISummon>("Prefabs/HUD/Menu/SummonMenu").m_TagToggleButtonGroup, 3);
+			// The summon animation's effects: a summon and a star effect for each star level (1 to 6), three incoming stars.
+			GUISummonAni summonAni = Menu<GUISummonAni>("Prefabs/HUD/Menu/SummonAniMenu");
+			for (int i = 0; i < 6; i++)
+			{
+				summonAni.m_SummonEffectList.Add(summonAni.transform.Find("SummonEffect" + i).gameObject);
+				summonAni.m_StarEffectList.Add(summonAni.transform.Find("StarEffect" + i).gameObject);
+			}
+			for (int i = 0; i < 3; i++)
+				summonAni.m_IncomStarEffectList.Add(summonAni.transform.Find("IncomStarEffect" + i).gameObject);
+
+			// The event menu's tabs (normal, play) and the "new events" badge of each.
+			GUIEventMenu events = Menu<GUIEventMenu>("Prefabs/HUD/Menu/EventMenu ");
+			Tabs(events.m_ToggleButtonGroupTag, (int)ENUM_EventType.ENUM_EventType_Max);
+			for (int i = 0; i < (int)ENUM_EventType.ENUM_EventType_Max; i++)
+			{
+				Transform badge = events.transform.Find("CountFrame" + i);
+				events.m_EventCountFrame.Add(badge.GetComponent<tk2dSlicedSprite>());
+				events.m_EventCountText.Add(badge.Find("Text").GetComponent<TMPro.TextMeshPro>());
+			}
 
 			Application.LoadLevel("Start");
 		}
@@ -191,6 +241,10 @@ namespace Start
 			for (int lv = 2; lv <= 6; lv++)
 				Child(mapExpand, "MapExpand_lv" + lv);
 			Player.Blank("SceneEffect");
+
+			// The scene camera is the main camera (Camera.main: the screen shaken when a building falls, a god power's aim).
+			sceneCamera.tag = "MainCamera";
+			sceneCamera.GetComponent<Camera>();
 
 			GameObject map = Player.Blank("MapManager");
 			map.SetActive(false);

@@ -2,7 +2,7 @@
 // the client's own (PacketID and the JSONPG_* classes of Project2, found by reflection), written and read
 // with the client's converter (SwdJsonCovertor, LitJson). A request is answered by its result packet,
 // success, with the request's fields copied onto the same-named fields; login by the role sync the client
-// needs to reach the town; the preview of a PVE or PVP battle and a visit also by the other role's data,
+// needs to reach the town; the preview of a PVE, PVP or event battle and a visit also by the other role's data,
 // the creation of a guild also by the new guild's data.
 // No game rules of its own.
 using System;
@@ -22,7 +22,14 @@ namespace GameServer
 		const int ROLE_DBID = 1;
 		// A PVE stage's defender role: PVE_ROLE_DBID + stage id.
 		const int PVE_ROLE_DBID = 1000000;
-		// Every rival's last logout time (PrepareCombat).
+		// An event's defender role: EVENT_ROLE_DBID + event slot.
+		const int EVENT_ROLE_DBID = 2000000;
+		// The other role's roads: the Unit row of a lone road, the first road's GUID (the client keys roads by GUID).
+		const int ROAD_ID = 2001010;
+		const int ROAD_GUID = 100;
+		// A rival's gold house (building index and GUID).
+		const int RIVAL_GOLD_HOUSE = 2;
+		// Every rival's and PVE stage's last logout time (PrepareCombat, StartPveGame).
 		const uint RIVAL_LOGOUT_TIME = 1;
 		// A starting role's PvP level.
 		const int PVP_LV = 1;
@@ -39,6 +46,7 @@ namespace GameServer
 		readonly string m_ClientVersion = "";
 		readonly JsonData m_Castle;
 		readonly JsonData m_Teleport;
+		readonly JsonData m_GoldHouse;
 		readonly List<int> m_PveStages = new List<int>();
 
 		static Answers()
@@ -73,6 +81,7 @@ namespace GameServer
 				m_ClientVersion = node != null ? node.InnerText.Trim() : "";
 			}
 			m_Castle = FirstUnit(ENUM_UnitType.ENUM_UnitType_Castle);
+			m_GoldHouse = FirstUnit(ENUM_UnitType.ENUM_UnitType_Gold);
 			m_Teleport = FirstUnit(ENUM_UnitType.ENUM_UnitType_Teleport);
 			foreach (JsonData row in ReadTable("Pve"))
 				m_PveStages.Add(ToInt(row, "GUID"));
@@ -148,11 +157,14 @@ namespace GameServer
 			if (result != null)
 				answers.Add(result);
 
-			// A PVE preview: the stage's defender, then "data done" (the attack itself needs only the result).
+			// A PVE battle: the stage's last logout time; on the preview, and on an attack whose request carries another
+			// logout time (the client holds no or old data: an attack straight from the stage menu), the stage's defender,
+			// then "data done" (an attack after the preview needs only the result).
 			if (request is JSONPG_CtoS_StartPveGame pve && result is JSONPG_StoC_StartPveGameResult pveResult)
 			{
 				pveResult.iPveRoleDBID = PVE_ROLE_DBID + pve.iTmpID;
-				if (pve.iType == 0)
+				pveResult.uiLastLogoutTime = RIVAL_LOGOUT_TIME;
+				if (pve.iType == 0 || pve.uiLastLogoutTime != RIVAL_LOGOUT_TIME)
 				{
 					string name = "PVE_" + (pve.iTmpID / 10 + 1) + "-" + (pve.iTmpID % 10 + 1) + "-1";
 					answers.AddRange(Defender(pveResult.iPveRoleDBID, name, ENUM_AccountType.ENUM_AccountType_PVE));
@@ -161,8 +173,9 @@ namespace GameServer
 			}
 
 			// A PVP (or practice, revenge) battle: the rival's last logout time; the rival's data on the preview, and
-			// on an attack whose request carries another logout time (the client holds no or old data); the rival's
-			// castle as combat data (its buildings but the teleport; no loot, no bonus); then "data done".
+			// on an attack whose request carries another logout time (the client holds no or old data): its town and
+			// a gold house by the road; the rival's buildings but the teleport as combat data (no loot, no bonus);
+			// then "data done".
 			if (request is JSONPG_CtoS_PrepareCombat prepare && result is JSONPG_StoC_PrepareCombatResult prepared)
 			{
 				prepared.iAtkRoleDBID = ROLE_DBID;
@@ -170,9 +183,28 @@ namespace GameServer
 				prepared.iRivalPos = prepare.iPos;
 				prepared.uiLastLogoutTime = RIVAL_LOGOUT_TIME;
 				if (prepare.iType == 0 || prepare.uiLastLogoutTime != RIVAL_LOGOUT_TIME)
+				{
 					answers.AddRange(Defender(prepare.iRivalRoleDBID, "Rival" + prepare.iRivalRoleDBID, ENUM_AccountType.ENUM_AccountType_Null));
+					answers.Insert(answers.Count - 1, Building(prepare.iRivalRoleDBID, RIVAL_GOLD_HOUSE, m_GoldHouse, 34, 8));
+				}
 				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = 0 });
+				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = RIVAL_GOLD_HOUSE });
 				answers.Add(new JSONPG_StoC_SendCombatDataDone { iDefRoleDBID = prepare.iRivalRoleDBID });
+			}
+
+			// An event battle (limited-time event in slot iPos): the event town's role (EVENT_ROLE_DBID + slot) and last
+			// logout time; its data on the preview, and on an attack whose request carries another logout time; its
+			// castle as combat data; then "data done".
+			if (request is JSONPG_CtoS_PrepareEventGame prepareEvent && result is JSONPG_StoC_PrepareEventGameResult preparedEvent)
+			{
+				int eventRole = EVENT_ROLE_DBID + prepareEvent.iPos;
+				preparedEvent.iAtkRoleDBID = ROLE_DBID;
+				preparedEvent.iDefRoleDBID = eventRole;
+				preparedEvent.uiLastLogoutTime = RIVAL_LOGOUT_TIME;
+				if (prepareEvent.iType == 0 || prepareEvent.uiLastLogoutTime != RIVAL_LOGOUT_TIME)
+					answers.AddRange(Defender(eventRole, "Event" + prepareEvent.iPos, ENUM_AccountType.ENUM_AccountType_Null));
+				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = 0 });
+				answers.Add(new JSONPG_StoC_SendCombatDataDone { iDefRoleDBID = eventRole });
 			}
 
 			// A guild created: the new guild (id GUILD_DBID) and the player as its chief come before the
@@ -299,7 +331,19 @@ namespace GameServer
 				iMainPlayer = 0,
 			}));
 			packets.AddRange(StartingRole(roleDBID, accountName));
+			packets.AddRange(Roads(roleDBID));
 			packets.Add(new JSONPG_StoC_RoleSync_Done { iRoleDBID = roleDBID, emGameState = ENUM_RoleGameState.ENUM_RoleGameState_Farm });
+			return packets;
+		}
+
+		// The other role's roads (2x2 each, anchored at their lower right tile), the way troops walk in a battle: from
+		// the teleport's exit (30,2), where the portal stands, along x 32 down to the castle's right side (31, 11..12).
+		static List<object> Roads(int roleDBID)
+		{
+			var packets = new List<object>();
+			int[,] at = { { 30, 2 }, { 32, 2 }, { 32, 4 }, { 32, 6 }, { 32, 8 }, { 32, 10 }, { 32, 12 } };
+			for (int i = 0; i < at.GetLength(0); i++)
+				packets.Add(new JSONPG_StoC_RoleSync_RoleRoadData { iRoleDBID = roleDBID, iIndex = ROAD_GUID + i, iGUID = ROAD_GUID + i, iRoadID = ROAD_ID, x = at[i, 0], y = at[i, 1] });
 			return packets;
 		}
 		#endregion

@@ -42,6 +42,22 @@ public class tk2dUIItem : MonoBehaviour
 		if (manager != null) manager.Release(this);
 		return true;
 	}
+
+	// A drag that starts on the item (OnDragUIItem), and one that ends over it (OnDropUIItem): the game's drag and
+	// drop between its lists and slots. Nothing happens for an inactive or disabled item.
+	public bool SimulateDrag()
+	{
+		if (!enabled || !gameObject.activeInHierarchy) return false;
+		if (OnDragUIItem != null) OnDragUIItem(this);
+		return true;
+	}
+
+	public bool SimulateDrop()
+	{
+		if (!enabled || !gameObject.activeInHierarchy) return false;
+		if (OnDropUIItem != null) OnDropUIItem(this);
+		return true;
+	}
 }
 
 public class tk2dUIBaseItemControl : MonoBehaviour

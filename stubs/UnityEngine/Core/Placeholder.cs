@@ -80,7 +80,8 @@ namespace UnityEngine.StandIn
 					continue;
 				}
 				// An array the code sizes itself (new T[3]) holds, in a prefab, an object in each slot: each
-				// empty slot of a Component or GameObject type gets a blank child named after the field and index.
+				// empty slot of a Component or GameObject type gets a blank child named after the field and index;
+				// each empty slot of a [Serializable] class one of its own, filled under such a child.
 				if (ft.IsArray && !deep)
 				{
 					Type et = ft.GetElementType();
@@ -91,6 +92,19 @@ namespace UnityEngine.StandIn
 							if (items.GetValue(i) as Object) continue;
 							GameObject item = FieldObject(go, f.Name + i);
 							items.SetValue(et == typeof(GameObject) ? item : et == typeof(Transform) ? (object)item.transform : item.GetComponent(et), i);
+						}
+					else if (SerializableClass(et))
+						for (int i = 0; i < items.Length; i++)
+						{
+							object element = items.GetValue(i);
+							if (element == null)
+							{
+								element = Activator.CreateInstance(et, true);
+								items.SetValue(element, i);
+							}
+							GameObject holder = Child(go, f.Name + i);
+							for (Type t = et; t != null && t != typeof(object); t = t.BaseType)
+								FillFields(element, t, holder, owner);
 						}
 					continue;
 				}

@@ -1,0 +1,146 @@
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Project2.Tests
+{
+	// Account jobs (register, Facebook), and the connection watchdog, from the town the fixture enters.
+	[Collection("Game")]
+	public class LoginTests
+	{
+		readonly GameFixture m_Game;
+		readonly List<string> m_Packets = new List<string>();
+
+		public LoginTests(GameFixture game)
+		{
+			m_Game = game;
+			m_Game.Server.Log = line => { lock (m_Packets) m_Packets.Add(line); };
+		}
+
+		static bool Is(string packet, int pkid)
+		{
+			return packet.Contains("\"PKID\":" + pkid + ",") || packet.Contains("\"PKID\":" + pkid + "}");
+		}
+
+		bool Seen(string prefix, int pkid)
+		{
+			lock (m_Packets)
+				return m_Packets.Exists(p => p.StartsWith(prefix) && Is(p, pkid));
+		}
+
+		// A request other than the watchdog's ping (its timer may fire during a test).
+		bool AnySent()
+		{
+			lock (m_Packets)
+				return m_Packets.Exists(p => p.Contains(" <- ") && !Is(p, 32));
+		}
+
+		static GUIMessageBox Box
+		{
+			get { return Singleton<GUIMessageBox>.instance; }
+		}
+
+		// Runs frames until the message box shows the text, and taps its OK.
+		static void AssertBoxAndClose(string message)
+		{
+			Assert.False(string.IsNullOrEmpty(message));
+			Assert.True(GameFixture.RunUntil(() => Box.gameObject.activeSelf, 5), "no message box");
+			Assert.Equal(message, Box.m_MessageText.UnwrappedText);
+			Player.Frame();   // a box made this frame takes taps from its Start on
+			Box.m_OKButton.SimulateClick();
+			Assert.False(Box.gameObject.activeSelf);
+		}
+
+		// J03: the register form checks the e-mail and the passwords; a good form goes nowhere (its send is empty).
+		[Fact]
+		public void RegisterChecksTheFormAndSendsNothing()
+		{
+			GUILoginAccountRegister register = Singleton<GUILoginAccountRegister>.instance;
+			register.Open();
+			GameFixture.Run(0.1);
+
+			register.m_AccountInput.Text = "player1";
+			register.m_PasswordInput.Text = "secret";
+			register.m_PasswordCheckInput.Text = "secret";
+			register.m_OKButton.SimulateClick();
+			AssertBoxAndClose(GameDataDB.StrID(705));
+
+			register.m_AccountInput.Text = "player1@example.com";
+			register.m_PasswordCheckInput.Text = "secreT";
+			register.m_OKButton.SimulateClick();
+			AssertBoxAndClose(GameDataDB.StrID(706));
+
+			register.m_PasswordCheckInput.Text = "secret";
+			register.m_OKButton.SimulateClick();
+			GameFixture.Run(0.5);
+			Assert.False(Box.gameObject.activeSelf);
+			Assert.False(AnySent());
+			register.Close();
+		}
+
+		// J04: Facebook sign-in is never logged in: the login ends in the error box, no account is looked up;
+		// a "no progress for this Facebook ID" answer to a retrieve shows its box and keeps the account.
+		[Fact]
+		public void FacebookLoginAndRetrieveFailWithABox()
+		{
+			FacebookSystem facebook = GameFixture.App.FacebookSys;
+			bool loggedIn = false;
+			facebook.FBLoginFacebook((id, name) => loggedIn = true, () => { });
+			// The screens that offer the login (opening battle, options) update it each frame.
+			Assert.True(GameFixture.RunUntil(() => { facebook.Update(); return Box.gameObject.activeSelf; }, 5));
+			AssertBoxAndClose(string.Format(GameDataDB.StrID(809), GameDataDB.StrID(801)));
+			Assert.False(loggedIn);
+			Assert.False(facebook.IsLoggedIn());
+			Assert.False(AnySent());
+
+			S_TempRoleData temp = GameFixture.App.roleSystem.GetRoleData().tempRoleData;
+			string before = temp.retrievedAccountName;
+			m_Game.Server.Push(new JSONPG_StoC_RetrieveAccountResult { emResult = ENUM_RetrieveAccount_Result.ENUM_RetrieveAccount_RetrieveFail, strAccountName = "other", strRoleName = "" });
+			AssertBoxAndClose(GameDataDB.StrID(1824));
+			Assert.Equal(before, temp.retrievedAccountName);
+		}
+
+		// J06: the ping (32) is answered (33) and the watchdog stands down; a server ping with a code gets the code back.
+		[Fact]
+		public void PingIsAnsweredAndTheWatchdogStandsDown()
+		{
+			GUIPingCheck ping = GUIPingCheck.instance;
+			ping.Invoke("PingServer", 0f);   // what its 20 s timer runs
+			Player.Frame();
+			Assert.True(ping.IsInvoking("DisConnect"));
+			Assert.True(GameFixture.RunUntil(() => !ping.IsInvoking("DisConnect") && !ping.IsInvoking("ShowMessage"), 5));
+			Assert.True(Seen("game <- ", 32));
+			Assert.True(Seen("game -> ", 33));
+
+			m_Game.Server.Push(new JSONPG_StoC_Ping { AuthCode = "" });
+			m_Game.Server.Push(new JSONPG_StoC_Ping { AuthCode = "code7" });
+			Assert.True(GameFixture.RunUntil(() => Seen("game <- ", 31), 5));
+			lock (m_Packets)
+				Assert.Single(m_Packets.FindAll(p => p.StartsWith("game <- ") && Is(p, 31)));
+			lock (m_Packets)
+				Assert.Contains(m_Packets, p => p.StartsWith("game <- ") && p.Contains("\"AuthCode\":\"code7\""));
+			Assert.True(GameFixture.App.serverSevice.IsConnectToGameServer());
+		}
+
+		// J06: a ping left unanswered drops the connection: the disconnect box, and its OK restarts the game,
+		// which logs in again and comes back to the town.
+		[Fact]
+		public void LostConnectionShowsTheBoxAndRestartReturnsToTheTown()
+		{
+			Project2App before = GameFixture.App;
+			GUIPingCheck.instance.Invoke("DisConnect", 0f);   // what the watchdog runs 20 s after an unanswered ping
+			Assert.True(GameFixture.RunUntil(() => before.GetCurrentGameState() is DisconnectState, 10));
+			Assert.True(GameFixture.RunUntil(() => Box.gameObject.activeSelf, 5));
+			Assert.Equal(GameDataDB.StrID(53), Box.m_MessageText.UnwrappedText);
+			Assert.False(Seen("login <- ", 5));
+
+			Player.Frame();
+			Box.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered again");
+			Assert.True(Seen("login <- ", 5));
+			Assert.True(Seen("game -> ", 199));
+			Assert.True(GameFixture.App.serverSevice.IsConnectToGameServer());
+			Assert.Equal("player1", GameFixture.App.roleSystem.GetRoleData().baseRoleData.roleName);
+		}
+	}
+}

@@ -1,0 +1,455 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using Xunit;
+
+namespace Project2.Tests
+{
+	// Town jobs: select, move, edit mode, expansions, visit, tourists' gifts and ads, the wandering Ronin. Map taps
+	// can't be made (the stand-in's Input has nothing pressed), so a test calls what the tile's tap or drag handler
+	// calls (Tile.OnSelect, Tile.BeginMove, MapManager.UpdateMovingBuilding, PlaceFakeRoad); buttons are tapped.
+	[Collection("Game")]
+	public class TownTests
+	{
+		const int GOLD_HOUSE = 1210001;
+
+		readonly GameFixture m_Game;
+		readonly List<string> m_Packets = new List<string>();
+
+		public TownTests(GameFixture game)
+		{
+			m_Game = game;
+			m_Game.Server.Log = line => { lock (m_Packets) m_Packets.Add(line); };
+		}
+
+		static MapManager Map
+		{
+			get { return GameFixture.App.mapManager; }
+		}
+
+		static C_RoleDataEx Role
+		{
+			get { return GameFixture.App.roleSystem.GetRoleData(); }
+		}
+
+		List<string> Sent(int pkid)
+		{
+			lock (m_Packets)
+				return m_Packets.FindAll(p => p.StartsWith("game <- ") && (p.Contains("\"PKID\":" + pkid + ",") || p.Contains("\"PKID\":" + pkid + "}")));
+		}
+
+		static JsonElement Packet(string line)
+		{
+			return JsonDocument.Parse(line.Substring(line.IndexOf('{'))).RootElement;
+		}
+
+		static int[] Ints(JsonElement packet, string name)
+		{
+			return packet.GetProperty(name).EnumerateArray().Select(e => e.GetInt32()).ToArray();
+		}
+
+		List<string> Answered(int pkid)
+		{
+			lock (m_Packets)
+				return m_Packets.FindAll(p => p.StartsWith("game -> ") && (p.Contains("\"PKID\":" + pkid + ",") || p.Contains("\"PKID\":" + pkid + "}")));
+		}
+
+		// A building that can be moved, on the map: one built before, else a gold house through the build flow.
+		static Building MovableBuilding()
+		{
+			foreach (S_BuildingData data in Role.buildingData.Values.ToList())
+			{
+				Building found = Map.FindBuilding(data.guid);
+				if (found != null && data.x >= 0 && GameDataDB.UnitDB.GetData(data.tmpID).CantEdit == 0)
+					return found;
+			}
+			if (Role.tempRoleData.leftWorkerCount <= 0)
+				Role.tempRoleData.leftWorkerCount = 1;
+			int guid = Map.GenerateBuildingGUID();
+			Map.BulidNewBuilding(GOLD_HOUSE);
+			Map.m_btnUnitEditorOK.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Map.FindBuilding(guid) != null && !Map.IsBuildingMoving(), 5));
+			Map.DeSelectSelectingUnit();
+			return Map.FindBuilding(guid);
+		}
+
+		// A free 2x2 spot in the built-up area, away from the given one.
+		static uint FreeSpot(int awayX, int awayY)
+		{
+			int minX = 0, minY = 0, maxX = 0, maxY = 0;
+			Map.GetMapExpandedRegion(ref minX, ref minY, ref maxX, ref maxY);
+			for (int x = maxX; x > minX + 2; x--)
+				for (int y = maxY; y > minY + 2; y--)
+					if ((System.Math.Abs(x - awayX) > 3 || System.Math.Abs(y - awayY) > 3) && Map.CanPlacement((uint)x, (uint)y, GOLD_HOUSE))
+						return Map.TileIndex((uint)x, (uint)y);
+			throw new Xunit.Sdk.XunitException("no free spot");
+		}
+
+		// A gold house open for business (Normal) beside the road from the teleport: built through the build flow
+		// next to the road, then finished by the server's word. The roads are laid with the edit mode's tools.
+		Building Shop()
+		{
+			foreach (S_BuildingData data in Role.buildingData.Values.ToList())
+				if (data.state == ENUM_BuildingState.ENUM_BuildingState_Normal && C_RoleDataEx.IsBizBuildingUnit(GameDataDB.UnitDB.GetData(data.tmpID).Type) && Map.FindBuilding(data.guid) != null)
+					return Map.FindBuilding(data.guid);
+
+			Tile teleport = Map.FindBuilding(1).LocatedTile;
+			uint rx = teleport.GetX();
+			uint[] column = { teleport.GetY() + 2, teleport.GetY() + 4 };
+			if (!column.All(ry => Map.IsRoadExist(rx, ry)))
+			{
+				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
+				Map.BeginBuildRoad();
+				foreach (uint ry in column)
+					if (!Map.IsRoadExist(rx, ry))
+						Map.PlaceFakeRoad(rx, ry);
+				Map.m_btnUnitEditorOK.SimulateClick();
+				Map.EndBuildRoad();
+				Map.RoadEditConfirm(false);
+			}
+
+			uint spot = 0;
+			foreach (uint ry in column)
+				foreach (uint x in new[] { rx + 2, rx - 2 })
+					if (spot == 0 && Map.CanPlacement(x, ry, GOLD_HOUSE))
+						spot = Map.TileIndex(x, ry);
+			Assert.NotEqual(0u, spot);
+			if (Role.tempRoleData.leftWorkerCount <= 0)
+				Role.tempRoleData.leftWorkerCount = 1;
+			int guid = Map.GenerateBuildingGUID();
+			Map.BulidNewBuilding(GOLD_HOUSE);
+			Map.UpdateMovingBuilding(spot);
+			Map.m_btnUnitEditorOK.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Map.FindBuilding(guid) != null, 5));
+			m_Game.Server.Push(new JSONPG_StoC_BuildingCompleted { iGUID = guid });
+			Assert.True(GameFixture.RunUntil(() => Role.buildingData[guid].state == ENUM_BuildingState.ENUM_BuildingState_Normal, 5), "the shop is not open");
+			Map.DeSelectSelectingUnit();
+			return Map.FindBuilding(guid);
+		}
+
+		// J08: tapping a building selects it and opens its menu; tapping another switches; tapping the ground closes it.
+		[Fact]
+		public void SelectingABuildingOpensItsMenu()
+		{
+			Building castle = Map.FindBuilding(0);
+			Building teleport = Map.FindBuilding(1);
+
+			castle.LocatedTile.OnSelect();
+			Assert.Same(castle, Map.GetOnSelectUnit());
+			Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
+			Assert.Equal(0, Singleton<GUIBuilding>.instance.m_UnitGUID);
+
+			teleport.LocatedTile.OnSelect();
+			Assert.Same(teleport, Map.GetOnSelectUnit());
+			Assert.Equal(1, Singleton<GUIBuilding>.instance.m_UnitGUID);
+			Assert.True(Map.IsTeleportSelecting);
+
+			teleport.LocatedTile.DeSelect();   // a tap on bare ground
+			Assert.Null(Map.GetOnSelectUnit());
+			Assert.False(GUIHUD.instance.IsBuildingMenuOpen());
+		}
+
+		// J09: holding a selected building lifts it; a drop where it can't go puts it back where it was. The castle
+		// can't be moved. (The drop itself happens on the mouse-up, which can't be made here.)
+		[Fact]
+		public void MovingABuildingLiftsItAndACancelPutsItBack()
+		{
+			Building house = MovableBuilding();
+			int guid = house.m_GUID;
+			S_BuildingData data = Role.buildingData[guid];
+			int x = data.x, y = data.y;
+			Tile tile = house.LocatedTile;
+
+			tile.OnSelect();
+			Assert.True(tile.BeginMove());
+			Assert.True(Map.IsBuildingMoving());
+			Assert.Equal(guid, Map.GetMovingBuildingGUID());
+			Map.UpdateMovingBuilding(FreeSpot(x, y));
+			Map.CancelMovingBuilding();
+
+			Assert.False(Map.IsBuildingMoving());
+			Assert.Equal(x, data.x);
+			Assert.Equal(y, data.y);
+			Assert.Equal(guid, Map.GetTile((uint)x, (uint)y).GetUnitGUID());
+			Assert.Same(Map.FindBuilding(guid), Map.GetOnSelectUnit());
+			Map.DeSelectSelectingUnit();
+
+			Tile castle = Map.FindBuilding(0).LocatedTile;
+			castle.OnSelect();
+			Assert.False(castle.BeginMove());
+			Assert.False(Map.IsBuildingMoving());
+			Map.DeSelectSelectingUnit();
+			Assert.Empty(Sent(308));
+		}
+
+		// J10: in edit mode, roads are laid from the teleport to the castle, a building is stored and placed again
+		// elsewhere; confirming sends the roads and the new position (MultiEdit) and leaves edit mode. While a
+		// building is still stored the confirm button is off; cancel puts everything back.
+		[Fact]
+		public void EditModeLaysRoadsMovesABuildingAndConfirmSendsIt()
+		{
+			Building house = MovableBuilding();
+			int guid = house.m_GUID;
+			int x = Role.buildingData[guid].x, y = Role.buildingData[guid].y;
+			GUIHUD hud = GUIHUD.instance;
+
+			hud.m_RoadEditModeButton.SimulateClick();
+			Assert.True(Map.RoadEditMode);
+			Assert.True(hud.m_RoadConstructionBottomPanel.activeSelf);
+
+			// Store, then cancel: the building is back.
+			house.LocatedTile.OnSelect();
+			Assert.False(hud.IsBuildingMenuOpen());
+			hud.m_RCStorageButton.SimulateClick();
+			Assert.False(Role.buildingData.ContainsKey(guid));
+			Assert.Null(Map.FindBuilding(guid));
+			Assert.False(hud.m_RCConfirmButton.enabled);
+			hud.m_RCCancelButton.SimulateClick();
+			Assert.False(Map.RoadEditMode);
+			Assert.Equal(x, Role.buildingData[guid].x);
+			Assert.Equal(y, Role.buildingData[guid].y);
+			Assert.NotNull(Map.FindBuilding(guid));
+
+			// Roads from below the teleport up to the castle (the taps on the tiles, then the release).
+			hud.m_RoadEditModeButton.SimulateClick();
+			hud.m_RCBuildRoadButton.SimulateClick();
+			Assert.True(Map.IsBuildRoadMode());
+			Tile teleport = Map.FindBuilding(1).LocatedTile;
+			int castleBottom = Role.buildingData[0].y - GameDataDB.UnitDB.GetData(Role.buildingData[0].tmpID).SpaceY;
+			var roads = new List<uint> { teleport.GetY() - 2 };
+			for (uint ry = teleport.GetY() + 2; ry <= castleBottom; ry += 2)
+				roads.Add(ry);
+			int roadsBefore = Map.GetRoadData().Count;
+			var laid = new List<int>();
+			foreach (uint ry in roads)
+				if (!Map.IsRoadExist(teleport.GetX(), ry))
+				{
+					Map.PlaceFakeRoad(teleport.GetX(), ry);
+					laid.Add((int)ry);
+				}
+			Map.m_btnUnitEditorOK.SimulateClick();
+			hud.m_RCBuildRoadButton.SimulateClick();
+			Assert.False(Map.IsBuildRoadMode());
+			foreach (uint ry in roads)
+				Assert.True(Map.IsRoadExist(teleport.GetX(), ry));
+			Assert.True(hud.m_RCConfirmButton.enabled);
+
+			// Store the building and place it elsewhere (the storage slot's tap, the drag, the OK).
+			Map.FindBuilding(guid).LocatedTile.OnSelect();
+			hud.m_RCStorageButton.SimulateClick();
+			Assert.False(hud.m_RCConfirmButton.enabled);
+			Map.PlaceStorageUnit(guid);
+			uint target = FreeSpot(x, y);
+			Map.UpdateMovingBuilding(target);
+			Map.m_btnUnitEditorOK.SimulateClick();
+			Assert.False(Map.IsBuildingMoving());
+			Assert.True(hud.m_RCConfirmButton.enabled);
+
+			hud.m_RCConfirmButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Singleton<GUIOKCancelBox>.instance.gameObject.activeSelf, 2));
+			GameFixture.Run(0.1);
+			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			Assert.False(Map.RoadEditMode);
+			Assert.True(GameFixture.RunUntil(() => Answered(301).Count > 0, 5), "no MultiEdit answer");
+
+			JsonElement edit = Packet(Assert.Single(Sent(300)));
+			Assert.Equal(new[] { guid }, Ints(edit, "GUIDs_B"));
+			Assert.Equal(new[] { (int)Map.TileX(target) }, Ints(edit, "Xs_B"));
+			Assert.Equal(new[] { (int)Map.TileY(target) }, Ints(edit, "Ys_B"));
+			Assert.Equal(laid, Ints(edit, "Ys_R").OrderBy(v => v));
+			Assert.Equal(roadsBefore + laid.Count, Map.GetRoadData().Count);
+			Assert.Equal((int)Map.TileX(target), Role.buildingData[guid].x);
+			Assert.Equal((int)Map.TileY(target), Role.buildingData[guid].y);
+			Assert.Equal(guid, Map.GetTile(target).GetUnitGUID());
+			Assert.True(GameFixture.App.serverSevice.IsConnectToGameServer());
+		}
+
+		// J12: visiting a player from the ranking shows the host's town; the back button returns to the own town and
+		// reopens the ranking on the same tab. A failed visit shows a box and stays home.
+		[Fact]
+		public void VisitFromTheRankingAndBack()
+		{
+			string me = Role.baseRoleData.roleName;
+			GUIRankMenu rank = Singleton<GUIRankMenu>.instance;
+			rank.m_ToggleButtonGroupTag.SelectedIndex = 1;
+			rank.OnClickRankSlot(5, UnityEngine.Vector3.zero);
+			rank.OnClickVisitButton(null);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App.GetCurrentGameState() is MainState && Map != null && Map.GameMode == ENUM_GameMode.ENUM_GameMode_Visit, 20), "the visit did not start");
+			VisitSystem visit = GameFixture.App.m_VisitSystem;
+			Assert.True(visit.Visiting);
+			Assert.Equal("Host5", visit.HostRoleData.baseRoleData.roleName);
+			Assert.Equal(me, Role.baseRoleData.roleName);
+			Assert.Single(Sent(350));
+
+			GameFixture.Run(0.5);
+			GUIHUD.instance.m_VisitBackButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App.GetCurrentGameState() is MainState && Map != null && Map.GameMode == ENUM_GameMode.ENUM_GameMode_Manage && Map.IsMapInitialed, 20), "did not come back");
+			Assert.False(visit.Visiting);
+			Assert.Null(visit.HostRoleData);
+			rank = Singleton<GUIRankMenu>.instance;
+			Assert.True(rank.gameObject.activeSelf);
+			Assert.Equal(1, rank.m_ToggleButtonGroupTag.SelectedIndex);
+			Assert.True(Map.IsLockInputMenuOpen());
+			rank.Close();
+
+			m_Game.Server.Push(new JSONPG_StoC_VisitSomeoneResult { emResult = ENUM_VisitSomeoneResult.ENUM_VisitSomeoneRs_GetRoleFail });
+			Assert.True(GameFixture.RunUntil(() => Singleton<GUIMessageBox>.instance.gameObject.activeSelf, 5));
+			GameFixture.Run(0.1);
+			Singleton<GUIMessageBox>.instance.m_OKButton.SimulateClick();
+			Assert.False(Singleton<GUIMessageBox>.instance.gameObject.activeSelf);
+			GameFixture.Run(0.5);
+			Assert.False(visit.Visiting);
+			Assert.Equal(ENUM_GameMode.ENUM_GameMode_Manage, Map.GameMode);
+		}
+
+		// J14: the wandering Ronin: tap it, hire it for its price in gems; the server's answer sends it to the castle.
+		// Without the gems the hire goes to the shop offer and nothing is sent.
+		[Fact]
+		public void HireTheRonin()
+		{
+			const int price = 30;
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_Value { iRoleDBID = Role.roleDBID, emType = ENUM_RoleSyncType.ENUM_RoleSyncType_VisitorEmployTmpID, iValue = 1 });
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCitizenData { iRoleDBID = Role.roleDBID, iIndex = -1, iGUID = 77, iNameID = price, iCitizenID = 2000102, iNormalLV = 1, iMaxHP = 100 });
+			Assert.True(GameFixture.RunUntil(() => Role.tempRoleData.visitorData.nameID == price, 5));
+			Project2App.GetGameSystemData().IsRoninIntroduced = true;   // the first tap's introduction dialogue was seen
+			Map.AgentManager.CallRonin();   // the GM command; it also comes by chance when the town is entered
+			Assert.True(GameFixture.RunUntil(() => Map.AgentManager.m_Ronin != null, 5));
+			Ronin ronin = Map.AgentManager.m_Ronin;
+			GUIGuestMercenary menu = Singleton<GUIGuestMercenary>.instance;
+			GUIOKCancelBox box = Singleton<GUIOKCancelBox>.instance;
+
+			// Too few gems: the shop offer, nothing sent.
+			int gems = Role.baseRoleData.itemMallPointP;
+			Role.baseRoleData.itemMallPointP = 0;
+			ronin.HireIcon.GetComponent<tk2dUIItem>().SimulateClick();
+			Assert.True(menu.gameObject.activeSelf);
+			GameFixture.Run(0.1);
+			menu.m_HireButton.SimulateClick();
+			Assert.True(box.gameObject.activeSelf);
+			Assert.Equal(GameDataDB.StrID(1419), box.m_MessageText.UnwrappedText);
+			GameFixture.Run(0.1);
+			box.m_CancelButton.SimulateClick();
+			GameFixture.Run(0.5);
+			Assert.Empty(Sent(346));
+			Role.baseRoleData.itemMallPointP = gems;
+
+			menu.m_HireButton.SimulateClick();
+			Assert.True(box.gameObject.activeSelf);
+			GameFixture.Run(0.1);
+			box.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => ronin.State == ENUM_RoninState.ENUM_RoninState_BeHired, 5));
+			Assert.Contains("\"iTmpID\":1,\"iPrice\":" + price, Assert.Single(Sent(346)));
+			Assert.False(ronin.HireIcon.activeSelf);
+			Assert.True(GameFixture.RunUntil(() => !menu.gameObject.activeSelf, 2));
+		}
+
+		// J11: the build menu's expansions: buying the bigger town sends the item mall buy (2350) and the server's
+		// new expansion level widens the map; the road expansion goes out the same way. Without the gold or the
+		// gems for it, the buy ends in the shop offer and nothing is sent.
+		[Fact]
+		public void ExpandTheMapAndTheRoads()
+		{
+			GUIHUD.instance.m_BuildButton.SimulateClick();
+			GUIBuildNew menu = Singleton<GUIBuildNew>.instance;
+			GameFixture.Run(0.1);
+			menu.m_TagToggleButtonGroup.SelectedIndex = (int)ENUM_BuildNewType.Gold;
+			menu.m_TagToggleButtonGroup.SelectedIndex = (int)ENUM_BuildNewType.Road;   // the road tab lists the expansions
+			List<cUI_BuildNewSlot> slots = menu.m_BuilingListDynamicListController.m_SlotList;
+			GUIItemMallConfirmBox confirm = Singleton<GUIItemMallConfirmBox>.instance;
+			GUIOKCancelBox offer = Singleton<GUIOKCancelBox>.instance;
+
+			// Too poor: the gem price is asked, and OK leads to the shop offer, nothing is bought.
+			int gold = Role.baseRoleData.gold, gems = Role.baseRoleData.itemMallPointP;
+			Role.baseRoleData.gold = 0;
+			Role.baseRoleData.itemMallPointP = 0;
+			slots.Find(x => x.m_GUID == 2350).m_Base.SimulateClick();
+			Assert.True(confirm.gameObject.activeSelf);
+			Assert.Equal(ENUM_MoneyType.ENUM_MoneyType_ItemMallPoint, confirm.m_MoneyType);
+			GameFixture.Run(0.1);
+			confirm.m_OKButton.SimulateClick();
+			Assert.True(offer.gameObject.activeSelf);
+			Assert.Equal(GameDataDB.StrID(1419), offer.m_MessageText.UnwrappedText);
+			GameFixture.Run(0.1);
+			offer.m_CancelButton.SimulateClick();
+			GameFixture.Run(0.5);
+			Assert.Empty(Sent(420));
+			Role.baseRoleData.gold = gold;
+			Role.baseRoleData.itemMallPointP = gems;
+
+			int minX = 0, minY = 0, maxX = 0, maxY = 0;
+			Map.GetMapExpandedRegion(ref minX, ref minY, ref maxX, ref maxY);
+			int level = Role.baseRoleData.mapExpandLv;
+			slots.Find(x => x.m_GUID == 2350).m_Base.SimulateClick();
+			Assert.Equal(ENUM_MoneyType.ENUM_MoneyType_Gold, confirm.m_MoneyType);
+			GameFixture.Run(0.1);
+			confirm.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Answered(421).Count > 0, 5));
+			Assert.Equal(2350, Packet(Assert.Single(Sent(420))).GetProperty("iItemDBFID").GetInt32());
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_Value { iRoleDBID = Role.roleDBID, emType = ENUM_RoleSyncType.ENUM_RoleSyncType_MapExpandLv, iValue = level + 1 });
+			Assert.True(GameFixture.RunUntil(() => Role.baseRoleData.mapExpandLv == level + 1, 5));
+			int minX2 = 0, minY2 = 0, maxX2 = 0, maxY2 = 0;
+			Map.GetMapExpandedRegion(ref minX2, ref minY2, ref maxX2, ref maxY2);
+			Assert.Equal(minX - 2, minX2);
+			Assert.Equal(maxX + 2, maxX2);
+			Assert.Equal(maxY + 2, maxY2);
+
+			GameFixture.Run(0.3);
+			slots.Find(x => x.m_GUID == 2300).m_Base.SimulateClick();
+			GameFixture.Run(0.1);
+			confirm.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Answered(421).Count > 1, 5));
+			Assert.Equal(2300, Packet(Sent(420)[1]).GetProperty("iItemDBFID").GetInt32());
+			Assert.False(Singleton<GUIMessageBox>.instance.gameObject.activeSelf);
+			menu.Close();
+		}
+
+		// J13: a happy tourist's gift: tapping it gives the gift and tells the server (GetVisitorGift); an ad offer
+		// fails, as ads are never ready: the error box, no reward, nothing sent, and the next offer goes to the
+		// other ad network, which fails the same way.
+		[Fact]
+		public void TouristGiftAndTheFailedAd()
+		{
+			Shop();
+			Map.SetupAllBizLocationLv();   // what the town's making does
+			Map.AgentManager.CreateTourist(-1, false);   // what the respawn timer does
+			Tourist tourist = Map.AgentManager.Tourists.LastOrDefault();
+			Assert.NotNull(tourist);
+			tk2dUIItem icon = tourist.HappyIcon.GetComponent<tk2dUIItem>();
+			GUIMessageBox box = Singleton<GUIMessageBox>.instance;
+			GameSystemData save = Project2App.GetGameSystemData();
+			int adsLeft = Role.baseRoleData.visitorGift_IM;
+
+			// An ad offer (the icon a happy tourist shows when its gift is an ad).
+			save.ADIndex = 0;
+			tourist.HappyIcon.SetActive(true);
+			tourist.m_HappyIconSprite.SetSprite("Icon_Ads");
+			icon.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => box.gameObject.activeSelf, 5));
+			Assert.Equal(GameDataDB.StrID(1053) + " #0", box.m_MessageText.UnwrappedText);
+			Assert.Equal(1, save.ADIndex);
+			GameFixture.Run(0.1);
+			box.m_OKButton.SimulateClick();
+			icon.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => box.gameObject.activeSelf, 5));
+			Assert.Equal(GameDataDB.StrID(1053) + " #0", box.m_MessageText.UnwrappedText);
+			GameFixture.Run(0.1);
+			box.m_OKButton.SimulateClick();
+			Assert.False(GUIHUD.instance.m_InputMaskCollider.activeSelf);
+			Assert.Equal(adsLeft, Role.baseRoleData.visitorGift_IM);
+			Assert.Empty(Sent(326));
+
+			// The gift (gold or soul, 50 of it, in the table).
+			Role.baseRoleData.gold = 1000;
+			Role.baseRoleData.sp = 1000;
+			int resources = Role.baseRoleData.gold + Role.baseRoleData.sp;
+			int gifts = Role.baseRoleData.visitorGift_Total;
+			tourist.m_HappyIconSprite.SetSprite("Icon_TouristBonusCollectable");
+			icon.SimulateClick();
+			Assert.False(tourist.HappyIcon.activeSelf);
+			Assert.Equal(gifts + 1, Role.baseRoleData.visitorGift_Total);
+			Assert.Equal(resources + 50, Role.baseRoleData.gold + Role.baseRoleData.sp);
+			Assert.True(GameFixture.RunUntil(() => Sent(326).Count > 0, 5));
+			Assert.Equal(Role.GetCastleLv(), Packet(Assert.Single(Sent(326))).GetProperty("iCastleLv_C").GetInt32());
+		}
+	}
+}
