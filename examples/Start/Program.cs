@@ -107,11 +107,10 @@ namespace Start
 			}
 			// Its tabs, in ENUM_BuildNewType order (gold, soul, defence, function, traps, decoration, roads).
 			Tabs(buildNew.m_TagToggleButtonGroup, 7);
-			// Saved hidden as well: the intensify screen's citizen list (GUICitizenIntensify.Open shows it; a citizen's
-			// sync refreshes it only while it shows) and the guild menu (closing the small citizen list asks
-			// whether the guild menu shows, which makes one; it shows on OpenEX).
-			foreach (string hidden in new[] { "Prefabs/HUD/Menu/CitizenList_MinMenu", "Prefabs/HUD/Menu/GuildMenu" })
-				(Resources.Load(hidden) as GameObject).SetActive(false);
+			// The resource counters of the menus that count them up from the number shown (GUIPropertyContent
+			// parses it), as saved in their prefabs: a menu made but not yet opened still counts from a number.
+			Counters(Menu<GUIGuildMenu>("Prefabs/HUD/Menu/GuildMenu").m_PropContScript);
+			Counters(Menu<GUICitizenIntensify>("Prefabs/HUD/Menu/CitizenIntensifyMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
 
 			// The citizen lists' scroll areas show twenty slots (a slot's collider is 1 unit long, spaced 14), more than a
 			// town holds citizens: a view shorter than one slot would scroll the list past its end.
@@ -263,6 +262,12 @@ namespace Start
 		static T Menu<T>(string prefab) where T : Component
 		{
 			return (Resources.Load(prefab) as GameObject).GetComponent<T>();
+		}
+
+		static void Counters(GUIPropertyContent counters)
+		{
+			foreach (TMPro.TextMeshPro number in new[] { counters.m_GoldNumText, counters.m_SoulNumText, counters.m_DiamondNumText, counters.m_StarChipNumText })
+				number.text = "0";
 		}
 
 		// A toggle group with the given number of buttons, "Tab0", "Tab1", ... under it.

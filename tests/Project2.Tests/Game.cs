@@ -1,36 +1,46 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.Threading;
 using GameFramework;
 using UnityEngine.StandIn;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Project2.Tests.RestartLast", "Project2.Tests")]
 
 namespace Project2.Tests
 {
 	// The game as the program starts it: the server stand-in in-process on free loopback ports, the host
 	// example's scenes on the Unity stand-in, frames run until the role is logged in and the town is entered.
 	// The engine's state is one per process, so every test that needs the game shares this one.
-	public class GameFixture : IDisposable
+	public class GameFixture
 	{
-		public readonly GameServer.StandInServer Server = new GameServer.StandInServer();
-		public readonly string DataPath;
+		static readonly GameServer.StandInServer s_Server = new GameServer.StandInServer();
+		static bool s_Started;
+
+		public GameServer.StandInServer Server { get { return s_Server; } }
 
 		public GameFixture()
 		{
+			if (s_Started)
+				return;
+			s_Started = true;
 			string root = Path.Combine(Path.GetTempPath(), "project2-tests-" + Process.GetCurrentProcess().Id);
-			DataPath = Path.Combine(root, "data");
+			string DataPath = Path.Combine(root, "data");
 			CopyDirectory(Path.Combine(RepoRoot(), "Resources"), Path.Combine(DataPath, "Resources"));
 			Environment.SetEnvironmentVariable("PROJECT2_DATA", DataPath);
 			Environment.SetEnvironmentVariable("PROJECT2_SAVE", Path.Combine(root, "save"));
 
-			Server.Start(0, 0);
+			s_Server.Start(0, 0);
 			string settingPath = Path.Combine(DataPath, "Resources", "Setting.txt");
 			string setting = File.ReadAllText(settingPath)
-				.Replace("<ServerPort>7001</ServerPort>", "<ServerPort>" + Server.LoginPort + "</ServerPort>")
-				.Replace("<ServerPort>7002</ServerPort>", "<ServerPort>" + Server.GamePort + "</ServerPort>");
+				.Replace("<ServerPort>7001</ServerPort>", "<ServerPort>" + s_Server.LoginPort + "</ServerPort>")
+				.Replace("<ServerPort>7002</ServerPort>", "<ServerPort>" + s_Server.GamePort + "</ServerPort>");
 			File.WriteAllText(settingPath, setting);
 
 			Start.Host.Setup();
@@ -59,11 +69,6 @@ namespace Project2.Tests
 			RunUntil(() => false, seconds);
 		}
 
-		public void Dispose()
-		{
-			Server.Stop();
-		}
-
 		static string RepoRoot()
 		{
 			for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
@@ -85,5 +90,24 @@ namespace Project2.Tests
 	[CollectionDefinition("Game")]
 	public class GameCollection : ICollectionFixture<GameFixture>
 	{
+	}
+
+	// The tests that restart the game run after all others, and the restart itself last of them.
+	[CollectionDefinition("Restart")]
+	public class RestartCollection : ICollectionFixture<GameFixture>
+	{
+	}
+
+	public class RestartLast : ITestCollectionOrderer, ITestCaseOrderer
+	{
+		public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+		{
+			return collections.OrderBy(c => c.DisplayName.Contains("Restart") ? 1 : 0);
+		}
+
+		public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+		{
+			return testCases.OrderBy(c => c.TestMethod.Method.Name.Contains("Restart") ? 1 : 0);
+		}
 	}
 }

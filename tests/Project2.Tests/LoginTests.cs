@@ -5,7 +5,8 @@ using Xunit;
 namespace Project2.Tests
 {
 	// Account jobs (register, Facebook), and the connection watchdog, from the town the fixture enters.
-	[Collection("Game")]
+	[Collection("Restart")]
+	[TestCaseOrderer("Project2.Tests.RestartLast", "Project2.Tests")]
 	public class LoginTests
 	{
 		readonly GameFixture m_Game;

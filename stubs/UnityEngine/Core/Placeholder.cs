@@ -6,8 +6,9 @@ namespace UnityEngine.StandIn
 {
 	internal static class Placeholder
 	{
-		// Deep enough for a menu's panel, its list controller, the list's scroll area and slots, and a slot's parts.
-		const int MaxDepth = 6;
+		// Deep enough for a menu's panel, its list controller, the list's scroll area and slots, and a slot's parts
+		// (the message menu's battle slot has its trophy icon ten levels below the menu).
+		const int MaxDepth = 12;
 
 		// GetComponent on a placeholder adds a component it lacks, when that type can be added.
 		internal static bool CanAdd(Type type)
