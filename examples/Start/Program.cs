@@ -107,6 +107,9 @@ namespace Start
 			}
 			// Its tabs, in ENUM_BuildNewType order (gold, soul, defence, function, traps, decoration, roads).
 			Tabs(buildNew.m_TagToggleButtonGroup, 7);
+			// The small citizen list's sort toggles, one a sort type (GUICitizenListNew_Mini.OpenUIAutoSortType sets the
+			// one of the building's type).
+			Tabs(Menu<GUICitizenListNew_Mini>("Prefabs/HUD/Menu/CitizenListNew_MiniMenu").m_ToggleButtonGroupSort, (int)ENUM_CitizenListNewAttributeSortType.Max);
 			// The resource counters of the menus that count them up from the number shown (GUIPropertyContent
 			// parses it), as saved in their prefabs: a menu made but not yet opened still counts from a number.
 			Counters(Menu<GUIGuildMenu>("Prefabs/HUD/Menu/GuildMenu").m_PropContScript);
@@ -251,6 +254,8 @@ namespace Start
 			mapManager.m_GameMode = mode;
 			mapManager.m_MainCamera = sceneCamera;
 			mapManager.m_GUICamera = hudCamera;
+			// The tactical strike's range in the scene: a radius indicator (TacticalTargeting moves and scales it).
+			mapManager.m_TacticalRadiusIndicatorPrefab = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Selector/RadiusIndicator")) as GameObject;
 			map.AddComponent<UnitManager>();
 			map.AddComponent<AgentManager>();
 			map.AddComponent<SceneEffect>();

@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Project2.Tests
+{
+	[Collection("Game")]
+	public class CitizenTests
+	{
+		readonly GameFixture m_Game;
+
+		public CitizenTests(GameFixture game)
+		{
+			m_Game = game;
+		}
+
+		static C_RoleDataEx Role { get { return GameFixture.App.roleSystem.GetRoleData(); } }
+
+		// A citizen as the server pushes it in the role sync (index = GUID: the game looks citizens up by GUID);
+		// citizenID -1 is the server's removal.
+		void PushCitizen(int guid, int citizenID, int normalLV = 1, int optionValue = 0)
+		{
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCitizenData
+			{
+				iRoleDBID = Role.roleDBID, iIndex = guid, iGUID = guid, iNameID = 1, iCitizenID = citizenID,
+				iNormalLV = normalLV, iBunkerGUID = -1, iBizGUID = -1, iOptionValue = optionValue,
+				iMaxHP = 300, iAttack = 30, iDefense = 10,
+			});
+		}
+
+		void PushCitizens(params int[] guidTmpLv)
+		{
+			for (int i = 0; i < guidTmpLv.Length; i += 3)
+				PushCitizen(guidTmpLv[i], guidTmpLv[i + 1], guidTmpLv[i + 2]);
+			int last = guidTmpLv[guidTmpLv.Length - 3];
+			Assert.True(GameFixture.RunUntil(() => Role.citizenData.ContainsKey(last), 5));
+		}
+
+		void RemoveCitizens(params int[] guids)
+		{
+			foreach (int guid in guids)
+				PushCitizen(guid, -1);
+			GameFixture.RunUntil(() => guids.All(g => !Role.citizenData.ContainsKey(g)), 5);
+		}
+
+		// The packets the server sees from now on ("game <- {json}").
+		List<string> Record()
+		{
+			var lines = new List<string>();
+			m_Game.Server.Log = line => { lock (lines) lines.Add(line); };
+			return lines;
+		}
+
+		static bool Sent(List<string> lines, string part)
+		{
+			return SentLine(lines, part) != null;
+		}
+
+		static string SentLine(List<string> lines, string part)
+		{
+			lock (lines)
+				return lines.FirstOrDefault(l => l.StartsWith("game <- ") && l.Contains(part));
+		}
+
+		// J24: the castle's button opens the roster; it sorts by type (higher VocSort, then level, first) or by level;
+		// the lock button asks the server to lock or unlock the chosen citizen and its answer sets the flag (a refusal
+		// shows a message and changes nothing); the info button shows the chosen citizen.
+		[Fact]
+		public void RosterListsSortsLocksAndShowsCitizens()
+		{
+			var sent = Record();
+			PushCitizens(901, 2000101, 5, 902, 2000102, 3, 903, 2000101, 8);	// swordsman (VocSort 1), archer (VocSort 2)
+			int[] mine = { 901, 902, 903 };
+
+			// The castle's menu button opens the roster.
+			GUIHUD.instance.OpenBuildingMenu(0);
+			GUIBuilding menu = Singleton<GUIBuilding>.instance;
+			Transform refObj = menu.m_OpenCitizenIntensifyButtonRefObj.transform;
+			refObj.parent.Find(refObj.name + "0").GetComponent<tk2dUIItem>().SimulateClick();
+			GUICitizenListNew_Full list = Singleton<GUICitizenListNew_Full>.instance;
+			Assert.True(list.gameObject.activeInHierarchy);
+			GameFixture.Run(0.1);
+			Func<int[]> shown = () => list.m_CitizenListDynamicListController.m_DisplayData.Select(c => c.guid).Where(mine.Contains).ToArray();
+
+			// By type: the higher VocSort first, then the higher level; by level: the higher level first.
+			list.m_ToggleButtonGroupSort.SelectedIndex = (int)ENUM_CitizenListNewAttributeSortType.Type;
+			Assert.Equal(new[] { 902, 903, 901 }, shown());
+			list.m_ToggleButtonGroupSort.SelectedIndex = (int)ENUM_CitizenListNewAttributeSortType.Level;
+			Assert.Equal(new[] { 903, 901, 902 }, shown());
+			Assert.Equal(Role.GetCitizenCount() + " / " + Role.GetResourceMaxNow(ENUM_ResourceMaxType.ENUM_ResourceMax_Citizen), list.m_MaxCitizenText.text);
+
+			// Lock and unlock the selected citizen: the server's answer sets the flag.
+			int guid = list.m_CitizenListDynamicListController.m_NowClickCitizenGUID;
+			S_CitizenData citizen = Role.citizenData[guid];
+			list.m_LockButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => citizen.optionFlag.StuffLock, 5));
+			Assert.True(Sent(sent, "\"iGUID\":" + guid + ",\"iLock\":1"));
+			list.m_LockButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => !citizen.optionFlag.StuffLock, 5));
+
+			// A refused lock shows a message and leaves the flag.
+			m_Game.Server.Push(new JSONPG_StoC_SetCitizenStaffLockResult { emResult = ENUM_SetCitizenStaffLockResult.ENUM_SetCitizenStaffLockRs_ParamError, iGUID = guid, iLock = 1 });
+			Assert.True(GameFixture.RunUntil(() => Singleton<GUIMessageBox>.instance.gameObject.activeInHierarchy, 5));
+			Assert.False(citizen.optionFlag.StuffLock);
+			Singleton<GUIMessageBox>.instance.m_OKButton.SimulateClick();
+
+			// Info shows the selected citizen.
+			list.m_InfoButton.SimulateClick();
+			GUIInfoCitizen info = Singleton<GUIInfoCitizen>.instance;
+			Assert.True(info.gameObject.activeInHierarchy);
+			Assert.Equal(GameDataDB.CitizenDB.GetData(citizen.tmpID).VocName_CH, info.m_TypeText.text);
+
+			info.Close();
+			list.Close();
+			GUIHUD.instance.CloseBuildingMenu();
+			RemoveCitizens(mine);
+		}
+		// J25: intensify. The materials list leaves out the target and locked citizens; the gold cost is
+		// 200 + material exp * 2.5 * (1 + 0.025 * level); the request names target and materials.
+		[Fact]
+		public void IntensifiesWithTheChosenMaterials()
+		{
+			var sent = Record();
+			PushCitizens(911, 2000101, 1, 912, 2000102, 1, 913, 2000101, 1);
+			PushCitizen(914, 2000101, 1, 1);	// locked
+			Assert.True(GameFixture.RunUntil(() => Role.citizenData.ContainsKey(914), 5));
+			Role.baseRoleData.gold = 5000;
+			Singleton<GUIUserGuide>.instance.SetUserGuidePlayed(4);	// past the intensify tutorial (it locks the buttons for a while)
+
+			// As the roster's intensify button opens it.
+			GUICitizenIntensify intensify = Singleton<GUICitizenIntensify>.instance;
+			intensify.SetCitizneGUID(911);
+			intensify.Open();
+			GameFixture.Run(0.1);
+			GUICitizenList_Min materials = Singleton<GUICitizenList_Min>.instance;
+			Assert.True(materials.gameObject.activeInHierarchy);
+			Assert.False(intensify.m_IntensifyButton.enabled);	// nothing chosen yet
+
+			materials.m_SelectAllButton.SimulateClick();
+			Assert.Equal(new[] { 912, 913 }, materials.m_SelectCitizenGUID.Where(g => g >= 911 && g <= 914).OrderBy(g => g).ToArray());
+			Assert.True(intensify.m_IntensifyButton.enabled);
+			// Every citizen chosen (other tests' ones too) is fresh: exp 0, BaseExp 10; the target is at level 1.
+			Assert.Equal(200 + (int)(materials.m_SelectCitizenGUID.Count * 10 * 2.5f * 1.025f), materials.GetIntensifyCost());
+
+			intensify.m_IntensifyButton.SimulateClick();
+			GUIItemMallConfirmBox box = Singleton<GUIItemMallConfirmBox>.instance;
+			Assert.True(box.gameObject.activeInHierarchy);
+			box.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => materials.m_SelectCitizenGUID.Count == 0, 5));	// the success answer clears the choice
+			string request = SentLine(sent, "\"PKID\":338");
+			Assert.Contains("\"iGUID\":911", request);
+			Assert.Contains("912", request);
+			Assert.DoesNotContain("914", request);
+
+			intensify.Close();
+			RemoveCitizens(911, 912, 913, 914);
+		}
+
+		// J25: evolve. A citizen at its star's level cap (20 a star) with enough star chips (20 at one star) and gold
+		// asks the server to evolve it; the success answer shows the result instead of the prediction.
+		[Fact]
+		public void EvolvesACitizenAtItsLevelCap()
+		{
+			var sent = Record();
+			PushCitizens(921, 2000101, 20);
+			Role.baseRoleData.evolutionPoint[1] = 20;
+			Role.baseRoleData.gold = 60000;
+
+			// As the roster's intensify button opens it for a citizen at the cap.
+			GUICitizenEvolution evolution = Singleton<GUICitizenEvolution>.instance;
+			evolution.SetCitizneGUID(921);
+			evolution.Open();
+			GameFixture.Run(0.1);
+			Assert.True(evolution.m_NormalEvolutionData.m_Button.enabled);
+			Assert.True(evolution.m_RightFrame.gameObject.activeSelf);
+
+			evolution.m_NormalEvolutionData.m_Button.SimulateClick();
+			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => !evolution.m_RightFrame.gameObject.activeSelf, 5));
+			Assert.Contains("\"iType\":0,\"iGUID\":921", SentLine(sent, "\"PKID\":340"));
+
+			// Too few star chips: the button is off.
+			Role.baseRoleData.evolutionPoint[1] = 19;
+			evolution.RefreshCitizenData();
+			Assert.False(evolution.m_NormalEvolutionData.m_Button.enabled);
+			Role.baseRoleData.evolutionPoint[1] = 0;
+
+			evolution.Close();
+			RemoveCitizens(921);
+		}
+
+		// The barrack the combat tests use too (building index 50), as the server sends it.
+		void EnsureBarrack()
+		{
+			if (Role.buildingData.ContainsKey(50))
+				return;
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = Role.roleDBID, iIndex = 50, iGUID = 50, iBuildingID = 1100001, x = 22, y = 22, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
+			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(50), 5));
+		}
+
+		// J26: a barrack slot opens the citizen list; the chosen citizen is assigned to that slot (and locked as
+		// staff) or, when already there, removed; a citizen that would lift the barrack's stars over its cap (8 at
+		// level 1) is refused with a message.
+		[Fact]
+		public void ArrangesTroopsInTheBarrack()
+		{
+			var sent = Record();
+			EnsureBarrack();
+			for (int slot = 0; slot < 16; slot++)
+				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBarrackData { iRoleDBID = Role.roleDBID, iIndex = slot, iCitizenGUID = -1 });
+			Assert.True(GameFixture.RunUntil(() => Role.barrackData.citizenGUID.All(g => g == -1), 5));
+			PushCitizens(931, 2000101, 1, 932, 2000401, 1, 933, 2000401, 1);	// 1, 4 and 4 stars
+
+			// The barrack's menu button opens it.
+			GUIHUD.instance.OpenBuildingMenu(50);
+			Transform refObj = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
+			refObj.parent.Find(refObj.name + "50").GetComponent<tk2dUIItem>().SimulateClick();
+			GUIBarrack barrack = Singleton<GUIBarrack>.instance;
+			Assert.True(barrack.gameObject.activeInHierarchy);
+			GameFixture.Run(0.1);
+			GUICitizenListNew_Mini list = Singleton<GUICitizenListNew_Mini>.instance;
+			Action<int, int> assign = (slot, guid) =>
+			{
+				barrack.m_TeamRefObj.transform.parent.Find(barrack.m_TeamRefObj.name + "0/" + barrack.m_BarrackSlotRefObj.name + slot).GetComponent<tk2dUIItem>().SimulateClick();
+				if (guid > 0)
+					list.m_CitizenListDynamicListController.m_SlotList.First(s => s.m_GUID == guid).m_Base.SimulateClick();
+				GameFixture.Run(0.6);	// the button takes a tap once its pulse ends, and 0.5 s after the last tap
+				list.m_RemoveButton.SimulateClick();
+			};
+
+			assign(0, 931);
+			Assert.True(list.gameObject.activeInHierarchy);
+			Assert.True(GameFixture.RunUntil(() => Role.barrackData.citizenGUID[0] == 931 && Role.citizenData[931].optionFlag.StuffLock, 5));
+			assign(1, 932);
+			Assert.True(GameFixture.RunUntil(() => Role.barrackData.citizenGUID[1] == 932, 5));
+			Assert.Equal(5, Role.GetBarrackNowStarLv());
+
+			assign(2, 933);
+			Assert.True(Singleton<GUIMessageBox>.instance.gameObject.activeInHierarchy);
+			GameFixture.Run(0.3);
+			Assert.False(Sent(sent, "\"iCitizenGUID\":933"));
+			Assert.Equal(-1, Role.barrackData.citizenGUID[2]);
+			Singleton<GUIMessageBox>.instance.m_OKButton.SimulateClick();
+
+			// The slot's own citizen is chosen with the slot: the button now removes it.
+			assign(0, 0);
+			Assert.True(GameFixture.RunUntil(() => Role.barrackData.citizenGUID[0] == -1, 5));
+			Assert.True(Sent(sent, "\"emType\":1,\"iPos\":0,\"iCitizenGUID\":931"));
+
+			list.Close();
+			barrack.Close();
+			GUIHUD.instance.CloseBuildingMenu();
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBarrackData { iRoleDBID = Role.roleDBID, iIndex = 1, iCitizenGUID = -1 });
+			RemoveCitizens(931, 932, 933);
+		}
+
+		// J23: the summon tower's menu button opens the summon menu; a soul summon (item 300, 100 SP) asks the
+		// server, whose gacha result brings the new citizen (marked as newly summoned) and starts the summon
+		// animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
+		// more space or the roster; neither asks the server. A slot's upgrade button buys the summon level (item
+		// 2108) for gems.
+		[Fact]
+		public void SummonsACitizenAndUpgradesTheSlot()
+		{
+			var sent = Record();
+			if (!Role.buildingData.ContainsKey(51))
+				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = Role.roleDBID, iIndex = 51, iGUID = 51, iBuildingID = 1110001, x = 26, y = 26, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
+			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(51), 5));
+			Role.baseRoleData.sp = 5000;
+			// The server answers a summon with the citizen and the gacha result before the purchase's result.
+			m_Game.Server.Log = line =>
+			{
+				lock (sent) sent.Add(line);
+				if (line.StartsWith("game <- ") && line.Contains("\"iItemDBFID\":300,"))
+				{
+					PushCitizen(951, 2000101, 1);
+					m_Game.Server.Push(new JSONPG_StoC_GachaResult { emResult = ENUM_GachaResult.ENUM_GachaRs_Success, emType = ENUM_GachaType.ENUM_GachaType_Citizen, iGachaLv = 1, iArgument = 951 });
+				}
+			};
+			Func<string, bool> asked = part => { GameFixture.Run(0.3); return Sent(sent, part); };
+
+			GUIHUD.instance.OpenBuildingMenu(51);
+			Transform refObj = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
+			refObj.parent.Find(refObj.name + "51").GetComponent<tk2dUIItem>().SimulateClick();
+			GUISummon summon = Singleton<GUISummon>.instance;
+			Assert.True(summon.gameObject.activeInHierarchy);
+			GameFixture.Run(0.3);
+			Assert.Equal(new[] { 300 }, summon.m_SoulDynamicListController.m_DisplayData.Select(d => d.GUID).ToArray());
+			tk2dUIItem soulSummon = summon.m_SummonButton[(int)ENUM_SummonType.Soul].m_SummonButton;
+
+			Role.baseRoleData.sp = 50;
+			soulSummon.SimulateClick();
+			Assert.True(Singleton<GUIItemMallConfirmBox>.instance.gameObject.activeInHierarchy);
+			Assert.False(asked("\"iItemDBFID\":300,"));
+			Singleton<GUIItemMallConfirmBox>.instance.Close();
+			Role.baseRoleData.sp = 5000;
+
+			var fillers = new List<int>();
+			for (int guid = 960; Role.GetCitizenRemainingSpace() > 0; guid++)
+			{
+				PushCitizen(guid, 2000101);
+				fillers.Add(guid);
+				Assert.True(GameFixture.RunUntil(() => Role.citizenData.ContainsKey(guid), 5));
+			}
+			soulSummon.SimulateClick();
+			Assert.True(Singleton<GUIOKCancelBox>.instance.gameObject.activeInHierarchy);
+			Assert.False(asked("\"iItemDBFID\":300,"));
+			Singleton<GUIOKCancelBox>.instance.Close();
+			RemoveCitizens(fillers.ToArray());
+
+			soulSummon.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Role.citizenData.ContainsKey(951) && GameFixture.App.m_GameDataManager.m_GameSystemData.IsInNewSummonCitizen(951), 5));
+			Assert.True(asked("\"iItemDBFID\":300,\"iCount\":1,"));
+			Assert.True(Singleton<GUISummonAni>.instance.gameObject.activeInHierarchy);
+			Singleton<GUISummonAni>.instance.Close();
+			Singleton<GUISummonResult>.instance.Close();
+			summon.RefreshPos(true);
+			GameFixture.Run(0.3);
+
+			// The summon level: gems short of the price lead to the gem shop instead.
+			tk2dUIItem upgrade = summon.m_SoulDynamicListController.m_SlotList.First(slot => slot.m_Base.gameObject.activeInHierarchy).m_UpgradeButton;
+			Role.baseRoleData.itemMallPointP = 10;
+			Role.baseRoleData.itemMallPointG = 0;
+			upgrade.SimulateClick();
+			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			Assert.False(asked("\"iItemDBFID\":2108,"));
+			Singleton<GUIOKCancelBox>.instance.Close();
+			Role.baseRoleData.itemMallPointP = 500;
+			upgrade.SimulateClick();
+			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			Assert.True(asked("\"iItemDBFID\":2108,\"iCount\":1,"));
+
+			summon.Close();
+			GUIHUD.instance.CloseBuildingMenu();
+			RemoveCitizens(951);
+		}
+
+	}
+}
