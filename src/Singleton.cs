@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// 介面的單一實體。第一次取用 instance 時先在場景中找，找不到就用類別上
-/// [PrefabAttribute] 指定的 prefab (Resources.Load) 產生一個；沒有指定 prefab 時產生一個空物件掛上 T
+/// [PrefabAttribute] 指定的 prefab (Resources.Load) 產生一個；沒有指定 prefab 時產生一個空物件掛上 T。
+/// 存成隱藏的 prefab 產生後已經喚醒(Awake)，但保持隱藏，等開啟時才顯示
 /// </summary>
 public class Singleton<T> : cSingleton where T : cSingleton
 {
@@ -72,6 +73,12 @@ public class Singleton<T> : cSingleton where T : cSingleton
 		if (component == null)
 		{
 			component = instObj.AddComponent<T>();
+		}
+		// 存成隱藏的介面：先喚醒(Awake)再隱藏，開啟時才顯示
+		if (!m_Prefab.activeSelf)
+		{
+			instObj.SetActive(true);
+			instObj.SetActive(false);
 		}
 		return component;
 	}

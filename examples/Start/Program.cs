@@ -77,9 +77,10 @@ namespace Start
 			// OK/cancel box have their texts as their own parts (made with the prefab, not another box's).
 			Menu<GUIMessageBox>("Prefabs/HUD/Menu/MessageBox").gameObject.SetActive(false);
 			Menu<GUIOKCancelBox>("Prefabs/HUD/Menu/OKCancelBox");
-			// Saved hidden too: the message bar (Show opens it only when hidden) and the guild channel
-			// (GUIHUD.OnChannelButtonClick opens it only when hidden).
-			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel" })
+			// Saved hidden too: the message bar (Show opens it only when hidden), the guild channel
+			// (GUIHUD.OnChannelButtonClick opens it only when hidden) and the guild's mercenary list
+			// (GuildMercenary.OnMercenarySlotClick shows it only when hidden).
+			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel", "Prefabs/HUD/Menu/MercenryListMenu" })
 				(Resources.Load(hidden) as GameObject).SetActive(false);
 			// The mission menu's tabs (daily missions, missions, achievements).
 			Tabs(Menu<GUIMissionListMenu>("Prefabs/HUD/Menu/MissionListMenu").m_ToggleButtonGroupTag, 3);
@@ -114,6 +115,12 @@ namespace Start
 			// parses it), as saved in their prefabs: a menu made but not yet opened still counts from a number.
 			Counters(Menu<GUIGuildMenu>("Prefabs/HUD/Menu/GuildMenu").m_PropContScript);
 			Counters(Menu<GUICitizenIntensify>("Prefabs/HUD/Menu/CitizenIntensifyMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
+			Counters(Menu<GUIPVP>("Prefabs/HUD/Menu/PVPMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
+			Counters(Menu<GUIPVE>("Prefabs/HUD/Menu/PVEMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
+			Counters(Menu<GUISummon>("Prefabs/HUD/Menu/SummonMenu").m_propertyContent.GetComponent<GUIPropertyContent>());
+			Counters(Menu<GUITemple>("Prefabs/HUD/Menu/TempleMenu").m_propertyContent.GetComponent<GUIPropertyContent>());
+			Counters(Menu<GUICitizenEvolution>("Prefabs/HUD/Menu/CitizenEvolutionMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
+			Counters(Menu<GUICitizenListNew_Full>("Prefabs/HUD/Menu/CitizenListNew_FullMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
 
 			// The citizen lists' scroll areas show twenty slots (a slot's collider is 1 unit long, spaced 14), more than a
 			// town holds citizens: a view shorter than one slot would scroll the list past its end.
