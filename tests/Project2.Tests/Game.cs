@@ -63,6 +63,27 @@ namespace Project2.Tests
 			return false;
 		}
 
+		// A packet the server pushes, and a moment for the client to handle it.
+		public static void Push(object packet)
+		{
+			s_Server.Push(packet);
+			Run(0.2);
+		}
+
+		// A tap as a player's, and the frames after it.
+		public static void Tap(tk2dUIItem button, double seconds = 0.3)
+		{
+			Assert.True(button.SimulateClick(), "the button " + button.name + " did not take the tap");
+			Run(seconds);
+		}
+
+		// Typing: the text, then a frame for the field to lay it out.
+		public static void Type(GUITextInput input, string text)
+		{
+			input.Text = text;
+			Run(0.1);
+		}
+
 		// Runs frames for the given (real) time.
 		public static void Run(double seconds)
 		{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Xunit;
+using static Project2.Tests.GameFixture;
 
 namespace Project2.Tests
 {
@@ -620,28 +621,9 @@ namespace Project2.Tests
 		#endregion
 
 		#region helpers
-		void Push(object packet)
-		{
-			m_Game.Server.Push(packet);
-			GameFixture.Run(0.2);
-		}
-
 		List<string> Sent()
 		{
 			lock (m_Sent) return new List<string>(m_Sent);
-		}
-
-		static void Tap(tk2dUIItem button, double seconds = 0.3)
-		{
-			Assert.True(button.SimulateClick(), "the button " + button.name + " did not take the tap");
-			GameFixture.Run(seconds);
-		}
-
-		// Typing: the text, then a frame for the field to lay it out.
-		static void Type(GUITextInput input, string text)
-		{
-			input.Text = text;
-			GameFixture.Run(0.1);
 		}
 
 		void Search(SearchGuildList search, string text)
