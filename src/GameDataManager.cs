@@ -378,14 +378,7 @@ public class GameDataManager
 
 	private void Save(string fileName, object data)
 	{
-		try
-		{
-			Directory.CreateDirectory(Application.persistentDataPath);
-			m_DataSaver.CreateFileForStringData(GetFilePath(fileName), JsonMapper.ToJson(data));
-		}
-		catch (Exception e)
-		{
-			Debug.LogError("GameDataManager:無法存檔[" + fileName + "] " + e.Message);
-		}
+		Directory.CreateDirectory(Application.persistentDataPath);
+		m_DataSaver.CreateFileForStringData(GetFilePath(fileName), JsonMapper.ToJson(data));
 	}
 }

@@ -8,12 +8,6 @@ using GameFramework;
 /// </summary>
 public class JsonSlot_SystemCmd : BaseHandler
 {
-	// PKIDs of the packets in JSONPacket_CS.cs (PacketID names none of them).
-	private const PacketID PKID_StoC_ServerNowTime = (PacketID)23;
-	private const PacketID PKID_StoC_SystemMsg = (PacketID)24;
-	private const PacketID PKID_StoC_FixSystemMsg = (PacketID)25;
-	private const PacketID PKID_StoC_ZoneMsg = (PacketID)26;
-
 	public JsonSlot_SystemCmd(NetGameApplication gameApplication)
 		: base(gameApplication)
 	{
@@ -21,10 +15,10 @@ public class JsonSlot_SystemCmd : BaseHandler
 
 	protected override void initServerHandler()
 	{
-		registerServerListener(PKID_StoC_ServerNowTime, typeof(JSONPG_StoC_ServerNowTime), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_ServerNowTime));
-		registerServerListener(PKID_StoC_SystemMsg, typeof(JSONPG_StoC_SystemMsg), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_SystemMsg));
-		registerServerListener(PKID_StoC_FixSystemMsg, typeof(JSONPG_StoC_FixSystemMsg), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_FixSystemMsg));
-		registerServerListener(PKID_StoC_ZoneMsg, typeof(JSONPG_StoC_ZoneMsg), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_ZoneMsg));
+		registerServerListener(PacketID.ENUM_JSONPG_StoC_ServerNowTime, typeof(JSONPG_StoC_ServerNowTime), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_ServerNowTime));
+		registerServerListener(PacketID.ENUM_JSONPG_StoC_SystemMsg, typeof(JSONPG_StoC_SystemMsg), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_SystemMsg));
+		registerServerListener(PacketID.ENUM_JSONPG_StoC_FixSystemMsg, typeof(JSONPG_StoC_FixSystemMsg), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_FixSystemMsg));
+		registerServerListener(PacketID.ENUM_JSONPG_StoC_ZoneMsg, typeof(JSONPG_StoC_ZoneMsg), new SwdServerService.ReceivedDataDelegate(_JSONPG_StoC_ZoneMsg));
 	}
 
 	/// <summary>
@@ -36,7 +30,7 @@ public class JsonSlot_SystemCmd : BaseHandler
 		if (jsonOB == null)
 			return;
 
-		DateTime serverNow = DateTimeOffset.FromUnixTimeSeconds(jsonOB.iNowTime).UtcDateTime;
+		DateTime serverNow = new DateTime(1970, 1, 1).AddSeconds(jsonOB.iNowTime);
 		Project2App.instance.CorrectionTime = serverNow - DateTime.UtcNow;
 	}
 

@@ -288,7 +288,6 @@ public class MinoLinUtility
     {
         return new Color((float)r / 255f, (float)g / 255f, (float)b / 255f, (float)a / 255f);
     }
-    // 根據 ENUM_MoneyType 轉成 對應的字串
     /// <summary>
     /// 獎勵的名稱: 金幣/體力/元寶用貨幣名稱，道具與抽卡券用商城名稱，市民用職業名稱
     /// </summary>
@@ -313,6 +312,7 @@ public class MinoLinUtility
         return string.Empty;
     }
 
+    // 根據 ENUM_MoneyType 轉成 對應的字串
     public static string GetMoneyStringByType(ENUM_MoneyType emType)
     {
         string strT = string.Empty;

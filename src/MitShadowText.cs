@@ -15,11 +15,6 @@ public class MitShadowText : MonoBehaviour
 	[System.NonSerialized]
 	private TextMesh m_Shadow;
 
-	public TextMesh ShadowText
-	{
-		get { return m_Shadow; }
-	}
-
 	/// <summary>
 	/// 依本文更新陰影複本 (沒有就建立)
 	/// </summary>

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace GameFramework
 {
@@ -63,26 +61,10 @@ namespace GameFramework
 			m_Listeners += listener;
 		}
 
-		/// <summary>
-		/// 依註冊順序呼叫每個監聽者；一個監聽者丟出例外只記錄下來，其餘照常收到訊息
-		/// </summary>
 		public void Publish(Message message)
 		{
-			SendMessageDelegate listeners = m_Listeners;
-			if (listeners == null)
-				return;
-
-			foreach (SendMessageDelegate listener in listeners.GetInvocationList())
-			{
-				try
-				{
-					listener(message);
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-				}
-			}
+			if (m_Listeners != null)
+				m_Listeners(message);
 		}
 	}
 

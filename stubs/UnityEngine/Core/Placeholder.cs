@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): placeholder objects standing for missing prefabs and scene content (see DESIGN.md).
+// Stand-in for the Unity engine (UnityEngine.dll): placeholder objects standing for missing prefabs and scene content (see README.md).
 using System;
 using System.Reflection;
 

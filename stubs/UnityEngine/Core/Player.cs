@@ -29,7 +29,7 @@ namespace UnityEngine.StandIn
 			public float repeat;
 		}
 
-		/// <summary>A placeholder root object (see DESIGN.md): its components get their unset fields filled.</summary>
+		/// <summary>A placeholder root object (see README.md): its components get their unset fields filled.</summary>
 		public static GameObject Blank(string name)
 		{
 			var go = new GameObject(name, false);
