@@ -59,6 +59,8 @@ namespace Project2.Tests
 			GUILoginAccountRegister register = Singleton<GUILoginAccountRegister>.instance;
 			register.Open();
 			GameFixture.Run(0.1);
+			foreach (UnityEngine.TextMesh label in new[] { register.m_TitleText, register.m_AccountText, register.m_PasswordText, register.m_CheckPasswordText })
+				Assert.False(string.IsNullOrEmpty(label.text), label.name + " is blank");
 
 			register.m_AccountInput.Text = "player1";
 			register.m_PasswordInput.Text = "secret";
@@ -80,7 +82,8 @@ namespace Project2.Tests
 		}
 
 		// J04: Facebook sign-in is never logged in: the login ends in the error box, no account is looked up;
-		// a "no progress for this Facebook ID" answer to a retrieve shows its box and keeps the account.
+		// a "no progress for this Facebook ID" answer to a retrieve shows its box and keeps the account; a found
+		// role is offered in the retrieve prompt.
 		[Fact]
 		public void FacebookLoginAndRetrieveFailWithABox()
 		{
@@ -99,6 +102,18 @@ namespace Project2.Tests
 			m_Game.Server.Push(new JSONPG_StoC_RetrieveAccountResult { emResult = ENUM_RetrieveAccount_Result.ENUM_RetrieveAccount_RetrieveFail, strAccountName = "other", strRoleName = "" });
 			AssertBoxAndClose(GameDataDB.StrID(1824));
 			Assert.Equal(before, temp.retrievedAccountName);
+
+			// A found role is offered in the retrieve prompt, by name and castle level; Cancel keeps this role.
+			GUIOKCancelBox ask = Singleton<GUIOKCancelBox>.instance;
+			GameFixture.Push(new JSONPG_StoC_RetrieveAccountResult { emResult = ENUM_RetrieveAccount_Result.ENUM_RetrieveAccount_Success, strAccountName = "other", strRoleName = "Keeper", iCastleLv = 3 });
+			Assert.True(GameFixture.RunUntil(() => ask.m_MessageText.UnwrappedText.Contains("Keeper"), 5), "no retrieve prompt");
+			Assert.True(ask.gameObject.activeSelf);
+			Assert.False(string.IsNullOrEmpty(ask.m_TitleText.text));
+			Assert.Equal(string.Format(GameDataDB.StrID(1825), "Keeper", "3"), ask.m_MessageText.UnwrappedText);
+			Player.Frame();
+			GameFixture.Tap(ask.m_CancelButton);
+			Assert.False(ask.gameObject.activeSelf);
+			Assert.Equal("player1", GameFixture.App.roleSystem.GetRoleData().baseRoleData.roleName);
 		}
 
 		// J06: the ping (32) is answered (33) and the watchdog stands down; a server ping with a code gets the code back.
