@@ -192,18 +192,23 @@ public class Agent : MonoBehaviour
 
 		if (m_PathNodes.Count == 0)
 		{
-			// No road between them: the agent arrives at the destination after at least a second,
-			// so a caller that goes on from ReachDestination never loops within one frame.
+			// No road between them (or already there): the path is the start and the destination,
+			// as A* gives it, and the agent is put on the destination and arrives after at least a
+			// second, so a caller that goes on from ReachDestination never loops within one frame.
 			delay = Mathf.Max(delay, 1.0f);
 			Hide();
 			S_PathNode node = new S_PathNode();
-			node.x = tx;
-			node.y = ty;
+			node.x = sx;
+			node.y = sy;
 			node.dir = eDirection.INVALID_DIR;
 			m_PathNodes.Add(node);
+			node.x = tx;
+			node.y = ty;
+			m_PathNodes.Add(node);
+			transform.position = GetNodePosition(node);
 		}
-
-		transform.position = GetNodePosition(m_PathNodes[0]);
+		else
+			transform.position = GetNodePosition(m_PathNodes[0]);
 
 		if (delay > 0.0f)
 			Invoke("BeginWalk", delay);

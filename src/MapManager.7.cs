@@ -378,33 +378,25 @@ public partial class MapManager : MonoBehaviour
 			return;
 		}
 
-		// The building with the least time left is offered for instant completion.
-		int buildingGUID = -1;
-		TimeSpan shortest = TimeSpan.MaxValue;
-		foreach (KeyValuePair<int, S_BuildingData> pair in Project2App.instance.roleSystem.GetRoleData().buildingData)
-		{
-			if (pair.Value.state != ENUM_BuildingState.ENUM_BuildingState_Build && pair.Value.state != ENUM_BuildingState.ENUM_BuildingState_Upgrade)
-				continue;
-
-			TimeSpan left = GUIBuildNew.GetBuildingUpgradeingLeftTimeByGUID(pair.Key);
-			if (left < shortest)
-			{
-				shortest = left;
-				buildingGUID = pair.Key;
-			}
-		}
-
-		if (buildingGUID == -1)
+		// The construction or upgrade with the least time left is offered for instant completion
+		// with premium currency, as GUIInfoAndUpgrade offers it for an upgrade.
+		m_UpgradeingBuildingGUID = GUIBuildNew.GetUpgradeingLessTimeBuilding();
+		S_BuildingData tempData = null;
+		Project2App.instance.roleSystem.GetRoleData().buildingData.TryGetValue(m_UpgradeingBuildingGUID, out tempData);
+		if (tempData == null)
 			return;
 
-		m_UpgradeingBuildingGUID = buildingGUID;
+		S_Unit_Tmp buildingTmp = GameDataDB.UnitDB.GetData(tempData.tmpID);
+		if (buildingTmp == null)
+			return;
 
-		S_Unit_Tmp busyTemplete = GameDataDB.UnitDB.GetData(Project2App.instance.roleSystem.GetRoleData().buildingData[buildingGUID].tmpID);
-		string busyName = busyTemplete != null ? busyTemplete.Name_CH : buildingGUID.ToString();
-		Singleton<GUIOKCancelBox>.instance.SetTitle(GameDataDB.StrID(144));
-		Singleton<GUIOKCancelBox>.instance.SetMessage(string.Format("沒有空閒的工人。立即完成 {0} ({1})？", busyName, MinoLinUtility.TimeSpanToString(shortest)));
-		Singleton<GUIOKCancelBox>.instance.SetOKButtonOnClick(OnCompleteAndBulidNewConfirmConfirmBoxOK);
-		Singleton<GUIOKCancelBox>.instance.OpenEX();
+		TimeSpan leftTime = GUIBuildNew.GetBuildingUpgradeingLeftTimeByGUID(m_UpgradeingBuildingGUID);
+		int needItemCount = 0;
+		C_RoleDataEx.GetResourceBuyPrice(ENUM_ResourceBuyType.ENUM_ResourceBuy_Time, (int)leftTime.TotalSeconds, ref needItemCount);
+		Singleton<GUIItemMallConfirmBox>.instance.SetTitle(GameDataDB.StrID(107));
+		Singleton<GUIItemMallConfirmBox>.instance.SetMessage(String.Format(GameDataDB.StrID(1514), needItemCount, GameDataDB.StrID(903), buildingTmp.Name_CH));
+		Singleton<GUIItemMallConfirmBox>.instance.SetOKButtonOnClick(OnCompleteAndBulidNewConfirmConfirmBoxOK);
+		Singleton<GUIItemMallConfirmBox>.instance.CustomOpen(true, ENUM_MoneyType.ENUM_MoneyType_ItemMallPoint, needItemCount);
 	}
 
 	/// <summary>
@@ -442,7 +434,7 @@ public partial class MapManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 放下第一條新道路時關掉的取消鈕 (DisableRoadEditButton)，道路放好或放棄後打開
+	/// 放下第一條新道路或拆除標記時關掉的取消鈕 (DisableRoadEditButton)，道路放好、拆除或放棄後打開
 	/// </summary>
 	private void EnableRoadEditCancelButton()
 	{
@@ -499,6 +491,7 @@ public partial class MapManager : MonoBehaviour
 		m_UnitEditorPanel.SetActive(false);
 		UpdateRoadInfo();
 		GUIHUD.instance.SwitchRCConfirmButton(CheckCastleTeleportConnect(false, -1, -1));
+		EnableRoadEditCancelButton();
 	}
 
 	/// <summary>

@@ -199,7 +199,8 @@ namespace Project2.Tests
 
 		// J15 rules: short of gold, the slot offers the missing gold for gems (priced by the table) and picks
 		// nothing up; a building the castle level allows no more of gets a message; with no free worker,
-		// confirming on the map offers to finish a construction with gems and places nothing.
+		// confirming on the map offers to finish the construction with the least time left for the time table's
+		// gems and places nothing, and OK buys item 2100 for that building.
 		[Fact]
 		public void RefusesANewBuildingWithoutGoldRoomOrAWorker()
 		{
@@ -224,14 +225,22 @@ namespace Project2.Tests
 
 			int workers = Role.tempRoleData.leftWorkerCount;
 			Role.tempRoleData.leftWorkerCount = 0;
+			int gems = Role.baseRoleData.itemMallPointP;
+			Role.baseRoleData.itemMallPointP = 10;
 			BuildList.SlotButtonClick(SoulShrine);
 			Map.m_btnUnitEditorOK.SimulateClick();
-			Assert.True(Singleton<GUIOKCancelBox>.instance.gameObject.activeSelf);   // finish the temple now?
+			Assert.True(confirm.gameObject.activeSelf);                             // finish the temple now?
+			Assert.Equal(ENUM_MoneyType.ENUM_MoneyType_ItemMallPoint, confirm.m_MoneyType);
+			Assert.Equal(1, confirm.m_Price);       // under a minute left: the first step of the time table
+			Assert.Equal(String.Format(GameDataDB.StrID(1514), 1, GameDataDB.StrID(903), GameDataDB.UnitDB.GetData(Temple).Name_CH), confirm.m_MessageText.UnwrappedText);
 			Assert.NotNull(Map.m_MovingBuilding);
 			Assert.Single(Sent(PacketID.ENUM_JSONPG_CtoS_UnitCreate));              // the temple's only
-			Singleton<GUIOKCancelBox>.instance.Close();
-			Map.UnitEditorCancelButtonPressed(null);
+			Press(confirm.m_OKButton);
+			Assert.True(WaitSent(ItemMallBuy));
+			Assert.Contains("\"iItemDBFID\":2100,\"iCount\":1,\"iValue1\":" + temple + ",", Sent(ItemMallBuy).Single());
+			Ready();
 			Role.tempRoleData.leftWorkerCount = workers;
+			Role.baseRoleData.itemMallPointP = gems;
 			Remove(temple);
 		}
 

@@ -264,6 +264,32 @@ namespace Project2.Tests
 			Assert.True(GameFixture.App.serverSevice.IsConnectToGameServer());
 		}
 
+		// J10: in edit mode a road marked for clearing goes when the finger is lifted; Cancel, off while the mark is
+		// down, is on again and puts the road back.
+		[Fact]
+		public void ClearingARoadLeavesCancelOn()
+		{
+			Shop();   // the road up from the teleport
+			GUIHUD hud = GUIHUD.instance;
+			Tile teleport = Map.FindBuilding(1).LocatedTile;
+			uint x = teleport.GetX(), y = teleport.GetY() + 4;
+
+			hud.m_RoadEditModeButton.SimulateClick();
+			hud.m_RCClearRoadButton.SimulateClick();
+			Map.ShowRoadLocatingMarker(x, y, false);   // the drag over the road
+			Assert.False(hud.m_RCCancelButton.enabled);
+			Map.UnitEditorOKButtonPressed(null);        // the release
+			Assert.False(Map.IsRoadExist(x, y));
+			Assert.True(hud.m_RCCancelButton.enabled);
+
+			hud.m_RCCancelButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Singleton<GUIOKCancelBox>.instance.gameObject.activeSelf, 2));
+			GameFixture.Run(0.1);
+			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			Assert.False(Map.RoadEditMode);
+			Assert.True(Map.IsRoadExist(x, y));
+		}
+
 		// J12: visiting a player from the ranking shows the host's town; the back button returns to the own town and
 		// reopens the ranking on the same tab. A failed visit shows a box and stays home.
 		[Fact]
@@ -403,23 +429,57 @@ namespace Project2.Tests
 			menu.Close();
 		}
 
-		// J13: a happy tourist's gift: tapping it gives the gift and tells the server (GetVisitorGift); an ad offer
-		// fails, as ads are never ready: the error box, no reward, nothing sent, and the next offer goes to the
-		// other ad network, which fails the same way.
+		// J13: a tourist that has shopped turns happy (here every roll after shopping is the gift) and shows its
+		// icon; tapping it gives the gift and tells the server (GetVisitorGift). An ad offer fails, as ads are never
+		// ready: the error box, no reward, nothing sent, and the next offer goes to the other ad network, which fails
+		// the same way.
 		[Fact]
 		public void TouristGiftAndTheFailedAd()
 		{
 			Shop();
 			Map.SetupAllBizLocationLv();   // what the town's making does
-			Map.AgentManager.CreateTourist(-1, false);   // what the respawn timer does
-			Tourist tourist = Map.AgentManager.Tourists.LastOrDefault();
-			Assert.NotNull(tourist);
+			int[] rates = Map.AgentManager.TouristBehaveRateArray;
+			var exceptions = new List<string>();
+			UnityEngine.LogCallback log = (text, stack, type) => { if (type == UnityEngine.LogType.Exception) exceptions.Add(text); };
+			UnityEngine.Application.logMessageReceived += log;
+			Tourist tourist;
+			try
+			{
+				rates[0] = rates[1] = 0;
+				rates[2] = rates[3] = 1000;
+				UnityEngine.Time.timeScale = 5;
+				Map.AgentManager.CreateTourist(-1, false);   // what the respawn timer does
+				tourist = Map.AgentManager.Tourists.LastOrDefault();
+				Assert.NotNull(tourist);
+				Assert.True(GameFixture.RunUntil(() => tourist.HappyIcon.activeSelf, 10), "the tourist shows no gift");
+			}
+			finally
+			{
+				UnityEngine.Time.timeScale = 1;
+				UnityEngine.Application.logMessageReceived -= log;
+				Map.AgentManager.CreateTouristBehaveRateList();
+			}
+			Assert.Empty(exceptions);
+			Assert.Equal(ENUM_TouristState.ENUM_TouristState_Happy, tourist.State);
+			Assert.Equal("Icon_TouristBonusCollectable", tourist.m_HappyIconSprite.CurrentSprite.name);
 			tk2dUIItem icon = tourist.HappyIcon.GetComponent<tk2dUIItem>();
+
+			// The gift (gold or soul, 50 of it, in the table).
+			Role.baseRoleData.gold = 1000;
+			Role.baseRoleData.sp = 1000;
+			int resources = Role.baseRoleData.gold + Role.baseRoleData.sp;
+			int gifts = Role.baseRoleData.visitorGift_Total;
+			icon.SimulateClick();
+			Assert.False(tourist.HappyIcon.activeSelf);
+			Assert.Equal(gifts + 1, Role.baseRoleData.visitorGift_Total);
+			Assert.Equal(resources + 50, Role.baseRoleData.gold + Role.baseRoleData.sp);
+			Assert.True(GameFixture.RunUntil(() => Sent(326).Count > 0, 5));
+			Assert.Equal(Role.GetCastleLv(), Packet(Assert.Single(Sent(326))).GetProperty("iCastleLv_C").GetInt32());
+
+			// An ad offer (the icon a happy tourist shows when its gift is an ad).
 			GUIMessageBox box = Singleton<GUIMessageBox>.instance;
 			GameSystemData save = Project2App.GetGameSystemData();
 			int adsLeft = Role.baseRoleData.visitorGift_IM;
-
-			// An ad offer (the icon a happy tourist shows when its gift is an ad).
 			save.ADIndex = 0;
 			tourist.HappyIcon.SetActive(true);
 			tourist.m_HappyIconSprite.SetSprite("Icon_Ads");
@@ -436,20 +496,7 @@ namespace Project2.Tests
 			box.m_OKButton.SimulateClick();
 			Assert.False(GUIHUD.instance.m_InputMaskCollider.activeSelf);
 			Assert.Equal(adsLeft, Role.baseRoleData.visitorGift_IM);
-			Assert.Empty(Sent(326));
-
-			// The gift (gold or soul, 50 of it, in the table).
-			Role.baseRoleData.gold = 1000;
-			Role.baseRoleData.sp = 1000;
-			int resources = Role.baseRoleData.gold + Role.baseRoleData.sp;
-			int gifts = Role.baseRoleData.visitorGift_Total;
-			tourist.m_HappyIconSprite.SetSprite("Icon_TouristBonusCollectable");
-			icon.SimulateClick();
-			Assert.False(tourist.HappyIcon.activeSelf);
-			Assert.Equal(gifts + 1, Role.baseRoleData.visitorGift_Total);
-			Assert.Equal(resources + 50, Role.baseRoleData.gold + Role.baseRoleData.sp);
-			Assert.True(GameFixture.RunUntil(() => Sent(326).Count > 0, 5));
-			Assert.Equal(Role.GetCastleLv(), Packet(Assert.Single(Sent(326))).GetProperty("iCastleLv_C").GetInt32());
+			Assert.Single(Sent(326));
 		}
 	}
 }
