@@ -223,6 +223,9 @@ namespace Project2.Tests
 			Assert.Null(Map.m_MovingBuilding);
 			Press(box.m_OKButton);
 
+			foreach (int other in Role.buildingData.Keys.Where(g => g != temple && (Role.buildingData[g].state == ENUM_BuildingState.ENUM_BuildingState_Build ||
+				Role.buildingData[g].state == ENUM_BuildingState.ENUM_BuildingState_Upgrade)).ToList())
+				Complete(other);                    // the temple is the only construction left to offer
 			int workers = Role.tempRoleData.leftWorkerCount;
 			Role.tempRoleData.leftWorkerCount = 0;
 			int gems = Role.baseRoleData.itemMallPointP;
