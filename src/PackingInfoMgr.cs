@@ -17,7 +17,8 @@ public class S_PackingInfo
 }
 
 /// <summary>
-/// 目前打包的資訊。這個版本所有資源都打包在 Resources/ 裡面
+/// 目前打包的資訊：由 Project2ConfigReader 從設定檔 Resources/Setting 的 PackingInfo 讀入(上架通路、TalkingData、收件人)。
+/// 這個版本所有資源都打包在 Resources/ 裡面
 /// </summary>
 public static class PackingInfoMgr
 {

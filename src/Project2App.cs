@@ -533,6 +533,8 @@ public class Project2App : NetGameApplication
 		m_RankSystem = new RankSystem();
 
         itemmallSystem = new ItemmallSystem();
+        // 初始化 IAP (商品清單取自已讀入的 ItemMall 表)
+        itemmallSystem.InitIAP();
 
         m_ChannelSystem = new ChannelSystem();
     }

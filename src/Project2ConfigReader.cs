@@ -4,7 +4,7 @@ using System.Xml;
 
 /// <summary>
 /// 讀取參數設定檔 Resources/Setting (XML，與 VELDAVELConfigReader 相同的格式)：
-/// Policy Server 的位址、設定檔中的登入帳號密碼、Web Server 的網址與 Client 版本
+/// Policy Server 的位址、設定檔中的登入帳號密碼、Web Server 的網址、Client 版本與打包資訊(PackingInfoMgr)
 /// </summary>
 public class Project2ConfigReader
 {
@@ -70,6 +70,21 @@ public class Project2ConfigReader
 		if (node != null)
 		{
 			m_WebServerSetting.ServerURL = GetText(node, "ServerURL");
+		}
+
+		// 打包資訊：上架通路、TalkingData 的 AppID、回報問題的收件人
+		node = xmlDoc.SelectSingleNode("descendant::PackingInfo");
+		if (node != null)
+		{
+			S_PackingInfo packingInfo = PackingInfoMgr.GetNowPackingInfo();
+			packingInfo.DistributionChannel = GetText(node, "DistributionChannel");
+			packingInfo.bGooglePlay = GetText(node, "GooglePlay") == "1";
+			packingInfo.biTuneStore = GetText(node, "iTuneStore") == "1";
+			packingInfo.TalkingDataID = GetText(node, "TalkingDataID");
+			XmlNodeList recipients = node.SelectNodes("descendant::MailToRecipient");
+			packingInfo.m_mailToRecipients = new string[recipients.Count];
+			for (int i = 0; i < recipients.Count; i++)
+				packingInfo.m_mailToRecipients[i] = recipients[i].InnerText.Trim();
 		}
 
 		ClientVersion = GetText(xmlDoc.DocumentElement, "ClientVersion");

@@ -237,6 +237,10 @@ namespace GameServer
 				}));
 			}
 
+			// A serial code: the stand-in holds no codes, so every code is one that doesn't exist.
+			if (result is JSONPG_StoC_GetSerialRewardResult serial)
+				serial.emResult = ENUM_GetSerialRewardResult.ENUM_GetSerialRewardRs_SerialNotExist;
+
 			// A visit: the host's data comes before the result (the result starts the visit).
 			if (request is JSONPG_CtoS_VisitSomeone visit && result != null)
 			{

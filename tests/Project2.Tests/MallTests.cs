@@ -146,22 +146,31 @@ namespace Project2.Tests
 			}
 		}
 
-		// J44: the gem button opens the mall's gem page; with no store in this build the purchase is refused and no
-		// order stays pending (billing never completes one).
+		// J44: the gem button opens the mall's gem page with the store's gem products; Buy goes to the store, which
+		// refuses (billing answers unpaid) on a later frame: the wait panel closes, the failure is shown, no order stays pending.
 		[Fact]
-		public void BuyingGemsIsRefusedWithoutAStore()
+		public void BuyingGemsGoesToTheStoreWhichRefuses()
 		{
 			CloseBox();
 			GUIItemMall mall = Singleton<GUIItemMall>.instance;
+			GUIWaitServerResponse wait = Singleton<GUIWaitServerResponse>.instance;
 			try
 			{
 				Tap(GUIHUD.instance.m_PropertyContent.GetComponent<GUIPropertyContent>().m_DiamondAddBtn);
 				Assert.True(mall.gameObject.activeSelf);
 				Assert.Equal((int)ENUM_ItemMallSellType.IAP, mall.m_TagToggleButtonGroup.SelectedIndex);
+				List<cUI_ItemMallIAPSlot> gems = (List<cUI_ItemMallIAPSlot>)GetField(mall, "m_IAPListItems");
+				Assert.Contains(gems, g => g.m_GUID == GEM_PACK);
+				Assert.All(gems, g => Assert.Equal(ENUM_ItemMallServiceType.ENUM_IMService_PaymentItemmallPoint, GameDataDB.ItemMallDB.GetData(g.m_GUID).ServiceType));
 
-				App.itemmallSystem.DoPayment(ENUM_PaymentType.Normal, GEM_PACK);
-				GameFixture.Run(0.3);
-				Assert.Equal(GameDataDB.StrID(1454), Box.m_MessageText.UnwrappedText);
+				Tap(gems.Single(g => g.m_GUID == GEM_PACK).m_Base);
+				Assert.True(mall.m_IAPBuyButton.SimulateClick());
+				Assert.True(wait.gameObject.activeSelf);
+				Assert.True(App.itemmallSystem.CheckIfMakingOrder());
+
+				GameFixture.Run(0.5);
+				Assert.False(wait.gameObject.activeSelf);
+				Assert.Equal(GameDataDB.StrID(1449), Box.m_MessageText.UnwrappedText);
 				Assert.False(App.itemmallSystem.CheckIfMakingOrder());
 				CloseBox();
 			}
@@ -244,9 +253,9 @@ namespace Project2.Tests
 			}
 		}
 
-		// J46: the redeem button opens the code input; a code is sent and, redeemed, the mail list opens.
+		// J46: the redeem button opens the code input; a typed code is sent and the server's refusal (no such code) is shown.
 		[Fact]
-		public void RedeemsASerialCode()
+		public void SendsASerialCodeAndShowsTheRefusal()
 		{
 			GUILoginReward reward = OpenLoginReward();
 			RedeemInput redeem = Singleton<RedeemInput>.instance;
@@ -258,19 +267,23 @@ namespace Project2.Tests
 				Type(redeem.m_textInput, "GIFT2024");
 				Tap(redeem.m_OKButton, 0.5);
 				Assert.Contains("{\"strSerial\":\"GIFT2024\",\"PKID\":802}", Sent());
-				Assert.False(redeem.gameObject.activeSelf);
-				Assert.True(Singleton<GUIMessage>.instance.gameObject.activeSelf);
+				Assert.Equal(GameDataDB.StrID(7185), Box.m_MessageText.UnwrappedText);
+				Assert.False(Singleton<GUIWaitServerResponse>.instance.gameObject.activeSelf);
+				CloseBox();
+				Assert.True(redeem.gameObject.activeSelf);
 			}
 			finally
 			{
-				CloseMessages();
+				if (redeem.gameObject.activeSelf)
+					Tap(redeem.m_CloseButton, 0.5);
 				CloseLoginReward(reward);
 			}
 		}
 
-		// J46: only letters and digits are sent, the server's refusal is shown, a second code waits 10 s.
+		// J46: only letters and digits are sent; a redeemed code (the server's success) opens the mail list; a second
+		// code waits 10 s.
 		[Fact]
-		public void SerialCodeChecksInputRefusalAndCooldown()
+		public void SerialCodeChecksInputRedeemsAndWaits()
 		{
 			GUILoginReward reward = OpenLoginReward();
 			RedeemInput redeem = Singleton<RedeemInput>.instance;
@@ -283,14 +296,15 @@ namespace Project2.Tests
 				Assert.True(redeem.m_inputErrorMsg.gameObject.activeSelf);
 				Assert.DoesNotContain(Sent(), s => s.Contains("\"PKID\":802"));
 
-				Push(new JSONPG_StoC_GetSerialRewardResult { emResult = ENUM_GetSerialRewardResult.ENUM_GetSerialRewardRs_SerialNotExist });
-				Assert.Equal(GameDataDB.StrID(7185), Box.m_MessageText.UnwrappedText);
-				CloseBox();
-				Assert.True(redeem.gameObject.activeSelf);
-
-				// Redeemed (the mail list opens); back in the input at once, the next code waits.
+				// Sent (the stand-in holds no codes and refuses it), then redeemed: the mail list opens; back in the
+				// input at once, the next code waits.
 				Type(redeem.m_textInput, "GIFT2024");
 				Tap(redeem.m_OKButton, 0.5);
+				CloseBox();
+				Push(new JSONPG_StoC_GetSerialRewardResult { emResult = ENUM_GetSerialRewardResult.ENUM_GetSerialRewardRs_Success });
+				GameFixture.Run(0.3);
+				Assert.False(redeem.gameObject.activeSelf);
+				Assert.True(Singleton<GUIMessage>.instance.gameObject.activeSelf);
 				CloseMessages();
 				OpenLoginReward();
 				Tap(reward.m_RedeemButton, 0.5);

@@ -1,7 +1,9 @@
 // Stand-in for the Unibill in-app purchase plug-in: billing answers unpaid. It initialises with the products it is
-// given (no store prices), and every purchase fails; only a test's call to Unibiller.TestCompletePurchase completes one.
+// given, each at the stand-in store's price, and reports billing unavailable; every purchase fails, on a later frame
+// as a store's answer would; only a test's call to Unibiller.TestCompletePurchase completes one.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Unibill
 {
@@ -39,12 +41,14 @@ public enum BillingPlatform
 public enum UnibillState
 {
 	SUCCESS,
+	SUCCESS_WITH_ERRORS,
 	CRITICAL_ERROR
 }
 
-// Configuration errors; the stand-in has none.
+// The biller's errors; the stand-in's is that billing (payment) is unavailable.
 public enum UnibillError
 {
+	GOOGLEPLAY_BILLING_UNAVAILABLE
 }
 
 public enum PurchaseFailureReason
@@ -55,19 +59,20 @@ public enum PurchaseFailureReason
 
 public class PurchasableItem
 {
-	public PurchasableItem(string id)
+	public PurchasableItem(string id, string price, decimal priceInLocalCurrency, string isoCurrencySymbol)
 	{
 		Id = id;
 		LocalId = id;
 		name = id;
-		localizedPriceString = string.Empty;
-		isoCurrencySymbol = string.Empty;
+		localizedPriceString = price;
+		this.priceInLocalCurrency = priceInLocalCurrency;
+		this.isoCurrencySymbol = isoCurrencySymbol;
 	}
 
 	public string Id { get; private set; }
 	public string LocalId { get; private set; }
 	public string name { get; private set; }
-	// No store is reachable, so no price is known.
+	// The store's price as shown to the player.
 	public string localizedPriceString { get; private set; }
 	public decimal priceInLocalCurrency { get; private set; }
 	public string isoCurrencySymbol { get; private set; }
@@ -99,7 +104,15 @@ public class PurchaseFailedEvent
 
 public static class Unibiller
 {
+	// The stand-in store's price for every product.
+	const string PRICE = "$0.99";
+	const decimal PRICE_IN_LOCAL_CURRENCY = 0.99m;
+	const string CURRENCY = "USD";
+
 	static readonly List<PurchasableItem> s_Items = new List<PurchasableItem>();
+	static readonly List<string> s_Refused = new List<string>();   // purchases whose failure comes on the next frame
+	static bool s_Initialised;
+	static GameObject s_Host;
 
 	public static event Action<UnibillState> onBillerReady;
 	public static event Action<PurchaseEvent> onPurchaseCompleteEvent;
@@ -118,7 +131,7 @@ public static class Unibiller
 
 	public static UnibillError[] Errors
 	{
-		get { return new UnibillError[0]; }
+		get { return s_Initialised ? new UnibillError[] { UnibillError.GOOGLEPLAY_BILLING_UNAVAILABLE } : new UnibillError[0]; }
 	}
 
 	public static void Initialise(List<Unibill.ProductDefinition> products)
@@ -129,11 +142,12 @@ public static class Unibiller
 			foreach (Unibill.ProductDefinition product in products)
 			{
 				if (GetPurchasableItemById(product.Id) == null)
-					s_Items.Add(new PurchasableItem(product.Id));
+					s_Items.Add(new PurchasableItem(product.Id, PRICE, PRICE_IN_LOCAL_CURRENCY, CURRENCY));
 			}
 		}
+		s_Initialised = true;
 		if (onBillerReady != null)
-			onBillerReady(UnibillState.SUCCESS);
+			onBillerReady(UnibillState.SUCCESS_WITH_ERRORS);
 	}
 
 	public static PurchasableItem GetPurchasableItemById(string id)
@@ -141,20 +155,46 @@ public static class Unibiller
 		return s_Items.Find(item => item.Id == id);
 	}
 
-	// Unpaid: every purchase fails.
+	// Unpaid: every purchase fails, on the next frame (the store answers later, not inside this call).
 	public static void initiatePurchase(string id, string developerPayload)
 	{
-		if (onPurchaseFailed != null)
-			onPurchaseFailed(new PurchaseFailedEvent(GetPurchasableItemById(id), PurchaseFailureReason.BillingUnavailable));
+		s_Refused.Add(id);
+		if (s_Host == null)
+		{
+			s_Host = new GameObject("Unibill");
+			UnityEngine.Object.DontDestroyOnLoad(s_Host);
+			s_Host.AddComponent<UnibillHost>();
+		}
 	}
 
-	// For tests only (nothing in the game calls it): completes a purchase of a known product with the given receipt.
+	internal static void RaiseRefused()
+	{
+		string[] refused = s_Refused.ToArray();
+		s_Refused.Clear();
+		foreach (string id in refused)
+		{
+			if (onPurchaseFailed != null)
+				onPurchaseFailed(new PurchaseFailedEvent(GetPurchasableItemById(id), PurchaseFailureReason.BillingUnavailable));
+		}
+	}
+
+	// For tests only (nothing in the game calls it): completes a purchase of a known product with the given receipt,
+	// in place of the store's refusal of a purchase of it still to come.
 	public static void TestCompletePurchase(string id, string receipt)
 	{
 		PurchasableItem item = GetPurchasableItemById(id);
 		if (item == null)
 			throw new ArgumentException("unknown product: " + id);
+		s_Refused.Remove(id);
 		if (onPurchaseCompleteEvent != null)
 			onPurchaseCompleteEvent(new PurchaseEvent(item, receipt));
+	}
+}
+
+internal class UnibillHost : MonoBehaviour
+{
+	void Update()
+	{
+		Unibiller.RaiseRefused();
 	}
 }

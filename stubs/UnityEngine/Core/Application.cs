@@ -17,7 +17,7 @@ namespace UnityEngine
 		static string s_DataPath;
 		static LogCallback s_LogCallback;
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
