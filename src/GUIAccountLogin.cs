@@ -117,6 +117,8 @@ public class GUIAccountLogin : MonoBehaviour
 
     void Update()
     {
+        Project2App.instance.FacebookSys.Update();
+
         if (GUIMessageBox.instance == null || GUIMessageBox.instance.gameObject.activeInHierarchy)
         {
             return;
@@ -273,7 +275,7 @@ public class GUIAccountLogin : MonoBehaviour
 
     private bool AutoLogin()
     {
-        return AutoLogin_ByUserData();
+        return AutoLogin_ByUserData() || AutoLogin_BySettingXML();
     }
 
     private bool AutoLogin_ByUserData()

@@ -181,7 +181,17 @@ public class GUILoginAccountRegister : Singleton< GUILoginAccountRegister >
 	{
 		if( !CheckInput() ) return;
 
+		// 連線 Policy Server 建立帳號(PKID 1)，成功後以新帳號登入(LoginState.OnRequestCreateAccountReturn)
+		Project2App app = Project2App.instance;
+		string Account = m_AccountInput.Text;
+		string Password = m_PasswordInput.Text;
+		app.roleSystem.SetRoleNameAndPassword( Account, Password );
 
+		PolicyServerSetting policyServer = app.GetPolicyServerSetting();
+		app.serverSevice.SetPolicyServerConnectServerInfo( policyServer.ServerIP, policyServer.ServerPort );
+		app.serverSevice.SetPolicyServerCreateAccount( Account, Password );
+		app.serverSevice.ConnectToPolicyServer();
+		Close();
 	}
 
 	void OnBackBtn_Click( tk2dUIItem uiItem )

@@ -262,8 +262,11 @@ public class JsonSlot_Guild : BaseHandler
 			Singleton<GUIMessageBox>.instance.Show(errorMessageA, GameDataDB.StrID(7101));
 			return;
 		}
-
-
+		else
+		{
+			// 成功
+			Singleton<GUIGuildMenu>.instance.m_MyGuildDetail.DismissGuildSuccess();
+		}
 	}
 
 	void _JSONPG_StoC_SetMemberTitleResult(object data)

@@ -65,6 +65,10 @@ public class JsonSlot_SystemCmd : BaseHandler
 				message.CreateTime = DateTime.UtcNow + Project2App.instance.CorrectionTime;
 				message.content = jsonOB.SystemMsg;
 				Project2App.instance.m_ChannelSystem.AddZoneMessage(message);
+				if (Singleton<GUIGuildChannel>.m_IsAwake)
+				{
+					Singleton<GUIGuildChannel>.instance.AddZoneMessage(message);
+				}
 				break;
 		}
 	}
@@ -105,6 +109,10 @@ public class JsonSlot_SystemCmd : BaseHandler
 		message.CreateTime = sendTime;
 		message.content = jsonOB.strContent;
 		Project2App.instance.m_ChannelSystem.AddZoneMessage(message);
+		if (Singleton<GUIGuildChannel>.m_IsAwake)
+		{
+			Singleton<GUIGuildChannel>.instance.AddZoneMessage(message);
+		}
 	}
 
 	private static string JoinText(params string[] parts)

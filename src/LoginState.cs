@@ -95,21 +95,13 @@ public class LoginState : SceneState
 		base.end();
 	}
 
-	// 開啟帳號登入介面；沒有自動登入時，設定檔有帳號密碼就用它登入
+	// 開啟帳號登入介面(GUIAccountLogin.AutoLogin：存檔的帳號，否則設定檔的帳號)
 	private void OpenLoginUI()
 	{
-		GUIAccountLogin.instance.Open();
-
 		if (s_IsLoginStarted)
 			return;
 
-		ServerSetting serverSetting = gameApplication.GetServerSetting();
-		if (serverSetting.ID.Length > 0 && serverSetting.Password.Length > 0)
-		{
-			Debug.Log("使用設定檔的帳號登入");
-			GUIAccountLogin.instance.Close();
-			LoginToPolicyServer(ENUM_LoginType.ENUM_LoginType_Normal, serverSetting.ID, serverSetting.Password, true);
-		}
+		GUIAccountLogin.instance.Open();
 	}
 
 	#region 登入流程

@@ -567,6 +567,7 @@ public class Project2App : NetGameApplication
         serverReceiveHandlers.Add(new JsonSlot_AccountManager(this));
         serverReceiveHandlers.Add(new JsonSlot_Achievement(this));
         serverReceiveHandlers.Add(new JsonSlot_ClientLogin(this));
+        serverReceiveHandlers.Add(new JsonSlot_Common(this));
         serverReceiveHandlers.Add(new JsonSlot_Combat(this));
         serverReceiveHandlers.Add(new JsonSlot_Event(this));
         serverReceiveHandlers.Add(new JsonSlot_Farm(this));

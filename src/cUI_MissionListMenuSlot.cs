@@ -92,8 +92,13 @@ public class cUI_MissionListMenuSlot : MonoBehaviour
 		}
 		else if(data.state == ENUM_QuestState.ENUM_QuestState_InProgress)
 		{
+			// A daily random mission not refreshed since the day changed shows the refresh button.
+			if(data.ShowRefreshButton)
+			{
+				SetSlotRefresh();
+			}
 			// Invite-friend missions show a go-to button while running instead of the locked icon.
-			if(data.FinishType == ENUM_QuestFinishType.ENUM_QFType_InviteFriend)
+			else if(data.FinishType == ENUM_QuestFinishType.ENUM_QFType_InviteFriend)
 			{
 				SetSlotGoTo();
 			}
