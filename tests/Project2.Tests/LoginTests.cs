@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -11,6 +13,7 @@ namespace Project2.Tests
 	{
 		readonly GameFixture m_Game;
 		readonly List<string> m_Packets = new List<string>();
+		string m_Setting;
 
 		public LoginTests(GameFixture game)
 		{
@@ -52,9 +55,9 @@ namespace Project2.Tests
 			Assert.False(Box.gameObject.activeSelf);
 		}
 
-		// J03: the register form checks the e-mail and the passwords; a good form goes nowhere (its send is empty).
+		// J03: the register form checks the e-mail and the passwords; a bad form sends nothing.
 		[Fact]
-		public void RegisterChecksTheFormAndSendsNothing()
+		public void RegisterChecksTheForm()
 		{
 			GUILoginAccountRegister register = Singleton<GUILoginAccountRegister>.instance;
 			register.Open();
@@ -70,35 +73,97 @@ namespace Project2.Tests
 			register.m_PasswordCheckInput.Text = "secreT";
 			register.m_OKButton.SimulateClick();
 			AssertBoxAndClose(GameDataDB.StrID(706));
-
-			register.m_PasswordCheckInput.Text = "secret";
-			register.m_OKButton.SimulateClick();
 			GameFixture.Run(0.5);
-			Assert.False(Box.gameObject.activeSelf);
 			Assert.False(AnySent());
 			register.Close();
 		}
 
-		// J04: Facebook sign-in is never logged in: the login ends in the error box, no account is looked up;
-		// a "no progress for this Facebook ID" answer to a retrieve shows its box and keeps the account.
+		// J03: on the login screen, Register opens the form; a good form creates the account on the login server
+		// (1, answered by 2) and logs it in (5) to the town.
 		[Fact]
-		public void FacebookLoginAndRetrieveFailWithABox()
+		public void RestartOnTheLoginScreenAndRegister()
 		{
-			FacebookSystem facebook = GameFixture.App.FacebookSys;
-			bool loggedIn = false;
-			facebook.FBLoginFacebook((id, name) => loggedIn = true, () => { });
-			// The screens that offer the login (opening battle, options) update it each frame.
-			Assert.True(GameFixture.RunUntil(() => { facebook.Update(); return Box.gameObject.activeSelf; }, 5));
-			AssertBoxAndClose(string.Format(GameDataDB.StrID(809), GameDataDB.StrID(801)));
-			Assert.False(loggedIn);
-			Assert.False(facebook.IsLoggedIn());
-			Assert.False(AnySent());
+			GUIAccountLogin login = RestartOnTheLoginScreen();
+			try
+			{
+				GameFixture.Tap(login.m_RegisterButton);
+				GUILoginAccountRegister register = Singleton<GUILoginAccountRegister>.instance;
+				Assert.True(register.gameObject.activeSelf);
+				register.m_AccountInput.Text = "new@example.com";
+				register.m_PasswordInput.Text = "secret";
+				register.m_PasswordCheckInput.Text = "secret";
+				GameFixture.Tap(register.m_OKButton);
 
+				Assert.True(GameFixture.RunUntil(() => GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
+				Assert.True(Seen("login <- ", 1));
+				Assert.True(Seen("login -> ", 2));
+				lock (m_Packets)
+					Assert.Contains(m_Packets, p => p.StartsWith("login <- ") && Is(p, 5) && p.Contains("\"Account\":\"new@example.com\""));
+				Assert.Equal("new@example.com", GameFixture.App.roleSystem.GetRoleData().baseRoleData.roleName);
+			}
+			finally
+			{
+				RestoreSetting();
+			}
+		}
+
+		// J04: on the login screen, Facebook sign-in is never logged in: the tap ends in the error box, nothing is sent.
+		[Fact]
+		public void RestartOnTheLoginScreenAndFacebookLoginFails()
+		{
+			GUIAccountLogin login = RestartOnTheLoginScreen();
+			try
+			{
+				GameFixture.Tap(login.m_FBLoginButton);
+				AssertBoxAndClose(string.Format(GameDataDB.StrID(809), GameDataDB.StrID(801)));
+				Assert.False(GameFixture.App.FacebookSys.IsLoggedIn());
+				Assert.False(Seen("login <- ", 5));
+			}
+			finally
+			{
+				RestoreSetting();
+			}
+
+			// Back to the town by the instant login.
+			GameFixture.Tap(login.m_InstantLoginButton);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
+		}
+
+		// J04: a "no progress for this Facebook ID" answer to a retrieve shows its box and keeps the account.
+		[Fact]
+		public void FacebookRetrieveFailsWithABox()
+		{
 			S_TempRoleData temp = GameFixture.App.roleSystem.GetRoleData().tempRoleData;
 			string before = temp.retrievedAccountName;
 			m_Game.Server.Push(new JSONPG_StoC_RetrieveAccountResult { emResult = ENUM_RetrieveAccount_Result.ENUM_RetrieveAccount_RetrieveFail, strAccountName = "other", strRoleName = "" });
 			AssertBoxAndClose(GameDataDB.StrID(1824));
 			Assert.Equal(before, temp.retrievedAccountName);
+		}
+
+		// The game restarted (the watchdog's disconnect, then OK on its box) with no account in Setting, which
+		// leaves the login screen open.
+		GUIAccountLogin RestartOnTheLoginScreen()
+		{
+			m_Setting = File.ReadAllText(SettingPath);
+			File.WriteAllText(SettingPath, m_Setting.Replace("<ID>player1</ID>", "<ID></ID>"));
+			Project2App before = GameFixture.App;
+			GUIPingCheck.instance.Invoke("DisConnect", 0f);
+			Assert.True(GameFixture.RunUntil(() => before.GetCurrentGameState() is DisconnectState, 10));
+			Assert.True(GameFixture.RunUntil(() => Box.gameObject.activeSelf, 5));
+			Player.Frame();
+			Box.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App.GetCurrentGameState() is LoginState && GUIAccountLogin.instance.gameObject.activeSelf, 60), "the login screen did not open");
+			return GUIAccountLogin.instance;
+		}
+
+		static string SettingPath
+		{
+			get { return Path.Combine(Environment.GetEnvironmentVariable("PROJECT2_DATA"), "Resources", "Setting.txt"); }
+		}
+
+		void RestoreSetting()
+		{
+			File.WriteAllText(SettingPath, m_Setting);
 		}
 
 		// J06: the ping (32) is answered (33) and the watchdog stands down; a server ping with a code gets the code back.
