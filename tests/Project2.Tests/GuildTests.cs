@@ -285,7 +285,8 @@ namespace Project2.Tests
 			}
 		}
 
-		// J40: the chief promotes (up to 5 elders) and kicks a member from the member list, and may dismiss; others may not.
+		// J40: the chief promotes (up to 5 elders) and kicks a member from the member list, and may dismiss (the guild is
+		// gone and the menu shows the list); others may not.
 		[Fact]
 		public void ChiefManagesMembersAndDismisses()
 		{
@@ -339,6 +340,11 @@ namespace Project2.Tests
 				Tap(detail.m_DismissGuildButton);
 				Tap(ask.m_OKButton);
 				Assert.Contains("{\"PKID\":3026}", Sent());
+				Assert.Equal(0, Role.baseRoleData.guildDBID);
+				Assert.Null(Guilds.m_MyGuildData);
+				Assert.Null(Guilds.m_MyMemberData);
+				Assert.Equal(0, menu.m_ToggleButtonGroupTag.SelectedIndex);
+				Assert.True(menu.m_GuildList.activeSelf);
 			}
 			finally
 			{
@@ -474,6 +480,30 @@ namespace Project2.Tests
 				if (channel.gameObject.activeSelf)
 					Tap(channel.m_CloseButton, 0.7);
 				LeaveGuildModel();
+			}
+		}
+
+		// J42: a zone message the server pushes shows in the open zone tab.
+		[Fact]
+		public void ReceivesZoneChat()
+		{
+			GUIGuildChannel channel = Singleton<GUIGuildChannel>.instance;
+			try
+			{
+				Tap(GUIHUD.instance.m_ChannelButton);
+				Tap(channel.m_ToggleButtonGroupTag.ToggleBtns[0].uiItem);
+				Assert.True(channel.m_ZoneChannel.activeSelf);
+
+				Push(new JSONPG_StoC_ZoneMsg { iRoleDBID = OTHER_ROLE, strRoleName = "R55", SendTime = "2030/01/01 00:00:00", strContent = "hello zone" });
+				Assert.Equal("hello zone", App.m_ChannelSystem.m_ZoneMessageList.Last().content);
+				cUI_GuildChannelListSlot slot = channel.m_ZoneChannelScrollableArea.GetComponentsInChildren<cUI_GuildChannelListSlot>().Last();
+				Assert.Equal("hello zone", slot.m_MsgTextMesh.UnwrappedText);
+				Assert.Equal("R55", slot.m_NameText.text);
+			}
+			finally
+			{
+				if (channel.gameObject.activeSelf)
+					Tap(channel.m_CloseButton, 0.7);
 			}
 		}
 
