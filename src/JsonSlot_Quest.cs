@@ -77,8 +77,8 @@ public class JsonSlot_Quest : BaseHandler
             
             if(Singleton<GUIMissionListMenu>.instance.gameObject.activeInHierarchy)
 			{
-				// The removal goes through the regular mission list controller, not the daily one.
-				Singleton<GUIMissionListMenu>.instance.m_MissionDynamicListController.RemoveQuest();
+				// The refreshed mission is in the daily list.
+				Singleton<GUIMissionListMenu>.instance.m_DailyMissionDynamicListController.RemoveQuest();
 			}
 		}
 	}

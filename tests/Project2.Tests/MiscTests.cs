@@ -207,6 +207,43 @@ namespace Project2.Tests
 			Assert.True(Wait(() => !Role.questData.ContainsKey(4) && !Role.questData.ContainsKey(5)));
 		}
 
+		// J50: a daily random mission not refreshed since the day changed shows the refresh button in the daily tab;
+		// its tap asks first, OK sends the refresh, and the answer slides the mission out of the daily list.
+		[Fact]
+		public void DailyMissionIsRefreshedFromItsButton()
+		{
+			PushLastRefreshDailyRTime(DateTime.UtcNow.AddDays(-1));
+			PushQuest(6, 500002, ENUM_QuestState.ENUM_QuestState_InProgress);
+			Assert.True(Wait(() => Role.questData.ContainsKey(6)));
+
+			GUIHUD.instance.m_AchievementButton.SimulateClick();
+			GUIMissionListMenu menu = Singleton<GUIMissionListMenu>.instance;
+			GameFixture.Run(0.3);
+			Assert.True(menu.m_ToggleButtonGroupTag.ToggleBtns[0].uiItem.SimulateClick());
+			GameFixture.Run(0.3);
+			cUI_MissionListMenuSlot slot = menu.GetComponentsInChildren<cUI_MissionListMenuSlot>().First(s => s.m_TitleText.text == "Grab gold");
+			Assert.True(slot.m_ShowRefreshButton);
+			Assert.True(slot.m_Button.SimulateClick());
+			Assert.Equal(GameDataDB.StrID(2208), Singleton<GUIOKCancelBox>.instance.m_TitleText.text);
+			AnswerOKCancel(true);
+			Assert.True(Wait(() => Sent(552).Length == 1));
+			Assert.Contains("\"iPos\":6", Sent(552)[0]);
+			// The server's answer takes the refreshed mission out of the daily list.
+			Assert.True(Wait(() => menu.m_InputItemCollider.activeSelf));
+
+			GameFixture.Run(1.2);
+			menu.m_ToggleButtonGroupTag.ToggleBtns[1].uiItem.SimulateClick();
+			Close(menu, menu.m_CloseButton);
+			PushQuest(6, -1, ENUM_QuestState.ENUM_QuestState_Closed);
+			PushLastRefreshDailyRTime(DateTime.UtcNow);
+			Assert.True(Wait(() => !Role.questData.ContainsKey(6)));
+		}
+
+		void PushLastRefreshDailyRTime(DateTime time)
+		{
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_Value { iRoleDBID = Role.roleDBID, emType = ENUM_RoleSyncType.ENUM_RoleSyncType_LastRefreshDailyRTime, tValue = time.ToString("yyyy/MM/dd HH:mm:ss") });
+		}
+
 		// J51: a reached achievement stage is claimed from the achievement tab and its gift box pops up.
 		[Fact]
 		public void AchievementRewardIsClaimed()
@@ -524,6 +561,24 @@ namespace Project2.Tests
 			question.OpenEX();
 			AnswerOKCancel(true);
 			Assert.Equal(new[] { 0, 1 }, new[] { ok, cancel });
+		}
+
+		// J60: the server's message box (40) opens with its strings and closes the wait panel; CloseWaitPanel (42) closes it too.
+		[Fact]
+		public void ServerMessageBoxAndCloseWaitPanel()
+		{
+			GUIWaitServerResponse wait = Singleton<GUIWaitServerResponse>.instance;
+			GUIMessageBox box = Singleton<GUIMessageBox>.instance;
+			wait.Show();
+			m_Game.Server.Push(new JSONPG_StoC_SimpleMsgBox { PKID = 40, iMsgID = 7107, iCaption = 7101 });
+			Assert.True(Wait(() => box.gameObject.activeSelf));
+			Assert.Equal(GameDataDB.StrID(7107), box.m_MessageText.UnwrappedText);
+			Assert.True(Wait(() => !wait.gameObject.activeSelf));
+			CloseMessageBox();
+
+			wait.Show();
+			m_Game.Server.Push(new JSONPG_SimplePacketData { PKID = 42 });
+			Assert.True(Wait(() => !wait.gameObject.activeSelf));
 		}
 	}
 }
