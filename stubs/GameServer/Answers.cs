@@ -29,6 +29,8 @@ namespace GameServer
 		const int ROAD_GUID = 100;
 		// A rival's gold house (building index and GUID).
 		const int RIVAL_GOLD_HOUSE = 2;
+		// A PVE stage's first gold house (building index and GUID; the second is the next).
+		const int PVE_GOLD_HOUSE = 2;
 		// Every rival's and PVE stage's last logout time (PrepareCombat, StartPveGame).
 		const uint RIVAL_LOGOUT_TIME = 1;
 		// A starting role's PvP level.
@@ -158,8 +160,9 @@ namespace GameServer
 				answers.Add(result);
 
 			// A PVE battle: the stage's last logout time; on the preview, and on an attack whose request carries another
-			// logout time (the client holds no or old data: an attack straight from the stage menu), the stage's defender,
-			// then "data done" (an attack after the preview needs only the result).
+			// logout time (the client holds no or old data: an attack straight from the stage menu), the stage's defender
+			// with two gold houses (2 and 3, the buildings the in-battle tutorials point at), then "data done" (an attack
+			// after the preview needs only the result).
 			if (request is JSONPG_CtoS_StartPveGame pve && result is JSONPG_StoC_StartPveGameResult pveResult)
 			{
 				pveResult.iPveRoleDBID = PVE_ROLE_DBID + pve.iTmpID;
@@ -168,6 +171,8 @@ namespace GameServer
 				{
 					string name = "PVE_" + (pve.iTmpID / 10 + 1) + "-" + (pve.iTmpID % 10 + 1) + "-1";
 					answers.AddRange(Defender(pveResult.iPveRoleDBID, name, ENUM_AccountType.ENUM_AccountType_PVE));
+					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE, m_GoldHouse, 34, 8));
+					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE + 1, m_GoldHouse, 26, 16));
 					answers.Add(new JSONPG_StoC_SendPveGameDataDone { iPveRoleDBID = pveResult.iPveRoleDBID });
 				}
 			}

@@ -71,7 +71,7 @@ namespace Project2.Tests
 		public void RosterListsSortsLocksAndShowsCitizens()
 		{
 			var sent = Record();
-			PushCitizens(901, 2000101, 5, 902, 2000102, 3, 903, 2000101, 8);	// swordsman (VocSort 1), archer (VocSort 2)
+			PushCitizens(901, 2000101, 5, 902, 2000201, 3, 903, 2000101, 8);	// swordsman (VocSort 1), archer (VocSort 2)
 			int[] mine = { 901, 902, 903 };
 
 			// The castle's menu button opens the roster.
