@@ -13,6 +13,9 @@ namespace Project2.Tests
 	{
 		const int SCROLL = 10001;      // goods for 1000 gold, at most 3 bought, at most 5 held
 		const int GEM_CHEST = 10002;   // goods for 50 gems
+		const int WORKER = 1000;       // goods: the first worker, citizen space and barrack star expansions
+		const int CITIZEN_SPACE = 1100;
+		const int BARRACK_STAR = 1200;
 		const int SHIELD = 2000;       // combat protection for 100 gems
 		const int GEM_PACK = 1;        // gems for money (in-app purchase), at most 5 bought
 
@@ -39,7 +42,7 @@ namespace Project2.Tests
 			try
 			{
 				Assert.Equal((int)ENUM_ItemMallSellType.Goods, mall.m_TagToggleButtonGroup.SelectedIndex);
-				Assert.Equal(new[] { SCROLL, GEM_CHEST }, Goods(mall).Select(g => g.m_GUID).OrderBy(g => g));
+				Assert.Equal(new[] { WORKER, CITIZEN_SPACE, BARRACK_STAR, SCROLL, GEM_CHEST }, Goods(mall).Select(g => g.m_GUID).OrderBy(g => g));
 
 				Tap(Goods(mall).Single(g => g.m_GUID == SCROLL).m_Base);
 				Tap(mall.m_GoodsBuyButton);
@@ -309,22 +312,26 @@ namespace Project2.Tests
 			}
 		}
 
-		// J47: the ad button shows the running ads; OK goes to the advertised mall item; "don't show again" keeps it away.
+		// J47: the ad button shows the running ads (the ad table's two); OK on the first goes to the advertised mall
+		// item, on the second to its page; "don't show again" keeps each away.
 		[Fact]
 		public void AdBoxLeadsToTheMallItemAndCanBeHidden()
 		{
 			CloseBox();
-			GameDataDB.AdDB.AddData(new S_AD_Tmp { GUID = 1, TextureID_TW = "Ad_Gems", TextureID_CN = "Ad_Gems", TextureID_EN = "Ad_Gems", BeginTime = "-1", EndTime = "-1", DontBother = 1, ButtonType = (int)ENUM_AdButtonType.BuyIAP, ItemmallID = GEM_CHEST, Link = "-1" });
 			App.m_GameDataManager.m_GameSystemData.AdNotShow.Remove(1);
+			App.m_GameDataManager.m_GameSystemData.AdNotShow.Remove(2);
 			GUIAdBox ad = Singleton<GUIAdBox>.instance;
 			GUIItemMall mall = Singleton<GUIItemMall>.instance;
+			var opened = new List<string>();
+			UnityEngine.LogCallback log = (text, stack, type) => { if (text.StartsWith("OpenURL: ")) opened.Add(text.Substring(9)); };
+			UnityEngine.Application.logMessageReceived += log;
 			try
 			{
 				// The HUD shows its ad button when its menus come up.
 				GUIHUD.instance.UpdateAdsButton();
 				Tap(GUIHUD.instance.m_AdsButton);
 				Assert.True(ad.gameObject.activeSelf);
-				Assert.Equal("1 / 1", ad.m_PageText.text);
+				Assert.Equal("1 / 2", ad.m_PageText.text);
 
 				Tap(ad.m_OKButton);
 				Assert.True(mall.gameObject.activeSelf);
@@ -335,14 +342,22 @@ namespace Project2.Tests
 				Assert.True(ad.m_NotShowCheckBox.gameObject.activeSelf);
 				ad.m_NotShowCheckBox.IsOn = true;
 				Tap(ad.m_CloseButton, 0.5);
+				Assert.Equal("2 / 2", ad.m_PageText.text);
+				Tap(ad.m_OKButton);
+				Assert.Equal(new[] { GameDataDB.AdDB.GetData(2).Link }, opened.ToArray());
+				ad.m_NotShowCheckBox.IsOn = true;
+				Tap(ad.m_CloseButton, 0.5);
 				Assert.False(ad.gameObject.activeSelf);
 				Assert.Contains(1, App.m_GameDataManager.m_GameSystemData.AdNotShow);
+				Assert.Contains(2, App.m_GameDataManager.m_GameSystemData.AdNotShow);
 				Assert.Empty(MinoLinUtility.GetAdDataToShow());
 			}
 			finally
 			{
-				if (!App.m_GameDataManager.m_GameSystemData.AdNotShow.Contains(1))
-					App.m_GameDataManager.m_GameSystemData.AddAdNotShow(1);
+				UnityEngine.Application.logMessageReceived -= log;
+				foreach (int guid in new[] { 1, 2 })
+					if (!App.m_GameDataManager.m_GameSystemData.AdNotShow.Contains(guid))
+						App.m_GameDataManager.m_GameSystemData.AddAdNotShow(guid);
 				if (ad.gameObject.activeSelf)
 					Tap(ad.m_CloseButton, 0.5);
 				CloseMall(mall);

@@ -366,15 +366,20 @@ namespace Project2.Tests
 			Close(option, option.m_CloseButton);
 		}
 
-		// J55: the name dialog offers a random name from the name table; a new name goes to the server and, accepted,
-		// becomes the role's name on the HUD. A refused name keeps the dialog open with its error; an unchanged name
-		// closes it without asking.
+		// J55: the welcome dialogue's end leads to the guide that opens the name dialog (nothing else opens it); the
+		// dialog offers a random name from the name table; a new name goes to the server and, accepted, becomes the
+		// role's name on the HUD and marks the role named (guide 0). A refused name keeps the dialog open with its
+		// error; an unchanged name closes it without asking.
 		[Fact]
 		public void RoleNameIsSet()
 		{
 			string oldName = Role.baseRoleData.roleName;
+			GUIDialogue welcome = Singleton<GUIDialogue>.instance;
+			welcome.ShowDialogue(9101, -1);
+			GameFixture.Run(0.1);
+			welcome.OnDeviceReturnBtnPress();
 			NameInput dialog = Singleton<NameInput>.instance;
-			dialog.Open();
+			Assert.True(Wait(() => dialog.gameObject.activeSelf && !welcome.gameObject.activeSelf));
 			GameFixture.Run(0.3);
 			Assert.Equal(GameDataDB.CitizenNameDB.GetData(30000).Name_CH + GameDataDB.CitizenNameDB.GetData(31000).Name_CH, dialog.m_textInput.Text);
 
@@ -383,6 +388,7 @@ namespace Project2.Tests
 			Assert.True(Wait(() => Role.baseRoleData.roleName == "Lord Nimble" && !dialog.gameObject.activeSelf));
 			Assert.Equal("Lord Nimble", GUIHUD.instance.m_PlayerNameText.text);
 			Assert.Contains("\"strContent\":\"Lord Nimble\"", Sent(222)[0]);
+			Assert.True(Singleton<GUIUserGuide>.instance.UserGuidePlayedCheckByGUID(0));
 
 			dialog.Open();
 			GameFixture.Run(0.3);

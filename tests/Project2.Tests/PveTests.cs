@@ -260,6 +260,76 @@ namespace Project2.Tests
 		}
 
 
+		// Attacks the stage (its index on the map) straight from its confirm box, up to the battle confirm.
+		static CombatManager AttackStage(GUIPVE pve, int stage)
+		{
+			StageBall(pve, stage).SimulateClick();
+			pve.m_BoxOKButton.SimulateClick();
+			CombatManager combat = GameFixture.App.combatManager;
+			Assert.True(GameFixture.RunUntil(() => InState<FightState>() && combat.GetCombatData() != null && combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm, 10));
+			return combat;
+		}
+
+		// J57: the first battle of stage 2 plays guide 211, which starts the targeting tutorial: its two steps strike
+		// the stage's building 2 and record guide 13. In stage 3, the fall of building 3 starts the advance tutorial:
+		// guide 215, whose tap opens its two steps; they cast the advance and record guide 36. Neither plays again.
+		[Fact]
+		public void InBattleTutorialsRunToTheirEnd()
+		{
+			var sent = Record();
+			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
+			EnsureTroops();
+			PushStageScores(1, 0, 1);
+			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
+			GUIHUD.instance.m_AttackButton.SimulateClick();
+			GUIPVE pve = Singleton<GUIPVE>.instance;
+			GameFixture.Run(0.2);
+			DismissMessages();
+			try
+			{
+				CombatManager combat = AttackStage(pve, 1);
+				GUIHUDFight hud = GUIHUDFight.instance;
+				Assert.True(GameFixture.RunUntil(() => Time.timeScale == 0f, 5));	// the tutorial holds the battle
+				Assert.True(hud.m_TargetingTutorialStep1Button.gameObject.activeInHierarchy);
+				hud.m_TargetingTutorialStep1Button.SimulateClick();
+				hud.m_TargetingTutorialStep2Button.SimulateClick();
+				Assert.Equal(1f, Time.timeScale);
+				Assert.True(combat.IsTacticalCasting());
+				Assert.True(guide.UserGuidePlayedCheckByGUID(13) && Role.GetUserGuideFlag(13));
+				Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"iFlagID\":13,\"iValue\":1") != null && !combat.IsTacticalCasting(), 5));
+				hud.m_EndBattleButton.SimulateClick();
+				Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+				Assert.True(GameFixture.RunUntil(() => pve.gameObject.activeInHierarchy, 5));
+				DismissMessages();
+
+				combat = AttackStage(pve, 2);
+				hud = GUIHUDFight.instance;
+				Assert.False(GameFixture.RunUntil(() => Time.timeScale == 0f, 3));
+				GameFixture.App.mapManager.FindBuilding(3).Kill();
+				Assert.True(GameFixture.RunUntil(() => guide.GetNowGuideID() == 215, 5));
+				Assert.Equal(0f, Time.timeScale);
+				guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere").SimulateClick();
+				Assert.True(hud.m_AdvanceTutorialStep1Button.gameObject.activeInHierarchy);
+				hud.m_AdvanceTutorialStep1Button.SimulateClick();
+				hud.m_AdvanceTutorialStep2Button.SimulateClick();
+				Assert.Equal(1f, Time.timeScale);
+				Assert.True(guide.UserGuidePlayedCheckByGUID(36) && Role.GetUserGuideFlag(36));
+				Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"iFlagID\":36,\"iValue\":1") != null, 5));
+				hud.m_EndBattleButton.SimulateClick();
+				Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+				Assert.True(GameFixture.RunUntil(() => pve.gameObject.activeInHierarchy, 10));
+				DismissMessages();
+			}
+			finally
+			{
+				Time.timeScale = 1;
+			}
+			pve.m_CloseButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => InState<MainState>(), 10));
+			GameFixture.Run(0.3);
+			PushStageScores(-1, 0, 1);
+		}
+
 		// The server's event slots: slot 0 holds the given event (-1: none) at the given progress, the rest none.
 		void PushEvent(int tmpID, int progress)
 		{

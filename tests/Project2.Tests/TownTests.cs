@@ -302,8 +302,9 @@ namespace Project2.Tests
 			Assert.Equal(ENUM_GameMode.ENUM_GameMode_Manage, Map.GameMode);
 		}
 
-		// J14: the wandering Ronin: tap it, hire it for its price in gems; the server's answer sends it to the castle.
-		// Without the gems the hire goes to the shop offer and nothing is sent.
+		// J14: the wandering Ronin: the first tap introduces it (its row's dialogue), whose end opens the hire menu;
+		// hire it for its price in gems; the server's answer sends it to the castle. Without the gems the hire goes to
+		// the shop offer and nothing is sent.
 		[Fact]
 		public void HireTheRonin()
 		{
@@ -311,7 +312,7 @@ namespace Project2.Tests
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_Value { iRoleDBID = Role.roleDBID, emType = ENUM_RoleSyncType.ENUM_RoleSyncType_VisitorEmployTmpID, iValue = 1 });
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCitizenData { iRoleDBID = Role.roleDBID, iIndex = -1, iGUID = 77, iNameID = price, iCitizenID = 2000102, iNormalLV = 1, iMaxHP = 100 });
 			Assert.True(GameFixture.RunUntil(() => Role.tempRoleData.visitorData.nameID == price, 5));
-			Project2App.GetGameSystemData().IsRoninIntroduced = true;   // the first tap's introduction dialogue was seen
+			Project2App.GetGameSystemData().IsRoninIntroduced = false;
 			Map.AgentManager.CallRonin();   // the GM command; it also comes by chance when the town is entered
 			Assert.True(GameFixture.RunUntil(() => Map.AgentManager.m_Ronin != null, 5));
 			Ronin ronin = Map.AgentManager.m_Ronin;
@@ -322,6 +323,10 @@ namespace Project2.Tests
 			int gems = Role.baseRoleData.itemMallPointP;
 			Role.baseRoleData.itemMallPointP = 0;
 			ronin.HireIcon.GetComponent<tk2dUIItem>().SimulateClick();
+			GUIDialogue intro = Singleton<GUIDialogue>.instance;
+			Assert.True(intro.gameObject.activeSelf);
+			Assert.False(menu.gameObject.activeSelf);
+			intro.OnDeviceReturnBtnPress();
 			Assert.True(menu.gameObject.activeSelf);
 			GameFixture.Run(0.1);
 			menu.m_HireButton.SimulateClick();
