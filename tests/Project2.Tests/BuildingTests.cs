@@ -568,7 +568,8 @@ namespace Project2.Tests
 		}
 
 		// J22 rules: upgrading a god power starts its timer and tells the server; while a god power is being
-		// made, the upgrade offers to finish the making for the time table's gems instead, and sends nothing.
+		// made, the upgrade offers to finish the making for the time table's gems instead, and sends nothing. A
+		// running upgrade can be finished for gems, and the level 2 power can be prayed for.
 		[Fact]
 		public void UpgradesAGodPowerOnlyWhenNoneIsBeingMade()
 		{
@@ -600,6 +601,17 @@ namespace Project2.Tests
 			Assert.True(Role.godPower[0].upgradeTime > new DateTime(1970, 1, 1));
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerUpgrade));
 			Assert.Contains("\"iPos\":0", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerUpgrade).Single());
+
+			// Finishing the upgrade now buys it for gems (item 2102); the server's answer raises the power to level 2,
+			// which can be prayed for.
+			Press(temple.m_CompleteButton);
+			Press(Singleton<GUIItemMallConfirmBox>.instance.m_OKButton);
+			Assert.True(WaitSent(ItemMallBuy));
+			Assert.Contains("\"iItemDBFID\":2102,\"iCount\":1,\"iValue1\":0,", Sent(ItemMallBuy).Single());
+			Assert.True(GameFixture.RunUntil(() => Role.godPower[0].lv == 2, 5));
+			temple.Close();
+			temple = OpenTemple(guid, false);
+			Assert.True(temple.m_PrayButton.enabled);
 
 			temple.Close();
 			GodPowerAtLevel1();

@@ -111,11 +111,16 @@ namespace Project2.Tests
 			GUIInfoCitizen info = Singleton<GUIInfoCitizen>.instance;
 			Assert.True(info.gameObject.activeInHierarchy);
 			Assert.Equal(GameDataDB.CitizenDB.GetData(citizen.tmpID).VocName_CH, info.m_TypeText.text);
+			// A 4-star citizen's info, as the info button shows the chosen one.
+			PushCitizens(904, 2000401, 30);
+			info.SetData(904);
+			Assert.Equal(GameDataDB.CitizenDB.GetData(2000401).VocName_CH, info.m_TypeText.text);
 
 			info.Close();
 			list.Close();
 			GUIHUD.instance.CloseBuildingMenu();
 			RemoveCitizens(mine);
+			RemoveCitizens(904);
 		}
 		// J25: intensify. The materials list leaves out the target and locked citizens; the gold cost is
 		// 200 + material exp * 2.5 * (1 + 0.025 * level); the request names target and materials.
@@ -202,7 +207,7 @@ namespace Project2.Tests
 
 		// J26: a barrack slot opens the citizen list; the chosen citizen is assigned to that slot (and locked as
 		// staff) or, when already there, removed; a citizen that would lift the barrack's stars over its cap (8 at
-		// level 1) is refused with a message.
+		// level 1) is refused with a message. The add-star button opens the mall at the barrack star goods.
 		[Fact]
 		public void ArrangesTroopsInTheBarrack()
 		{
@@ -250,6 +255,15 @@ namespace Project2.Tests
 			Assert.True(Sent(sent, "\"emType\":1,\"iPos\":0,\"iCitizenGUID\":931"));
 
 			list.Close();
+
+			// The add-star button leads to the barrack star goods in the mall.
+			barrack.m_addStarButton.SimulateClick();
+			GUIItemMall mall = Singleton<GUIItemMall>.instance;
+			Assert.True(GameFixture.RunUntil(() => mall.gameObject.activeInHierarchy, 2));
+			Assert.Equal((int)ENUM_ItemMallSellType.Goods, mall.m_TagToggleButtonGroup.SelectedIndex);
+			Assert.Equal(ENUM_ItemMallServiceType.ENUM_IMService_AddMax_BarrackStarLv, GameDataDB.ItemMallDB.GetData((int)typeof(GUIItemMall).GetField("m_GoodsNowClickDataGUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mall)).ServiceType);
+			mall.CloseEX();
+			Assert.True(GameFixture.RunUntil(() => !mall.gameObject.activeSelf, 2));
 			barrack.Close();
 			GUIHUD.instance.CloseBuildingMenu();
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBarrackData { iRoleDBID = Role.roleDBID, iIndex = 1, iCitizenGUID = -1 });
@@ -260,7 +274,7 @@ namespace Project2.Tests
 		// server, whose gacha result brings the new citizen (marked as newly summoned) and starts the summon
 		// animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
 		// more space or the roster; neither asks the server. A slot's upgrade button buys the summon level (item
-		// 2108) for gems.
+		// 2108) for gems. The gem tab's summon asks for item 200; the ticket tab lists item 100.
 		[Fact]
 		public void SummonsACitizenAndUpgradesTheSlot()
 		{
@@ -331,6 +345,19 @@ namespace Project2.Tests
 			upgrade.SimulateClick();
 			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
 			Assert.True(asked("\"iItemDBFID\":2108,\"iCount\":1,"));
+			Singleton<GUIOKCancelBox>.instance.Close();
+
+			// The gem tab lists the gem summon (item 200) and its button asks the server for it; the ticket tab lists
+			// the ticket summon (item 100).
+			summon.m_TagToggleButtonGroup.SelectedIndex = (int)ENUM_SummonType.Gem;
+			GameFixture.Run(0.3);
+			summon.m_SummonButton[(int)ENUM_SummonType.Gem].m_SummonButton.SimulateClick();
+			Assert.True(asked("\"iItemDBFID\":200,\"iCount\":1,"));
+			Singleton<GUISummonAni>.instance.Close();
+			Singleton<GUISummonResult>.instance.Close();
+			summon.m_TagToggleButtonGroup.SelectedIndex = (int)ENUM_SummonType.Ticket;
+			GameFixture.Run(0.3);
+			Assert.Equal(new[] { 100 }, summon.m_TicketDynamicListController.m_DisplayData.Select(d => d.GUID).ToArray());
 
 			summon.Close();
 			GUIHUD.instance.CloseBuildingMenu();
