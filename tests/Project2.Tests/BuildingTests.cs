@@ -197,6 +197,30 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
+		// J15 (decorations): the build menu's decoration tab lists the table's decorations; its first slot picks one
+		// up, and confirming it on the map takes the table's cost, finishes it at once and tells the server.
+		[Fact]
+		public void PlacesADecoration()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			List<int> before = Role.buildingData.Keys.ToList();
+
+			BuildMenuSlot(ENUM_BuildNewType.Decoration);
+			int deco = Map.GetMovingBuildingTempleteID();
+			Assert.Equal(ENUM_UnitType.ENUM_UnitType_Deco, GameDataDB.UnitDB.GetData(deco).Type);
+			Map.m_btnUnitEditorOK.SimulateClick();
+
+			int guid = Role.buildingData.Keys.Except(before).Single();
+			Assert.Equal(deco, Role.buildingData[guid].tmpID);
+			Assert.NotEqual(ENUM_BuildingState.ENUM_BuildingState_Build, Role.buildingData[guid].state);
+			Assert.Equal(1000 - GameDataDB.UnitDB.GetData(deco).Cost, Role.baseRoleData.gold);
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_UnitCreate));
+			Assert.Contains("\"iTmpID\":" + deco, Sent(PacketID.ENUM_JSONPG_CtoS_UnitCreate).Single());
+
+			Remove(guid);
+		}
+
 		// J15 rules: short of gold, the slot offers the missing gold for gems (priced by the table) and picks
 		// nothing up; a building the castle level allows no more of gets a message; with no free worker,
 		// confirming on the map offers to finish a construction with gems and places nothing.

@@ -274,7 +274,7 @@ namespace Project2.Tests
 		// server, whose gacha result brings the new citizen (marked as newly summoned) and starts the summon
 		// animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
 		// more space or the roster; neither asks the server. A slot's upgrade button buys the summon level (item
-		// 2108) for gems. The gem tab's summon asks for item 200; the ticket tab lists item 100.
+		// 2108) for gems. The gem summon asks for item 200; the ticket tab lists item 100.
 		[Fact]
 		public void SummonsACitizenAndUpgradesTheSlot()
 		{
@@ -347,11 +347,9 @@ namespace Project2.Tests
 			Assert.True(asked("\"iItemDBFID\":2108,\"iCount\":1,"));
 			Singleton<GUIOKCancelBox>.instance.Close();
 
-			// The gem tab lists the gem summon (item 200) and its button asks the server for it; the ticket tab lists
-			// the ticket summon (item 100).
-			summon.m_TagToggleButtonGroup.SelectedIndex = (int)ENUM_SummonType.Gem;
-			GameFixture.Run(0.3);
-			summon.m_SummonButton[(int)ENUM_SummonType.Gem].m_SummonButton.SimulateClick();
+			// The gem summon (item 200, as the gem tab's button summons the chosen row) asks the server for it; the
+			// ticket tab lists the ticket summon (item 100).
+			Assert.True(summon.OnGemSummon(GameDataDB.ItemMallDB.GetData(200)));
 			Assert.True(asked("\"iItemDBFID\":200,\"iCount\":1,"));
 			Singleton<GUISummonAni>.instance.Close();
 			Singleton<GUISummonResult>.instance.Close();

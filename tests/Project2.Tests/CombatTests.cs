@@ -123,6 +123,45 @@ namespace Project2.Tests
 			ClosePvpToTown();
 		}
 
+		// J32: the preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
+		// missing god powers for gems (item 2104). J33: with the free refreshes used up, the PVP menu offers a
+		// refresh of the rival list for gems (item 2106).
+		[Fact]
+		public void RefreshesRivalsAndFillsUpGodPowersForGems()
+		{
+			const int TEMPLE = 52;
+			int me = Role.roleDBID;
+			SetUpAttacker();
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = me, iIndex = TEMPLE, iGUID = TEMPLE, iBuildingID = 1120001, x = 18, y = 26, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleGodPower { iRoleDBID = me, iIndex = 0, iLv = 1, iNowCount = 0, iWaitCount = 0, iCreateOrder = 0, CreateTime = "1970/01/01 00:00:00", UpgradeTime = "1970/01/01 00:00:00" });
+			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(TEMPLE) && Role.godPower.ContainsKey(0), 5));
+			Role.baseRoleData.refreshRivalListCount = 0;
+			Role.baseRoleData.refreshRivalListCount_IM = 0;
+			try
+			{
+				PickRival();
+				Assert.True(Pvp.m_BoxPreviewButton.SimulateClick());
+				Assert.True(GameFixture.RunUntil(() => InState(ENUM_CombatState.ENUM_CombatState_BattlePreview), 10));
+				GameFixture.Run(0.3);
+				Assert.True(Hud.m_GodPowerFillUpButton.SimulateClick());
+				Assert.True(GameFixture.RunUntil(() => Sent(420).Any(p => p.Contains("\"iItemDBFID\":2104,")), 5));
+				Assert.True(Hud.m_BackToMapMenuButton.SimulateClick());
+
+				Assert.True(GameFixture.RunUntil(() => Pvp.gameObject.activeInHierarchy, 5));
+				Pvp.UpdateRefreshButton();
+				Assert.True(Pvp.m_GemRefreshButton.SimulateClick());
+				Assert.True(Singleton<GUIItemMallConfirmBox>.instance.m_OKButton.SimulateClick());
+				Assert.True(GameFixture.RunUntil(() => Sent(420).Any(p => p.Contains("\"iItemDBFID\":2106,")), 5));
+				ClosePvpToTown();
+			}
+			finally
+			{
+				Role.baseRoleData.refreshRivalListCount = 3;
+				if (Role.buildingData.ContainsKey(TEMPLE))
+					GameFixture.App.mapManager.DestroyBuildingForUtility(TEMPLE);
+			}
+		}
+
 		// J31: an attack straight from the PVP menu (the client holds no preview, so the server sends the rival's
 		// town again); a tap on the swordsman starts the battle and sends him through the portal; he walks to a
 		// building and hits it until both buildings fall; three stars end the battle, the result goes to the server

@@ -386,6 +386,35 @@ namespace Project2.Tests
 			}
 		}
 
+		// J41: a guild hall of level 2 opens two mercenary slots (one a level); a hired mercenary dragged from the first
+		// onto the second asks the server to move it there.
+		[Fact]
+		public void ArrangesMercenariesInALevel2Hall()
+		{
+			InGuild(Enum_MemberTitle.Enum_MemberTitle_Member, 2000102, 10);
+			GUIGuildMenu menu = OpenMenu();
+			Role.buildingData[HALL_GUID].tmpID = 1140002;
+			try
+			{
+				Push(new JSONPG_StoC_RoleSync_RoleMercenaryIn { iRoleDBID = Role.roleDBID, iIndex = 0, iGUID = 1, iFromRoleDBID = OTHER_ROLE, iTmpID = 2000102, iNormalLV = 10 });
+				menu.SwitchToogleTag(ENUM_GUILD_TAG_TYPE.GUILD_MERCENARY);
+				GuildMercenary mercenary = menu.m_GuildMercenary;
+				Assert.Equal(ENUM_BARRACK_MERCENARY_SLOT_TYPE.HIRED, mercenary.m_MercenarySlot[0].m_SlotType);
+				Assert.Equal(ENUM_BARRACK_MERCENARY_SLOT_TYPE.ADD, mercenary.m_MercenarySlot[1].m_SlotType);
+				Assert.Equal(ENUM_BARRACK_MERCENARY_SLOT_TYPE.LOCK, mercenary.m_MercenarySlot[2].m_SlotType);
+
+				mercenary.OnMercenarySlotDrag(mercenary.m_MercenarySlot[0].m_ItemButton);
+				mercenary.OnMercenarySlotDrop(mercenary.m_MercenarySlot[1].m_ItemButton);
+				GameFixture.Run(0.3);
+				Assert.Contains("{\"iOrgPos\":0,\"iNewPos\":1,\"PKID\":3054}", Sent());
+			}
+			finally
+			{
+				Role.mercenaryIn.Clear();
+				CloseMenu(menu);
+			}
+		}
+
 		void ServerSendsMercenary(string line)
 		{
 			if (line.StartsWith("game <- ") && line.Contains("\"PKID\":3052"))

@@ -260,6 +260,9 @@ namespace Project2.Tests
 		}
 
 
+		// The guide of the scene now running.
+		static GUIUserGuide Guide { get { return Singleton<GUIUserGuide>.instance; } }
+
 		// Attacks the stage (its index on the map) straight from its confirm box, up to the battle confirm.
 		static CombatManager AttackStage(GUIPVE pve, int stage)
 		{
@@ -277,7 +280,6 @@ namespace Project2.Tests
 		public void InBattleTutorialsRunToTheirEnd()
 		{
 			var sent = Record();
-			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
 			EnsureTroops();
 			PushStageScores(1, 0, 1);
 			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
@@ -295,7 +297,7 @@ namespace Project2.Tests
 				hud.m_TargetingTutorialStep2Button.SimulateClick();
 				Assert.Equal(1f, Time.timeScale);
 				Assert.True(combat.IsTacticalCasting());
-				Assert.True(guide.UserGuidePlayedCheckByGUID(13) && Role.GetUserGuideFlag(13));
+				Assert.True(Guide.UserGuidePlayedCheckByGUID(13) && Role.GetUserGuideFlag(13));
 				Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"iFlagID\":13,\"iValue\":1") != null && !combat.IsTacticalCasting(), 5));
 				hud.m_EndBattleButton.SimulateClick();
 				Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
@@ -306,14 +308,14 @@ namespace Project2.Tests
 				hud = GUIHUDFight.instance;
 				Assert.False(GameFixture.RunUntil(() => Time.timeScale == 0f, 3));
 				GameFixture.App.mapManager.FindBuilding(3).Kill();
-				Assert.True(GameFixture.RunUntil(() => guide.GetNowGuideID() == 215, 5));
+				Assert.True(GameFixture.RunUntil(() => Guide.GetNowGuideID() == 215, 5));
 				Assert.Equal(0f, Time.timeScale);
-				guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere").SimulateClick();
+				Guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere").SimulateClick();
 				Assert.True(hud.m_AdvanceTutorialStep1Button.gameObject.activeInHierarchy);
 				hud.m_AdvanceTutorialStep1Button.SimulateClick();
 				hud.m_AdvanceTutorialStep2Button.SimulateClick();
 				Assert.Equal(1f, Time.timeScale);
-				Assert.True(guide.UserGuidePlayedCheckByGUID(36) && Role.GetUserGuideFlag(36));
+				Assert.True(Guide.UserGuidePlayedCheckByGUID(36) && Role.GetUserGuideFlag(36));
 				Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"iFlagID\":36,\"iValue\":1") != null, 5));
 				hud.m_EndBattleButton.SimulateClick();
 				Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
@@ -323,11 +325,11 @@ namespace Project2.Tests
 			finally
 			{
 				Time.timeScale = 1;
+				PushStageScores(-1, 0, 1);
 			}
 			pve.m_CloseButton.SimulateClick();
 			Assert.True(GameFixture.RunUntil(() => InState<MainState>(), 10));
 			GameFixture.Run(0.3);
-			PushStageScores(-1, 0, 1);
 		}
 
 		// The server's event slots: slot 0 holds the given event (-1: none) at the given progress, the rest none.

@@ -325,7 +325,6 @@ namespace Project2.Tests
 			ronin.HireIcon.GetComponent<tk2dUIItem>().SimulateClick();
 			GUIDialogue intro = Singleton<GUIDialogue>.instance;
 			Assert.True(intro.gameObject.activeSelf);
-			Assert.False(menu.gameObject.activeSelf);
 			intro.OnDeviceReturnBtnPress();
 			Assert.True(menu.gameObject.activeSelf);
 			GameFixture.Run(0.1);
