@@ -14,6 +14,7 @@ namespace Project2.Tests
 		const int SoulShrine = 1220001;
 		const int Temple = 1120001;
 		const int Spikes = 10100;           // Unit and Trap tables: a trap
+		const int Bunker = 1080001;
 		const int ItemMallBuy = 420;        // JSONPG_CtoS_ItemMallBuy's PKID
 
 		readonly GameFixture m_Game;
@@ -685,6 +686,35 @@ namespace Project2.Tests
 			Assert.True(Singleton<GUICitizenListNew_Mini>.instance.gameObject.activeInHierarchy);
 			DragFromCitizenList(citizen);
 			Assert.True(job.SimulateDrop());
+
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign));
+			Assert.Contains("\"iBuildingGUID\":" + guid + ",\"iPos\":0,\"iCitizenGUID\":" + citizen, Sent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign).Single());
+			Assert.True(GameFixture.RunUntil(() => Role.citizenData[citizen].optionFlag.StuffLock, 5));
+
+			Singleton<GUICitizenListNew_Mini>.instance.Close();
+			Remove(guid);
+			Role.citizenData.Remove(citizen);
+		}
+
+		// J21: a finished bunker's menu has a guard slot for each of its guards; dragging a citizen from the list onto
+		// one asks the server to post him there and locks him as staff.
+		[Fact]
+		public void PostsAGuardInABunker()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			const int citizen = 7002;
+			Citizen(citizen);
+			int guid = Place(Bunker);
+			Complete(guid);
+
+			GUIBuilding menu = Tap(guid);
+			Assert.Equal(GameDataDB.UnitDB.GetData(Bunker).MaxCitizen, menu.m_GuardButtonRefObj.transform.parent.GetComponentsInChildren<tk2dUIItem>().Count(i => i.name.StartsWith("GuardButton") && i.gameObject.activeSelf));
+			tk2dUIItem guard = menu.m_GuardButtonRefObj.transform.parent.Find("GuardButton0").GetComponent<tk2dUIItem>();
+			Press(guard);
+			Assert.True(Singleton<GUICitizenListNew_Mini>.instance.gameObject.activeInHierarchy);
+			DragFromCitizenList(citizen);
+			Assert.True(guard.SimulateDrop());
 
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign));
 			Assert.Contains("\"iBuildingGUID\":" + guid + ",\"iPos\":0,\"iCitizenGUID\":" + citizen, Sent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign).Single());

@@ -307,6 +307,8 @@ namespace Project2.Tests
 				combat = AttackStage(pve, 2);
 				hud = GUIHUDFight.instance;
 				Assert.False(GameFixture.RunUntil(() => Time.timeScale == 0f, 3));
+				Assert.True(hud.BarrackSubMenus.SelectMany(m => m.citizenItems).First(i => i.guid > 0).citizenButton.SimulateClick());
+				Assert.Equal(ENUM_CombatState.ENUM_CombatState_Battling, combat.GetCombatData().state);
 				GameFixture.App.mapManager.FindBuilding(3).Kill();
 				Assert.True(GameFixture.RunUntil(() => Guide.GetNowGuideID() == 215, 5));
 				Assert.Equal(0f, Time.timeScale);
@@ -319,6 +321,7 @@ namespace Project2.Tests
 				Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"iFlagID\":36,\"iValue\":1") != null, 5));
 				hud.m_EndBattleButton.SimulateClick();
 				Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+				Assert.True(GameFixture.RunUntil(() => hud.m_CSMBackToMapMenuButton.SimulateClick(), 10));
 				Assert.True(GameFixture.RunUntil(() => pve.gameObject.activeInHierarchy, 10));
 				DismissMessages();
 			}
