@@ -172,7 +172,7 @@ namespace GameServer
 					string name = "PVE_" + (pve.iTmpID / 10 + 1) + "-" + (pve.iTmpID % 10 + 1) + "-1";
 					answers.AddRange(Defender(pveResult.iPveRoleDBID, name, ENUM_AccountType.ENUM_AccountType_PVE));
 					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE, m_GoldHouse, 34, 8));
-					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE + 1, m_GoldHouse, 26, 16));
+					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE + 1, m_GoldHouse, 34, 4));
 					answers.Add(new JSONPG_StoC_SendPveGameDataDone { iPveRoleDBID = pveResult.iPveRoleDBID });
 				}
 			}

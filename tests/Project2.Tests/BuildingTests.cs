@@ -15,6 +15,7 @@ namespace Project2.Tests
 		const int Temple = 1120001;
 		const int Spikes = 10100;           // Unit and Trap tables: a trap
 		const int Bunker = 1080001;
+		const int Colosseum = 1170001;
 		const int ItemMallBuy = 420;        // JSONPG_CtoS_ItemMallBuy's PKID
 
 		readonly GameFixture m_Game;
@@ -723,6 +724,24 @@ namespace Project2.Tests
 			Singleton<GUICitizenListNew_Mini>.instance.Close();
 			Remove(guid);
 			Role.citizenData.Remove(citizen);
+		}
+
+		// J34: a finished colosseum's menu has the arena defence button; it sets up the arena and its defence mode.
+		[Fact]
+		public void OpensTheArenaDefence()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			int guid = Place(Colosseum);
+			Complete(guid);
+
+			GUIBuilding menu = Tap(guid);
+			Press(menu.m_PKDefenseButtonRefObj.transform.parent.Find(menu.m_PKDefenseButtonRefObj.name + guid).GetComponent<tk2dUIItem>());
+			Assert.NotNull(GameFixture.App.pkManager);
+			Assert.False(GUIHUD.instance.m_BuildButton.gameObject.activeSelf);
+
+			GameFixture.App.pkManager.ExitDefenseMode();
+			Remove(guid);
 		}
 	}
 }
