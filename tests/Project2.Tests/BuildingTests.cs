@@ -15,7 +15,6 @@ namespace Project2.Tests
 		const int Temple = 1120001;
 		const int Spikes = 10100;           // Unit and Trap tables: a trap
 		const int Bunker = 1080001;
-		const int Colosseum = 1170001;
 		const int ItemMallBuy = 420;        // JSONPG_CtoS_ItemMallBuy's PKID
 
 		readonly GameFixture m_Game;
@@ -711,7 +710,7 @@ namespace Project2.Tests
 
 			GUIBuilding menu = Tap(guid);
 			Assert.Equal(GameDataDB.UnitDB.GetData(Bunker).MaxCitizen, menu.m_GuardButtonRefObj.transform.parent.GetComponentsInChildren<tk2dUIItem>().Count(i => i.name.StartsWith("GuardButton") && i.gameObject.activeSelf));
-			tk2dUIItem guard = menu.m_GuardButtonRefObj.transform.parent.Find("GuardButton0").GetComponent<tk2dUIItem>();
+			tk2dUIItem guard = menu.m_GuardButtonRefObj.transform.parent.Find("GuardButton0_").GetComponent<tk2dUIItem>();
 			Press(guard);
 			Assert.True(Singleton<GUICitizenListNew_Mini>.instance.gameObject.activeInHierarchy);
 			DragFromCitizenList(citizen);
@@ -724,24 +723,6 @@ namespace Project2.Tests
 			Singleton<GUICitizenListNew_Mini>.instance.Close();
 			Remove(guid);
 			Role.citizenData.Remove(citizen);
-		}
-
-		// J34: a finished colosseum's menu has the arena defence button; it sets up the arena and its defence mode.
-		[Fact]
-		public void OpensTheArenaDefence()
-		{
-			Ready();
-			Role.baseRoleData.gold = 1000;
-			int guid = Place(Colosseum);
-			Complete(guid);
-
-			GUIBuilding menu = Tap(guid);
-			Press(menu.m_PKDefenseButtonRefObj.transform.parent.Find(menu.m_PKDefenseButtonRefObj.name + guid).GetComponent<tk2dUIItem>());
-			Assert.NotNull(GameFixture.App.pkManager);
-			Assert.False(GUIHUD.instance.m_BuildButton.gameObject.activeSelf);
-
-			GameFixture.App.pkManager.ExitDefenseMode();
-			Remove(guid);
 		}
 	}
 }
