@@ -14,6 +14,7 @@ namespace Project2.Tests
 		const int SoulShrine = 1220001;
 		const int Temple = 1120001;
 		const int Spikes = 10100;           // Unit and Trap tables: a trap
+		const int Bunker = 1080001;
 		const int ItemMallBuy = 420;        // JSONPG_CtoS_ItemMallBuy's PKID
 
 		readonly GameFixture m_Game;
@@ -193,6 +194,30 @@ namespace Project2.Tests
 			Assert.NotNull(Map.FindBuilding(guid));
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_UnitCreate));
 			Assert.Contains("\"iGUID\":" + guid + ",\"iTmpID\":" + SoulShrine, Sent(PacketID.ENUM_JSONPG_CtoS_UnitCreate).Single());
+
+			Remove(guid);
+		}
+
+		// J15 (decorations): the build menu's decoration tab lists the table's decorations; its first slot picks one
+		// up, and confirming it on the map takes the table's cost, finishes it at once and tells the server.
+		[Fact]
+		public void PlacesADecoration()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			List<int> before = Role.buildingData.Keys.ToList();
+
+			BuildMenuSlot(ENUM_BuildNewType.Decoration);
+			int deco = Map.GetMovingBuildingTempleteID();
+			Assert.Equal(ENUM_UnitType.ENUM_UnitType_Deco, GameDataDB.UnitDB.GetData(deco).Type);
+			Map.m_btnUnitEditorOK.SimulateClick();
+
+			int guid = Role.buildingData.Keys.Except(before).Single();
+			Assert.Equal(deco, Role.buildingData[guid].tmpID);
+			Assert.NotEqual(ENUM_BuildingState.ENUM_BuildingState_Build, Role.buildingData[guid].state);
+			Assert.Equal(1000 - GameDataDB.UnitDB.GetData(deco).Cost, Role.baseRoleData.gold);
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_UnitCreate));
+			Assert.Contains("\"iTmpID\":" + deco, Sent(PacketID.ENUM_JSONPG_CtoS_UnitCreate).Single());
 
 			Remove(guid);
 		}
@@ -580,7 +605,8 @@ namespace Project2.Tests
 		}
 
 		// J22 rules: upgrading a god power starts its timer and tells the server; while a god power is being
-		// made, the upgrade offers to finish the making for the time table's gems instead, and sends nothing.
+		// made, the upgrade offers to finish the making for the time table's gems instead, and sends nothing. A
+		// running upgrade can be finished for gems, and the level 2 power can be prayed for.
 		[Fact]
 		public void UpgradesAGodPowerOnlyWhenNoneIsBeingMade()
 		{
@@ -612,6 +638,17 @@ namespace Project2.Tests
 			Assert.True(Role.godPower[0].upgradeTime > new DateTime(1970, 1, 1));
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerUpgrade));
 			Assert.Contains("\"iPos\":0", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerUpgrade).Single());
+
+			// Finishing the upgrade now buys it for gems (item 2102); the server's answer raises the power to level 2,
+			// which can be prayed for.
+			Press(temple.m_CompleteButton);
+			Press(Singleton<GUIItemMallConfirmBox>.instance.m_OKButton);
+			Assert.True(WaitSent(ItemMallBuy));
+			Assert.Contains("\"iItemDBFID\":2102,\"iCount\":1,\"iValue1\":0,", Sent(ItemMallBuy).Single());
+			Assert.True(GameFixture.RunUntil(() => Role.godPower[0].lv == 2, 5));
+			temple.Close();
+			temple = OpenTemple(guid, false);
+			Assert.True(temple.m_PrayButton.enabled);
 
 			temple.Close();
 			GodPowerAtLevel1();
@@ -661,6 +698,35 @@ namespace Project2.Tests
 			Assert.True(Singleton<GUICitizenListNew_Mini>.instance.gameObject.activeInHierarchy);
 			DragFromCitizenList(citizen);
 			Assert.True(job.SimulateDrop());
+
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign));
+			Assert.Contains("\"iBuildingGUID\":" + guid + ",\"iPos\":0,\"iCitizenGUID\":" + citizen, Sent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign).Single());
+			Assert.True(GameFixture.RunUntil(() => Role.citizenData[citizen].optionFlag.StuffLock, 5));
+
+			Singleton<GUICitizenListNew_Mini>.instance.Close();
+			Remove(guid);
+			Role.citizenData.Remove(citizen);
+		}
+
+		// J21: a finished bunker's menu has a guard slot for each of its guards; dragging a citizen from the list onto
+		// one asks the server to post him there and locks him as staff.
+		[Fact]
+		public void PostsAGuardInABunker()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			const int citizen = 7002;
+			Citizen(citizen);
+			int guid = Place(Bunker);
+			Complete(guid);
+
+			GUIBuilding menu = Tap(guid);
+			Assert.Equal(GameDataDB.UnitDB.GetData(Bunker).MaxCitizen, menu.m_GuardButtonRefObj.transform.parent.GetComponentsInChildren<tk2dUIItem>().Count(i => i.name.StartsWith("GuardButton") && i.gameObject.activeSelf));
+			tk2dUIItem guard = menu.m_GuardButtonRefObj.transform.parent.Find("GuardButton0_").GetComponent<tk2dUIItem>();
+			Press(guard);
+			Assert.True(Singleton<GUICitizenListNew_Mini>.instance.gameObject.activeInHierarchy);
+			DragFromCitizenList(citizen);
+			Assert.True(guard.SimulateDrop());
 
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign));
 			Assert.Contains("\"iBuildingGUID\":" + guid + ",\"iPos\":0,\"iCitizenGUID\":" + citizen, Sent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign).Single());
