@@ -14,6 +14,32 @@ public static class ClientCommand
 	{
 		// Handled locally whatever the check finds, so it is never sent to the server.
 		ConsoleCommand.RegCommand("dbfcheck", delegate(string[] args) { DBFCheck(args); return true; }, "/dbfcheck : 檢查角色資料用到的樣板是否都在 DBF 中");
+
+		// GM 指令視窗(GUIGMCommand.AddGMCommand)中由用戶端自己處理的指令；args[0] 是指令名稱
+		ConsoleCommand.RegCommand("showdialogue", delegate(string[] args) { Singleton<GUIDialogue>.instance.ShowDialogue(int.Parse(args[1])); return true; }, "/showdialogue GUID : 劇情界面");
+		ConsoleCommand.RegCommand("skipuserguide", delegate(string[] args) { Singleton<GUIUserGuide>.instance.SkipUserGuide(); return true; }, "/skipuserguide : 跳過新手導引");
+		ConsoleCommand.RegCommand("reloadobjc", delegate(string[] args) { Project2App.instance.ReloadObjc(); return true; }, "/reloadobjc : 重新載入Client端 DBF(含Language檔)");
+		ConsoleCommand.RegCommand("logout", delegate(string[] args) { Project2App.instance.GameLogOut(true); return true; }, "/logout : 登出重進帳號登入介面");
+		ConsoleCommand.RegCommand("callronin", delegate(string[] args) { Project2App.instance.mapManager.AgentManager.CallRonin(); return true; }, "/callronin : 呼叫浪人");
+		ConsoleCommand.RegCommand("resetad", delegate(string[] args) { Project2App.GetGameSystemData().ResetAD(); Project2App.instance.m_GameDataManager.SaveData(); return true; }, "/resetad : 重置廣告設定");
+		ConsoleCommand.RegCommand("resetadnextshowtime", delegate(string[] args) { Project2App.GetGameSystemData().NextAdShowTime = System.DateTime.MinValue; Project2App.instance.m_GameDataManager.SaveData(); return true; }, "/resetadnextshowtime : 重置廣告下次顯示時間");
+		ConsoleCommand.RegCommand("combatdebuggraph", delegate(string[] args) { Project2App.instance.combatManager.ShowDebugGraphic(args.Length > 1 && args[1] == "show"); return true; }, "/CombatDebugGraph show : 顯示戰鬥除錯圖形");
+		ConsoleCommand.RegCommand("getstr", delegate(string[] args) { Debug.Log(args[1] + ": " + GameDataDB.StrID(int.Parse(args[1]))); return true; }, "/GetStr StrID : 取得Language檔中的字串");
+		ConsoleCommand.RegCommand("playsoundeffect", delegate(string[] args) { SoundEffect.PlaySoundEffect(args[1]); return true; }, "/PlaySoundEffect SoundName : 播放音效");
+		ConsoleCommand.RegCommand("saveopenningbattle", delegate(string[] args) { Project2App.instance.combatManager.SaveReplayToOpenningBattle(); return true; }, "/saveOpenningBattle : 儲存至開場戰鬥");
+		ConsoleCommand.RegCommand("playopenningbattle", delegate(string[] args) { Project2App.instance.combatManager.LoadOpenningBattleData(); Project2App.instance.combatManager.Replay(true); return true; }, "/playOpenningBattle : 播放開場戰鬥");
+		ConsoleCommand.RegCommand("setlanguage", delegate(string[] args) { SetLanguage((ENUM_LanguageType)int.Parse(args[1])); return true; }, "/setlanguage 語系(0=繁中 1=簡中 2=英文) : 設定語系");
+	}
+
+	/// <summary>
+	/// 設定語系並存檔，重新載入語言檔
+	/// </summary>
+	static void SetLanguage(ENUM_LanguageType languageType)
+	{
+		Project2App.GetGameSystemData().languageType = languageType;
+		Project2App.instance.m_GameDataManager.SaveData();
+		C_ResourceControl.NowLanguageType = languageType;
+		GameDataDB.LoadLanguage();
 	}
 
 	/// <summary>

@@ -1125,6 +1125,8 @@ return result;
 
 public void OpenRefreshPVEList()
 {
+	// The menu outlives battles, so the regions' raise-difficulty buttons are laid out again on open.
+	this.m_DynamicListController.RefreshAllListObject();
 	this.m_DynamicListController.SetSelectSlotIDByKey(GUIPVE.m_NowCollegeIndex);
 	CreateAllSlot(GUIPVE.m_NowCollegeIndex, true, true);
 }

@@ -63,6 +63,14 @@ public class LoginState : SceneState
 		s_IsLoginStarted = false;
 
 		Project2App.Inittk2dUIAudioManager();
+
+		// 第一次執行：登入前先播放開場戰鬥，播完後登出再回到登入(CombatManager.EndCombat)
+		if (Project2App.GetGameSystemData().IsOpenningBattlePlayed == false)
+		{
+			m_IsLoginUIOpened = true;
+			gameApplication.combatManager.LoadOpenningBattleData();
+			gameApplication.combatManager.Replay(true);
+		}
 	}
 
 	public override void update()

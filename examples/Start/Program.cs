@@ -78,9 +78,10 @@ namespace Start
 			Menu<GUIMessageBox>("Prefabs/HUD/Menu/MessageBox").gameObject.SetActive(false);
 			Menu<GUIOKCancelBox>("Prefabs/HUD/Menu/OKCancelBox");
 			// Saved hidden too: the message bar (Show opens it only when hidden), the guild channel
-			// (GUIHUD.OnChannelButtonClick opens it only when hidden) and the guild's mercenary list
-			// (GuildMercenary.OnMercenarySlotClick shows it only when hidden).
-			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel", "Prefabs/HUD/Menu/MercenryListMenu" })
+			// (GUIHUD.OnChannelButtonClick opens it only when hidden), the guild's mercenary list
+			// (GuildMercenary.OnMercenarySlotClick shows it only when hidden) and the building menu (a building's
+			// change of state reopens it only when shown).
+			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel", "Prefabs/HUD/Menu/MercenryListMenu", "Prefabs/HUD/Menu/BuildingMenu" })
 				(Resources.Load(hidden) as GameObject).SetActive(false);
 			// The mission menu's tabs (daily missions, missions, achievements).
 			Tabs(Menu<GUIMissionListMenu>("Prefabs/HUD/Menu/MissionListMenu").m_ToggleButtonGroupTag, 3);

@@ -16,7 +16,8 @@ using Xunit.Sdk;
 namespace Project2.Tests
 {
 	// The game as the program starts it: the server stand-in in-process on free loopback ports, the host
-	// example's scenes on the Unity stand-in, frames run until the role is logged in and the town is entered.
+	// example's scenes on the Unity stand-in, frames run through the opening battle (a fresh save) until the role
+	// is logged in and the town is entered.
 	// The engine's state is one per process, so every test that needs the game shares this one.
 	public class GameFixture
 	{
@@ -43,7 +44,15 @@ namespace Project2.Tests
 				.Replace("<ServerPort>7002</ServerPort>", "<ServerPort>" + s_Server.GamePort + "</ServerPort>");
 			File.WriteAllText(settingPath, setting);
 
+			bool loginAsked = false;
+			s_Server.Log = line => { if (line.StartsWith("login <- ")) loginAsked = true; };
 			Start.Host.Setup();
+			// A fresh save plays the opening battle before the login; its skip button, as a player's, ends it into the login.
+			Assert.True(RunUntil(() => App != null && App.GetCurrentGameState() is FightState && GUIHUDFight.instance != null
+				&& GUIHUDFight.instance.m_SkipOpenningBattleButton.gameObject.activeInHierarchy, 60), "the opening battle did not play");
+			Assert.False(loginAsked, "the login came before the opening battle");
+			Tap(GUIHUDFight.instance.m_SkipOpenningBattleButton);
+			s_Server.Log = null;
 			Assert.True(RunUntil(() => App != null && App.GetCurrentGameState() is MainState, 120), "the town was not entered");
 		}
 
