@@ -27,7 +27,8 @@ public static class ClientCommand
 		ConsoleCommand.RegCommand("getstr", delegate(string[] args) { Debug.Log(args[1] + ": " + GameDataDB.StrID(int.Parse(args[1]))); return true; }, "/GetStr StrID : 取得Language檔中的字串");
 		ConsoleCommand.RegCommand("playsoundeffect", delegate(string[] args) { SoundEffect.PlaySoundEffect(args[1]); return true; }, "/PlaySoundEffect SoundName : 播放音效");
 		ConsoleCommand.RegCommand("saveopenningbattle", delegate(string[] args) { Project2App.instance.combatManager.SaveReplayToOpenningBattle(); return true; }, "/saveOpenningBattle : 儲存至開場戰鬥");
-		ConsoleCommand.RegCommand("playopenningbattle", delegate(string[] args) { Project2App.instance.combatManager.LoadOpenningBattleData(); Project2App.instance.combatManager.Replay(true); return true; }, "/playOpenningBattle : 播放開場戰鬥");
+		// 開場戰鬥不是防守重播：清掉之前重播留下的防守方
+		ConsoleCommand.RegCommand("playopenningbattle", delegate(string[] args) { Project2App.instance.combatManager.m_ReplayRoleDBID_Def = -1; Project2App.instance.combatManager.LoadOpenningBattleData(); Project2App.instance.combatManager.Replay(true); return true; }, "/playOpenningBattle : 播放開場戰鬥");
 		ConsoleCommand.RegCommand("setlanguage", delegate(string[] args) { SetLanguage((ENUM_LanguageType)int.Parse(args[1])); return true; }, "/setlanguage 語系(0=繁中 1=簡中 2=英文) : 設定語系");
 	}
 

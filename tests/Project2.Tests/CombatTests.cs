@@ -351,7 +351,7 @@ namespace Project2.Tests
 		}
 
 		// J35: the replay button of a defence asks the server for the record (not again within 10 s); the record
-		// plays in the battle scene with nothing sent to the server: the swordsman comes out, the castle falls,
+		// plays in the battle scene as a PVP battle with nothing sent to the server: the swordsman comes out, the castle falls,
 		// three stars; the speed button cycles 1x, 2x, 4x; the summary's "back" returns to the town.
 		[Fact]
 		public void ReplaysADefence()
@@ -372,6 +372,7 @@ namespace Project2.Tests
 				CloseMessages();
 			}
 			Assert.Equal(0, Combat.m_ReplayFlag);
+			Assert.Equal(ENUM_CombatSysType.ENUM_CombatSys_Pvp, Combat.GetCombatData().combatMode);
 			Assert.Single(Sent(2040));
 			Assert.Equal(RIVAL, Combat.m_ReplayRoleDBID_Atk);
 			Assert.Equal(2000101, Combat.OffenseSideRoleData.citizenData[CITIZEN].tmpID);   // the attacker's swordsman
@@ -463,6 +464,50 @@ namespace Project2.Tests
 			Vector3 center = target.GetBuildingCenterPosition();
 			circle.transform.position = new Vector3(center.x, center.y, -50f);
 			UnityEngine.Object.FindObjectOfType<TacticalTargeting>().CastTactical(building, null);
+		}
+	}
+
+	// J37: the opening battle. On a fresh save (the fixture's start skips it at once) it plays before the login: the
+	// story, then the recorded battle (three swordsmen through the portal) with nothing sent; its skip button ends it,
+	// which marks it played in the local save and logs out into the login, which logs in and enters the town.
+	[Collection("Restart")]
+	public class OpeningBattleTests
+	{
+		readonly List<string> m_Lines = new List<string>();
+
+		public OpeningBattleTests(GameFixture game)
+		{
+			game.Server.Log = line => { lock (m_Lines) m_Lines.Add(line); };
+		}
+
+		bool Seen(string prefix)
+		{
+			lock (m_Lines)
+				return m_Lines.Exists(l => l.StartsWith(prefix));
+		}
+
+		[Fact]
+		public void PlaysTheOpeningBattleBeforeTheLoginAfterARestart()
+		{
+			Project2App before = GameFixture.App;
+			Project2App.GetGameSystemData().IsOpenningBattlePlayed = false;   // as a fresh save has it
+			before.GameLogOut(true);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is FightState
+				&& GameFixture.App.combatManager.GetCombatData() != null && GUIHUDFight.instance != null, 30));
+			Project2App opening = GameFixture.App;
+			CombatManager combat = opening.combatManager;
+			Assert.True(combat.IsReplayMode);
+			Assert.Equal(ENUM_CombatState.ENUM_CombatState_OpenningBattle, combat.GetCombatData().state);
+			Assert.Equal(ENUM_CombatSysType.ENUM_CombatSys_Pvp, combat.GetCombatData().combatMode);
+			Assert.True(GUIHUDFight.instance.m_SkipOpenningBattleButton.gameObject.activeInHierarchy);
+			Assert.True(GameFixture.RunUntil(() => combat.GetOffenseTroops() != null && combat.GetOffenseTroops().Count == 3, 40));
+			Assert.False(Seen("login <- "));
+			Assert.False(Seen("game <- "));
+
+			GameFixture.Tap(GUIHUDFight.instance.m_SkipOpenningBattleButton);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App != opening && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
+			Assert.True(Project2App.GetGameSystemData().IsOpenningBattlePlayed);
+			Assert.True(Seen("login <- "));
 		}
 	}
 }

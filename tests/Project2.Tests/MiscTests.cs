@@ -434,20 +434,38 @@ namespace Project2.Tests
 			return guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere");
 		}
 
-		// J58: the GM window runs a command it knows itself (/dbfcheck) without the server and sends any other "/"
-		// command to the server; text without "/" goes nowhere. "resetall" also clears the local quest marks.
+		// J58: the GM window runs the commands the client does itself without the server (/showdialogue opens the story
+		// dialogue, /GetStr logs the language string) and sends any other "/" command to the server; text without "/"
+		// goes nowhere. "resetall" also clears the local quest marks.
 		[Fact]
-		public void GMCommandsGoToTheServer()
+		public void GMCommandsRunOnTheClientOrGoToTheServer()
 		{
 			GUIGMCommand gm = Singleton<GUIGMCommand>.instance;
 			// As the HUD's GM button (test builds only) and Enter in a battle open it.
 			gm.Open();
 			GameFixture.Run(0.2);
-			gm.m_TextInput.Text = "/addgold 500";
-			Assert.True(gm.m_ButtonSend.SimulateClick());
-			Assert.Equal("", gm.m_TextInput.Text);
-			gm.m_TextInput.Text = "/dbfcheck";
-			Assert.True(gm.m_ButtonSend.SimulateClick());
+			var logged = new ConcurrentQueue<string>();
+			UnityEngine.LogCallback log = (text, stack, type) => logged.Enqueue(text);
+			UnityEngine.Application.logMessageReceived += log;
+			try
+			{
+				gm.m_TextInput.Text = "/addgold 100";
+				Assert.True(gm.m_ButtonSend.SimulateClick());
+				Assert.Equal("", gm.m_TextInput.Text);
+				gm.m_TextInput.Text = "/showdialogue 9101";
+				Assert.True(gm.m_ButtonSend.SimulateClick());
+				GUIDialogue dialogue = Singleton<GUIDialogue>.instance;
+				Assert.True(dialogue.gameObject.activeSelf);
+				// The speaker's portrait is art the stand-in has not got, so its line never shows: closed here.
+				dialogue.Close();
+				gm.m_TextInput.Text = "/GetStr 101";
+				Assert.True(gm.m_ButtonSend.SimulateClick());
+				Assert.Contains("101: OK", logged);
+			}
+			finally
+			{
+				UnityEngine.Application.logMessageReceived -= log;
+			}
 			gm.m_TextInput.Text = "hello";
 			Assert.True(gm.m_ButtonSend.SimulateClick());
 			SystemData.AddNewQuest(500001);
@@ -458,7 +476,7 @@ namespace Project2.Tests
 			Assert.True(Wait(() => Sent(20).Length == 2));
 			GameFixture.Run(0.3);
 			Assert.Equal(2, Sent(20).Length);
-			Assert.Contains("\"/addgold 500\"", Sent(20)[0]);
+			Assert.Contains("\"/addgold 100\"", Sent(20)[0]);
 			Assert.Contains("\"/resetall\"", Sent(20)[1]);
 			Assert.True(gm.m_ButtonClose.SimulateClick());
 			Assert.False(gm.gameObject.activeSelf);
@@ -524,6 +542,39 @@ namespace Project2.Tests
 			question.OpenEX();
 			AnswerOKCancel(true);
 			Assert.Equal(new[] { 0, 1 }, new[] { ok, cancel });
+		}
+	}
+
+	// J58: the GM window's /playOpenningBattle plays the opening battle on the client, nothing sent; its skip button ends
+	// it, which logs out into the login, and the game logs in and enters the town again.
+	[Collection("Restart")]
+	public class GMOpeningBattleTests
+	{
+		readonly ConcurrentQueue<string> m_Packets = new ConcurrentQueue<string>();
+
+		public GMOpeningBattleTests(GameFixture game)
+		{
+			game.Server.Log = line => m_Packets.Enqueue(line);
+		}
+
+		[Fact]
+		public void PlaysTheOpeningBattleFromTheGMWindowAndRestarts()
+		{
+			Project2App before = GameFixture.App;
+			GUIGMCommand gm = Singleton<GUIGMCommand>.instance;
+			gm.Open();
+			GameFixture.Run(0.2);
+			gm.m_TextInput.Text = "/playOpenningBattle";
+			Assert.True(gm.m_ButtonSend.SimulateClick());
+			gm.Close();
+			Assert.True(GameFixture.RunUntil(() => before.GetCurrentGameState() is FightState && GUIHUDFight.instance != null
+				&& GUIHUDFight.instance.m_SkipOpenningBattleButton.gameObject.activeInHierarchy, 10));
+			Assert.True(before.combatManager.IsReplayMode);
+			Assert.Equal(ENUM_CombatState.ENUM_CombatState_OpenningBattle, before.combatManager.GetCombatData().state);
+			Assert.DoesNotContain(m_Packets, l => l.StartsWith("game <- ") && !l.Contains("\"PKID\":32,") && !l.Contains("\"PKID\":32}"));
+
+			GameFixture.Tap(GUIHUDFight.instance.m_SkipOpenningBattleButton);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered again");
 		}
 	}
 }

@@ -166,11 +166,13 @@ namespace Project2.Tests
 
 		// J29: a map whose eight stages all have a star and more than 15 stars in all can be raised a difficulty
 		// level (up to the map's MaxHardLv): the server's answer clears the map's stage records. Otherwise the game
-		// asks nothing of the server.
+		// asks nothing of the server. Its last stage won in battle (the castle falls, three stars), the map shown after
+		// the battle offers its raise button, which asks the server.
 		[Fact]
 		public void RaisesAMapsDifficulty()
 		{
 			var sent = Record();
+			EnsureTroops();
 			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
 			GUIHUD.instance.m_AttackButton.SimulateClick();
 			GUIPVE pve = Singleton<GUIPVE>.instance;
@@ -194,15 +196,40 @@ namespace Project2.Tests
 			PushStageScores(2, 7);
 			Assert.False(confirm());	// at the map's highest level
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RolePveData { iRoleDBID = Role.roleDBID, iIndex = 0, iHardLv = 0 });
+			PushStageScores(0, 7);
 			Assert.True(GameFixture.RunUntil(() => Role.pveData.hardLv[0] == 0, 5));
+			DismissMessages();
 
-			Assert.True(confirm());
+			StageBall(pve, 7).SimulateClick();
+			pve.m_BoxOKButton.SimulateClick();
+			CombatManager combat = GameFixture.App.combatManager;
+			Assert.True(GameFixture.RunUntil(() => InState<FightState>() && combat.GetCombatData() != null && combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm, 10));
+			GUIHUDFight.instance.BarrackSubMenus.SelectMany(row => row.citizenItems).First(item => item.guid == 941).citizenButton.SimulateClick();
+			GameFixture.App.mapManager.FindBuilding(0).Kill();
+			Time.timeScale = 5;	// the summary at five times the speed
+			try
+			{
+				Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"PKID\":2503") != null, 10));
+				Assert.Contains("\"iTmpID\":7,\"iScore\":3", SentLine(sent, "\"PKID\":2503"));
+				PushStageScores(3, 7);	// as the server records the win
+				Assert.True(GameFixture.RunUntil(() => GUIHUDFight.instance.m_CombatSummaryMenu.activeSelf && GUIHUDFight.instance.m_CSMBackToMapMenuButton.SimulateClick(), 20));
+			}
+			finally
+			{
+				Time.timeScale = 1;
+			}
+			Assert.True(GameFixture.RunUntil(() => pve.gameObject.activeInHierarchy, 10));
+			tk2dUIItem raise = pve.m_DynamicListController.m_SlotList.Single(slot => slot.m_GUID == 0 && slot.m_Base.gameObject.activeInHierarchy).m_EnhanceDifficultyButton;
+			Assert.True(raise.gameObject.activeInHierarchy);
+			Assert.True(raise.SimulateClick());
+			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"PKID\":2505") != null, 5));
 			Assert.Contains("\"iMapIndex\":0", SentLine(sent, "\"PKID\":2505"));
 			Assert.True(GameFixture.RunUntil(() => Enumerable.Range(0, 8).All(stage => Role.pveLevelData[stage].score == -1), 5));
 
 			pve.m_CloseButton.SimulateClick();
-			GameFixture.Run(0.5);
-			Assert.True(InState<MainState>());
+			Assert.True(GameFixture.RunUntil(() => InState<MainState>(), 10));
+			GameFixture.Run(0.3);
 		}
 
 		// J27: the barrack's practice button needs the practice tutorial done (guide 14) and a practice pass (item
