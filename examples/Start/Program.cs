@@ -79,8 +79,9 @@ namespace Start
 			Menu<GUIOKCancelBox>("Prefabs/HUD/Menu/OKCancelBox");
 			// Saved hidden too: the message bar (Show opens it only when hidden), the guild channel
 			// (GUIHUD.OnChannelButtonClick opens it only when hidden), the guild's mercenary list
-			// (GuildMercenary.OnMercenarySlotClick shows it only when hidden) and the item mall (GoToIAP opens it only when hidden).
-			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel", "Prefabs/HUD/Menu/MercenryListMenu", "Prefabs/HUD/Menu/ItemMallMenu" })
+			// (GuildMercenary.OnMercenarySlotClick shows it only when hidden), the item mall (GoToIAP opens it only when
+			// hidden) and the building menu (a building's change of state reopens it only when shown).
+			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel", "Prefabs/HUD/Menu/MercenryListMenu", "Prefabs/HUD/Menu/ItemMallMenu", "Prefabs/HUD/Menu/BuildingMenu" })
 				(Resources.Load(hidden) as GameObject).SetActive(false);
 			// The mission menu's tabs (daily missions, missions, achievements).
 			Tabs(Menu<GUIMissionListMenu>("Prefabs/HUD/Menu/MissionListMenu").m_ToggleButtonGroupTag, 3);
