@@ -205,7 +205,8 @@ namespace Project2.Tests
 			CombatManager combat = GameFixture.App.combatManager;
 			Assert.True(GameFixture.RunUntil(() => InState<FightState>() && combat.GetCombatData() != null && combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm, 10));
 			GUIHUDFight.instance.BarrackSubMenus.SelectMany(row => row.citizenItems).First(item => item.guid == 941).citizenButton.SimulateClick();
-			GameFixture.App.mapManager.FindBuilding(0).Kill();
+			foreach (int building in new[] { 0, 2, 3 })	// the castle and the stage's two gold houses
+				GameFixture.App.mapManager.FindBuilding(building).Kill();
 			Time.timeScale = 5;	// the summary at five times the speed
 			try
 			{
