@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -50,6 +54,47 @@ namespace Project2.Tests
 			Player.Frame();   // a box made this frame takes taps from its Start on
 			Box.m_OKButton.SimulateClick();
 			Assert.False(Box.gameObject.activeSelf);
+		}
+
+		// Typing on a keyboard: the field's text, and its text-change callback (GUITextInput.ListenForKeyboardTextUpdate).
+		static void KeyIn(GUITextInput input, string text)
+		{
+			GameFixture.Type(input, text);
+			input.OnTextChange(input);
+		}
+
+		// J02: a start with no account in the settings shows the login screen; the account and password typed there are
+		// sent as typed, and the game logs in as that account. (The game restarts through the disconnect box.)
+		[Fact]
+		public void TypedAccountLogsIn()
+		{
+			string setting = Path.Combine(Environment.GetEnvironmentVariable("PROJECT2_DATA"), "Resources", "Setting.txt");
+			string saved = File.ReadAllText(setting);
+			File.WriteAllText(setting, saved.Replace("<ID>player1</ID>", "<ID></ID>"));
+			try
+			{
+				Project2App before = GameFixture.App;
+				GUIPingCheck.instance.Invoke("DisConnect", 0f);
+				Assert.True(GameFixture.RunUntil(() => Box.gameObject.activeSelf, 10));
+				Player.Frame();
+				Box.m_OKButton.SimulateClick();
+				Assert.True(GameFixture.RunUntil(() => GUIAccountLogin.instance != null && GUIAccountLogin.instance.gameObject.activeInHierarchy, 30), "no login screen");
+				GUIAccountLogin login = GUIAccountLogin.instance;
+				KeyIn(login.m_AccountInput, "alice01");
+				KeyIn(login.m_PasswordInput, "Sesame-42");
+				GameFixture.Tap(login.m_LoginButton);
+
+				Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
+				// The login server gets the account and the MD5 of account and password.
+				string password = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("alice01Sesame-42"))).ToLowerInvariant();
+				lock (m_Packets)
+					Assert.Contains(m_Packets, p => p.StartsWith("login <- ") && Is(p, 5) && p.Contains("\"Account\":\"alice01\"") && p.Contains("\"Password\":\"" + password + "\""));
+				Assert.Equal("alice01", GameFixture.App.roleSystem.GetRoleData().baseRoleData.roleName);
+			}
+			finally
+			{
+				File.WriteAllText(setting, saved);
+			}
 		}
 
 		// J03: the register form checks the e-mail and the passwords; a good form goes nowhere (its send is empty).

@@ -59,7 +59,9 @@ namespace UnityEngine.StandIn
 		}
 
 		// Fills each unset serialized field of a Component or GameObject type, as a scene's reference would be:
-		// with an active scene instance of that MonoBehaviour type if there is one, else with a blank child named after the field.
+		// with a manager of that MonoBehaviour type that the scene holds as its own object (one the host or the code made,
+		// not another component's part) if there is one, else with a blank child named after the field: a UI part is
+		// its own child, and two fields of one component never share one.
 		internal static void Fill(Component c)
 		{
 			for (Type type = c.GetType(); type != null && !Player.IsCoreType(type); type = type.BaseType)
@@ -129,8 +131,8 @@ namespace UnityEngine.StandIn
 				if (ft != typeof(GameObject) && ft != typeof(Transform) && !CanAdd(ft)) continue;
 				if (GameBehaviour(ft) && !go.m_IsAsset)
 				{
-					Object existing = Object.FindObjectOfType(ft);
-					if (existing && existing != owner) { f.SetValue(target, existing); continue; }
+					Object existing = Array.Find(Object.FindObjectsOfType(ft), o => o != owner && ((Component)o).gameObject.m_PlaceholderDepth == 0);
+					if (existing) { f.SetValue(target, existing); continue; }
 				}
 				GameObject child = FieldObject(go, f.Name);
 				if (ft == typeof(GameObject)) f.SetValue(target, child);
