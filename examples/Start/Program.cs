@@ -63,8 +63,14 @@ namespace Start
 			rankMenu.m_TrophySlots = new cUI_RankTrophySlot[7];
 			for (int i = 0; i < rankMenu.m_TrophySlots.Length; i++)
 				rankMenu.m_TrophySlots[i] = rankMenu.transform.Find("TrophySlot" + i).GetComponent<cUI_RankTrophySlot>();
-			// The building storage's "not placed yet" badges, one a tab up to decoration (GUIBuildingStorage.UpdateCountContent).
+			// The building storage's tabs, in ENUM_BuildNewType order, and its list: twenty slots in view (as the citizen
+			// lists below), each slot its own button (the list finds a slot by its button).
 			GUIBuildingStorage storage = Menu<GUIBuildingStorage>("Prefabs/HUD/Menu/BuildingStorage");
+			Tabs(storage.m_TagToggleButtonGroup, (int)ENUM_BuildNewType.Max);
+			storage.m_BuilingListDynamicListController.m_ScrollableArea.VisibleAreaLength = 300;
+			GameObject storageSlot = storage.m_BuilingListDynamicListController.m_SlotRefObj;
+			storageSlot.GetComponent<cUI_BuildingStorageSlot>().m_SlotButton = storageSlot.GetComponent<tk2dUIItem>();
+			// Its "not placed yet" badges, one a tab up to decoration (GUIBuildingStorage.UpdateCountContent).
 			storage.m_countContent = new tk2dSlicedSprite[(int)ENUM_BuildNewType.Decoration + 1];
 			storage.m_countText = new TMPro.TextMeshPro[storage.m_countContent.Length];
 			for (int i = 0; i < storage.m_countContent.Length; i++)
@@ -73,15 +79,23 @@ namespace Start
 				storage.m_countContent[i] = badge.GetComponent<tk2dSlicedSprite>();
 				storage.m_countText[i] = badge.Find("Text").GetComponent<TMPro.TextMeshPro>();
 			}
-			// The message box is saved hidden: Show opens it only when it is not showing already. It and the
-			// OK/cancel box have their texts as their own parts (made with the prefab, not another box's).
-			Menu<GUIMessageBox>("Prefabs/HUD/Menu/MessageBox").gameObject.SetActive(false);
-			Menu<GUIOKCancelBox>("Prefabs/HUD/Menu/OKCancelBox");
-			// Saved hidden too: the message bar (Show opens it only when hidden), the guild channel
-			// (GUIHUD.OnChannelButtonClick opens it only when hidden) and the guild's mercenary list
-			// (GuildMercenary.OnMercenarySlotClick shows it only when hidden).
-			foreach (string hidden in new[] { "Prefabs/HUD/Menu/MessageBar", "Prefabs/HUD/Menu/GuildChannel", "Prefabs/HUD/Menu/MercenryListMenu" })
-				(Resources.Load(hidden) as GameObject).SetActive(false);
+			// The menus saved hidden: those whose own open acts only when they are not showing (the message box,
+			// bar, fade bar and under bar, the guild channel, the barrack, the item mall, the loading screen, the
+			// guide, the rank menu as JsonSlot_PvpChart opens it), and those whose active state other code reads to
+			// know that they are open (the dialogue, the OK/cancel and item mall confirm boxes, the lists and menus
+			// below). A menu made showing would skip its own set-up on its first Open, or take taps before its data.
+			foreach (string hidden in new[] { "MessageBox", "MessageBar", "MessageFadeBar", "MessageUnderBar", "GuildChannel",
+				"BarrackMenu", "ItemMallMenu", "LoadingMenu", "UserGuideMenu", "RankMenu", "DialogueMenu", "OKCancelBox",
+				"ItemMallConfirmBox", "GuestMercenaryMenu", "MercenryListMenu", "CitizenListNew_MiniMenu", "CitizenListNew_FullMenu",
+				"CitizenList_MinMenu", "CitizenIntensifyMenu", "SummonMenu", "SummonAniMenu", "SummonResultMenu", "TempleMenu",
+				"BuildNewMenu", "BuildingMenu", "InfoAndUpgradeMenu", "MissionListMenu", "GuildMenu", "PVPMenu", "PVEMenu",
+				"EventMenu ", "OptionMenu", "MessageMenu", "GMCommandMenu", "GUIWaitServerResponse", "PKBunkerMenu" })
+				(Resources.Load("Prefabs/HUD/Menu/" + hidden) as GameObject).SetActive(false);
+			// The member command pop-ups of the rank and guild menus start hidden too (GetShow reads their frame).
+			foreach (GUIGuildMemberCommand command in new[] { rankMenu.m_CommandButton, guildMenu.m_GuildDetail.m_GuildMemberCommand,
+				guildMenu.m_GuildDetail.m_MemberListController.m_GuildMemberCommand, guildMenu.m_MyGuildDetail.m_GuildMemberCommand,
+				guildMenu.m_MyGuildDetail.m_MemberListController.m_GuildMemberCommand })
+				command.m_FrameSprite.gameObject.SetActive(false);
 			// The mission menu's tabs (daily missions, missions, achievements).
 			Tabs(Menu<GUIMissionListMenu>("Prefabs/HUD/Menu/MissionListMenu").m_ToggleButtonGroupTag, 3);
 			// The message menu's tabs (attack, defence, mail).
@@ -165,6 +179,18 @@ namespace Start
 				events.m_EventCountText.Add(badge.Find("Text").GetComponent<TMPro.TextMeshPro>());
 			}
 
+			// The options screen's language list: three slots of 30 in view (ScrollDownMenu.Start grows the view from one
+			// slot to m_MaxListAmount), each slot its own button (ScrollListDynamicListController.OnClickSlot).
+			ScrollDownMenu languages = Menu<GUIOption>("Prefabs/HUD/Menu/OptionMenu").m_LanguageScrollDownMenu;
+			languages.m_MaxListAmount = 3;
+			languages.m_ScrollListDynamicListController.m_ScrollableArea.VisibleAreaLength = 30;
+			GameObject languageSlot = languages.m_ScrollListDynamicListController.m_SlotRefObj;
+			languageSlot.GetComponent<BoxCollider>().size = new Vector3(200, 30, 1);
+			languageSlot.GetComponent<cUI_ScrollDownMenuSlot>().m_BG_Button = languageSlot.GetComponent<tk2dUIItem>();
+
+			// The colosseum's PK manager (GUIBuilding instantiates it; PKManager.Awake hands itself to the app).
+			Menu<PKManager>("Prefabs/PK/PKManager");
+
 			Application.LoadLevel("Start");
 		}
 
@@ -217,7 +243,10 @@ namespace Start
 		{
 			GameObject sceneCamera = Player.Blank("tk2dCamera_Scene");
 			GameObject hud = HudCamera();
-			hud.AddComponent<GUIHUDFight>();
+			GUIHUDFight fight = hud.AddComponent<GUIHUDFight>();
+			// The god powers' effects beside the HUD, one a god power on each side, shown while it is cast.
+			fight.m_GodPowerUIEffectLeft = Hidden(hud, "GodPowerUIEffectLeft", 5);
+			fight.m_GodPowerUIEffectRight = Hidden(hud, "GodPowerUIEffectRight", 5);
 			hud.AddComponent<GUIPingCheck>();
 			Player.Blank("CombatTile");
 
@@ -289,6 +318,18 @@ namespace Start
 			for (int i = 0; i < count; i++)
 				buttons[i] = group.transform.Find("Tab" + i).GetComponent<tk2dUIToggleButton>();
 			group.ToggleBtns = buttons;
+		}
+
+		// Hidden children "<name>0", "<name>1", ...
+		static GameObject[] Hidden(GameObject parent, string name, int count)
+		{
+			var children = new GameObject[count];
+			for (int i = 0; i < count; i++)
+			{
+				children[i] = Child(parent, name + i);
+				children[i].SetActive(false);
+			}
+			return children;
 		}
 
 		static GameObject Child(GameObject parent, string name)
