@@ -2,7 +2,9 @@
 // objects and components that the code looks up, by name, with no art or layout; then the player loop.
 // The game's own start (GameApplication calling initialize(), the game states, config, data) is src code.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using LitJson;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -188,6 +190,35 @@ namespace Start
 			languageSlot.GetComponent<BoxCollider>().size = new Vector3(200, 30, 1);
 			languageSlot.GetComponent<cUI_ScrollDownMenuSlot>().m_BG_Button = languageSlot.GetComponent<tk2dUIItem>();
 
+			// The troops' art (Assetbundles/Character/A_<ResID>, a citizen's, as attacker or defender): an animation library
+			// with the clips the code plays, facing up-right and down-right; an attack clip's frame hits, or fires where
+			// the clip's skill has a missile (the skills of Attack, Skill1 and Skill2 are the citizen's N, P and H skills).
+			var missiles = new Dictionary<int, bool>();
+			foreach (JsonData skill in Rows("Skill"))
+				missiles[(int)skill["GUID"]] = ((string)skill["Missile_ResID"]).Length > 0;
+			foreach (JsonData citizen in Rows("Citizen"))
+			{
+				GameObject character = Resources.Load("Assetbundles/Character/A_" + (string)citizen["ResID"]) as GameObject;
+				var clips = new List<tk2dSpriteAnimationClip>();
+				foreach (string facing in new[] { "-UR", "-BR" })
+				{
+					foreach (string loop in new[] { "Idle", "Run" })
+						clips.Add(new tk2dSpriteAnimationClip { name = loop + facing, frames = new[] { new tk2dSpriteAnimationFrame() } });
+					foreach (string once in new[] { "Charge", "Stun", "Dead" })
+						clips.Add(new tk2dSpriteAnimationClip { name = once + facing, wrapMode = tk2dSpriteAnimationClip.WrapMode.Once, frames = new[] { new tk2dSpriteAnimationFrame() } });
+					foreach (var attack in new[] { ("Attack", "SkillID_N"), ("Skill1", "SkillID_P"), ("Skill2", "SkillID_H") })
+						clips.Add(new tk2dSpriteAnimationClip
+						{
+							name = attack.Item1 + facing,
+							wrapMode = tk2dSpriteAnimationClip.WrapMode.Once,
+							frames = new[] { new tk2dSpriteAnimationFrame { triggerEvent = true, eventInfo = missiles.TryGetValue((int)citizen[attack.Item2], out bool missile) && missile ? "fire" : "hit" } },
+						});
+				}
+				tk2dSpriteAnimation library = character.AddComponent<tk2dSpriteAnimation>();
+				library.clips = clips.ToArray();
+				character.GetComponent<tk2dSpriteAnimator>().Library = library;
+			}
+
 			// The colosseum's PK manager (GUIBuilding instantiates it; PKManager.Awake hands itself to the app).
 			Menu<PKManager>("Prefabs/PK/PKManager");
 
@@ -318,6 +349,14 @@ namespace Start
 			for (int i = 0; i < count; i++)
 				buttons[i] = group.transform.Find("Tab" + i).GetComponent<tk2dUIToggleButton>();
 			group.ToggleBtns = buttons;
+		}
+
+		// The rows of a data table (Resources/Assetbundles/DBF/<table>, a JSON object a line).
+		static IEnumerable<JsonData> Rows(string table)
+		{
+			foreach (string line in (Resources.Load("Assetbundles/DBF/" + table) as TextAsset).text.Split('\n'))
+				if (line.Trim().Length > 0)
+					yield return JsonMapper.ToObject(line);
 		}
 
 		// Hidden children "<name>0", "<name>1", ...

@@ -44,7 +44,7 @@ namespace Project2.Tests
 		}
 
 		// What the player needs to attack: a barrack with the swordsman, the rival in the PVP list (as the server
-		// syncs them), the swordsman's attack clips (its art: a hit on the clip's frame).
+		// syncs them).
 		void SetUpAttacker()
 		{
 			int me = Role.roleDBID;
@@ -56,18 +56,6 @@ namespace Project2.Tests
 			Assert.True(GameFixture.RunUntil(() => Role.pvpRivalData.ContainsKey(0) && Role.pvpRivalData[0].rivalRoleDBID == RIVAL && Role.barrackData.citizenGUID[0] == CITIZEN && Role.citizenData.ContainsKey(CITIZEN), 5));
 			Role.baseRoleData.protectEndTime = DateTime.Now.AddDays(-1);   // no protection to give up
 
-			GameObject swordsman = Resources.Load("Assetbundles/Character/A_" + GameDataDB.CitizenDB.GetData(2000101).ResID) as GameObject;
-			if (swordsman.GetComponent<tk2dSpriteAnimator>().Library == null)
-			{
-				var library = swordsman.AddComponent<tk2dSpriteAnimation>();
-				library.clips = new[] { "Attack-UR", "Attack-BR" }.Select(name => new tk2dSpriteAnimationClip
-				{
-					name = name,
-					wrapMode = tk2dSpriteAnimationClip.WrapMode.Once,
-					frames = new[] { new tk2dSpriteAnimationFrame { triggerEvent = true, eventInfo = "hit" } },
-				}).ToArray();
-				swordsman.GetComponent<tk2dSpriteAnimator>().Library = library;
-			}
 			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVP);
 		}
 

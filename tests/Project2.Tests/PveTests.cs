@@ -107,6 +107,46 @@ namespace Project2.Tests
 			GameFixture.Run(0.3);
 		}
 
+		// J28, J31: a stage fought to its end: the troop sent from the barrack hits the stage's buildings (on its attack
+		// clip's frame) until they fall, the battle ends, the reward is asked for and the summary shows it.
+		[Fact]
+		public void WinsAStageAndGetsItsReward()
+		{
+			var sent = Record();
+			EnsureTroops();
+			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
+			GUIHUD.instance.m_AttackButton.SimulateClick();
+			GUIPVE pve = Singleton<GUIPVE>.instance;
+			GameFixture.Run(0.1);
+			StageBall(pve, 0).SimulateClick();
+			pve.m_BoxOKButton.SimulateClick();
+			CombatManager combat = GameFixture.App.combatManager;
+			Assert.True(GameFixture.RunUntil(() => InState<FightState>() && combat.GetCombatData() != null && combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm && GUIHUDFight.instance != null, 10));
+			S_CombatData data = combat.GetCombatData();
+			int castleHP = combat.GetBuildingCombatData(0).hp;
+			UIItemBarrackCitizen troop = GUIHUDFight.instance.BarrackSubMenus[0].citizenItems.First(c => c.guid == 941);
+			Assert.True(troop.citizenButton.SimulateClick());
+
+			Time.timeScale = 10;
+			try
+			{
+				Assert.True(GameFixture.RunUntil(() => combat.GetBuildingCombatData(0).hp < castleHP, 20), "the castle was not hit");
+				Assert.True(GameFixture.RunUntil(() => data.state == ENUM_CombatState.ENUM_CombatState_End, 60), "the battle did not end");
+				Assert.Equal(100, data.gotedPercent);
+				Assert.Equal(0, combat.GetBuildingCombatData(0).hp);
+				Assert.True(GameFixture.RunUntil(() => SentLine(sent, "\"PKID\":2503") != null && GUIHUDFight.instance.m_CombatSummaryMenu.activeSelf, 10), "no reward");
+				Assert.True(GameFixture.RunUntil(() => GUIHUDFight.instance.m_CSMBackToMapMenuButton.SimulateClick(), 10));
+			}
+			finally
+			{
+				Time.timeScale = 1;
+			}
+			Assert.True(GameFixture.RunUntil(() => pve.gameObject.activeInHierarchy, 10));
+			pve.m_CloseButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => InState<MainState>(), 10));
+			GameFixture.Run(0.3);
+		}
+
 		// J28 rules: a role with no troops in its barrack is sent to the barrack instead of a battle; a stage
 		// attacked straight from its confirm box loads the stage's town and goes to the battle confirm.
 		[Fact]
