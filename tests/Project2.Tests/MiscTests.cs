@@ -420,8 +420,11 @@ namespace Project2.Tests
 			Assert.True(ClickHere(guide).SimulateClick());
 			GUIDialogue dialogue = Singleton<GUIDialogue>.instance;
 			Assert.True(Wait(() => !guide.gameObject.activeSelf && dialogue.gameObject.activeSelf));
-			// The speaker's portrait is art the stand-in has not got, so the line never takes taps: closed here.
-			dialogue.Close();
+			// Its one line takes taps once the speaker's portrait ("C_Guide") has loaded: Next ends it.
+			Assert.True(Wait(() => { dialogue.m_NextBtn.SimulateClick(); return !dialogue.gameObject.activeSelf; }));
+			// Shown again, Skip ends it.
+			dialogue.ShowDialogue(9101);
+			Assert.True(Wait(() => { dialogue.m_SkipBtn.SimulateClick(); return !dialogue.gameObject.activeSelf; }));
 
 			guide.PlayByGUID(60);
 			Assert.Equal(0, guide.GetNowGuideID());
@@ -493,6 +496,21 @@ namespace Project2.Tests
 			Role.baseRoleData.gold = max - 99;
 			Assert.Equal(ENUM_GiftType.ENUM_GiftType_Gold, MinoLinUtility.CheckMailRewardLimitEnough(mail));
 			Role.baseRoleData.gold = gold;
+		}
+
+		// J60: music by GUID: the sound table names the clip, which loads from its file and plays, looping.
+		[Fact]
+		public void MusicByGuidPlaysItsClip()
+		{
+			UnityEngine.AudioSource music = GameFixture.App.GetAudioSource_BackMusic();
+			GameFixture.App.PlayBGMusicByGUID(SoundClipGenerator.MUSIC_GUIPVP_PVE_ID);
+			Assert.Equal("BGM_10020", music.clip.name);
+			Assert.True(music.loop);
+			GameFixture.Run(0.2);
+			Assert.True(music.isPlaying);
+			GameFixture.App.PlayBGMusicByGUID(SoundClipGenerator.MUSIC_MAIN_ID);
+			Assert.Equal("BGM_10010", music.clip.name);
+			Assert.True(music.isPlaying);
 		}
 
 		// J60: message boxes queue: a second message waits until the first is closed, and OK runs the shown message's

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): Resources (files under <dataPath>/Resources, blank assets for missing art), TextAsset, ScriptableObject, AssetBundle.
+// Stand-in for the Unity engine (UnityEngine.dll): Resources (files under <dataPath>/Resources as their kind, blank assets for missing art), TextAsset, ScriptableObject, AssetBundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,16 +16,67 @@ namespace UnityEngine
 		public static Object Load(string path) { return Load(path, null); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-		// A file gives a TextAsset (text and bytes); anything else, or a missing file, gives a blank asset of the
-		// requested type (a blank prefab when no type is given); a missing TextAsset is null.
+		// A file loads as its kind, typed or not: an image as a Texture2D, a sound as an AudioClip (one asset a file,
+		// as in Unity), anything else as a TextAsset (text and bytes). Another type, or a missing file, gives a blank
+		// asset of the requested type (a blank prefab when no type is given); a missing TextAsset is null.
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Type type = systemTypeInstance;
 			string file = FindFile(path);
-			if (file != null && (type == null || type == typeof(Object) || type == typeof(TextAsset)))
-				return new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
+			if (file != null)
+			{
+				Object asset = FileAsset(file);
+				if (type == null || type.IsInstanceOfType(asset)) return asset;
+			}
 			if (type == typeof(TextAsset)) return null;
 			return Blank(path, type ?? typeof(GameObject));
+		}
+
+		static readonly Dictionary<string, Object> s_Files = new Dictionary<string, Object>();
+
+		static Object FileAsset(string file)
+		{
+			string name = Path.GetFileNameWithoutExtension(file);
+			string kind = Path.GetExtension(file).ToLowerInvariant();
+			bool image = kind == ".png" || kind == ".jpg" || kind == ".jpeg", sound = kind == ".wav" || kind == ".ogg" || kind == ".mp3";
+			if (!image && !sound) return new TextAsset(name, File.ReadAllBytes(file));
+			if (s_Files.TryGetValue(file, out Object loaded) && loaded) return loaded;
+			byte[] bytes = File.ReadAllBytes(file);
+			Object asset;
+			if (image)
+			{
+				var texture = new Texture2D(2, 2);
+				texture.LoadImage(bytes);
+				asset = texture;
+			}
+			else
+				asset = Wave(bytes);
+			asset.name = name;
+			s_Files[file] = asset;
+			return asset;
+		}
+
+		// A RIFF WAVE file's clip: channels and rate from its "fmt " chunk, samples from its "data" chunk
+		// (other sounds: a clip with no samples).
+		static AudioClip Wave(byte[] b)
+		{
+			var clip = new AudioClip();
+			int bytesPerSample = 0;
+			for (int p = 12; b.Length >= 12 && b[0] == 'R' && b[8] == 'W' && p + 8 <= b.Length;)
+			{
+				string id = Encoding.ASCII.GetString(b, p, 4);
+				int size = BitConverter.ToInt32(b, p + 4);
+				if (id == "fmt " && p + 24 <= b.Length)
+				{
+					clip.channels = BitConverter.ToInt16(b, p + 10);
+					clip.frequency = BitConverter.ToInt32(b, p + 12);
+					bytesPerSample = clip.channels * BitConverter.ToInt16(b, p + 22) / 8;
+				}
+				else if (id == "data" && bytesPerSample > 0)
+					clip.samples = Math.Min(size, b.Length - p - 8) / bytesPerSample;
+				p += 8 + size + (size & 1);
+			}
+			return clip;
 		}
 
 		internal static Object Blank(string path, Type type)
