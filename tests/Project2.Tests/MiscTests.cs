@@ -278,6 +278,7 @@ namespace Project2.Tests
 			Assert.Equal(new[] { 1, -1, 42 }, ranks.m_RankList.Select(r => r.rank));
 			Assert.Equal("Champion", ranks.m_RankList[0].roleName);
 			Assert.Equal(42, ranks.m_MyRank);
+			Assert.Equal("42", menu.m_PersonalRankText.text);
 			Assert.Single(Sent(700));
 
 			Close(menu, menu.m_CloseButton);
@@ -322,8 +323,29 @@ namespace Project2.Tests
 			Assert.False(option.m_MusicToggleControl.IsOn);
 			Assert.True(option.m_MusicToggleControl.uiItem.SimulateClick());
 			option.m_SoundScrollbar.Value = 1f;
+			// The language list: its button shows it, a tap on a language picks it and hides the list (picked back
+			// here: closing with another language logs out).
+			ScrollDownMenu languages = option.m_LanguageScrollDownMenu;
+			ENUM_LanguageType language = option.LanguageType;
+			int other = language == (ENUM_LanguageType)0 ? 1 : 0;
+			foreach (int pick in new[] { other, (int)language })
+			{
+				Assert.True(languages.m_ShowListButton.SimulateClick());
+				Assert.True(LanguageSlot(languages, pick).SimulateClick());
+				Assert.Equal((ENUM_LanguageType)pick, option.LanguageType);
+				Assert.Equal(GameDataDB.StrID(1810 + pick), languages.m_SelectedText.text);
+				Assert.False(languages.m_ScrollListDynamicListController.m_ScrollableArea.gameObject.activeSelf);
+				GameFixture.Run(0.3);
+			}
 			Close(option, option.m_CloseButton);
 			Assert.False(GameFixture.App.GetAudioSource_BackMusic().mute);
+		}
+
+		// The language list's slot of that language (the list shows all three from the first).
+		static tk2dUIItem LanguageSlot(ScrollDownMenu languages, int index)
+		{
+			ScrollListDynamicListController list = languages.m_ScrollListDynamicListController;
+			return list.m_ScrollableArea.contentContainer.transform.Find(list.m_SlotRefObj.name + index).GetComponent<cUI_ScrollDownMenuSlot>().m_BG_Button;
 		}
 
 		// J54: binding Facebook from the options asks first; sign-in is never available, so it ends in the Facebook

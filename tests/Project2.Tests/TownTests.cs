@@ -191,6 +191,7 @@ namespace Project2.Tests
 			Building house = MovableBuilding();
 			int guid = house.m_GUID;
 			int x = Role.buildingData[guid].x, y = Role.buildingData[guid].y;
+			ENUM_UnitType type = GameDataDB.UnitDB.GetData(Role.buildingData[guid].tmpID).Type;
 			GUIHUD hud = GUIHUD.instance;
 
 			hud.m_RoadEditModeButton.SimulateClick();
@@ -238,7 +239,10 @@ namespace Project2.Tests
 			Map.FindBuilding(guid).LocatedTile.OnSelect();
 			hud.m_RCStorageButton.SimulateClick();
 			Assert.False(hud.m_RCConfirmButton.enabled);
-			Map.PlaceStorageUnit(guid);
+			GUIBuildingStorage storage = Singleton<GUIBuildingStorage>.instance;
+			int tab = Enumerable.Range(0, (int)ENUM_BuildNewType.Max).First(i => storage.CheckBuildNewType((ENUM_BuildNewType)i, type));
+			Assert.True(storage.m_TagToggleButtonGroup.ToggleBtns[tab].uiItem.SimulateClick());
+			Assert.True(storage.m_BuilingListDynamicListController.m_SlotList.Single(slot => slot.m_SlotButton.gameObject.activeInHierarchy).m_SlotButton.SimulateClick());
 			uint target = FreeSpot(x, y);
 			Map.UpdateMovingBuilding(target);
 			Map.m_btnUnitEditorOK.SimulateClick();
