@@ -66,6 +66,7 @@ namespace UnityEngine
 			{
 				string id = Encoding.ASCII.GetString(b, p, 4);
 				int size = BitConverter.ToInt32(b, p + 4);
+				if (size < 0) break;
 				if (id == "fmt " && p + 24 <= b.Length)
 				{
 					clip.channels = BitConverter.ToInt16(b, p + 10);
