@@ -315,6 +315,7 @@ namespace Project2.Tests
 			Assert.Equal(new[] { 1, -1, 42 }, ranks.m_RankList.Select(r => r.rank));
 			Assert.Equal("Champion", ranks.m_RankList[0].roleName);
 			Assert.Equal(42, ranks.m_MyRank);
+			Assert.Equal("42", menu.m_PersonalRankText.text);
 			Assert.Single(Sent(700));
 
 			Close(menu, menu.m_CloseButton);
@@ -359,8 +360,29 @@ namespace Project2.Tests
 			Assert.False(option.m_MusicToggleControl.IsOn);
 			Assert.True(option.m_MusicToggleControl.uiItem.SimulateClick());
 			option.m_SoundScrollbar.Value = 1f;
+			// The language list: its button shows it, a tap on a language picks it and hides the list (picked back
+			// here: closing with another language logs out).
+			ScrollDownMenu languages = option.m_LanguageScrollDownMenu;
+			ENUM_LanguageType language = option.LanguageType;
+			int other = language == (ENUM_LanguageType)0 ? 1 : 0;
+			foreach (int pick in new[] { other, (int)language })
+			{
+				Assert.True(languages.m_ShowListButton.SimulateClick());
+				Assert.True(LanguageSlot(languages, pick).SimulateClick());
+				Assert.Equal((ENUM_LanguageType)pick, option.LanguageType);
+				Assert.Equal(GameDataDB.StrID(1810 + pick), languages.m_SelectedText.text);
+				Assert.False(languages.m_ScrollListDynamicListController.m_ScrollableArea.gameObject.activeSelf);
+				GameFixture.Run(0.3);
+			}
 			Close(option, option.m_CloseButton);
 			Assert.False(GameFixture.App.GetAudioSource_BackMusic().mute);
+		}
+
+		// The language list's slot of that language (the list shows all three from the first).
+		static tk2dUIItem LanguageSlot(ScrollDownMenu languages, int index)
+		{
+			ScrollListDynamicListController list = languages.m_ScrollListDynamicListController;
+			return list.m_ScrollableArea.contentContainer.transform.Find(list.m_SlotRefObj.name + index).GetComponent<cUI_ScrollDownMenuSlot>().m_BG_Button;
 		}
 
 		// J54: binding Facebook from the options asks first; sign-in is never available, so it ends in the Facebook
@@ -463,8 +485,11 @@ namespace Project2.Tests
 			Assert.True(ClickHere(guide).SimulateClick());
 			GUIDialogue dialogue = Singleton<GUIDialogue>.instance;
 			Assert.True(Wait(() => !guide.gameObject.activeSelf && dialogue.gameObject.activeSelf));
-			// The speaker's portrait is art the stand-in has not got, so the line never takes taps: closed here.
-			dialogue.Close();
+			// Its one line takes taps once the speaker's portrait ("C_Guide") has loaded: Next ends it.
+			Assert.True(Wait(() => { dialogue.m_NextBtn.SimulateClick(); return !dialogue.gameObject.activeSelf; }));
+			// Shown again, Skip ends it.
+			dialogue.ShowDialogue(9101);
+			Assert.True(Wait(() => { dialogue.m_SkipBtn.SimulateClick(); return !dialogue.gameObject.activeSelf; }));
 
 			guide.PlayByGUID(60);
 			Assert.Equal(0, guide.GetNowGuideID());
@@ -554,6 +579,21 @@ namespace Project2.Tests
 			Role.baseRoleData.gold = max - 99;
 			Assert.Equal(ENUM_GiftType.ENUM_GiftType_Gold, MinoLinUtility.CheckMailRewardLimitEnough(mail));
 			Role.baseRoleData.gold = gold;
+		}
+
+		// J60: music by GUID: the sound table names the clip, which loads from its file and plays, looping.
+		[Fact]
+		public void MusicByGuidPlaysItsClip()
+		{
+			UnityEngine.AudioSource music = GameFixture.App.GetAudioSource_BackMusic();
+			GameFixture.App.PlayBGMusicByGUID(SoundClipGenerator.MUSIC_GUIPVP_PVE_ID);
+			Assert.Equal("BGM_10020", music.clip.name);
+			Assert.True(music.loop);
+			GameFixture.Run(0.2);
+			Assert.True(music.isPlaying);
+			GameFixture.App.PlayBGMusicByGUID(SoundClipGenerator.MUSIC_MAIN_ID);
+			Assert.Equal("BGM_10010", music.clip.name);
+			Assert.True(music.isPlaying);
 		}
 
 		// J60: message boxes queue: a second message waits until the first is closed, and OK runs the shown message's
