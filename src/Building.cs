@@ -2158,6 +2158,9 @@ public class Building : Unit
             return;
         }
 
+        // The new level starts whole, as an upgrade finished offline does.
+        buildingData.hp = buildingTemplate.Attr.MaxHP;
+
         //---------------HARD CODE------------
         if (buildingTemplate.Type == ENUM_UnitType.ENUM_UnitType_SummonTower)
         {

@@ -467,6 +467,31 @@ namespace Project2.Tests
 			Assert.False(info.m_UpgradeContent.activeSelf);
 			info.Close();
 			GUIHUD.instance.CloseBuildingMenu();
+
+			// The castle upgraded from the same menu: once the server reports it done, it holds and shows the
+			// level 2 template's hit points.
+			int gold = Role.baseRoleData.gold, workers = Role.tempRoleData.leftWorkerCount;
+			Role.baseRoleData.gold = 5000;
+			Press(Tap(0).m_UpgradeButton);
+			Press(Singleton<GUIInfoAndUpgrade>.instance.m_UpgradeButton);
+			Complete(0);
+			S_Unit_Tmp upgraded = GameDataDB.UnitDB.GetData(castle.GUID + 1);
+			Assert.Equal(upgraded.GUID, Role.buildingData[0].tmpID);
+			Assert.Equal(upgraded.Attr.MaxHP, Role.buildingData[0].hp);
+			Ready();
+			Press(Tap(0).m_InfoButton);
+			Assert.Equal(string.Format("{0:N0}", upgraded.Attr.MaxHP), info.m_HPValueText.text);
+			info.Close();
+			GUIHUD.instance.CloseBuildingMenu();
+
+			// Back to the level 1 castle the other tests take, by the upgrade cancel's own roll-back.
+			Map.FindBuilding(0).ChangeState(ENUM_BuildingState.ENUM_BuildingState_Upgrade);
+			Map.FindBuilding(0).UpgradeCancel();
+			Role.SetBuildAttr(0);
+			Map.OnCastleUpgradeComplete();
+			Assert.Equal(castle.GUID, Role.buildingData[0].tmpID);
+			Role.tempRoleData.leftWorkerCount = workers;
+			Role.baseRoleData.gold = gold;
 		}
 
 		// J20: a gold house on the road to the teleport produces; after ten minutes its gold icon shows, and
