@@ -160,7 +160,13 @@ namespace Start
 			pvp.m_RefTypeList.Add(rivals);
 
 			// The summon menu's tabs (soul, gem, ticket), indexed with their "Text" labels.
-			Tabs(Menu<GUISummon>("Prefabs/HUD/Menu/SummonMenu").m_TagToggleButtonGroup, 3);
+			GUISummon summon = Menu<GUISummon>("Prefabs/HUD/Menu/SummonMenu");
+			Tabs(summon.m_TagToggleButtonGroup, 3);
+			// The gem tab's slots (small and wide), in its scroll area's content, the area in the gem tab's moving content
+			// (a slot's selection tween is named by the part three levels up, as the soul list's slots in their list).
+			summon.m_ScrollableAreaDiamondList.transform.parent = summon.m_DiamondMoveContent.transform;
+			summon.m_DiamondListItemRefObj.transform.parent = summon.m_ScrollableAreaDiamondList.contentContainer.transform;
+			summon.m_DiamondListItemRefObj_Big.transform.parent = summon.m_ScrollableAreaDiamondList.contentContainer.transform;
 			// The summon animation's effects: a summon and a star effect for each star level (1 to 6), three incoming stars.
 			GUISummonAni summonAni = Menu<GUISummonAni>("Prefabs/HUD/Menu/SummonAniMenu");
 			for (int i = 0; i < 6; i++)

@@ -347,9 +347,12 @@ namespace Project2.Tests
 			Assert.True(asked("\"iItemDBFID\":2108,\"iCount\":1,"));
 			Singleton<GUIOKCancelBox>.instance.Close();
 
-			// The gem summon (item 200, as the gem tab's button summons the chosen row) asks the server for it; the
-			// ticket tab lists the ticket summon (item 100).
-			Assert.True(summon.OnGemSummon(GameDataDB.ItemMallDB.GetData(200)));
+			// The gem tab's first slot (item 200), chosen, is summoned by the gem tab's button, which asks the server for
+			// it; the ticket tab lists the ticket summon (item 100).
+			summon.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_SummonType.Gem].uiItem.SimulateClick();
+			GameFixture.Run(0.3);
+			summon.m_DiamondListItemRefObj.transform.parent.Find(summon.m_DiamondListItemRefObj.name + "0").GetComponent<tk2dUIItem>().SimulateClick();
+			summon.m_SummonButton[(int)ENUM_SummonType.Gem].m_SummonButton.SimulateClick();
 			Assert.True(asked("\"iItemDBFID\":200,\"iCount\":1,"));
 			Singleton<GUISummonAni>.instance.Close();
 			Singleton<GUISummonResult>.instance.Close();
