@@ -112,7 +112,7 @@ namespace Project2.Tests
 		}
 
 		// J32: the preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
-		// missing god powers for gems (item 2104). J33: with the free refreshes used up, the PVP menu offers a
+		// missing god powers for gems (item 2104); in a battle a god power's button casts it. J33: with the free refreshes used up, the PVP menu offers a
 		// refresh of the rival list for gems (item 2106).
 		[Fact]
 		public void RefreshesRivalsAndFillsUpGodPowersForGems()
@@ -121,7 +121,7 @@ namespace Project2.Tests
 			int me = Role.roleDBID;
 			SetUpAttacker();
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = me, iIndex = TEMPLE, iGUID = TEMPLE, iBuildingID = 1120001, x = 18, y = 26, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
-			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleGodPower { iRoleDBID = me, iIndex = 0, iLv = 1, iNowCount = 0, iWaitCount = 0, iCreateOrder = 0, CreateTime = "1970/01/01 00:00:00", UpgradeTime = "1970/01/01 00:00:00" });
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleGodPower { iRoleDBID = me, iIndex = 0, iLv = 1, iNowCount = 1, iWaitCount = 0, iCreateOrder = 0, CreateTime = "1970/01/01 00:00:00", UpgradeTime = "1970/01/01 00:00:00" });
 			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(TEMPLE) && Role.godPower.ContainsKey(0), 5));
 			Role.baseRoleData.refreshRivalListCount = 0;
 			Role.baseRoleData.refreshRivalListCount_IM = 0;
@@ -140,6 +140,17 @@ namespace Project2.Tests
 				Assert.True(Pvp.m_GemRefreshButton.SimulateClick());
 				Assert.True(Singleton<GUIItemMallConfirmBox>.instance.m_OKButton.SimulateClick());
 				Assert.True(GameFixture.RunUntil(() => Sent(420).Any(p => p.Contains("\"iItemDBFID\":2106,")), 5));
+				ClosePvpToTown();
+
+				// In the battle, a tap on the fire stone's button starts the battle and casts it (its effect shows).
+				PickRival();
+				Assert.True(Pvp.m_BoxOKButton.SimulateClick());
+				Assert.True(GameFixture.RunUntil(() => InState(ENUM_CombatState.ENUM_CombatState_BattleConfirm), 10));
+				Assert.True(Hud.m_GodPowerButtonRefObj.transform.parent.Find("GodPower1Button/SkillButton").GetComponent<tk2dUIItem>().SimulateClick());
+				Assert.Equal(ENUM_CombatState.ENUM_CombatState_Battling, Combat.GetCombatData().state);
+				Assert.True(Hud.m_GodPowerUIEffectLeft[0].activeSelf);
+				Assert.NotNull(UnityEngine.Object.FindObjectOfType<GPFireStone>());
+				EndBattle();
 				ClosePvpToTown();
 			}
 			finally
