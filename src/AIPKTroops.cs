@@ -43,6 +43,9 @@ public class AIPKTroops : AITroops {
         
         base.GetComponent<tk2dSpriteAnimator>().AnimationEventTriggered += new System.Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int>(this.AnimationEventHandler);
         this.Init(guid, troopsID);
+        this.m_UIIFFGraphic = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/Agent/TroopsIFF") as UnityEngine.GameObject);
+        this.m_UIIFFGraphic.transform.parent = base.transform;
+        this.m_UIIFFGraphic.transform.localPosition = new UnityEngine.Vector3(0, 54, 0.0001f);
         // Assist units keep their type; every other unit is forced to the plain troop type.
         if (this.m_AIType != ENUM_AIType.ENUM_AIType_Assist)
         {

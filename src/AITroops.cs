@@ -467,7 +467,7 @@ public class AITroops : MonoBehaviour
         else
         {
             Project2App.instance.pkManager.CalcuDirection();
-            List<S_PathNode> tmpPathNodes = Project2App.instance.combatManager.GetPathNodes();
+            List<S_PathNode> tmpPathNodes = Project2App.instance.pkManager.GetPathNodes();
 
             for (int i = 0; i < tmpPathNodes.Count; i++)
             {
@@ -873,7 +873,7 @@ public class AITroops : MonoBehaviour
             isAttackerUseGround = true;
         }
 
-        if (m_Side == ENUM_SIDE.ENUM_SIDE_OFFENSE)
+        if (m_Side == ENUM_SIDE.ENUM_SIDE_OFFENSE && !m_IsPKTroops)
         {
             AIOffenseTroops tmp = (AIOffenseTroops)this;
             if (tmp.m_State == ENUM_OffenseTroopsState.ENUM_OffenseTroopsState_Polymorph)

@@ -223,6 +223,8 @@ namespace Start
 				tk2dSpriteAnimation library = character.AddComponent<tk2dSpriteAnimation>();
 				library.clips = clips.ToArray();
 				character.GetComponent<tk2dSpriteAnimator>().Library = library;
+				// The colosseum duel's troops (PKManager.CreateAllTroops) are the same citizens' agents.
+				(Resources.Load("Prefabs/Agent/A_" + (string)citizen["ResID"]) as GameObject).GetComponent<tk2dSpriteAnimator>().Library = library;
 			}
 
 			// The colosseum's PK manager (GUIBuilding instantiates it; PKManager.Awake hands itself to the app).
@@ -271,6 +273,8 @@ namespace Start
 			GameObject hud = HudCamera();
 			hud.AddComponent<GUIHUD>();
 			hud.AddComponent<GUIPingCheck>();
+			// The colosseum duel's combat tiles go under it (PKManager.InitCombatTile).
+			Player.Blank("PKCombatTile");
 
 			Map(ENUM_GameMode.ENUM_GameMode_Manage, sceneCamera, hud);
 		}

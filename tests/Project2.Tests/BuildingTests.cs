@@ -15,6 +15,7 @@ namespace Project2.Tests
 		const int Temple = 1120001;
 		const int Spikes = 10100;           // Unit and Trap tables: a trap
 		const int Bunker = 1080001;
+		const int Colosseum = 1170001;
 		const int ItemMallBuy = 420;        // JSONPG_CtoS_ItemMallBuy's PKID
 
 		readonly GameFixture m_Game;
@@ -735,6 +736,66 @@ namespace Project2.Tests
 			Singleton<GUICitizenListNew_Mini>.instance.Close();
 			Remove(guid);
 			Role.citizenData.Remove(citizen);
+		}
+
+		// J34: a colosseum's defence button shows its bunkers; a citizen dragged onto a defence slot asks the server to
+		// post him there (2600). Its attack button: a citizen dragged onto an attack slot, the refresh asks the server for
+		// a rival (2602), whose defenders it syncs; the PK button starts the duel, the player's citizen beats the rival's
+		// weaker one, and the summary shows the win.
+		[Fact]
+		public void FightsAnArenaDuel()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			const int citizen = 7003;
+			const int rival = 3001;
+			Citizen(citizen);
+			int guid = Place(Colosseum);
+			Complete(guid);
+
+			GUIBuilding menu = Tap(guid);
+			Press(menu.m_PKDefenseButtonRefObj.transform.parent.Find(menu.m_PKDefenseButtonRefObj.name + guid).GetComponent<tk2dUIItem>());
+			PKManager pk = GameFixture.App.pkManager;
+			Press(pk.transform.Find("PKDefenseBunkerButton0").GetComponent<tk2dUIItem>());
+			GUIPKBunker bunker = Singleton<GUIPKBunker>.instance;
+			Press(bunker.m_AssignButtons[0]);
+			DragFromCitizenList(citizen);
+			Assert.True(bunker.m_AssignButtons[0].SimulateDrop());
+			Assert.True(WaitSent(2600));
+			Assert.Contains("\"iPos\":0,\"iCitizenGUID\":" + citizen, Sent(2600).Single());
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RolePKDefCitizen { iRoleDBID = Role.roleDBID, iIndex = 0, iCitizenGUID = citizen, iTmpID = 2000101, iDefPos = 0, iNormalLV = 1, iMaxHP = 300, iAttack = 30, iDefense = 10 });
+			Assert.True(GameFixture.RunUntil(() => Role.pkDefCitizen.ContainsKey(0), 5));
+			Singleton<GUICitizenListNew_Mini>.instance.Close();
+			Press(GUIHUD.instance.m_PKDefenseExitButton);
+
+			menu = Tap(guid);
+			Press(menu.m_PKFightButtonRefObj.transform.parent.Find(menu.m_PKFightButtonRefObj.name + guid).GetComponent<tk2dUIItem>());
+			Press(pk.transform.Find("PKAttackBunkerButton0").GetComponent<tk2dUIItem>());
+			Press(bunker.m_AssignButtons[0]);
+			DragFromCitizenList(citizen);
+			Assert.True(bunker.m_AssignButtons[0].SimulateDrop());
+			Singleton<GUICitizenListNew_Mini>.instance.Close();
+			m_Game.Server.Log = line =>
+			{
+				if (line.StartsWith("game <- ") && line.Contains("\"PKID\":2602"))
+					m_Game.Server.Push(new JSONPG_StoC_RoleSync_RolePKDefCitizen { iRoleDBID = rival, iIndex = 0, iCitizenGUID = 1, iTmpID = 2000101, iDefPos = 0, iNormalLV = 1, iMaxHP = 30, iAttack = 3, iDefense = 1 });
+			};
+			try
+			{
+				Press(GUIHUD.instance.m_PKAttackSideRefreshButton);
+				Assert.True(GameFixture.RunUntil(() => GUIHUD.instance.m_PKAttackSidePKButton.enabled, 5));
+				Press(GUIHUD.instance.m_PKAttackSidePKButton);
+				Assert.Equal(ENUM_PKState.ENUM_PKState_Battling, pk.m_PKState);
+				Assert.True(GameFixture.RunUntil(() => GUIHUD.instance.m_PKSummaryPanel.activeSelf, 30));
+				Assert.Equal(ENUM_PKResult.ENUM_PKResult_Win, pk.PKResult);
+				Press(GUIHUD.instance.m_PKSummaryExitButton);
+			}
+			finally
+			{
+				Role.pkDefCitizen.Remove(0);
+				Remove(guid);
+				Role.citizenData.Remove(citizen);
+			}
 		}
 	}
 }
