@@ -440,6 +440,9 @@ namespace Project2.Tests
 			NameInput dialog = Singleton<NameInput>.instance;
 			Assert.True(Wait(() => dialog.gameObject.activeSelf && !welcome.gameObject.activeSelf));
 			GameFixture.Run(0.3);
+			// Its first opening fills in a random name from the name table, as its Random button does (the guide test's
+			// dialogue may have opened it before).
+			Assert.True(dialog.m_RandomButton.SimulateClick());
 			Assert.Equal(GameDataDB.CitizenNameDB.GetData(30000).Name_CH + GameDataDB.CitizenNameDB.GetData(31000).Name_CH, dialog.m_textInput.Text);
 
 			dialog.m_textInput.Text = "Lord Nimble";
@@ -490,6 +493,10 @@ namespace Project2.Tests
 			// Shown again, Skip ends it.
 			dialogue.ShowDialogue(9101);
 			Assert.True(Wait(() => { dialogue.m_SkipBtn.SimulateClick(); return !dialogue.gameObject.activeSelf; }));
+			// Its end leads on to the naming guide (J55): the name dialog it opens is closed here.
+			NameInput naming = Singleton<NameInput>.instance;
+			Assert.True(Wait(() => naming.gameObject.activeSelf));
+			naming.Close();
 
 			guide.PlayByGUID(60);
 			Assert.Equal(0, guide.GetNowGuideID());
