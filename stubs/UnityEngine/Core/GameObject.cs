@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal bool m_IsAsset;            // a loaded prefab: not in the scene, gets no messages
 		internal bool m_Placeholder;        // blank prefab, its clones and the children made for it
 		internal int m_PlaceholderDepth;
+		internal readonly List<Type> m_DestroyedTypes = new List<Type>();   // a placeholder's components destroyed: not made again
 		string m_Tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
@@ -93,7 +94,8 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = FindComponent(type);
-			if (c == null && m_Placeholder && Placeholder.CanAdd(type) && !Placeholder.AddedByName(type)) c = AddComponent(type);
+			if (c == null && m_Placeholder && Placeholder.CanAdd(type) && !Placeholder.AddedByName(type) && !m_DestroyedTypes.Exists(type.IsAssignableFrom))
+				c = AddComponent(type);
 			return c;
 		}
 		public Component GetComponent(string type)

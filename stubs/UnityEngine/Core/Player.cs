@@ -231,6 +231,7 @@ namespace UnityEngine.StandIn
 			}
 			c.m_Destroyed = true;
 			c.m_GameObject?.m_Components.Remove(c);
+			if (c.m_GameObject != null && c.m_GameObject.m_Placeholder) c.m_GameObject.m_DestroyedTypes.Add(c.GetType());
 		}
 
 		// ---- coroutines ----
