@@ -536,5 +536,30 @@ namespace Project2.Tests
 			Assert.True(Project2App.GetGameSystemData().IsOpenningBattlePlayed);
 			Assert.True(Seen("login <- "));
 		}
+
+		// Not skipped, it plays to its record's end (the buildings fall, the troops' AI stops, then the end): marked
+		// played, it logs out into the login and the town.
+		[Fact]
+		public void TheOpeningBattlePlayedToItsEndLogsIn()
+		{
+			Project2App before = GameFixture.App;
+			Project2App.GetGameSystemData().IsOpenningBattlePlayed = false;
+			before.GameLogOut(true);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is FightState
+				&& GameFixture.App.combatManager.GetCombatData() != null && GameFixture.App.combatManager.GetOffenseTroops() != null
+				&& GameFixture.App.combatManager.GetOffenseTroops().Count > 0, 60));
+			Project2App opening = GameFixture.App;
+			Time.timeScale = 10;   // the battle at ten times the speed; its end restores it
+			try
+			{
+				Assert.True(GameFixture.RunUntil(() => GameFixture.App != opening && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 90), "the town was not entered");
+			}
+			finally
+			{
+				Time.timeScale = 1;
+			}
+			Assert.True(Project2App.GetGameSystemData().IsOpenningBattlePlayed);
+			Assert.True(Seen("login <- "));
+		}
 	}
 }
