@@ -58,11 +58,7 @@ public class JsonSlot_SystemCmd : BaseHandler
 				message.roleName = "System";
 				message.CreateTime = DateTime.UtcNow + Project2App.instance.CorrectionTime;
 				message.content = jsonOB.SystemMsg;
-				Project2App.instance.m_ChannelSystem.AddZoneMessage(message);
-				if (Singleton<GUIGuildChannel>.m_IsAwake)
-				{
-					Singleton<GUIGuildChannel>.instance.AddZoneMessage(message);
-				}
+				AddZoneMessage(message);
 				break;
 		}
 	}
@@ -102,6 +98,12 @@ public class JsonSlot_SystemCmd : BaseHandler
 		}
 		message.CreateTime = sendTime;
 		message.content = jsonOB.strContent;
+		AddZoneMessage(message);
+	}
+
+	// 世界頻道訊息存入 ChannelSystem，頻道介面已建立時也加到介面上
+	private static void AddZoneMessage(S_ZoneMessageData message)
+	{
 		Project2App.instance.m_ChannelSystem.AddZoneMessage(message);
 		if (Singleton<GUIGuildChannel>.m_IsAwake)
 		{
