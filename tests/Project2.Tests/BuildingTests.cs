@@ -711,27 +711,7 @@ namespace Project2.Tests
 		[Fact]
 		public void AssignsACitizenToABusiness()
 		{
-			Ready();
-			Role.baseRoleData.gold = 1000;
-			const int citizen = 7001;
-			Citizen(citizen);
-			int guid = Place(GoldHouse);
-			Complete(guid);
-
-			GUIBuilding menu = Tap(guid);
-			tk2dUIItem job = menu.m_AssignJobButtonRefObj.transform.parent.Find("AssignJobButton0").GetComponent<tk2dUIItem>();
-			Press(job);
-			Assert.True(Singleton<GUICitizenListNew_Mini>.instance.gameObject.activeInHierarchy);
-			DragFromCitizenList(citizen);
-			Assert.True(job.SimulateDrop());
-
-			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign));
-			Assert.Contains("\"iBuildingGUID\":" + guid + ",\"iPos\":0,\"iCitizenGUID\":" + citizen, Sent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign).Single());
-			Assert.True(GameFixture.RunUntil(() => Role.citizenData[citizen].optionFlag.StuffLock, 5));
-
-			Singleton<GUICitizenListNew_Mini>.instance.Close();
-			Remove(guid);
-			Role.citizenData.Remove(citizen);
+			AssignsFromTheCitizenList(GoldHouse, 7001, menu => menu.m_AssignJobButtonRefObj.transform.parent.Find("AssignJobButton0").GetComponent<tk2dUIItem>());
 		}
 
 		// J21: a finished bunker's menu has a guard slot for each of its guards; dragging a citizen from the list onto
@@ -739,20 +719,28 @@ namespace Project2.Tests
 		[Fact]
 		public void PostsAGuardInABunker()
 		{
+			AssignsFromTheCitizenList(Bunker, 7002, menu =>
+			{
+				Assert.Equal(GameDataDB.UnitDB.GetData(Bunker).MaxCitizen, menu.m_GuardButtonRefObj.transform.parent.GetComponentsInChildren<tk2dUIItem>().Count(i => i.name.StartsWith("GuardButton") && i.gameObject.activeSelf));
+				return menu.m_GuardButtonRefObj.transform.parent.Find("GuardButton0_").GetComponent<tk2dUIItem>();
+			});
+		}
+
+		// A finished building of the unit, its menu's slot (found by slotOf) pressed, the citizen dragged from the list
+		// onto it: the server is asked to put him there (iPos 0) and he is locked as staff. The building goes after.
+		void AssignsFromTheCitizenList(int unit, int citizen, Func<GUIBuilding, tk2dUIItem> slotOf)
+		{
 			Ready();
 			Role.baseRoleData.gold = 1000;
-			const int citizen = 7002;
 			Citizen(citizen);
-			int guid = Place(Bunker);
+			int guid = Place(unit);
 			Complete(guid);
 
-			GUIBuilding menu = Tap(guid);
-			Assert.Equal(GameDataDB.UnitDB.GetData(Bunker).MaxCitizen, menu.m_GuardButtonRefObj.transform.parent.GetComponentsInChildren<tk2dUIItem>().Count(i => i.name.StartsWith("GuardButton") && i.gameObject.activeSelf));
-			tk2dUIItem guard = menu.m_GuardButtonRefObj.transform.parent.Find("GuardButton0_").GetComponent<tk2dUIItem>();
-			Press(guard);
+			tk2dUIItem slot = slotOf(Tap(guid));
+			Press(slot);
 			Assert.True(Singleton<GUICitizenListNew_Mini>.instance.gameObject.activeInHierarchy);
 			DragFromCitizenList(citizen);
-			Assert.True(guard.SimulateDrop());
+			Assert.True(slot.SimulateDrop());
 
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign));
 			Assert.Contains("\"iBuildingGUID\":" + guid + ",\"iPos\":0,\"iCitizenGUID\":" + citizen, Sent(PacketID.ENUM_JSONPG_CtoS_BuildingAssign).Single());

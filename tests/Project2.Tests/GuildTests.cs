@@ -273,16 +273,22 @@ namespace Project2.Tests
 				Tap(ask.m_OKButton);
 
 				Assert.Contains("{\"iTargetRoleDBID\":1,\"PKID\":3024}", Sent());
-				Assert.Equal(0, Role.baseRoleData.guildDBID);
-				Assert.Null(Guilds.m_MyGuildData);
-				Assert.Null(Guilds.m_MyMemberData);
-				Assert.Equal(0, menu.m_ToggleButtonGroupTag.SelectedIndex);
-				Assert.True(menu.m_GuildList.activeSelf);
+				AssertOutOfTheGuild(menu);
 			}
 			finally
 			{
 				CloseMenu(menu);
 			}
+		}
+
+		// The role is in no guild any more, and the menu shows the guild list.
+		static void AssertOutOfTheGuild(GUIGuildMenu menu)
+		{
+			Assert.Equal(0, Role.baseRoleData.guildDBID);
+			Assert.Null(Guilds.m_MyGuildData);
+			Assert.Null(Guilds.m_MyMemberData);
+			Assert.Equal(0, menu.m_ToggleButtonGroupTag.SelectedIndex);
+			Assert.True(menu.m_GuildList.activeSelf);
 		}
 
 		// J40: the chief promotes (up to 5 elders) and kicks a member from the member list, and may dismiss (the guild is
@@ -340,11 +346,7 @@ namespace Project2.Tests
 				Tap(detail.m_DismissGuildButton);
 				Tap(ask.m_OKButton);
 				Assert.Contains("{\"PKID\":3026}", Sent());
-				Assert.Equal(0, Role.baseRoleData.guildDBID);
-				Assert.Null(Guilds.m_MyGuildData);
-				Assert.Null(Guilds.m_MyMemberData);
-				Assert.Equal(0, menu.m_ToggleButtonGroupTag.SelectedIndex);
-				Assert.True(menu.m_GuildList.activeSelf);
+				AssertOutOfTheGuild(menu);
 			}
 			finally
 			{

@@ -57,6 +57,15 @@ namespace Project2.Tests
 			}
 		}
 
+		// The HUD's attack button with PVE last opened: the PVE map, a moment to lay it out.
+		static GUIPVE OpenPveMap()
+		{
+			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
+			GUIHUD.instance.m_AttackButton.SimulateClick();
+			GameFixture.Run(0.2);
+			return Singleton<GUIPVE>.instance;
+		}
+
 		static tk2dUIItem StageBall(GUIPVE pve, int stage)
 		{
 			return pve.m_SlotRefObj.transform.parent.Find(pve.m_SlotRefObj.name + stage).GetComponent<tk2dUIItem>();
@@ -70,11 +79,8 @@ namespace Project2.Tests
 		{
 			var sent = Record();
 			EnsureTroops();
-			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
-			GUIHUD.instance.m_AttackButton.SimulateClick();
-			GUIPVE pve = Singleton<GUIPVE>.instance;
+			GUIPVE pve = OpenPveMap();
 			Assert.True(pve.gameObject.activeInHierarchy);
-			GameFixture.Run(0.1);
 
 			// Stage 2 needs a star on stage 1.
 			StageBall(pve, 1).SimulateClick();
@@ -114,14 +120,9 @@ namespace Project2.Tests
 		{
 			var sent = Record();
 			EnsureTroops();
-			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
-			GUIHUD.instance.m_AttackButton.SimulateClick();
-			GUIPVE pve = Singleton<GUIPVE>.instance;
-			GameFixture.Run(0.1);
-			StageBall(pve, 0).SimulateClick();
-			pve.m_BoxOKButton.SimulateClick();
-			CombatManager combat = GameFixture.App.combatManager;
-			Assert.True(GameFixture.RunUntil(() => InState<FightState>() && combat.GetCombatData() != null && combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm && GUIHUDFight.instance != null, 10));
+			GUIPVE pve = OpenPveMap();
+			CombatManager combat = AttackStage(pve, 0);
+			Assert.True(GameFixture.RunUntil(() => GUIHUDFight.instance != null, 10));
 			S_CombatData data = combat.GetCombatData();
 			int castleHP = combat.GetBuildingCombatData(0).hp;
 			UIItemBarrackCitizen troop = GUIHUDFight.instance.BarrackSubMenus[0].citizenItems.First(c => c.guid == 941);
@@ -157,10 +158,7 @@ namespace Project2.Tests
 			for (int slot = 0; slot < 16; slot++)
 				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBarrackData { iRoleDBID = Role.roleDBID, iIndex = slot, iCitizenGUID = -1 });
 			Assert.True(GameFixture.RunUntil(() => Role.barrackData.citizenGUID.All(g => g == -1), 5));
-			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
-			GUIHUD.instance.m_AttackButton.SimulateClick();
-			GUIPVE pve = Singleton<GUIPVE>.instance;
-			GameFixture.Run(0.1);
+			GUIPVE pve = OpenPveMap();
 			GUIMessageBox message = Singleton<GUIMessageBox>.instance;
 			DismissMessages();
 			StageBall(pve, 0).SimulateClick();
@@ -213,10 +211,7 @@ namespace Project2.Tests
 		{
 			var sent = Record();
 			EnsureTroops();
-			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
-			GUIHUD.instance.m_AttackButton.SimulateClick();
-			GUIPVE pve = Singleton<GUIPVE>.instance;
-			GameFixture.Run(0.1);
+			GUIPVE pve = OpenPveMap();
 			Assert.Equal(0, GUIPVE.m_NowCollegeIndex);
 			Func<bool> confirm = () =>
 			{
@@ -240,10 +235,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.RunUntil(() => Role.pveData.hardLv[0] == 0, 5));
 			DismissMessages();
 
-			StageBall(pve, 7).SimulateClick();
-			pve.m_BoxOKButton.SimulateClick();
-			CombatManager combat = GameFixture.App.combatManager;
-			Assert.True(GameFixture.RunUntil(() => InState<FightState>() && combat.GetCombatData() != null && combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm, 10));
+			CombatManager combat = AttackStage(pve, 7);
 			GUIHUDFight.instance.BarrackSubMenus.SelectMany(row => row.citizenItems).First(item => item.guid == 941).citizenButton.SimulateClick();
 			foreach (int building in new[] { 0, 2, 3 })	// the castle and the stage's two gold houses
 				GameFixture.App.mapManager.FindBuilding(building).Kill();
@@ -350,10 +342,7 @@ namespace Project2.Tests
 			var sent = Record();
 			EnsureTroops();
 			PushStageScores(1, 0, 1);
-			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
-			GUIHUD.instance.m_AttackButton.SimulateClick();
-			GUIPVE pve = Singleton<GUIPVE>.instance;
-			GameFixture.Run(0.2);
+			GUIPVE pve = OpenPveMap();
 			DismissMessages();
 			try
 			{
@@ -423,10 +412,7 @@ namespace Project2.Tests
 		{
 			var sent = Record();
 			EnsureTroops();
-			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVE);
-			GUIHUD.instance.m_AttackButton.SimulateClick();
-			GUIPVE pve = Singleton<GUIPVE>.instance;
-			GameFixture.Run(0.2);
+			GUIPVE pve = OpenPveMap();
 			DismissMessages();
 
 			PushEvent(-1, -1);
