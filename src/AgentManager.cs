@@ -615,7 +615,7 @@ public class AgentManager : MonoBehaviour
 		{
 			// A building at -1,-1 has no valid position on the map, so no worker is sent there.
 			if (tmpElement.Value.x != -1 && tmpElement.Value.y != -1) { // 2015.03.04 檢查轉換到大世界的建築是否受牆壁阻擋, 如果沒有符合房屋擺放位置則建築預設會在x,y=-1,-1
-				if (tmpElement.Value.state == ENUM_BuildingState.ENUM_BuildingState_Normal || tmpElement.Value.state == ENUM_BuildingState.ENUM_BuildingState_Upgrade) {
+				if (tmpElement.Value.state == ENUM_BuildingState.ENUM_BuildingState_Build || tmpElement.Value.state == ENUM_BuildingState.ENUM_BuildingState_Upgrade) {
 					SendWorkerToWorking(Project2App.instance.mapManager.FindBuilding(tmpElement.Value.guid), false);
 				}
 			}

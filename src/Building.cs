@@ -2074,6 +2074,9 @@ public class Building : Unit
             return;
         }
 
+        // The new level starts whole, as in UpgradeComplete.
+        buildingData.hp = m_BuildingTemplete.Attr.MaxHP;
+
         if (m_State == ENUM_BuildingState.ENUM_BuildingState_Normal && C_RoleDataEx.IsBizBuildingUnit(m_BuildingTemplete.Type))
         {
             Project2App.instance.roleSystem.GetRoleData().ResetBizData(m_GUID);

@@ -29,18 +29,6 @@ public static class ClientCommand
 		ConsoleCommand.RegCommand("saveopenningbattle", delegate(string[] args) { Project2App.instance.combatManager.SaveReplayToOpenningBattle(); return true; }, "/saveOpenningBattle : 儲存至開場戰鬥");
 		// 開場戰鬥不是防守重播：清掉之前重播留下的防守方
 		ConsoleCommand.RegCommand("playopenningbattle", delegate(string[] args) { Project2App.instance.combatManager.m_ReplayRoleDBID_Def = -1; Project2App.instance.combatManager.LoadOpenningBattleData(); Project2App.instance.combatManager.Replay(true); return true; }, "/playOpenningBattle : 播放開場戰鬥");
-		ConsoleCommand.RegCommand("setlanguage", delegate(string[] args) { SetLanguage((ENUM_LanguageType)int.Parse(args[1])); return true; }, "/setlanguage 語系(0=繁中 1=簡中 2=英文) : 設定語系");
-	}
-
-	/// <summary>
-	/// 設定語系並存檔，重新載入語言檔
-	/// </summary>
-	static void SetLanguage(ENUM_LanguageType languageType)
-	{
-		Project2App.GetGameSystemData().languageType = languageType;
-		Project2App.instance.m_GameDataManager.SaveData();
-		C_ResourceControl.NowLanguageType = languageType;
-		GameDataDB.LoadLanguage();
 	}
 
 	/// <summary>

@@ -497,7 +497,7 @@ public class Project2App : NetGameApplication
 
     private void ReloadObjc_FromResource()
     {
-        GameDataDB.LoadDBF(ENUM_GameDB_Lv.All);
+        StartCoroutine(GameDataDB.LoadDBF(ENUM_GameDB_Lv.All));
         GameDataDB.LoadLanguage();
     }
 

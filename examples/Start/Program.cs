@@ -198,12 +198,16 @@ namespace Start
 
 			// The troops' art (Assetbundles/Character/A_<ResID>, a citizen's, as attacker or defender): an animation library
 			// with the clips the code plays, facing up-right and down-right; an attack clip's frame hits, or fires where
-			// the clip's skill has a missile (the skills of Attack, Skill1 and Skill2 are the citizen's N, P and H skills).
+			// the clip's skill has a missile (the skills of Attack, Skill1 and Skill2 are the citizen's N, P and H skills); one
+			// library a ResID, which the citizens sharing it share.
 			var missiles = new Dictionary<int, bool>();
+			var resIDs = new HashSet<string>();
 			foreach (JsonData skill in Rows("Skill"))
 				missiles[(int)skill["GUID"]] = ((string)skill["Missile_ResID"]).Length > 0;
 			foreach (JsonData citizen in Rows("Citizen"))
 			{
+				if (!resIDs.Add((string)citizen["ResID"]))
+					continue;
 				GameObject character = Resources.Load("Assetbundles/Character/A_" + (string)citizen["ResID"]) as GameObject;
 				var clips = new List<tk2dSpriteAnimationClip>();
 				foreach (string facing in new[] { "-UR", "-BR" })

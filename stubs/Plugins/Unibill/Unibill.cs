@@ -40,7 +40,6 @@ public enum BillingPlatform
 
 public enum UnibillState
 {
-	SUCCESS,
 	SUCCESS_WITH_ERRORS,
 	CRITICAL_ERROR
 }
