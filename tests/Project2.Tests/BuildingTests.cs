@@ -414,7 +414,8 @@ namespace Project2.Tests
 
 		// J18 rules: cancelling an upgrade goes back to the old level, returns half the new level's cost and
 		// the worker; finishing now costs the time table's gems for the time left and buys item 2100 for the
-		// building, and the server's word then finishes it.
+		// building, and the server's word then finishes it. The upgrade view's Complete buys the next level at once
+		// (item 2107): the building holds that level's full hit points.
 		[Fact]
 		public void CancelsAnUpgradeAndFinishesNowForGems()
 		{
@@ -448,6 +449,12 @@ namespace Project2.Tests
 			Assert.True(WaitSent(ItemMallBuy));
 			Assert.Contains("\"iItemDBFID\":2100,\"iCount\":1,\"iValue1\":" + guid + ",", Sent(ItemMallBuy).Single());
 			Complete(guid);
+			Role.baseRoleData.itemMallPointP = 100;
+			Press(Tap(guid).m_UpgradeButton);
+			Press(Singleton<GUIInfoAndUpgrade>.instance.m_CompleteButton);
+			Press(confirm.m_OKButton);
+			Assert.True(GameFixture.RunUntil(() => Role.buildingData[guid].tmpID == GoldHouse + 1, 5));
+			Assert.Equal(GameDataDB.UnitDB.GetData(GoldHouse + 1).Attr.MaxHP, Role.buildingData[guid].hp);
 			Remove(guid);
 			Role.baseRoleData.itemMallPointP = gems;
 		}

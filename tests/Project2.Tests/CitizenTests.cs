@@ -271,8 +271,8 @@ namespace Project2.Tests
 		}
 
 		// J23: the summon tower's menu button opens the summon menu; a soul summon (item 300, 100 SP) asks the
-		// server, whose gacha result brings the new citizen (marked as newly summoned) and starts the summon
-		// animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
+		// server, whose gacha result brings the new citizen (marked as newly summoned, listed on the result screen)
+		// and starts the summon animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
 		// more space or the roster; neither asks the server. A slot's upgrade button buys the summon level (item
 		// 2108) for gems. The gem summon asks for item 200; the ticket tab lists item 100.
 		[Fact]
@@ -328,6 +328,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.RunUntil(() => Role.citizenData.ContainsKey(951) && GameFixture.App.m_GameDataManager.m_GameSystemData.IsInNewSummonCitizen(951), 5));
 			Assert.True(asked("\"iItemDBFID\":300,\"iCount\":1,"));
 			Assert.True(Singleton<GUISummonAni>.instance.gameObject.activeInHierarchy);
+			Assert.Contains(Singleton<GUISummonResult>.instance.m_DynamicListController.m_DisplayData, d => d.GUID == 951);
 			Singleton<GUISummonAni>.instance.Close();
 			Singleton<GUISummonResult>.instance.Close();
 			summon.RefreshPos(true);

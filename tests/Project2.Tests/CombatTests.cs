@@ -505,9 +505,8 @@ namespace Project2.Tests
 		}
 	}
 
-	// J37: the opening battle. On a fresh save (the fixture's start skips it at once) it plays before the login: the
-	// story, then the recorded battle (the swordsmen come through the portal) with nothing sent; its skip button ends it,
-	// which marks it played in the local save and logs out into the login, which logs in and enters the town.
+	// J37: the opening battle. On a fresh save (the fixture's start skips it at once, by its skip button) it plays before
+	// the login: the story, then the recorded battle (the swordsmen come through the portal) with nothing sent.
 	[Collection("Restart")]
 	public class OpeningBattleTests
 	{
@@ -524,42 +523,25 @@ namespace Project2.Tests
 				return m_Lines.Exists(l => l.StartsWith(prefix));
 		}
 
-		[Fact]
-		public void PlaysTheOpeningBattleBeforeTheLoginAfterARestart()
-		{
-			Project2App before = GameFixture.App;
-			Project2App.GetGameSystemData().IsOpenningBattlePlayed = false;   // as a fresh save has it
-			before.GameLogOut(true);
-			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is FightState
-				&& GameFixture.App.combatManager.GetCombatData() != null && GUIHUDFight.instance != null, 30));
-			Project2App opening = GameFixture.App;
-			CombatManager combat = opening.combatManager;
-			Assert.True(combat.IsReplayMode);
-			Assert.Equal(ENUM_CombatState.ENUM_CombatState_OpenningBattle, combat.GetCombatData().state);
-			Assert.Equal(ENUM_CombatSysType.ENUM_CombatSys_Pvp, combat.GetCombatData().combatMode);
-			Assert.True(GUIHUDFight.instance.m_SkipOpenningBattleButton.gameObject.activeInHierarchy);
-			Assert.True(GameFixture.RunUntil(() => combat.GetOffenseTroops() != null && combat.GetOffenseTroops().Count > 0, 40));
-			Assert.False(Seen("login <- "));
-			Assert.False(Seen("game <- "));
-
-			GameFixture.Tap(GUIHUDFight.instance.m_SkipOpenningBattleButton);
-			Assert.True(GameFixture.RunUntil(() => GameFixture.App != opening && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
-			Assert.True(Project2App.GetGameSystemData().IsOpenningBattlePlayed);
-			Assert.True(Seen("login <- "));
-		}
-
 		// Not skipped, it plays to its record's end (the buildings fall, the troops' AI stops, then the end): marked
 		// played, it logs out into the login and the town.
 		[Fact]
 		public void TheOpeningBattlePlayedToItsEndLogsIn()
 		{
 			Project2App before = GameFixture.App;
-			Project2App.GetGameSystemData().IsOpenningBattlePlayed = false;
+			Project2App.GetGameSystemData().IsOpenningBattlePlayed = false;   // as a fresh save has it
 			before.GameLogOut(true);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is FightState
 				&& GameFixture.App.combatManager.GetCombatData() != null && GameFixture.App.combatManager.GetOffenseTroops() != null
 				&& GameFixture.App.combatManager.GetOffenseTroops().Count > 0, 60));
 			Project2App opening = GameFixture.App;
+			CombatManager combat = opening.combatManager;
+			Assert.True(combat.IsReplayMode);
+			Assert.Equal(ENUM_CombatState.ENUM_CombatState_OpenningBattle, combat.GetCombatData().state);
+			Assert.Equal(ENUM_CombatSysType.ENUM_CombatSys_Pvp, combat.GetCombatData().combatMode);
+			Assert.True(GUIHUDFight.instance.m_SkipOpenningBattleButton.gameObject.activeInHierarchy);
+			Assert.False(Seen("login <- "));
+			Assert.False(Seen("game <- "));
 			Time.timeScale = 10;   // the battle at ten times the speed; its end restores it
 			try
 			{

@@ -510,8 +510,8 @@ namespace Project2.Tests
 		}
 
 		// J58: the GM window runs the commands the client does itself without the server (/showdialogue opens the story
-		// dialogue, /GetStr logs the language string) and sends any other "/" command to the server; text without "/"
-		// goes nowhere. "resetall" also clears the local quest marks.
+		// dialogue, /GetStr logs the language string, /reloadobjc reloads the tables) and sends any other "/" command to
+		// the server (/setlanguage too); text without "/" goes nowhere. "resetall" also clears the local quest marks.
 		[Fact]
 		public void GMCommandsRunOnTheClientOrGoToTheServer()
 		{
@@ -531,11 +531,13 @@ namespace Project2.Tests
 				Assert.True(gm.m_ButtonSend.SimulateClick());
 				GUIDialogue dialogue = Singleton<GUIDialogue>.instance;
 				Assert.True(dialogue.gameObject.activeSelf);
-				// The speaker's portrait is art the stand-in has not got, so its line never shows: closed here.
 				dialogue.Close();
 				gm.m_TextInput.Text = "/GetStr 101";
 				Assert.True(gm.m_ButtonSend.SimulateClick());
 				Assert.Contains("101: OK", logged);
+				gm.m_TextInput.Text = "/reloadobjc";
+				Assert.True(gm.m_ButtonSend.SimulateClick());
+				Assert.True(Wait(() => logged.Any(l => l.StartsWith("LoadDBF_FromResource Finish"))));
 			}
 			finally
 			{
@@ -547,12 +549,15 @@ namespace Project2.Tests
 			gm.m_TextInput.Text = "/resetall";
 			Assert.True(gm.m_ButtonSend.SimulateClick());
 			Assert.False(SystemData.CheckIfNewQuest(500001));
+			gm.m_TextInput.Text = "/setlanguage 2";
+			Assert.True(gm.m_ButtonSend.SimulateClick());
 
-			Assert.True(Wait(() => Sent(20).Length == 2));
+			Assert.True(Wait(() => Sent(20).Length == 3));
 			GameFixture.Run(0.3);
-			Assert.Equal(2, Sent(20).Length);
+			Assert.Equal(3, Sent(20).Length);
 			Assert.Contains("\"/addgold 100\"", Sent(20)[0]);
 			Assert.Contains("\"/resetall\"", Sent(20)[1]);
+			Assert.Contains("\"/setlanguage 2\"", Sent(20)[2]);
 			Assert.True(gm.m_ButtonClose.SimulateClick());
 			Assert.False(gm.gameObject.activeSelf);
 		}

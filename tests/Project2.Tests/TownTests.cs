@@ -507,4 +507,37 @@ namespace Project2.Tests
 			Assert.Single(Sent(326));
 		}
 	}
+
+	// J08: entering the town after a login sends a worker to the building the login's data has under construction; the
+	// finished castle and teleport get none.
+	[Collection("Restart")]
+	public class WorkerTests
+	{
+		readonly GameFixture m_Game;
+
+		public WorkerTests(GameFixture game)
+		{
+			m_Game = game;
+		}
+
+		[Fact]
+		public void AWorkerGoesToTheSiteAfterALogin()
+		{
+			Project2App before = GameFixture.App;
+			// The role's data ("done" is 199) holds a gold house under construction.
+			m_Game.Server.Log = line =>
+			{
+				if (line.StartsWith("game -> ") && System.Text.RegularExpressions.Regex.IsMatch(line, "\"PKID\":199[,}]"))
+					m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = 1, iIndex = 50, iGUID = 50, iBuildingID = 1210001, x = 26, y = 26, iHP = 800, CreateTime = System.DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm:ss"), BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Build });
+			};
+			before.GameLogOut(true);
+			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
+			m_Game.Server.Log = null;
+			Building site = GameFixture.App.mapManager.FindBuilding(50);
+			Assert.NotNull(site);
+			Worker[] workers = UnityEngine.Object.FindObjectsOfType<Worker>();
+			Assert.Contains(workers, w => w.WorkingBuilding == site);
+			Assert.DoesNotContain(workers, w => w.WorkingBuilding != null && w.WorkingBuilding != site);
+		}
+	}
 }
