@@ -125,8 +125,11 @@ namespace Start
 			// Its tabs, in ENUM_BuildNewType order (gold, soul, defence, function, traps, decoration, roads).
 			Tabs(buildNew.m_TagToggleButtonGroup, 7);
 			// The small citizen list's sort toggles, one a sort type (GUICitizenListNew_Mini.OpenUIAutoSortType sets the
-			// one of the building's type).
+			// one of the building's type), and the roster's, in its sort panel (shown by its "more sort" button).
 			Tabs(Menu<GUICitizenListNew_Mini>("Prefabs/HUD/Menu/CitizenListNew_MiniMenu").m_ToggleButtonGroupSort, (int)ENUM_CitizenListNewAttributeSortType.Max);
+			GUICitizenListNew_Full roster = Menu<GUICitizenListNew_Full>("Prefabs/HUD/Menu/CitizenListNew_FullMenu");
+			roster.m_ToggleButtonGroupSort.transform.parent = roster.m_AttributeSortContent.transform;
+			Tabs(roster.m_ToggleButtonGroupSort, (int)ENUM_CitizenListNewAttributeSortType.Max);
 			// The resource counters of the menus that count them up from the number shown (GUIPropertyContent
 			// parses it), as saved in their prefabs: a menu made but not yet opened still counts from a number.
 			Counters(Menu<GUIGuildMenu>("Prefabs/HUD/Menu/GuildMenu").m_PropContScript);
@@ -138,12 +141,31 @@ namespace Start
 			Counters(Menu<GUICitizenEvolution>("Prefabs/HUD/Menu/CitizenEvolutionMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
 			Counters(Menu<GUICitizenListNew_Full>("Prefabs/HUD/Menu/CitizenListNew_FullMenu").m_PropertyContent.GetComponent<GUIPropertyContent>());
 
-			// The citizen lists' scroll areas show twenty slots (a slot's collider is 1 unit long, spaced 14), more than a
-			// town holds citizens: a view shorter than one slot would scroll the list past its end.
+			// The menus' lists' scroll areas show twenty slots (a slot's collider is 1 unit long, spaced 14): a view shorter
+			// than one slot would scroll the list past its end.
+			GUIMessage messages = Menu<GUIMessage>("Prefabs/HUD/Menu/MessageMenu");
+			GUIMissionListMenu missions = Menu<GUIMissionListMenu>("Prefabs/HUD/Menu/MissionListMenu");
+			GUIItemMall mall = Menu<GUIItemMall>("Prefabs/HUD/Menu/ItemMallMenu");
+			GUIInfoAndUpgrade info = Menu<GUIInfoAndUpgrade>("Prefabs/HUD/Menu/InfoAndUpgradeMenu");
 			foreach (DynamicListController list in new DynamicListController[] {
 				Menu<GUICitizenListNew_Full>("Prefabs/HUD/Menu/CitizenListNew_FullMenu").m_CitizenListDynamicListController,
 				Menu<GUICitizenList_Min>("Prefabs/HUD/Menu/CitizenList_MinMenu").m_CitizenListDynamicListController,
-				Menu<GUICitizenListNew_Mini>("Prefabs/HUD/Menu/CitizenListNew_MiniMenu").m_CitizenListDynamicListController })
+				Menu<GUICitizenListNew_Mini>("Prefabs/HUD/Menu/CitizenListNew_MiniMenu").m_CitizenListDynamicListController,
+				messages.m_DefenseDynamicListController, messages.m_AttackDynamicListController, messages.m_MailDynamicListController,
+				guildMenu.m_GuildDetail.m_MemberListController, guildMenu.m_MyGuildDetail.m_MemberListController,
+				guildMenu.m_SearchGuildList.m_GuildListController, rankMenu.m_ServerRankListController, rankMenu.m_FriendRankListController,
+				missions.m_MissionDynamicListController, missions.m_DailyMissionDynamicListController, missions.m_AchievementDynamicListController,
+				mall.m_SpecialItemDynamicListController, mall.m_ProtectDynamicListController,
+				info.m_InfoCastleDynamicListController, info.m_InfoTelePortDynamicListController, info.m_InfoGodPowerDynamicListController,
+				info.m_InfoProduceDynamicListController, info.m_InfoBunkerDynamicListController,
+				temple.m_CreateDynamicListController, temple.m_UpgradeDynamicListController,
+				Menu<GUISummon>("Prefabs/HUD/Menu/SummonMenu").m_SoulDynamicListController, Menu<GUISummon>("Prefabs/HUD/Menu/SummonMenu").m_TicketDynamicListController,
+				Menu<GUISummonResult>("Prefabs/HUD/Menu/SummonResultMenu").m_DynamicListController,
+				buildNew.m_BuilingListDynamicListController,
+				Menu<GUIBuildingList>("Prefabs/HUD/Menu/BuildingListMenu").m_BuilingListDynamicListController,
+				Menu<GUIEventMenu>("Prefabs/HUD/Menu/EventMenu ").m_NormalEventList.m_EventListController,
+				Menu<GUIMercenaryListMenu>("Prefabs/HUD/Menu/MercenryListMenu").m_MercenaryListDynamicListController,
+				Menu<GUIGMCommand>("Prefabs/HUD/Menu/GMCommandMenu").m_GMCommandListDynamicListController })
 				list.m_ScrollableArea.VisibleAreaLength = 300;
 
 			// The PVE menu's stage balls: one layout of eight ball positions (GUIPVE.CreateSlot places up to eight).
@@ -284,10 +306,19 @@ namespace Start
 		{
 			GameObject sceneCamera = Player.Blank("tk2dCamera_Scene");
 			GameObject hud = HudCamera();
+			// The fight HUD wakes with its content below (its Awake lays out the summary's troop list).
+			hud.SetActive(false);
 			GUIHUDFight fight = hud.AddComponent<GUIHUDFight>();
 			// The god powers' effects beside the HUD, one a god power on each side, shown while it is cast.
 			fight.m_GodPowerUIEffectLeft = Hidden(hud, "GodPowerUIEffectLeft", 5);
 			fight.m_GodPowerUIEffectRight = Hidden(hud, "GodPowerUIEffectRight", 5);
+			// The summary's PVP points and their gain, saved with a number (the code parses them, the gain after its sign),
+			// and its troop lists showing twenty slots, as the menus' lists.
+			fight.m_CSMPVPPointText.text = "0";
+			fight.m_CSMGetPVPPointText.text = "+0";
+			fight.m_CSMSandTroopsList.m_ScrollableArea.VisibleAreaLength = 300;
+			fight.m_RSMSandTroopsList.m_ScrollableArea.VisibleAreaLength = 300;
+			hud.SetActive(true);
 			hud.AddComponent<GUIPingCheck>();
 			Player.Blank("CombatTile");
 

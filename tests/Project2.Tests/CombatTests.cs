@@ -275,12 +275,12 @@ namespace Project2.Tests
 
 		// A rival's attack on the player, as the server syncs the defence log: its combat id, stars and the defence
 		// bonus (a gift box) the player may collect, -1 when taken; flags as the server packs them (1: revenge taken).
-		void PushDefence(int index, int combatDBID, int score, int flags, int bonus = 70000)
+		void PushDefence(int index, int combatDBID, int score, int flags, int bonus = 70000, DateTime? time = null)
 		{
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCombatHistory
 			{
 				iRoleDBID = Role.roleDBID, iType = (int)ENUM_COMBAT_HISTORY_TYPE.DEFENCE, iIndex = index, uiCombatDBID = combatDBID.ToString(),
-				CreateTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
+				CreateTime = (time ?? DateTime.Now).ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture),
 				iScore = score, iDamagePercent = 50, iGotGold = 100, iBonusTmpID = bonus, iValue = flags,
 				iRivalRoleDBID = RIVAL, strRivalRoleName = "Rival" + combatDBID, strRivalOpenID = "", strRivalGuildName = "", iRivalGameLv = 1,
 			});
@@ -348,6 +348,30 @@ namespace Project2.Tests
 			Assert.True(Hud.m_BackToMapMenuButton.SimulateClick());
 			Assert.True(GameFixture.RunUntil(() => GameFixture.App.GetCurrentGameState() is MainState, 10));
 			Assert.Null(Combat.GetCombatData());
+		}
+
+		// J36: a defence log longer than its view scrolls to its end and back, each row shown in turn (the rows older than
+		// the other tests', which stay in view at the top).
+		[Fact]
+		public void DefenceLogScrollsThroughAllItsRows()
+		{
+			for (int i = 0; i < 25; i++)
+				PushDefence(i, 9300 + i, 0, 0, -1, DateTime.Now.AddDays(-1));
+			try
+			{
+				Assert.True(GUIHUD.instance.m_MessageButton.SimulateClick());
+				GameFixture.Run(0.3);
+				GUIMessage messages = Singleton<GUIMessage>.instance;
+				messages.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_MessageType.Defense].uiItem.SimulateClick();
+				GameFixture.Run(0.2);
+				GUIMessage.BattleDynamicListController log = messages.m_DefenseDynamicListController;
+				Assert.Equal(log.m_DisplayData.Select(h => h.rivalRoleName).OrderBy(n => n),
+					GuildTests.ScrollThrough(log, row => row.Find("ButtonGraphic/PlayerContent/PlayerNameText").GetComponent<TextMesh>().text).OrderBy(n => n));
+			}
+			finally
+			{
+				CloseMessages();
+			}
 		}
 
 		// What the server sends for the replay of the rival's attack on the player (after the GetReplay result):

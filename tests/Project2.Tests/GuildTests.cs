@@ -67,6 +67,30 @@ namespace Project2.Tests
 			}
 		}
 
+		// J38: a guild with more members than its detail's list shows: the list scrolls to its end and back, each member
+		// shown in turn.
+		[Fact]
+		public void GuildDetailScrollsThroughItsMembers()
+		{
+			GUIGuildMenu menu = OpenMenu();
+			try
+			{
+				ServerListsGuild();
+				Tap(Slots<cUI_GuildListSlot>(menu.m_SearchGuildList.m_GuildListController).Single().m_ItemButton);
+				string[] names = Enumerable.Range(100, 25).Select(role => "R" + role).ToArray();
+				for (int i = 0; i < names.Length; i++)
+					m_Game.Server.Push(Member(OTHER_GUILD, 100 + i, Enum_MemberTitle.Enum_MemberTitle_Member));
+				Push(new JSONPG_StoC_GetGuildMemberDataResult { emResult = ENUM_GetGuildMemberDataResult.ENUM_GGMDRs_Success, iGuildDBID = OTHER_GUILD });
+				MemberDynamicListController members = menu.m_GuildDetail.m_MemberListController;
+				Assert.Equal(names.Length, members.GetDisplayDataCount());
+				Assert.Equal(names, ScrollThrough(members, row => row.GetComponent<cUI_GuildMemberListSlot>().m_MemberNameText.text).OrderBy(n => n));
+			}
+			finally
+			{
+				CloseMenu(menu);
+			}
+		}
+
 		// J38: a search takes 8 hex digits, finds a known guild without asking, asks for another, then waits 10 s.
 		[Fact]
 		public void SearchTakesAGuildIDAndWaitsBetweenRequests()
@@ -706,6 +730,21 @@ namespace Project2.Tests
 		static List<T> Slots<T>(DynamicListController list) where T : UnityEngine.Component
 		{
 			return list.m_ScrollableArea.contentContainer.GetComponentsInChildren<T>().ToList();
+		}
+
+		// Scrolls the list to its end and back in steps, as a drag does; the labels of the rows each step shows.
+		internal static HashSet<string> ScrollThrough(DynamicListController list, Func<UnityEngine.Transform, string> label)
+		{
+			var shown = new HashSet<string>();
+			foreach (float value in new[] { 0.25f, 0.5f, 0.75f, 1f, 0.5f, 0f })
+			{
+				list.m_ScrollableArea.Value = value;
+				GameFixture.Run(0.05);
+				foreach (UnityEngine.Transform row in list.m_ScrollableArea.contentContainer.transform)
+					if (row.gameObject.activeSelf)
+						shown.Add(label(row));
+			}
+			return shown;
 		}
 
 		static int SlotRole(cUI_GuildMemberListSlot slot)
