@@ -64,9 +64,9 @@ namespace Project2.Tests
 				return lines.FirstOrDefault(l => l.StartsWith("game <- ") && l.Contains(part));
 		}
 
-		// J24: the castle's button opens the roster; it sorts by type (higher VocSort, then level, first) or by level;
-		// the lock button asks the server to lock or unlock the chosen citizen and its answer sets the flag (a refusal
-		// shows a message and changes nothing); the info button shows the chosen citizen.
+		// J24: the castle's button opens the roster; a tap on each toggle of its sort panel sorts by that attribute (by type:
+		// higher VocSort, then level, first; by level); the lock button asks the server to lock or unlock the chosen citizen
+		// and its answer sets the flag (a refusal shows a message and changes nothing); the info button shows the chosen citizen.
 		[Fact]
 		public void RosterListsSortsLocksAndShowsCitizens()
 		{
@@ -84,11 +84,18 @@ namespace Project2.Tests
 			GameFixture.Run(0.1);
 			Func<int[]> shown = () => list.m_CitizenListDynamicListController.m_DisplayData.Select(c => c.guid).Where(mine.Contains).ToArray();
 
-			// By type: the higher VocSort first, then the higher level; by level: the higher level first.
-			list.m_ToggleButtonGroupSort.SelectedIndex = (int)ENUM_CitizenListNewAttributeSortType.Type;
+			// The "more sort" button shows the sort panel; each of its toggles sorts by its attribute.
+			Assert.True(list.m_MoreSortButton.SimulateClick());
+			tk2dUIToggleButton[] sorts = list.m_ToggleButtonGroupSort.ToggleBtns;
+			for (int i = (int)ENUM_CitizenListNewAttributeSortType.Max - 1; i >= 0; i--)
+			{
+				Assert.True(sorts[i].uiItem.SimulateClick());
+				Assert.Equal(i, (int)list.m_AttributeSort.sortType);
+				// By type: the higher VocSort first, then the higher level; by level: the higher level first.
+				if (i == (int)ENUM_CitizenListNewAttributeSortType.Level)
+					Assert.Equal(new[] { 903, 901, 902 }, shown());
+			}
 			Assert.Equal(new[] { 902, 903, 901 }, shown());
-			list.m_ToggleButtonGroupSort.SelectedIndex = (int)ENUM_CitizenListNewAttributeSortType.Level;
-			Assert.Equal(new[] { 903, 901, 902 }, shown());
 			Assert.Equal(Role.GetCitizenCount() + " / " + Role.GetResourceMaxNow(ENUM_ResourceMaxType.ENUM_ResourceMax_Citizen), list.m_MaxCitizenText.text);
 
 			// Lock and unlock the selected citizen: the server's answer sets the flag.

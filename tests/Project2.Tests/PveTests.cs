@@ -454,5 +454,38 @@ namespace Project2.Tests
 			PushEvent(-1, -1);
 		}
 
+		// J30: an event battle won (the troop sent, the castle down): its summary shows the gold looted and the troops sent.
+		[Fact]
+		public void EventBattleSummaryShowsItsLoot()
+		{
+			EnsureTroops();
+			GUIPVE pve = OpenPveMap();
+			DismissMessages();
+			PushEvent(1, -1);
+			pve.m_ActivityButton.SimulateClick();
+			Singleton<GUIEventMenu>.instance.m_NormalEventList.m_AttackButton.SimulateClick();
+			CombatManager combat = GameFixture.App.combatManager;
+			Assert.True(GameFixture.RunUntil(() => InState<FightState>() && combat.GetCombatData() != null && combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm, 10));
+			GUIHUDFight hud = GUIHUDFight.instance;
+			Assert.True(hud.BarrackSubMenus.SelectMany(row => row.citizenItems).First(item => item.guid == 941).citizenButton.SimulateClick());
+			GameFixture.App.mapManager.FindBuilding(0).Kill();
+			try
+			{
+				Assert.True(GameFixture.RunUntil(() => hud.m_CombatSummaryMenu.activeSelf, 10));
+				GameFixture.Run(0.5);
+				Assert.Equal(ENUM_CombatSysType.ENUM_CombatSys_Event, combat.GetCombatData().combatMode);
+				Assert.Equal("x" + combat.GetCombatData().gotedGold.ToString("N0"), hud.m_CSMGotGoldNumberText.text);
+				Assert.Equal(new[] { 941 }, hud.m_CSMSandTroopsList.m_DisplayData);
+				Assert.True(GameFixture.RunUntil(() => hud.m_CSMBackToMapMenuButton.SimulateClick(), 10));
+			}
+			finally
+			{
+				PushEvent(-1, -1);
+			}
+			Assert.True(GameFixture.RunUntil(() => pve.gameObject.activeInHierarchy, 10));
+			pve.m_CloseButton.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => InState<MainState>(), 10));
+			GameFixture.Run(0.3);
+		}
 	}
 }
