@@ -148,7 +148,7 @@ namespace Start
 			GUIItemMall mall = Menu<GUIItemMall>("Prefabs/HUD/Menu/ItemMallMenu");
 			GUIInfoAndUpgrade info = Menu<GUIInfoAndUpgrade>("Prefabs/HUD/Menu/InfoAndUpgradeMenu");
 			foreach (DynamicListController list in new DynamicListController[] {
-				Menu<GUICitizenListNew_Full>("Prefabs/HUD/Menu/CitizenListNew_FullMenu").m_CitizenListDynamicListController,
+				roster.m_CitizenListDynamicListController,
 				Menu<GUICitizenList_Min>("Prefabs/HUD/Menu/CitizenList_MinMenu").m_CitizenListDynamicListController,
 				Menu<GUICitizenListNew_Mini>("Prefabs/HUD/Menu/CitizenListNew_MiniMenu").m_CitizenListDynamicListController,
 				messages.m_DefenseDynamicListController, messages.m_AttackDynamicListController, messages.m_MailDynamicListController,

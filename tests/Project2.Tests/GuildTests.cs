@@ -634,6 +634,8 @@ namespace Project2.Tests
 			Guilds.m_SavedGuildList.Clear();
 			Guilds.m_GetGuildType = ENUM_GET_GUILD_TYPE.DEFAULT;
 			GUIGuildMenu menu = Singleton<GUIGuildMenu>.instance;
+			// Not on the mercenary tab a test in a guild left it on (with no guild now, it has no slot of the player's).
+			menu.m_ToggleButtonGroupTag.SelectedIndex = 0;
 			// Time passed: the list's 10 minutes, the search's and the edit's 10 seconds.
 			SetField(menu, "m_CDTime_GetList", DateTime.MinValue);
 			SetField(menu.m_SearchGuildList, "m_CDTime", DateTime.MinValue);
