@@ -472,7 +472,6 @@ namespace Project2.Tests
 			try
 			{
 				Assert.True(GameFixture.RunUntil(() => hud.m_CombatSummaryMenu.activeSelf, 10));
-				GameFixture.Run(0.5);
 				Assert.Equal(ENUM_CombatSysType.ENUM_CombatSys_Event, combat.GetCombatData().combatMode);
 				Assert.Equal("x" + combat.GetCombatData().gotedGold.ToString("N0"), hud.m_CSMGotGoldNumberText.text);
 				Assert.Equal(new[] { 941 }, hud.m_CSMSandTroopsList.m_DisplayData);
