@@ -112,7 +112,7 @@ namespace Project2.Tests
 		}
 
 		// J32: the preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
-		// missing god powers for gems (item 2104); in a battle a god power's button casts it. J33: with the free refreshes used up, the PVP menu offers a
+		// missing god powers for gems (item 2104); in a battle a god power's button casts it, and the fire stone hits a gold house it rolls through. J33: with the free refreshes used up, the PVP menu offers a
 		// refresh of the rival list for gems (item 2106).
 		[Fact]
 		public void RefreshesRivalsAndFillsUpGodPowersForGems()
@@ -149,8 +149,13 @@ namespace Project2.Tests
 				Assert.True(Hud.m_GodPowerButtonRefObj.transform.parent.Find("GodPower1Button/SkillButton").GetComponent<tk2dUIItem>().SimulateClick());
 				Assert.Equal(ENUM_CombatState.ENUM_CombatState_Battling, Combat.GetCombatData().state);
 				Assert.True(Hud.m_GodPowerUIEffectLeft[0].activeSelf);
-				Assert.NotNull(UnityEngine.Object.FindObjectOfType<GPFireStone>());
+				// Aimed at the gold house (through its replay entry: nothing is pressed), the stone rolls through it and takes its HP down.
+				Vector3 gold = GameFixture.App.mapManager.FindBuilding(GOLD_HOUSE).transform.position;
+				UnityEngine.Object.FindObjectOfType<GPFireStone>().CastGodPower(new ReplayKeyData { spot = gold, direction = gold + new Vector3(300, 0, 0) });
+				Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<GPFireStone>() == null, 5));
+				Assert.Equal(750, Combat.GetBuildingCombatData(GOLD_HOUSE).hp);   // its skill hits once a cast, for 50
 				EndBattle();
+				Assert.True(GameFixture.RunUntil(() => Hud.m_CSMBackToMapMenuButton.SimulateClick(), 20));
 				ClosePvpToTown();
 			}
 			finally

@@ -20,6 +20,9 @@ namespace UnityEngine.StandIn
 		static readonly List<AsyncOperation> s_Loads = new List<AsyncOperation>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Messages = new Dictionary<(Type, string, int), MethodInfo>();
 		static bool s_QuitSent;
+		// Unity's fixed time step (Time.fixedDeltaTime) and the game time its FixedUpdates have reached.
+		const double FixedStep = 0.02;
+		static double s_FixedTime;
 
 		class InvokeEntry
 		{
@@ -44,6 +47,11 @@ namespace UnityEngine.StandIn
 			Time.Advance();
 			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb.m_Started && Live(mb)) { mb.m_Started = true; Send(mb, "Start"); }
+			// FixedUpdate once for each fixed step the frame's time has passed (at most a third of a second's, as Unity's maximumDeltaTime).
+			s_FixedTime = Math.Max(s_FixedTime, Time.s_Time - 1.0 / 3);
+			for (List<MonoBehaviour> fixedOnes = null; s_FixedTime + FixedStep <= Time.s_Time; s_FixedTime += FixedStep)
+				foreach (MonoBehaviour mb in fixedOnes ?? (fixedOnes = Behaviours()))
+					if (mb.m_Started && Live(mb)) Send(mb, "FixedUpdate");
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb.m_Started && Live(mb)) Send(mb, "Update");
 			RunInvokes();

@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.dll): colliders, rigidbodies and the physics queries (there is no physics engine: scene-wide queries hit nothing).
+// Stand-in for the Unity engine (UnityEngine.dll): colliders, rigidbodies and the physics queries (there is no physics engine: the 3D scene-wide queries hit nothing; OverlapCircleAll tests the 2D colliders' boxes).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -15,7 +16,16 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask) { return null; }
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) { return new Collider2D[0]; }
+		// The enabled 2D colliders of active objects whose world box the circle touches.
+		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
+		{
+			var hits = new List<Collider2D>();
+			foreach (GameObject go in StandIn.Player.Objects())
+				if (go.activeInHierarchy)
+					foreach (Component c in go.m_Components)
+						if (c is Collider2D col && col.enabled && col.Touches(point, radius)) hits.Add(col);
+			return hits.ToArray();
+		}
 	}
 
 	// Unity 4: Collider is a Component with its own enabled flag.
@@ -56,7 +66,7 @@ namespace UnityEngine
 		}
 
 		// The axis-aligned world box of a local box under the transform.
-		internal Bounds WorldBox(Vector3 localCenter, Vector3 localSize)
+		internal static Bounds WorldBox(Transform transform, Vector3 localCenter, Vector3 localSize)
 		{
 			if (transform == null) return new Bounds(localCenter, localSize);
 			Matrix4x4 m = transform.localToWorldMatrix;
@@ -72,7 +82,7 @@ namespace UnityEngine
 	{
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
-		public override Bounds bounds { get { return WorldBox(center, size); } }
+		public override Bounds bounds { get { return WorldBox(transform, center, size); } }
 	}
 
 	// No simulation: forces change the velocity it keeps.
@@ -108,6 +118,15 @@ namespace UnityEngine
 		}
 		// Is the world point inside the collider's shape (in its own xy plane)?
 		public virtual bool OverlapPoint(Vector2 point) { return false; }
+		// The shape's local box; a collider without a shape is a point.
+		internal virtual Bounds LocalBox() { return new Bounds(); }
+		// Does the circle touch the shape's world box?
+		internal bool Touches(Vector2 point, float radius)
+		{
+			Bounds local = LocalBox(), b = Collider.WorldBox(transform, local.center, local.size);
+			float dx = Math.Max(0f, Math.Max(b.min.x - point.x, point.x - b.max.x)), dy = Math.Max(0f, Math.Max(b.min.y - point.y, point.y - b.max.y));
+			return dx * dx + dy * dy <= radius * radius;
+		}
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -121,6 +140,7 @@ namespace UnityEngine
 			Vector2 p = ToLocal(point) - offset;
 			return Math.Abs(p.x) <= size.x * 0.5f && Math.Abs(p.y) <= size.y * 0.5f;
 		}
+		internal override Bounds LocalBox() { return new Bounds(offset, size); }
 	}
 
 	public class PolygonCollider2D : Collider2D
@@ -149,6 +169,13 @@ namespace UnityEngine
 					if ((poly[i].y > q.y) != (poly[j].y > q.y) && q.x < (poly[j].x - poly[i].x) * (q.y - poly[i].y) / (poly[j].y - poly[i].y) + poly[i].x)
 						inside = !inside;
 			return inside;
+		}
+		internal override Bounds LocalBox()
+		{
+			Vector2[] all = m_Paths.SelectMany(p => p).ToArray();
+			var b = new Bounds(all.Length > 0 ? all[0] + offset : offset, Vector3.zero);
+			foreach (Vector2 p in all) b.Encapsulate(p + offset);
+			return b;
 		}
 	}
 }
