@@ -161,8 +161,9 @@ namespace GameServer
 
 			// A PVE battle: the stage's last logout time; on the preview, and on an attack whose request carries another
 			// logout time (the client holds no or old data: an attack straight from the stage menu), the stage's defender
-			// with two gold houses (2 and 3, the buildings the in-battle tutorials point at), then "data done" (an attack
-			// after the preview needs only the result).
+			// with two gold houses (2 and 3, the buildings the in-battle tutorials point at) by the road down to the castle,
+			// away from the teleport, so that troops walk to them; then "data done" (an attack after the preview needs only
+			// the result).
 			if (request is JSONPG_CtoS_StartPveGame pve && result is JSONPG_StoC_StartPveGameResult pveResult)
 			{
 				pveResult.iPveRoleDBID = PVE_ROLE_DBID + pve.iTmpID;
@@ -172,7 +173,7 @@ namespace GameServer
 					string name = "PVE_" + (pve.iTmpID / 10 + 1) + "-" + (pve.iTmpID % 10 + 1) + "-1";
 					answers.AddRange(Defender(pveResult.iPveRoleDBID, name, ENUM_AccountType.ENUM_AccountType_PVE));
 					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE, m_GoldHouse, 34, 8));
-					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE + 1, m_GoldHouse, 34, 4));
+					answers.Insert(answers.Count - 1, Building(pveResult.iPveRoleDBID, PVE_GOLD_HOUSE + 1, m_GoldHouse, 34, 12));
 					answers.Add(new JSONPG_StoC_SendPveGameDataDone { iPveRoleDBID = pveResult.iPveRoleDBID });
 				}
 			}

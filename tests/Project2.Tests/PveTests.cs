@@ -26,14 +26,14 @@ namespace Project2.Tests
 			return lines;
 		}
 
-		// A barrack (the combat tests' one, building index 50) with a citizen (941) in its fourth slot, as the server
-		// sends them: the PVE map lets only a role with troops fight.
+		// A barrack (the combat tests' one, building index 50) with a citizen (941, strong enough to take a stage in its
+		// time) in its fourth slot, as the server sends them: the PVE map lets only a role with troops fight.
 		void EnsureTroops()
 		{
 			int me = Role.roleDBID;
 			if (!Role.buildingData.ContainsKey(50))
 				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = me, iIndex = 50, iGUID = 50, iBuildingID = 1100001, x = 22, y = 22, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
-			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCitizenData { iRoleDBID = me, iIndex = 941, iGUID = 941, iNameID = 1, iCitizenID = 2000101, iNormalLV = 1, iMaxHP = 300, iAttack = 30, iDefense = 10, iBunkerGUID = -1, iBizGUID = -1 });
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCitizenData { iRoleDBID = me, iIndex = 941, iGUID = 941, iNameID = 1, iCitizenID = 2000101, iNormalLV = 1, iMaxHP = 300, iAttack = 100, iDefense = 10, iBunkerGUID = -1, iBizGUID = -1 });
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBarrackData { iRoleDBID = me, iIndex = 3, iCitizenGUID = 941 });
 			Assert.True(GameFixture.RunUntil(() => Role.barrackData.citizenGUID[3] == 941, 5));
 		}
@@ -113,8 +113,9 @@ namespace Project2.Tests
 			GameFixture.Run(0.3);
 		}
 
-		// J28, J31: a stage fought to its end: the troop sent from the barrack hits the stage's buildings (on its attack
-		// clip's frame) until they fall, the battle ends, the reward is asked for and the summary shows it.
+		// J28, J31: a stage fought to its end: the troop sent from the barrack walks to the stage's buildings and hits
+		// them (on its attack clip's frame) until they fall, the battle ends, the reward is asked for and the summary
+		// shows it; no exception is logged.
 		[Fact]
 		public void WinsAStageAndGetsItsReward()
 		{
@@ -126,6 +127,9 @@ namespace Project2.Tests
 			S_CombatData data = combat.GetCombatData();
 			int castleHP = combat.GetBuildingCombatData(0).hp;
 			UIItemBarrackCitizen troop = GUIHUDFight.instance.BarrackSubMenus[0].citizenItems.First(c => c.guid == 941);
+			var exceptions = new List<string>();
+			LogCallback log = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+			Application.logMessageReceived += log;
 			Assert.True(troop.citizenButton.SimulateClick());
 
 			Time.timeScale = 10;
@@ -141,7 +145,9 @@ namespace Project2.Tests
 			finally
 			{
 				Time.timeScale = 1;
+				Application.logMessageReceived -= log;
 			}
+			Assert.Empty(exceptions);
 			Assert.True(GameFixture.RunUntil(() => pve.gameObject.activeInHierarchy, 10));
 			pve.m_CloseButton.SimulateClick();
 			Assert.True(GameFixture.RunUntil(() => InState<MainState>(), 10));
