@@ -198,17 +198,19 @@ namespace GameServer
 			}
 
 			// An event battle (limited-time event in slot iPos): the event town's role (EVENT_ROLE_DBID + slot) and last
-			// logout time; its data on the preview, and on an attack whose request carries another logout time; its
-			// castle as combat data; then "data done".
+			// logout time and loot (100 gold, 100 SP); its data on the preview, and on an attack whose request carries
+			// another logout time; its castle as combat data, holding the loot and an attack bonus (type 1); then "data done".
 			if (request is JSONPG_CtoS_PrepareEventGame prepareEvent && result is JSONPG_StoC_PrepareEventGameResult preparedEvent)
 			{
 				int eventRole = EVENT_ROLE_DBID + prepareEvent.iPos;
 				preparedEvent.iAtkRoleDBID = ROLE_DBID;
 				preparedEvent.iDefRoleDBID = eventRole;
 				preparedEvent.uiLastLogoutTime = RIVAL_LOGOUT_TIME;
+				preparedEvent.iResGold = 100;
+				preparedEvent.iResSP = 100;
 				if (prepareEvent.iType == 0 || prepareEvent.uiLastLogoutTime != RIVAL_LOGOUT_TIME)
 					answers.AddRange(Defender(eventRole, "Event" + prepareEvent.iPos, ENUM_AccountType.ENUM_AccountType_Null));
-				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = 0 });
+				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = 0, iResGold = 100, iResSP = 100, iAtkBonus = 1 });
 				answers.Add(new JSONPG_StoC_SendCombatDataDone { iDefRoleDBID = eventRole });
 			}
 

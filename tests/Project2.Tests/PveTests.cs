@@ -454,7 +454,8 @@ namespace Project2.Tests
 			PushEvent(-1, -1);
 		}
 
-		// J30: an event battle won (the troop sent, the castle down): its summary shows the gold looted and the troops sent.
+		// J30: an event battle won (the troop sent, the castle down): its summary shows the gold looted, the troops sent
+		// and the castle's bonus (gift box 200010 of event 1: 10 item mall points).
 		[Fact]
 		public void EventBattleSummaryShowsItsLoot()
 		{
@@ -473,8 +474,12 @@ namespace Project2.Tests
 			{
 				Assert.True(GameFixture.RunUntil(() => hud.m_CombatSummaryMenu.activeSelf, 10));
 				Assert.Equal(ENUM_CombatSysType.ENUM_CombatSys_Event, combat.GetCombatData().combatMode);
+				Assert.True(combat.GetCombatData().gotedGold > 0);
 				Assert.Equal("x" + combat.GetCombatData().gotedGold.ToString("N0"), hud.m_CSMGotGoldNumberText.text);
+				Assert.True(hud.m_CSMTreasureBoxItemEffect[0].activeSelf);
+				Assert.Equal("x10", hud.m_CSMBonusNumberText[0].text);
 				Assert.Equal(new[] { 941 }, hud.m_CSMSandTroopsList.m_DisplayData);
+				hud.m_CSMBackToMapMenuButton.enabled = true;	// the box opens on a tap of the screen, which the stand-in never gives
 				Assert.True(GameFixture.RunUntil(() => hud.m_CSMBackToMapMenuButton.SimulateClick(), 10));
 			}
 			finally
