@@ -479,7 +479,8 @@ namespace Project2.Tests
 				Assert.True(hud.m_CSMTreasureBoxItemEffect[0].activeSelf);
 				Assert.Equal("x10", hud.m_CSMBonusNumberText[0].text);
 				Assert.Equal(new[] { 941 }, hud.m_CSMSandTroopsList.m_DisplayData);
-				hud.m_CSMBackToMapMenuButton.enabled = true;	// the box opens on a tap of the screen, which the stand-in never gives
+				Assert.True(GameFixture.RunUntil(() => hud.m_CSMPercentText.gameObject.activeSelf && !hud.IsInvoking("OnStarFlyEnd"), 10));	// the stars in, the box waits
+				hud.m_CSMBackToMapMenuButton.enabled = true;	// it opens on a tap of the screen, which the stand-in never gives
 				Assert.True(GameFixture.RunUntil(() => hud.m_CSMBackToMapMenuButton.SimulateClick(), 10));
 			}
 			finally
