@@ -486,7 +486,7 @@ namespace Project2.Tests
 				Assert.Equal("x10", hud.m_CSMBonusNumberText[0].text);
 				Assert.Equal(new[] { 941 }, hud.m_CSMSandTroopsList.m_DisplayData);
 				Assert.True(GameFixture.RunUntil(() => hud.m_CSMPercentText.gameObject.activeSelf && !hud.IsInvoking("OnStarFlyEnd"), 10));	// the stars in, the box waits
-				hud.m_CSMBackToMapMenuButton.enabled = true;	// it opens on a tap of the screen, which the stand-in never gives
+				UnityEngine.StandIn.Player.TapScreen();	// the box opens on a tap of the screen
 				Assert.True(GameFixture.RunUntil(() => hud.m_CSMBackToMapMenuButton.SimulateClick(), 10));
 			}
 			finally

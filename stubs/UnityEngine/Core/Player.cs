@@ -45,6 +45,8 @@ namespace UnityEngine.StandIn
 		public static void Frame()
 		{
 			Time.Advance();
+			Input.s_Tapped = Input.s_TapNext;
+			Input.s_TapNext = false;
 			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb.m_Started && Live(mb)) { mb.m_Started = true; Send(mb, "Start"); }
 			// FixedUpdate once for each fixed step the frame's time has passed (at most a third of a second's, as Unity's maximumDeltaTime).
@@ -62,6 +64,12 @@ namespace UnityEngine.StandIn
 			RunDestroys();
 			RunLoads();
 			SendQuit();
+		}
+
+		/// <summary>A tap on the screen, as a player's: the next frame reads the mouse button's key down.</summary>
+		public static void TapScreen()
+		{
+			Input.s_TapNext = true;
 		}
 
 		static void SendQuit()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): input (nothing is ever pressed or touched), IMGUI events and immediate-mode GUI that draws nothing.
+// Stand-in for the Unity engine (UnityEngine.dll): input (nothing is pressed or touched but a tap on the screen that a test gives, Player.TapScreen), IMGUI events and immediate-mode GUI that draws nothing.
 using System;
 
 namespace UnityEngine
@@ -25,7 +25,9 @@ namespace UnityEngine
 		// Unity throws for an index past touchCount; with no touches every index is past it.
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		// A tap on the screen (Player.TapScreen) is the mouse button's key going down for one frame.
+		internal static bool s_Tapped, s_TapNext;
+		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 && s_Tapped; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
