@@ -83,9 +83,26 @@ namespace Project2.Tests
 		// road editor as the player lays it, unless it is there), and finished.
 		int GoldHouseOnTheRoad()
 		{
+			uint x = Map.FindBuilding(1).LocatedTile.GetX();
+			foreach (uint y in RoadFromTheTeleport())
+				foreach (uint spotX in new[] { x + 2, x - 2 })
+					if (Map.CanPlacement(spotX, y, GoldHouse))
+					{
+						int guid = PlaceAt(GoldHouse, spotX, y);
+						Complete(guid);
+						Assert.Equal(ENUM_BuildingState.ENUM_BuildingState_Normal, Role.buildingData[guid].state);
+						return guid;
+					}
+			throw new Xunit.Sdk.XunitException("no room beside the road");
+		}
+
+		// The road from below the teleport up to the castle (its rows), laid with the road editor unless it is there.
+		static uint[] RoadFromTheTeleport()
+		{
 			Tile teleport = Map.FindBuilding(1).LocatedTile;
 			uint x = teleport.GetX();
-			uint[] road = { teleport.GetY() + 2, teleport.GetY() + 4 };
+			int castleBottom = Role.buildingData[0].y - GameDataDB.UnitDB.GetData(Role.buildingData[0].tmpID).SpaceY;
+			uint[] road = Enumerable.Range(1, (castleBottom - (int)teleport.GetY()) / 2).Select(i => teleport.GetY() + 2 * (uint)i).Append(teleport.GetY() - 2).ToArray();
 			if (!road.All(y => Map.IsRoadExist(x, y)))
 			{
 				Map.EnterRoadEditMode();
@@ -97,16 +114,7 @@ namespace Project2.Tests
 				Map.EndBuildRoad();
 				Map.RoadEditConfirm(false);
 			}
-			foreach (uint y in road)
-				foreach (uint spotX in new[] { x + 2, x - 2 })
-					if (Map.CanPlacement(spotX, y, GoldHouse))
-					{
-						int guid = PlaceAt(GoldHouse, spotX, y);
-						Complete(guid);
-						Assert.Equal(ENUM_BuildingState.ENUM_BuildingState_Normal, Role.buildingData[guid].state);
-						return guid;
-					}
-			throw new Xunit.Sdk.XunitException("no room beside the road");
+			return road;
 		}
 
 		// The server's word that a construction or an upgrade has finished. The building is then Normal, or
@@ -330,6 +338,53 @@ namespace Project2.Tests
 			Singleton<GUIBuildNew>.instance.Close();
 			Role.baseRoleData.itemMallPointP = gemsP;
 			Role.baseRoleData.itemMallPointG = gemsG;
+		}
+
+		// J16: a level 2 castle allows a second trap of a kind, at the trap table's second price; bought, it waits in
+		// storage, and in road editing its storage slot puts it on a road, which the server is told on confirming.
+		[Fact]
+		public void BuysASecondTrapAtCastleLevel2AndPlacesIt()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			RoadFromTheTeleport();
+			int castle = Role.buildingData[0].tmpID;
+			Role.buildingData[0].tmpID = castle + 1;                // the castle at level 2
+			Role.trapData[900] = new S_TrapData { guid = 900, tmpID = Spikes, roadGUID = -1 };   // the first trap
+			try
+			{
+				BuildMenuSlot(ENUM_BuildNewType.Trap);
+				GUIItemMallConfirmBox confirm = Singleton<GUIItemMallConfirmBox>.instance;
+				Assert.Equal(GameDataDB.TrapDB.GetData(Spikes).Cost[1], confirm.m_Price);
+				Press(confirm.m_OKButton);
+				Assert.Equal(2, Role.GetTrapCount_ByTmpID(Spikes));
+				Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_TrapCreate));
+				Singleton<GUIBuildNew>.instance.Close();
+				Ready();
+
+				GUIHUD hud = GUIHUD.instance;
+				Press(hud.m_RoadEditModeButton);
+				GUIBuildingStorage storage = Singleton<GUIBuildingStorage>.instance;
+				Press(storage.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_BuildNewType.Trap].uiItem);
+				Press(storage.m_BuilingListDynamicListController.m_SlotList.First(slot => slot.m_SlotButton.gameObject.activeInHierarchy).m_SlotButton);
+				Press(Map.m_btnUnitEditorOK);
+				S_TrapData placed = Role.trapData.Values.Single(trap => trap.tmpID == Spikes && trap.roadGUID != -1);
+				Press(hud.m_RCConfirmButton);                         // no road changed: confirmed without a question
+				Assert.False(Map.RoadEditMode);
+				Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_TrapSetup));
+				Assert.Contains("\"TrapGUIDs\":[" + placed.guid + "],\"RoadGUIDs\":[" + placed.roadGUID + "]", Sent(PacketID.ENUM_JSONPG_CtoS_TrapSetup).Single());
+			}
+			finally
+			{
+				Ready();
+				Role.buildingData[0].tmpID = castle;
+				foreach (S_TrapData trap in Role.trapData.Values.Where(t => t.tmpID == Spikes).ToList())
+				{
+					if (trap.roadGUID != -1)
+						Map.GetTile((uint)Map.GetRoadData()[trap.roadGUID].x, (uint)Map.GetRoadData()[trap.roadGUID].y).ClearTrap(true);
+					Role.trapData.Remove(trap.guid);
+				}
+			}
 		}
 
 		// J17: a finished gold house's menu offers the upgrade; the upgrade view's button starts it: the
