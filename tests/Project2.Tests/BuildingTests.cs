@@ -355,6 +355,7 @@ namespace Project2.Tests
 			{
 				BuildMenuSlot(ENUM_BuildNewType.Trap);
 				GUIItemMallConfirmBox confirm = Singleton<GUIItemMallConfirmBox>.instance;
+				Assert.True(confirm.gameObject.activeSelf);
 				Assert.Equal(GameDataDB.TrapDB.GetData(Spikes).Cost[1], confirm.m_Price);
 				Press(confirm.m_OKButton);
 				Assert.Equal(2, Role.GetTrapCount_ByTmpID(Spikes));
@@ -634,27 +635,27 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// The server's god power record of temple slot 0, at level 1 with nothing made or waiting.
-		void GodPowerAtLevel1()
+		// The server's god power record of a temple slot (0 unless named), at level 1 with nothing made or waiting.
+		void GodPowerAtLevel1(int slot = 0)
 		{
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleGodPower
 			{
-				iRoleDBID = Role.roleDBID, iIndex = 0, iLv = 1, iNowCount = 0, iWaitCount = 0, iCreateOrder = 0,
+				iRoleDBID = Role.roleDBID, iIndex = slot, iLv = 1, iNowCount = 0, iWaitCount = 0, iCreateOrder = 0,
 				CreateTime = "1970/01/01 00:00:00", UpgradeTime = "1970/01/01 00:00:00",
 			});
-			Assert.True(GameFixture.RunUntil(() => Role.godPower.ContainsKey(0) && Role.godPower[0].waitCount == 0 && Role.godPower[0].lv == 1, 5));
+			Assert.True(GameFixture.RunUntil(() => Role.godPower.ContainsKey(slot) && Role.godPower[slot].waitCount == 0 && Role.godPower[slot].lv == 1, 5));
 		}
 
 		// Opens the temple's menu from the temple's building menu (its "pray" button, or its "upgrade" one)
-		// and selects the first god power.
-		static GUITemple OpenTemple(int guid, bool upgrade)
+		// and selects a god power (the first unless named).
+		static GUITemple OpenTemple(int guid, bool upgrade, int slot = 0)
 		{
 			GUIBuilding menu = Tap(guid);
 			tk2dUIItem refButton = upgrade ? menu.m_OpenGodPowerUpgradeButtonRefObj : menu.m_OpenGodPowerCreateButtonRefObj;
 			Press(refButton.transform.parent.Find(refButton.name + guid).GetComponent<tk2dUIItem>());
 			GUITemple temple = Singleton<GUITemple>.instance;
-			// The player taps the first god power's ball.
-			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + "0").GetComponent<tk2dUIItem>());
+			// The player taps the god power's ball.
+			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + slot).GetComponent<tk2dUIItem>());
 			tk2dUIItem button = upgrade ? temple.m_UpgradeButton : temple.m_PrayButton;
 			Assert.True(GameFixture.RunUntil(() => button.enabled && button.gameObject.activeInHierarchy, 3));
 			return temple;
@@ -733,6 +734,38 @@ namespace Project2.Tests
 
 			temple.Close();
 			GodPowerAtLevel1();
+			Remove(guid);
+		}
+
+		// J22: a finished temple's menu offers the upgrade to the next level of the Unit table; once the server reports
+		// it done, the second god power, which needs that temple level, can be prayed for, and the server is told.
+		[Fact]
+		public void UpgradesTheTempleAndPraysForTheSecondGodPower()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			Role.baseRoleData.sp = 1000;
+			GodPowerAtLevel1();
+			GodPowerAtLevel1(1);
+			int guid = Place(Temple);
+			Complete(guid);
+			Assert.Equal(2, GameDataDB.GodPowerDB.GetData(21).EnableLv);	// god power 2 at level 1
+
+			Press(Tap(guid).m_UpgradeButton);
+			Press(Singleton<GUIInfoAndUpgrade>.instance.m_UpgradeButton);
+			Assert.Equal(ENUM_BuildingState.ENUM_BuildingState_Upgrade, Role.buildingData[guid].state);
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingUpgrade));
+			Complete(guid);
+			Assert.Equal(2, GameDataDB.UnitDB.GetData(Role.buildingData[guid].tmpID).Level);
+
+			GUITemple temple = OpenTemple(guid, false, 1);
+			Press(temple.m_PrayButton);
+			Assert.Equal(1, Role.godPower[1].waitCount);
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate));
+			Assert.Contains("\"iPos\":1,\"iCount\":1", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate).Single());
+
+			temple.Close();
+			GodPowerAtLevel1(1);
 			Remove(guid);
 		}
 

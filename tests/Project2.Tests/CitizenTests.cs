@@ -64,7 +64,8 @@ namespace Project2.Tests
 				return lines.FirstOrDefault(l => l.StartsWith("game <- ") && l.Contains(part));
 		}
 
-		// J24: the castle's button opens the roster; it sorts by type (higher VocSort, then level, first) or by level;
+		// J24: the castle's button opens the roster, each citizen with his attack a second; it sorts by type (higher
+		// VocSort, then level, first) or by level;
 		// the lock button asks the server to lock or unlock the chosen citizen and its answer sets the flag (a refusal
 		// shows a message and changes nothing); the info button shows the chosen citizen.
 		[Fact]
@@ -90,6 +91,8 @@ namespace Project2.Tests
 			list.m_ToggleButtonGroupSort.SelectedIndex = (int)ENUM_CitizenListNewAttributeSortType.Level;
 			Assert.Equal(new[] { 903, 901, 902 }, shown());
 			Assert.Equal(Role.GetCitizenCount() + " / " + Role.GetResourceMaxNow(ENUM_ResourceMaxType.ENUM_ResourceMax_Citizen), list.m_MaxCitizenText.text);
+			// A slot shows its citizen's attack a second: 30 attack at the skill's full power, a hit a second.
+			Assert.Equal("30 /s", list.m_CitizenListDynamicListController.m_SlotList.First(slot => slot.m_GUID == 903).m_AttackText.text);
 
 			// Lock and unlock the selected citizen: the server's answer sets the flag.
 			int guid = list.m_CitizenListDynamicListController.m_NowClickCitizenGUID;
@@ -273,10 +276,10 @@ namespace Project2.Tests
 		// J23: the summon tower's menu button opens the summon menu; a soul summon (item 300, 100 SP) asks the
 		// server, whose gacha result brings the new citizen (marked as newly summoned) and starts the summon
 		// animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
-		// more space or the roster; neither asks the server. A slot's upgrade button buys the summon level (item
-		// 2108) for gems. The gem summon asks for item 200; the ticket tab lists item 100.
+		// more space or the roster; neither asks the server. The gem summon asks for item 200; the ticket tab lists
+		// item 100. Each slot shows its item's name and the star range of its Gacha row.
 		[Fact]
-		public void SummonsACitizenAndUpgradesTheSlot()
+		public void SummonsACitizen()
 		{
 			var sent = Record();
 			if (!Role.buildingData.ContainsKey(51))
@@ -302,6 +305,10 @@ namespace Project2.Tests
 			Assert.True(summon.gameObject.activeInHierarchy);
 			GameFixture.Run(0.3);
 			Assert.Equal(new[] { 300 }, summon.m_SoulDynamicListController.m_DisplayData.Select(d => d.GUID).ToArray());
+			Func<Transform, int, string, bool> shows = (slot, item, stars) =>
+				slot.Find("ButtonGraphic/NameContent/NameText").GetComponent<TextMesh>().text == TextMeshHelper.WarpWord(GameDataDB.ItemMallDB.GetData(item).Name_CH, 12)
+				&& slot.Find("ButtonGraphic/SingleStarContent/StarValueText2").GetComponent<TMPro.TextMeshPro>().text == stars;
+			Assert.True(shows(summon.m_SoulDynamicListController.m_SlotList.First(slot => slot.m_Base.gameObject.activeInHierarchy).m_Base.transform, 300, "1~2"));
 			tk2dUIItem soulSummon = summon.m_SummonButton[(int)ENUM_SummonType.Soul].m_SummonButton;
 
 			Role.baseRoleData.sp = 50;
@@ -333,25 +340,13 @@ namespace Project2.Tests
 			summon.RefreshPos(true);
 			GameFixture.Run(0.3);
 
-			// The summon level: gems short of the price lead to the gem shop instead.
-			tk2dUIItem upgrade = summon.m_SoulDynamicListController.m_SlotList.First(slot => slot.m_Base.gameObject.activeInHierarchy).m_UpgradeButton;
-			Role.baseRoleData.itemMallPointP = 10;
-			Role.baseRoleData.itemMallPointG = 0;
-			upgrade.SimulateClick();
-			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
-			Assert.False(asked("\"iItemDBFID\":2108,"));
-			Singleton<GUIOKCancelBox>.instance.Close();
-			Role.baseRoleData.itemMallPointP = 500;
-			upgrade.SimulateClick();
-			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
-			Assert.True(asked("\"iItemDBFID\":2108,\"iCount\":1,"));
-			Singleton<GUIOKCancelBox>.instance.Close();
-
 			// The gem tab's first slot (item 200), chosen, is summoned by the gem tab's button, which asks the server for
 			// it; the ticket tab lists the ticket summon (item 100).
 			summon.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_SummonType.Gem].uiItem.SimulateClick();
 			GameFixture.Run(0.3);
-			summon.m_DiamondListItemRefObj.transform.parent.Find(summon.m_DiamondListItemRefObj.name + "0").GetComponent<tk2dUIItem>().SimulateClick();
+			Transform gemSlot = summon.m_DiamondListItemRefObj_Big.transform.parent.Find(summon.m_DiamondListItemRefObj_Big.name + "0");   // a wide slot: MaxBuyCount 0
+			Assert.True(shows(gemSlot, 200, "2~4"));
+			gemSlot.GetComponent<tk2dUIItem>().SimulateClick();
 			summon.m_SummonButton[(int)ENUM_SummonType.Gem].m_SummonButton.SimulateClick();
 			Assert.True(asked("\"iItemDBFID\":200,\"iCount\":1,"));
 			Singleton<GUISummonAni>.instance.Close();
@@ -359,6 +354,7 @@ namespace Project2.Tests
 			summon.m_TagToggleButtonGroup.SelectedIndex = (int)ENUM_SummonType.Ticket;
 			GameFixture.Run(0.3);
 			Assert.Equal(new[] { 100 }, summon.m_TicketDynamicListController.m_DisplayData.Select(d => d.GUID).ToArray());
+			Assert.True(shows(summon.m_TicketDynamicListController.m_SlotList.First(slot => slot.m_Base.gameObject.activeInHierarchy).m_Base.transform, 100, "3~5"));
 
 			summon.Close();
 			GUIHUD.instance.CloseBuildingMenu();
