@@ -91,8 +91,8 @@ namespace Project2.Tests
 			list.m_ToggleButtonGroupSort.SelectedIndex = (int)ENUM_CitizenListNewAttributeSortType.Level;
 			Assert.Equal(new[] { 903, 901, 902 }, shown());
 			Assert.Equal(Role.GetCitizenCount() + " / " + Role.GetResourceMaxNow(ENUM_ResourceMaxType.ENUM_ResourceMax_Citizen), list.m_MaxCitizenText.text);
-			// A slot shows its citizen's attack a second: 30 attack at the skill's full power, a hit a second.
-			Assert.Equal("30 /s", list.m_CitizenListDynamicListController.m_SlotList.First(slot => slot.m_GUID == 903).m_AttackText.text);
+			// A slot shows its citizen's attack a second: 30 attack at the skill's full power, a hit every half second.
+			Assert.Equal("60 /s", list.m_CitizenListDynamicListController.m_SlotList.First(slot => slot.m_GUID == 903).m_AttackText.text);
 
 			// Lock and unlock the selected citizen: the server's answer sets the flag.
 			int guid = list.m_CitizenListDynamicListController.m_NowClickCitizenGUID;
