@@ -749,7 +749,7 @@ namespace Project2.Tests
 			GodPowerAtLevel1(1);
 			int guid = Place(Temple);
 			Complete(guid);
-			Assert.Equal(2, GameDataDB.GodPowerDB.GetData(21).EnableLv);	// god power 2 at level 1
+			Assert.Equal(2, GameDataDB.GodPowerDB.GetData(21).EnableLv);	// god power 2 (level 1) needs temple level 2
 
 			Press(Tap(guid).m_UpgradeButton);
 			Press(Singleton<GUIInfoAndUpgrade>.instance.m_UpgradeButton);
@@ -764,6 +764,10 @@ namespace Project2.Tests
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate));
 			Assert.Contains("\"iPos\":1,\"iCount\":1", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate).Single());
 
+			// The wheel turned back to the first ball, as the other tests find it (a ball takes taps once a turn ends).
+			GameFixture.Run(0.5);
+			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + "0").GetComponent<tk2dUIItem>());
+			GameFixture.Run(0.5);
 			temple.Close();
 			GodPowerAtLevel1(1);
 			Remove(guid);
