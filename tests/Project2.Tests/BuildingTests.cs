@@ -83,9 +83,26 @@ namespace Project2.Tests
 		// road editor as the player lays it, unless it is there), and finished.
 		int GoldHouseOnTheRoad()
 		{
+			uint x = Map.FindBuilding(1).LocatedTile.GetX();
+			foreach (uint y in RoadFromTheTeleport())
+				foreach (uint spotX in new[] { x + 2, x - 2 })
+					if (Map.CanPlacement(spotX, y, GoldHouse))
+					{
+						int guid = PlaceAt(GoldHouse, spotX, y);
+						Complete(guid);
+						Assert.Equal(ENUM_BuildingState.ENUM_BuildingState_Normal, Role.buildingData[guid].state);
+						return guid;
+					}
+			throw new Xunit.Sdk.XunitException("no room beside the road");
+		}
+
+		// The road from below the teleport up to the castle (its rows), laid with the road editor unless it is there.
+		static uint[] RoadFromTheTeleport()
+		{
 			Tile teleport = Map.FindBuilding(1).LocatedTile;
 			uint x = teleport.GetX();
-			uint[] road = { teleport.GetY() + 2, teleport.GetY() + 4 };
+			int castleBottom = Role.buildingData[0].y - GameDataDB.UnitDB.GetData(Role.buildingData[0].tmpID).SpaceY;
+			uint[] road = Enumerable.Range(1, (castleBottom - (int)teleport.GetY()) / 2).Select(i => teleport.GetY() + 2 * (uint)i).Append(teleport.GetY() - 2).ToArray();
 			if (!road.All(y => Map.IsRoadExist(x, y)))
 			{
 				Map.EnterRoadEditMode();
@@ -97,16 +114,7 @@ namespace Project2.Tests
 				Map.EndBuildRoad();
 				Map.RoadEditConfirm(false);
 			}
-			foreach (uint y in road)
-				foreach (uint spotX in new[] { x + 2, x - 2 })
-					if (Map.CanPlacement(spotX, y, GoldHouse))
-					{
-						int guid = PlaceAt(GoldHouse, spotX, y);
-						Complete(guid);
-						Assert.Equal(ENUM_BuildingState.ENUM_BuildingState_Normal, Role.buildingData[guid].state);
-						return guid;
-					}
-			throw new Xunit.Sdk.XunitException("no room beside the road");
+			return road;
 		}
 
 		// The server's word that a construction or an upgrade has finished. The building is then Normal, or
@@ -330,6 +338,54 @@ namespace Project2.Tests
 			Singleton<GUIBuildNew>.instance.Close();
 			Role.baseRoleData.itemMallPointP = gemsP;
 			Role.baseRoleData.itemMallPointG = gemsG;
+		}
+
+		// J16: a level 2 castle allows a second trap of a kind, at the trap table's second price; bought, it waits in
+		// storage, and in road editing its storage slot puts it on a road, which the server is told on confirming.
+		[Fact]
+		public void BuysASecondTrapAtCastleLevel2AndPlacesIt()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			RoadFromTheTeleport();
+			int castle = Role.buildingData[0].tmpID;
+			Role.buildingData[0].tmpID = castle + 1;                // the castle at level 2
+			Role.trapData[900] = new S_TrapData { guid = 900, tmpID = Spikes, roadGUID = -1 };   // the first trap
+			try
+			{
+				BuildMenuSlot(ENUM_BuildNewType.Trap);
+				GUIItemMallConfirmBox confirm = Singleton<GUIItemMallConfirmBox>.instance;
+				Assert.True(confirm.gameObject.activeSelf);
+				Assert.Equal(GameDataDB.TrapDB.GetData(Spikes).Cost[1], confirm.m_Price);
+				Press(confirm.m_OKButton);
+				Assert.Equal(2, Role.GetTrapCount_ByTmpID(Spikes));
+				Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_TrapCreate));
+				Singleton<GUIBuildNew>.instance.Close();
+				Ready();
+
+				GUIHUD hud = GUIHUD.instance;
+				Press(hud.m_RoadEditModeButton);
+				GUIBuildingStorage storage = Singleton<GUIBuildingStorage>.instance;
+				Press(storage.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_BuildNewType.Trap].uiItem);
+				Press(storage.m_BuilingListDynamicListController.m_SlotList.First(slot => slot.m_SlotButton.gameObject.activeInHierarchy).m_SlotButton);
+				Press(Map.m_btnUnitEditorOK);
+				S_TrapData placed = Role.trapData.Values.Single(trap => trap.tmpID == Spikes && trap.roadGUID != -1);
+				Press(hud.m_RCConfirmButton);                         // no road changed: confirmed without a question
+				Assert.False(Map.RoadEditMode);
+				Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_TrapSetup));
+				Assert.Contains("\"TrapGUIDs\":[" + placed.guid + "],\"RoadGUIDs\":[" + placed.roadGUID + "]", Sent(PacketID.ENUM_JSONPG_CtoS_TrapSetup).Single());
+			}
+			finally
+			{
+				Ready();
+				Role.buildingData[0].tmpID = castle;
+				foreach (S_TrapData trap in Role.trapData.Values.Where(t => t.tmpID == Spikes).ToList())
+				{
+					if (trap.roadGUID != -1)
+						Map.GetTile((uint)Map.GetRoadData()[trap.roadGUID].x, (uint)Map.GetRoadData()[trap.roadGUID].y).ClearTrap(true);
+					Role.trapData.Remove(trap.guid);
+				}
+			}
 		}
 
 		// J17: a finished gold house's menu offers the upgrade; the upgrade view's button starts it: the
@@ -586,27 +642,27 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// The server's god power record of temple slot 0, at level 1 with nothing made or waiting.
-		void GodPowerAtLevel1()
+		// The server's god power record of a temple slot (0 unless named), at level 1 with nothing made or waiting.
+		void GodPowerAtLevel1(int slot = 0)
 		{
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleGodPower
 			{
-				iRoleDBID = Role.roleDBID, iIndex = 0, iLv = 1, iNowCount = 0, iWaitCount = 0, iCreateOrder = 0,
+				iRoleDBID = Role.roleDBID, iIndex = slot, iLv = 1, iNowCount = 0, iWaitCount = 0, iCreateOrder = 0,
 				CreateTime = "1970/01/01 00:00:00", UpgradeTime = "1970/01/01 00:00:00",
 			});
-			Assert.True(GameFixture.RunUntil(() => Role.godPower.ContainsKey(0) && Role.godPower[0].waitCount == 0 && Role.godPower[0].lv == 1, 5));
+			Assert.True(GameFixture.RunUntil(() => Role.godPower.ContainsKey(slot) && Role.godPower[slot].waitCount == 0 && Role.godPower[slot].lv == 1, 5));
 		}
 
 		// Opens the temple's menu from the temple's building menu (its "pray" button, or its "upgrade" one)
-		// and selects the first god power.
-		static GUITemple OpenTemple(int guid, bool upgrade)
+		// and selects a god power (the first unless named).
+		static GUITemple OpenTemple(int guid, bool upgrade, int slot = 0)
 		{
 			GUIBuilding menu = Tap(guid);
 			tk2dUIItem refButton = upgrade ? menu.m_OpenGodPowerUpgradeButtonRefObj : menu.m_OpenGodPowerCreateButtonRefObj;
 			Press(refButton.transform.parent.Find(refButton.name + guid).GetComponent<tk2dUIItem>());
 			GUITemple temple = Singleton<GUITemple>.instance;
-			// The player taps the first god power's ball.
-			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + "0").GetComponent<tk2dUIItem>());
+			// The player taps the god power's ball.
+			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + slot).GetComponent<tk2dUIItem>());
 			tk2dUIItem button = upgrade ? temple.m_UpgradeButton : temple.m_PrayButton;
 			Assert.True(GameFixture.RunUntil(() => button.enabled && button.gameObject.activeInHierarchy, 3));
 			return temple;
@@ -685,6 +741,42 @@ namespace Project2.Tests
 
 			temple.Close();
 			GodPowerAtLevel1();
+			Remove(guid);
+		}
+
+		// J22: a finished temple's menu offers the upgrade to the next level of the Unit table; once the server reports
+		// it done, the second god power, which needs that temple level, can be prayed for, and the server is told.
+		[Fact]
+		public void UpgradesTheTempleAndPraysForTheSecondGodPower()
+		{
+			Ready();
+			Role.baseRoleData.gold = 1000;
+			Role.baseRoleData.sp = 1000;
+			GodPowerAtLevel1();
+			GodPowerAtLevel1(1);
+			int guid = Place(Temple);
+			Complete(guid);
+			Assert.Equal(2, GameDataDB.GodPowerDB.GetData(21).EnableLv);	// god power 2 (level 1) needs temple level 2
+
+			Press(Tap(guid).m_UpgradeButton);
+			Press(Singleton<GUIInfoAndUpgrade>.instance.m_UpgradeButton);
+			Assert.Equal(ENUM_BuildingState.ENUM_BuildingState_Upgrade, Role.buildingData[guid].state);
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingUpgrade));
+			Complete(guid);
+			Assert.Equal(2, GameDataDB.UnitDB.GetData(Role.buildingData[guid].tmpID).Level);
+
+			GUITemple temple = OpenTemple(guid, false, 1);
+			Press(temple.m_PrayButton);
+			Assert.Equal(1, Role.godPower[1].waitCount);
+			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate));
+			Assert.Contains("\"iPos\":1,\"iCount\":1", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate).Single());
+
+			// The wheel turned back to the first ball, as the other tests find it (a ball takes taps once a turn ends).
+			GameFixture.Run(0.5);
+			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + "0").GetComponent<tk2dUIItem>());
+			GameFixture.Run(0.5);
+			temple.Close();
+			GodPowerAtLevel1(1);
 			Remove(guid);
 		}
 
