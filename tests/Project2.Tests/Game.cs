@@ -52,8 +52,67 @@ namespace Project2.Tests
 				&& GUIHUDFight.instance.m_SkipOpenningBattleButton.gameObject.activeInHierarchy, 60), "the opening battle did not play");
 			Assert.False(loginAsked, "the login came before the opening battle");
 			Tap(GUIHUDFight.instance.m_SkipOpenningBattleButton);
-			s_Server.Log = null;
 			Assert.True(RunUntil(() => App != null && App.GetCurrentGameState() is MainState, 120), "the town was not entered");
+			s_Server.Log = line => { if (line.StartsWith("game <- ")) lock (GuideSent) GuideSent.Add(line); };
+			PlayTheGuide();
+			s_Server.Log = null;
+		}
+
+		// What the client sent while the fixture played the new-player guide.
+		public static readonly List<string> GuideSent = new List<string>();
+
+		// The new-player guide, as a new role plays it in the town by taps: the name, the road tutorial (the road button,
+		// the build-road button, the four roads a finger lays on the tutorial's cells, the confirm), the first building
+		// (its construction cancelled again) and the practice tip.
+		static void PlayTheGuide()
+		{
+			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
+			MapManager map = App.mapManager;
+			GUIHUD hud = GUIHUD.instance;
+			NameInput naming = Singleton<NameInput>.instance;
+			Assert.True(RunUntil(() => naming.gameObject.activeSelf, 10), "the guide did not ask for a name");
+			Run(0.3);
+			Type(naming.m_textInput, "Newcomer");
+			Tap(naming.m_OKButton);
+			Assert.True(UntilStep(guide, 300), "the guide did not lead to the roads");
+			Tap(hud.m_RoadEditModeButton);
+			Tap(hud.m_RCBuildRoadButton);
+			foreach (uint x in new uint[] { 28, 30, 34, 36 })
+			{
+				map.ShowRoadLocatingMarker(x, 15, true);
+				map.PlaceFakeRoad(x, 15);
+			}
+			Run(0.3);
+			Tap(hud.m_RCConfirmButton);
+			Assert.True(RunUntil(() => Singleton<GUIOKCancelBox>.instance.gameObject.activeSelf, 2));
+			Run(0.1);
+			Tap(Singleton<GUIOKCancelBox>.instance.m_OKButton);
+			Assert.True(UntilStep(guide, 350), "the guide did not lead to the build menu");
+			Tap(hud.m_BuildButton);
+			Tap(Singleton<GUIBuildNew>.instance.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_BuildNewType.Soul].uiItem);
+			Tap(Singleton<GUIBuildNew>.instance.m_BuilingListDynamicListController.m_SlotList[0].m_Base);
+			List<int> before = App.roleSystem.GetRoleData().buildingData.Keys.ToList();
+			Tap(map.m_btnUnitEditorOK);
+			int guid = App.roleSystem.GetRoleData().buildingData.Keys.Except(before).Single();
+			Assert.True(UntilStep(guide, 140), "the guide did not lead to the practice");
+			Tap(guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere"));
+			map.DeSelectSelectingUnit();
+			map.FindBuilding(guid).BuildCancel();
+			Run(0.3);
+		}
+
+		// Runs frames until the guide shows the step, closing on the way the ad box and the login reward that the town's
+		// entry shows, as a player closes them.
+		static bool UntilStep(GUIUserGuide guide, int step)
+		{
+			return RunUntil(() =>
+			{
+				if (GUIAdBox.m_IsAwake && Singleton<GUIAdBox>.instance.gameObject.activeSelf)
+					Tap(Singleton<GUIAdBox>.instance.m_CloseButton, 0.5);
+				else if (GUILoginReward.m_IsAwake && Singleton<GUILoginReward>.instance.gameObject.activeSelf)
+					Tap(Singleton<GUILoginReward>.instance.m_closeButton, 0.5);
+				return guide.GetNowGuideID() == step;
+			}, 10);
 		}
 
 		public static Project2App App { get { return GameApplication._instance as Project2App; } }
