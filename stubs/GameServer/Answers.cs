@@ -145,7 +145,7 @@ namespace GameServer
 				answers.Add(new JSONPG_StoC_LoadRoleDataResult { emResult = ENUM_LoadRoleDataResult.ENUM_LoadRoleDataRs_Success, iTimeZone = 0 });
 				answers.Add(Blank(new JSONPG_StoC_RoleLoginData { iAccountDBID = ACCOUNT_DBID, iRoleDBID = ROLE_DBID, strRoleName = login.Account, iWorldID = 1 }));
 				answers.Add(new JSONPG_StoC_RoleSync_OpenID { iRoleDBID = ROLE_DBID, strOpenID = "" });
-				answers.AddRange(StartingRole(ROLE_DBID, login.Account, true));
+				answers.AddRange(StartingRole(ROLE_DBID, login.Account));
 				answers.Add(EmptyBarrack(ROLE_DBID));
 				answers.Add(LoginBonus(ROLE_DBID));
 				answers.Add(Blank(new JSONPG_StoC_RoleSync_RolePveData_All { iRoleDBID = ROLE_DBID }));
@@ -255,9 +255,9 @@ namespace GameServer
 			return answers;
 		}
 
-		// A role's base data and buildings: the castle (building index 0) and the teleport (index 1), both built. A new
-		// role's stand by the road tutorial's four road cells (x 28..36, y 15), which join the castle's door to the teleport.
-		List<object> StartingRole(int roleDBID, string roleName, bool newRole = false)
+		// A role's base data and buildings: the castle (building index 0) and the teleport (index 1), both built. The
+		// player's stand by the road tutorial's four road cells (x 28..36, y 15), which join the castle's door to the teleport.
+		List<object> StartingRole(int roleDBID, string roleName)
 		{
 			var packets = new List<object>();
 			packets.Add(Blank(new JSONPG_StoC_RoleSync_BaseRoleData
@@ -277,7 +277,7 @@ namespace GameServer
 				iGachaLv_IM = 1,
 				iGachaLv_SP = 1,
 			}));
-			int[] at = newRole ? new[] { 33, 13, 28, 17 } : new[] { 30, 14, 30, 4 };
+			int[] at = roleDBID == ROLE_DBID ? new[] { 33, 13, 28, 17 } : new[] { 30, 14, 30, 4 };
 			packets.Add(Building(roleDBID, 0, m_Castle, at[0], at[1]));
 			packets.Add(Building(roleDBID, 1, m_Teleport, at[2], at[3]));
 			return packets;

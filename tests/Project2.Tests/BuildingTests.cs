@@ -185,6 +185,7 @@ namespace Project2.Tests
 
 			BuildMenuSlot(ENUM_BuildNewType.Soul);
 			Assert.Equal(SoulShrine, Map.GetMovingBuildingTempleteID());
+			Assert.True(Map.m_btnUnitEditorCancel.enabled);   // the guide's first building (guide 35) was the fixture's
 			Map.m_btnUnitEditorOK.SimulateClick();
 
 			int guid = Role.buildingData.Keys.Except(before).Single();

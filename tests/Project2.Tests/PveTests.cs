@@ -288,7 +288,10 @@ namespace Project2.Tests
 			Assert.False(asked());
 			DismissMessages();
 
-			Singleton<GUIUserGuide>.instance.SetUserGuidePlayed(14);
+			// The practice tip, as the new-player guide shows it: its tap marks guide 14 played.
+			Guide.PlayByGUID(14);
+			Assert.Equal(140, Guide.GetNowGuideID());
+			Guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere").SimulateClick();
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleItemData { iRoleDBID = Role.roleDBID, iIndex = 0, iItemDBFID = 13001, CreateTime = "", iCount = 0 });
 			Assert.True(GameFixture.RunUntil(() => !Role.CheckItemEnough(13001, 1), 5));
 			practise.SimulateClick();

@@ -294,6 +294,26 @@ namespace Project2.Tests
 			Assert.True(Map.IsRoadExist(x, y));
 		}
 
+		// J55, J56, J10: a new role's guide, as the fixture played it by taps in the town: the name (sent), the road
+		// button and the road tutorial, whose four roads on its cells ended it (guide 3, told to the server) and join the
+		// castle to the teleport; their confirm (MultiEdit); the first building (guide 35) and the practice tip (14). No
+		// step is left showing, and roads go anywhere from now on (guide 3 is what the finger's tile code asks).
+		[Fact]
+		public void TheNewPlayerGuideLeadsThroughTheNameAndTheRoadTutorial()
+		{
+			List<string> sent = GameFixture.GuideSent;
+			Assert.Contains(sent, p => p.Contains("\"strContent\":\"Newcomer\""));
+			foreach (int flag in new[] { 0, 3, 35, 14 })
+			{
+				Assert.True(Singleton<GUIUserGuide>.instance.UserGuidePlayedCheckByGUID(flag));
+				Assert.Contains(sent, p => p.Contains("\"iFlagID\":" + flag + ",\"iValue\":1"));
+			}
+			JsonElement edit = Packet(sent.Single(p => p.Contains("\"PKID\":300,") || p.Contains("\"PKID\":300}")));
+			Assert.Equal(new[] { 28, 30, 34, 36 }, Ints(edit, "Xs_R"));
+			Assert.True(Map.CheckCastleTeleportConnect(false, -1, -1));
+			Assert.Equal(0, Singleton<GUIUserGuide>.instance.GetNowGuideID());
+		}
+
 		// J12: visiting a player from the ranking shows the host's town; the back button returns to the own town and
 		// reopens the ranking on the same tab. A failed visit shows a box and stays home.
 		[Fact]
@@ -355,7 +375,8 @@ namespace Project2.Tests
 			ronin.HireIcon.GetComponent<tk2dUIItem>().SimulateClick();
 			GUIDialogue intro = Singleton<GUIDialogue>.instance;
 			Assert.True(intro.gameObject.activeSelf);
-			intro.OnDeviceReturnBtnPress();
+			// Its two lines: Next shows the second once the first takes taps, and Next on the last ends it.
+			Assert.True(GameFixture.RunUntil(() => { intro.m_NextBtn.SimulateClick(); return !intro.gameObject.activeSelf; }, 5), "the intro stays on its first line");
 			Assert.True(menu.gameObject.activeSelf);
 			GameFixture.Run(0.1);
 			menu.m_HireButton.SimulateClick();
