@@ -369,9 +369,8 @@ namespace Project2.Tests
 			};
 			foreach (KeyValuePair<int, S_BuildingData> building in Role.buildingData.Where(b => b.Key <= 1))
 				packets.Add(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = me, iIndex = building.Key, iGUID = building.Key, iBuildingID = building.Value.tmpID, x = building.Value.x, y = building.Value.y, iHP = 3000, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
-			int[,] roads = { { 30, 2 }, { 32, 2 }, { 32, 4 }, { 32, 6 }, { 32, 8 }, { 32, 10 }, { 32, 12 } };
-			for (int i = 0; i < roads.GetLength(0); i++)
-				packets.Add(new JSONPG_StoC_RoleSync_RoleRoadData { iRoleDBID = me, iIndex = 100 + i, iGUID = 100 + i, iRoadID = 2001010, x = roads[i, 0], y = roads[i, 1] });
+			foreach (S_RoadData road in Role.roadData.Values.ToList())
+				packets.Add(new JSONPG_StoC_RoleSync_RoleRoadData { iRoleDBID = me, iIndex = road.guid, iGUID = road.guid, iRoadID = road.tmpID, x = road.x, y = road.y });
 			packets.Add(new JSONPG_StoC_RoleSync_RoleCitizenData { iRoleDBID = RIVAL, iIndex = CITIZEN, iGUID = CITIZEN, iCitizenID = 2000101, iNormalLV = 1, iMaxHP = 300, iAttack = 30, iDefense = 10, iBunkerGUID = -1, iBizGUID = -1 });
 			packets.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = CASTLE });
 			packets.Add(Key(0f, ENUM_ReplayKeyType.ENUM_ReplayKeyType_BeginCombat, 0));

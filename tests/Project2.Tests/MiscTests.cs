@@ -425,7 +425,7 @@ namespace Project2.Tests
 			Close(option, option.m_CloseButton);
 		}
 
-		// J55: the welcome dialogue's end leads to the guide that opens the name dialog (nothing else opens it); the
+		// J55: the welcome dialogue's end leads to the guide that opens the name dialog (as the new-player guide does); the
 		// dialog offers a random name from the name table; a new name goes to the server and, accepted, becomes the
 		// role's name on the HUD and marks the role named (guide 0). A refused name keeps the dialog open with its
 		// error; an unchanged name closes it without asking.
