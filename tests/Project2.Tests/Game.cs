@@ -17,7 +17,7 @@ namespace Project2.Tests
 {
 	// The game as the program starts it: the server stand-in in-process on free loopback ports, the host
 	// example's scenes on the Unity stand-in, frames run through the opening battle (a fresh save) until the role
-	// is logged in and the town is entered.
+	// is logged in and the town is entered, where the new role plays the new-player guide by taps.
 	// The engine's state is one per process, so every test that needs the game shares this one.
 	public class GameFixture
 	{
@@ -77,7 +77,7 @@ namespace Project2.Tests
 			Assert.True(UntilStep(guide, 300), "the guide did not lead to the roads");
 			Tap(hud.m_RoadEditModeButton);
 			Tap(hud.m_RCBuildRoadButton);
-			foreach (uint x in new uint[] { 28, 30, 34, 36 })
+			foreach (uint x in new uint[] { 28, 30, 34, 36 })   // what the tile's finger handler calls on the tutorial's cells
 			{
 				map.ShowRoadLocatingMarker(x, 15, true);
 				map.PlaceFakeRoad(x, 15);

@@ -302,7 +302,7 @@ namespace Project2.Tests
 		public void TheNewPlayerGuideLeadsThroughTheNameAndTheRoadTutorial()
 		{
 			List<string> sent = GameFixture.GuideSent;
-			Assert.Contains(sent, p => p.Contains("\"strContent\":\"Newcomer\""));
+			Assert.Contains(sent, p => p.Contains("\"strContent\":\"Newcomer\"") && p.Contains("\"PKID\":222"));
 			foreach (int flag in new[] { 0, 3, 35, 14 })
 			{
 				Assert.True(Singleton<GUIUserGuide>.instance.UserGuidePlayedCheckByGUID(flag));
