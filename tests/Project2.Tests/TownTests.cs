@@ -182,7 +182,7 @@ namespace Project2.Tests
 			Assert.Empty(Sent(308));
 		}
 
-		// J10: in edit mode, roads are laid from the teleport to the castle, a building is stored and placed again
+		// J10: in edit mode, roads are laid on from the guide's, a building is stored and placed again
 		// elsewhere; confirming sends the roads and the new position (MultiEdit) and leaves edit mode. While a
 		// building is still stored the confirm button is off; cancel puts everything back.
 		[Fact]
@@ -211,28 +211,25 @@ namespace Project2.Tests
 			Assert.Equal(y, Role.buildingData[guid].y);
 			Assert.NotNull(Map.FindBuilding(guid));
 
-			// Roads from below the teleport up to the castle (the taps on the tiles, then the release).
+			// Roads on from the road tutorial's, off its cells, as a finger lays them anywhere once its guide is played
+			// (the taps on the tiles, then the release).
 			hud.m_RoadEditModeButton.SimulateClick();
 			hud.m_RCBuildRoadButton.SimulateClick();
 			Assert.True(Map.IsBuildRoadMode());
-			Tile teleport = Map.FindBuilding(1).LocatedTile;
-			int castleBottom = Role.buildingData[0].y - GameDataDB.UnitDB.GetData(Role.buildingData[0].tmpID).SpaceY;
-			var roads = new List<uint> { teleport.GetY() - 2 };
-			for (uint ry = teleport.GetY() + 2; ry <= castleBottom; ry += 2)
-				roads.Add(ry);
+			var roads = new List<uint> { 26, 24 };
 			int roadsBefore = Map.GetRoadData().Count;
 			var laid = new List<int>();
-			foreach (uint ry in roads)
-				if (!Map.IsRoadExist(teleport.GetX(), ry))
+			foreach (uint rx in roads)
+				if (!Map.IsRoadExist(rx, 15))
 				{
-					Map.PlaceFakeRoad(teleport.GetX(), ry);
-					laid.Add((int)ry);
+					Map.PlaceFakeRoad(rx, 15);
+					laid.Add((int)rx);
 				}
 			Map.m_btnUnitEditorOK.SimulateClick();
 			hud.m_RCBuildRoadButton.SimulateClick();
 			Assert.False(Map.IsBuildRoadMode());
-			foreach (uint ry in roads)
-				Assert.True(Map.IsRoadExist(teleport.GetX(), ry));
+			foreach (uint rx in roads)
+				Assert.True(Map.IsRoadExist(rx, 15));
 			Assert.True(hud.m_RCConfirmButton.enabled);
 
 			// Store the building and place it elsewhere (the storage slot's tap, the drag, the OK).
@@ -260,7 +257,7 @@ namespace Project2.Tests
 			Assert.Equal(new[] { guid }, Ints(edit, "GUIDs_B"));
 			Assert.Equal(new[] { (int)Map.TileX(target) }, Ints(edit, "Xs_B"));
 			Assert.Equal(new[] { (int)Map.TileY(target) }, Ints(edit, "Ys_B"));
-			Assert.Equal(laid, Ints(edit, "Ys_R").OrderBy(v => v));
+			Assert.Equal(laid, Ints(edit, "Xs_R"));
 			Assert.Equal(roadsBefore + laid.Count, Map.GetRoadData().Count);
 			Assert.Equal((int)Map.TileX(target), Role.buildingData[guid].x);
 			Assert.Equal((int)Map.TileY(target), Role.buildingData[guid].y);
