@@ -258,7 +258,8 @@ namespace GameServer
 			return answers;
 		}
 
-		// A role's base data and buildings: the castle (building index 0) and the teleport (index 1), both built.
+		// A role's base data and buildings: the castle (building index 0) and the teleport (index 1), both built. The
+		// player's stand by the road tutorial's four road cells (x 28..36, y 15), which join the castle's door to the teleport.
 		List<object> StartingRole(int roleDBID, string roleName)
 		{
 			var packets = new List<object>();
@@ -279,8 +280,9 @@ namespace GameServer
 				iGachaLv_IM = 1,
 				iGachaLv_SP = 1,
 			}));
-			packets.Add(Building(roleDBID, 0, m_Castle, 30, 14));
-			packets.Add(Building(roleDBID, 1, m_Teleport, 30, 4));
+			int[] at = roleDBID == ROLE_DBID ? new[] { 33, 13, 28, 17 } : new[] { 30, 14, 30, 4 };
+			packets.Add(Building(roleDBID, 0, m_Castle, at[0], at[1]));
+			packets.Add(Building(roleDBID, 1, m_Teleport, at[2], at[3]));
 			return packets;
 		}
 
