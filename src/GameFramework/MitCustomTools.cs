@@ -8,7 +8,7 @@ namespace GameFramework
 	public static class MitCustomTools
 	{
 		/// <summary>
-		/// 找 baseObject 底下名為 elementName 的物件 (可用 "a/b" 路徑)；找不到回傳 null，showError 時記錄錯誤。
+		/// 找 baseObject 底下名為 elementName 的物件 (先深層搜尋，再用 "a/b" 路徑)；找不到回傳 null，showError 時記錄錯誤。
 		/// </summary>
 		public static GameObject GetGameObject(GameObject baseObject, string elementName, bool showError = true)
 		{
@@ -22,9 +22,9 @@ namespace GameFramework
 			if (baseObject.name == elementName)
 				return baseObject;
 
-			Transform found = baseObject.transform.Find(elementName);
+			Transform found = FindDeep(baseObject.transform, elementName);
 			if (found == null)
-				found = FindDeep(baseObject.transform, elementName);
+				found = baseObject.transform.Find(elementName);
 
 			if (found == null)
 			{
