@@ -96,13 +96,12 @@ namespace Project2.Tests
 			throw new Xunit.Sdk.XunitException("no room beside the road");
 		}
 
-		// The road from below the teleport up to the castle (its rows), laid with the road editor unless it is there.
+		// The road that leads up from the teleport (its rows), laid with the road editor unless it is there.
 		static uint[] RoadFromTheTeleport()
 		{
 			Tile teleport = Map.FindBuilding(1).LocatedTile;
 			uint x = teleport.GetX();
-			int castleBottom = Role.buildingData[0].y - GameDataDB.UnitDB.GetData(Role.buildingData[0].tmpID).SpaceY;
-			uint[] road = Enumerable.Range(1, (castleBottom - (int)teleport.GetY()) / 2).Select(i => teleport.GetY() + 2 * (uint)i).Append(teleport.GetY() - 2).ToArray();
+			uint[] road = { teleport.GetY() + 2, teleport.GetY() + 4 };
 			if (!road.All(y => Map.IsRoadExist(x, y)))
 			{
 				Map.EnterRoadEditMode();
