@@ -99,6 +99,14 @@ namespace Project2.Tests
 			map.DeSelectSelectingUnit();
 			map.FindBuilding(guid).BuildCancel();
 			Run(0.3);
+			foreach (int step in new[] { 100, 110, 111 })	// the gacha, barrack and intensify tips
+			{
+				Assert.True(UntilStep(guide, step), "the guide did not show step " + step);
+				Tap(guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere"));
+			}
+			Assert.True(UntilStep(guide, 120), "the guide did not lead to the missions");
+			Tap(hud.m_AchievementButton);
+			Tap(Singleton<GUIMissionListMenu>.instance.m_CloseButton);
 		}
 
 		// Runs frames until the guide shows the step, closing on the way the ad box and the login reward that the town's

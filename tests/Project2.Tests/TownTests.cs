@@ -293,14 +293,15 @@ namespace Project2.Tests
 
 		// J55, J56, J10: a new role's guide, as the fixture played it by taps in the town: the name (sent), the road
 		// button and the road tutorial, whose four roads on its cells ended it (guide 3, told to the server) and join the
-		// castle to the teleport; their confirm (MultiEdit); the first building (guide 35) and the practice tip (14). No
-		// step is left showing, and roads go anywhere from now on (guide 3 is what the finger's tile code asks).
+		// castle to the teleport; their confirm (MultiEdit); the first building (guide 35), the practice, gacha, barrack and
+		// intensify tips (14, 10, 11, 4) and the mission button (12). No step is left showing, the HUD menus are on, and
+		// roads go anywhere from now on (guide 3 is what the finger's tile code asks).
 		[Fact]
 		public void TheNewPlayerGuideLeadsThroughTheNameAndTheRoadTutorial()
 		{
 			List<string> sent = GameFixture.GuideSent;
 			Assert.Contains(sent, p => p.Contains("\"strContent\":\"Newcomer\"") && p.Contains("\"PKID\":222"));
-			foreach (int flag in new[] { 0, 3, 35, 14 })
+			foreach (int flag in new[] { 0, 3, 35, 14, 10, 11, 4, 12 })
 			{
 				Assert.True(Singleton<GUIUserGuide>.instance.UserGuidePlayedCheckByGUID(flag));
 				Assert.Contains(sent, p => p.Contains("\"iFlagID\":" + flag + ",\"iValue\":1"));
@@ -309,6 +310,7 @@ namespace Project2.Tests
 			Assert.Equal(new[] { 28, 30, 34, 36 }, Ints(edit, "Xs_R"));
 			Assert.True(Map.CheckCastleTeleportConnect(false, -1, -1));
 			Assert.Equal(0, Singleton<GUIUserGuide>.instance.GetNowGuideID());
+			Assert.True(GUIHUD.instance.m_BuildButton.enabled && GUIHUD.instance.m_AchievementButton.enabled);
 		}
 
 		// J12: visiting a player from the ranking shows the host's town; the back button returns to the own town and
