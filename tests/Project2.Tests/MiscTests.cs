@@ -161,6 +161,7 @@ namespace Project2.Tests
 			GUIMissionListMenu menu = Singleton<GUIMissionListMenu>.instance;
 			GameFixture.Run(0.3);
 			Assert.Equal("1", menu.m_missionRewardCountText.text);
+			Assert.True(menu.m_ToggleButtonGroupTag.ToggleBtns[1].uiItem.SimulateClick());	// the menu opens on daily missions once guide 12 is played
 			cUI_MissionListMenuSlot slot = menu.GetComponentsInChildren<cUI_MissionListMenuSlot>().First(s => s.m_TitleText.text == "Clear a stage");
 			Assert.True(slot.m_Button.SimulateClick());
 
@@ -186,6 +187,7 @@ namespace Project2.Tests
 			GUIHUD.instance.m_AchievementButton.SimulateClick();
 			GUIMissionListMenu menu = Singleton<GUIMissionListMenu>.instance;
 			GameFixture.Run(0.3);
+			Assert.True(menu.m_ToggleButtonGroupTag.ToggleBtns[1].uiItem.SimulateClick());
 			cUI_MissionListMenuSlot slot = menu.GetComponentsInChildren<cUI_MissionListMenuSlot>().First(s => s.m_TitleText.text == "Clear a stage");
 			Assert.False(slot.m_Button.SimulateClick());
 			Assert.False(JsonSlot_Quest.GetQuestReward(4));
