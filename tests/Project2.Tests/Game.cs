@@ -63,7 +63,7 @@ namespace Project2.Tests
 
 		// The new-player guide, as a new role plays it in the town by taps: the name, the road tutorial (the road button,
 		// the build-road button, the four roads a finger lays on the tutorial's cells, the confirm), the first building
-		// (its construction cancelled again) and the practice tip.
+		// (its construction cancelled again), the practice, gacha, barrack and intensify tips and the mission button.
 		static void PlayTheGuide()
 		{
 			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
