@@ -42,6 +42,8 @@ namespace Start
 					circle[i] = new Vector2(256f * Mathf.Cos(i * Mathf.PI / 10), 256f * Mathf.Sin(i * Mathf.PI / 10));
 				(Resources.Load(range) as GameObject).GetComponent<PolygonCollider2D>().points = circle;
 			}
+			// The map tile's outline, the diamond between its neighbours (MapManager lays them 35 px across, 24 px down a step).
+			(Resources.Load("Prefabs/Mit2D/Tile") as GameObject).GetComponent<PolygonCollider2D>().points = new[] { new Vector2(35f, 0f), new Vector2(0f, 24f), new Vector2(-35f, 0f), new Vector2(0f, -24f) };
 			// The guild menu's tabs (list, my guild, mercenaries), indexed with their "Text" labels, and
 			// its hired-mercenary slots (a guild hall level opens one; five levels).
 			GUIGuildMenu guildMenu = Menu<GUIGuildMenu>("Prefabs/HUD/Menu/GuildMenu");

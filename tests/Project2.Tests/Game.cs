@@ -77,12 +77,9 @@ namespace Project2.Tests
 			Assert.True(UntilStep(guide, 300), "the guide did not lead to the roads");
 			Tap(hud.m_RoadEditModeButton);
 			Tap(hud.m_RCBuildRoadButton);
-			foreach (uint x in new uint[] { 28, 30, 34, 36 })   // what the tile's finger handler calls on the tutorial's cells
-			{
-				map.ShowRoadLocatingMarker(x, 15, true);
-				map.PlaceFakeRoad(x, 15);
-			}
-			Run(0.3);
+			foreach (uint x in new uint[] { 28, 30, 34, 36 })   // a finger slid over the tutorial's cells
+				Finger(x, 15);
+			Lift();
 			Tap(hud.m_RCConfirmButton);
 			Assert.True(RunUntil(() => Singleton<GUIOKCancelBox>.instance.gameObject.activeSelf, 2));
 			Run(0.1);
@@ -143,6 +140,21 @@ namespace Project2.Tests
 		{
 			Assert.True(button.SimulateClick(), "the button " + button.name + " did not take the tap");
 			Run(seconds);
+		}
+
+		// A finger as a player's, once no menu holds the map's input (as the wait for the server's answer does): put or
+		// slid on the map's tile (x, y), then lifted, and the frames after each.
+		public static void Finger(uint x, uint y)
+		{
+			RunUntil(() => !App.mapManager.IsLockInputMenuOpen(), 5);
+			Player.Finger(App.mit2DSystem.GetMainCamera().camera.WorldToScreenPoint(App.mapManager.GetTile(x, y).transform.position));
+			Run(0.1);
+		}
+
+		public static void Lift()
+		{
+			Player.Lift();
+			Run(0.3);
 		}
 
 		// Typing: the text, then a frame for the field to lay it out.

@@ -5,9 +5,9 @@ using Xunit;
 
 namespace Project2.Tests
 {
-	// Town jobs: select, move, edit mode, expansions, visit, tourists' gifts and ads, the wandering Ronin. Map taps
-	// can't be made (the stand-in's Input has nothing pressed), so a test calls what the tile's tap or drag handler
-	// calls (Tile.OnSelect, Tile.BeginMove, MapManager.UpdateMovingBuilding, PlaceFakeRoad); buttons are tapped.
+	// Town jobs: select, move, edit mode, expansions, visit, tourists' gifts and ads, the wandering Ronin. Roads are
+	// laid and cleared by a finger (GameFixture.Finger); for other map taps a test calls what the tile's tap or drag
+	// handler calls (Tile.OnSelect, Tile.BeginMove, MapManager.UpdateMovingBuilding); buttons are tapped.
 	[Collection("Game")]
 	public class TownTests
 	{
@@ -99,12 +99,11 @@ namespace Project2.Tests
 			if (!column.All(ry => Map.IsRoadExist(rx, ry)))
 			{
 				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
-				Map.BeginBuildRoad();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
 				foreach (uint ry in column)
-					if (!Map.IsRoadExist(rx, ry))
-						Map.PlaceFakeRoad(rx, ry);
-				Map.m_btnUnitEditorOK.SimulateClick();
-				Map.EndBuildRoad();
+					GameFixture.Finger(rx, ry);
+				GameFixture.Lift();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
 				Map.RoadEditConfirm(false);
 			}
 
@@ -182,9 +181,9 @@ namespace Project2.Tests
 			Assert.Empty(Sent(308));
 		}
 
-		// J10: in edit mode, roads are laid on from the guide's, a building is stored and placed again
-		// elsewhere; confirming sends the roads and the new position (MultiEdit) and leaves edit mode. While a
-		// building is still stored the confirm button is off; cancel puts everything back.
+		// J10: in edit mode, roads are laid on from the guide's and one cleared by a finger, a building is stored and
+		// placed again elsewhere; confirming sends the roads and the new position (MultiEdit) and leaves edit mode.
+		// While a building is still stored the confirm button is off; cancel puts everything back.
 		[Fact]
 		public void EditModeLaysRoadsMovesABuildingAndConfirmSendsIt()
 		{
@@ -212,24 +211,21 @@ namespace Project2.Tests
 			Assert.NotNull(Map.FindBuilding(guid));
 
 			// Roads on from the road tutorial's, off its cells, as a finger lays them anywhere once its guide is played
-			// (the taps on the tiles, then the release).
+			// (slid over the tiles; the lift lays them), then one cleared again by the finger in clear-road mode.
 			hud.m_RoadEditModeButton.SimulateClick();
 			hud.m_RCBuildRoadButton.SimulateClick();
 			Assert.True(Map.IsBuildRoadMode());
-			var roads = new List<uint> { 26, 24 };
 			int roadsBefore = Map.GetRoadData().Count;
-			var laid = new List<int>();
-			foreach (uint rx in roads)
-				if (!Map.IsRoadExist(rx, 15))
-				{
-					Map.PlaceFakeRoad(rx, 15);
-					laid.Add((int)rx);
-				}
-			Map.m_btnUnitEditorOK.SimulateClick();
-			hud.m_RCBuildRoadButton.SimulateClick();
-			Assert.False(Map.IsBuildRoadMode());
-			foreach (uint rx in roads)
-				Assert.True(Map.IsRoadExist(rx, 15));
+			GameFixture.Finger(26, 15);
+			GameFixture.Finger(24, 15);
+			GameFixture.Lift();
+			Assert.True(Map.IsRoadExist(26, 15) && Map.IsRoadExist(24, 15));
+			hud.m_RCClearRoadButton.SimulateClick();
+			GameFixture.Finger(24, 15);
+			GameFixture.Lift();
+			Assert.False(Map.IsRoadExist(24, 15));
+			hud.m_RCClearRoadButton.SimulateClick();
+			Assert.False(Map.IsClearRoadMode());
 			Assert.True(hud.m_RCConfirmButton.enabled);
 
 			// Store the building and place it elsewhere (the storage slot's tap, the drag, the OK).
@@ -257,8 +253,8 @@ namespace Project2.Tests
 			Assert.Equal(new[] { guid }, Ints(edit, "GUIDs_B"));
 			Assert.Equal(new[] { (int)Map.TileX(target) }, Ints(edit, "Xs_B"));
 			Assert.Equal(new[] { (int)Map.TileY(target) }, Ints(edit, "Ys_B"));
-			Assert.Equal(laid, Ints(edit, "Xs_R"));
-			Assert.Equal(roadsBefore + laid.Count, Map.GetRoadData().Count);
+			Assert.Equal(new[] { 26 }, Ints(edit, "Xs_R"));
+			Assert.Equal(roadsBefore + 1, Map.GetRoadData().Count);
 			Assert.Equal((int)Map.TileX(target), Role.buildingData[guid].x);
 			Assert.Equal((int)Map.TileY(target), Role.buildingData[guid].y);
 			Assert.Equal(guid, Map.GetTile(target).GetUnitGUID());
@@ -277,9 +273,9 @@ namespace Project2.Tests
 
 			hud.m_RoadEditModeButton.SimulateClick();
 			hud.m_RCClearRoadButton.SimulateClick();
-			Map.ShowRoadLocatingMarker(x, y, false);   // the drag over the road
+			GameFixture.Finger(x, y);
 			Assert.False(hud.m_RCCancelButton.enabled);
-			Map.UnitEditorOKButtonPressed(null);        // the release
+			GameFixture.Lift();
 			Assert.False(Map.IsRoadExist(x, y));
 			Assert.True(hud.m_RCCancelButton.enabled);
 

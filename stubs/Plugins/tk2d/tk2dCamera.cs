@@ -14,6 +14,8 @@ public class tk2dCamera : MonoBehaviour
 	public Vector2 TargetResolution { get { return new Vector2(Screen.width, Screen.height); } }
 	public float ZoomFactor { get { return zoomFactor; } set { zoomFactor = value; } }
 
+	void OnEnable() { UpdateCameraMatrix(); }
+
 	// Sets the camera to show the native resolution at one pixel a unit, divided by the zoom.
 	public void UpdateCameraMatrix()
 	{

@@ -47,6 +47,9 @@ namespace UnityEngine.StandIn
 			Time.Advance();
 			Input.s_Tapped = Input.s_TapNext;
 			Input.s_TapNext = false;
+			Input.s_Pressed = Input.s_FingerOn && !Input.s_Held;
+			Input.s_Lifted = !Input.s_FingerOn && Input.s_Held;
+			Input.s_Held = Input.s_FingerOn;
 			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb.m_Started && Live(mb)) { mb.m_Started = true; Send(mb, "Start"); }
 			// FixedUpdate once for each fixed step the frame's time has passed (at most a third of a second's, as Unity's maximumDeltaTime).
@@ -70,6 +73,19 @@ namespace UnityEngine.StandIn
 		public static void TapScreen()
 		{
 			Input.s_TapNext = true;
+		}
+
+		/// <summary>A finger put on the screen at the point, or moved there: from the next frame the mouse button is down there.</summary>
+		public static void Finger(Vector2 screenPosition)
+		{
+			Input.s_Finger = screenPosition;
+			Input.s_FingerOn = true;
+		}
+
+		/// <summary>The finger lifted: the next frame reads the mouse button's release.</summary>
+		public static void Lift()
+		{
+			Input.s_FingerOn = false;
 		}
 
 		static void SendQuit()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): input (nothing is pressed or touched but a tap on the screen that a test gives, Player.TapScreen), IMGUI events and immediate-mode GUI that draws nothing.
+// Stand-in for the Unity engine (UnityEngine.dll): input (nothing is pressed but what a test gives: a tap on the screen, Player.TapScreen, and a finger, Player.Finger/Lift), IMGUI events and immediate-mode GUI that draws nothing.
 using System;
 
 namespace UnityEngine
@@ -18,7 +18,10 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		// A finger (Player.Finger, Player.Lift) is the mouse's button 0 at the finger's position.
+		internal static Vector3 s_Finger;
+		internal static bool s_FingerOn, s_Held, s_Pressed, s_Lifted;
+		public static Vector3 mousePosition { get { return s_Finger; } }
 		public static bool anyKey { get { return false; } }
 		public static string inputString { get { return ""; } }
 		public static int touchCount { get { return 0; } }
@@ -29,9 +32,9 @@ namespace UnityEngine
 		internal static bool s_Tapped, s_TapNext;
 		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 && s_Tapped; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButton(int button) { return button == 0 && s_Held; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && s_Pressed; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && s_Lifted; }
 		public static float GetAxis(string name) { return 0f; }
 	}
 
