@@ -105,13 +105,12 @@ namespace Project2.Tests
 			uint[] road = Enumerable.Range(1, (castleBottom - (int)teleport.GetY()) / 2).Select(i => teleport.GetY() + 2 * (uint)i).Append(teleport.GetY() - 2).ToArray();
 			if (!road.All(y => Map.IsRoadExist(x, y)))
 			{
-				Map.EnterRoadEditMode();
-				Map.BeginBuildRoad();
+				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
 				foreach (uint y in road)
-					if (!Map.IsRoadExist(x, y))
-						Map.PlaceFakeRoad(x, y);
-				Map.UnitEditorOKButtonPressed(null);
-				Map.EndBuildRoad();
+					GameFixture.Finger(x, y);
+				GameFixture.Lift();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
 				Map.RoadEditConfirm(false);
 			}
 			return road;
