@@ -96,7 +96,7 @@ namespace Project2.Tests
 			throw new Xunit.Sdk.XunitException("no room beside the road");
 		}
 
-		// The road that leads up from the teleport (its rows), laid with the road editor unless it is there.
+		// The road that leads up from the teleport (its rows), laid by a finger in the road editor unless it is there.
 		static uint[] RoadFromTheTeleport()
 		{
 			Tile teleport = Map.FindBuilding(1).LocatedTile;
