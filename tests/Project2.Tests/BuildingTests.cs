@@ -96,7 +96,7 @@ namespace Project2.Tests
 			throw new Xunit.Sdk.XunitException("no room beside the road");
 		}
 
-		// The road that leads up from the teleport (its rows), laid with the road editor unless it is there.
+		// The road that leads up from the teleport (its rows), laid by a finger in the road editor unless it is there.
 		static uint[] RoadFromTheTeleport()
 		{
 			Tile teleport = Map.FindBuilding(1).LocatedTile;
@@ -104,13 +104,12 @@ namespace Project2.Tests
 			uint[] road = { teleport.GetY() + 2, teleport.GetY() + 4 };
 			if (!road.All(y => Map.IsRoadExist(x, y)))
 			{
-				Map.EnterRoadEditMode();
-				Map.BeginBuildRoad();
+				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
 				foreach (uint y in road)
-					if (!Map.IsRoadExist(x, y))
-						Map.PlaceFakeRoad(x, y);
-				Map.UnitEditorOKButtonPressed(null);
-				Map.EndBuildRoad();
+					GameFixture.Finger(x, y);
+				GameFixture.Lift();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
 				Map.RoadEditConfirm(false);
 			}
 			return road;
