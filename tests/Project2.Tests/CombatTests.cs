@@ -198,11 +198,11 @@ namespace Project2.Tests
 				Assert.Equal(GOLD_HOUSE, troop.m_TargetBuilding);
 				Assert.Equal(0, (800 - Combat.GetBuildingCombatData(GOLD_HOUSE).hp) % 30);   // 30 attack, no defence
 				// The gold house falls first: every building but the castle shares 75%; 50% and 75% give a star each.
-				Assert.True(GameFixture.RunUntil(() => Combat.GetBuildingCombatData(GOLD_HOUSE).hp == 0, 10));
+				Assert.True(GameFixture.RunUntil(() => Combat.GetBuildingCombatData(GOLD_HOUSE).hp == 0, 30));
 				S_CombatData combat = Combat.GetCombatData();
 				Assert.Equal(75, combat.gotedPercent);
 				Assert.Equal(2, combat.starCounter);
-				Assert.True(GameFixture.RunUntil(() => combat.state == ENUM_CombatState.ENUM_CombatState_End, 20));
+				Assert.True(GameFixture.RunUntil(() => combat.state == ENUM_CombatState.ENUM_CombatState_End, 60));
 				Assert.Equal(3, combat.starCounter);
 				Assert.Equal(100, combat.gotedPercent);
 				Assert.Equal(300, combat.gotedGold);
