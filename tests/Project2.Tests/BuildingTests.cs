@@ -84,7 +84,7 @@ namespace Project2.Tests
 		int GoldHouseOnTheRoad()
 		{
 			uint x = Map.FindBuilding(1).LocatedTile.GetX();
-			foreach (uint y in RoadFromTheTeleport())
+			foreach (uint y in GameFixture.RoadFromTheTeleport())
 				foreach (uint spotX in new[] { x + 2, x - 2 })
 					if (Map.CanPlacement(spotX, y, GoldHouse))
 					{
@@ -94,25 +94,6 @@ namespace Project2.Tests
 						return guid;
 					}
 			throw new Xunit.Sdk.XunitException("no room beside the road");
-		}
-
-		// The road that leads up from the teleport (its rows), laid by a finger in the road editor unless it is there.
-		static uint[] RoadFromTheTeleport()
-		{
-			Tile teleport = Map.FindBuilding(1).LocatedTile;
-			uint x = teleport.GetX();
-			uint[] road = { teleport.GetY() + 2, teleport.GetY() + 4 };
-			if (!road.All(y => Map.IsRoadExist(x, y)))
-			{
-				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
-				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
-				foreach (uint y in road)
-					GameFixture.Finger(x, y);
-				GameFixture.Lift();
-				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
-				Map.RoadEditConfirm(false);
-			}
-			return road;
 		}
 
 		// The server's word that a construction or an upgrade has finished. The building is then Normal, or
@@ -346,7 +327,7 @@ namespace Project2.Tests
 		{
 			Ready();
 			Role.baseRoleData.gold = 1000;
-			RoadFromTheTeleport();
+			GameFixture.RoadFromTheTeleport();
 			int castle = Role.buildingData[0].tmpID;
 			Role.buildingData[0].tmpID = castle + 1;                // the castle at level 2
 			Role.trapData[900] = new S_TrapData { guid = 900, tmpID = Spikes, roadGUID = -1 };   // the first trap

@@ -92,14 +92,15 @@ namespace Project2.Tests
 			Tap(map.m_btnUnitEditorOK);
 			int guid = App.roleSystem.GetRoleData().buildingData.Keys.Except(before).Single();
 			Assert.True(UntilStep(guide, 140), "the guide did not lead to the practice");
-			Tap(guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere"));
+			Action tapTip = () => Tap(guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere"));
+			tapTip();
 			map.DeSelectSelectingUnit();
 			map.FindBuilding(guid).BuildCancel();
 			Run(0.3);
 			foreach (int step in new[] { 100, 110, 111 })	// the gacha, barrack and intensify tips
 			{
 				Assert.True(UntilStep(guide, step), "the guide did not show step " + step);
-				Tap(guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere"));
+				tapTip();
 			}
 			Assert.True(UntilStep(guide, 120), "the guide did not lead to the missions");
 			Tap(hud.m_AchievementButton);
@@ -163,6 +164,25 @@ namespace Project2.Tests
 		{
 			Player.Lift();
 			Run(0.3);
+		}
+
+		// The road that leads up from the teleport (its rows), laid by a finger in the road editor unless it is there.
+		public static uint[] RoadFromTheTeleport()
+		{
+			Tile teleport = App.mapManager.FindBuilding(1).LocatedTile;
+			uint x = teleport.GetX();
+			uint[] road = { teleport.GetY() + 2, teleport.GetY() + 4 };
+			if (!road.All(y => App.mapManager.IsRoadExist(x, y)))
+			{
+				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
+				foreach (uint y in road)
+					Finger(x, y);
+				Lift();
+				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
+				App.mapManager.RoadEditConfirm(false);
+			}
+			return road;
 		}
 
 		// Typing: the text, then a frame for the field to lay it out.

@@ -93,19 +93,8 @@ namespace Project2.Tests
 				if (data.state == ENUM_BuildingState.ENUM_BuildingState_Normal && C_RoleDataEx.IsBizBuildingUnit(GameDataDB.UnitDB.GetData(data.tmpID).Type) && Map.FindBuilding(data.guid) != null)
 					return Map.FindBuilding(data.guid);
 
-			Tile teleport = Map.FindBuilding(1).LocatedTile;
-			uint rx = teleport.GetX();
-			uint[] column = { teleport.GetY() + 2, teleport.GetY() + 4 };
-			if (!column.All(ry => Map.IsRoadExist(rx, ry)))
-			{
-				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
-				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
-				foreach (uint ry in column)
-					GameFixture.Finger(rx, ry);
-				GameFixture.Lift();
-				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
-				Map.RoadEditConfirm(false);
-			}
+			uint rx = Map.FindBuilding(1).LocatedTile.GetX();
+			uint[] column = GameFixture.RoadFromTheTeleport();
 
 			uint spot = 0;
 			foreach (uint ry in column)
