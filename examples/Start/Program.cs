@@ -93,7 +93,7 @@ namespace Start
 				"ItemMallConfirmBox", "GuestMercenaryMenu", "MercenryListMenu", "CitizenListNew_MiniMenu", "CitizenListNew_FullMenu",
 				"CitizenList_MinMenu", "CitizenIntensifyMenu", "SummonMenu", "SummonAniMenu", "SummonResultMenu", "TempleMenu",
 				"BuildNewMenu", "BuildingMenu", "InfoAndUpgradeMenu", "MissionListMenu", "GuildMenu", "PVPMenu", "PVEMenu",
-				"EventMenu ", "OptionMenu", "MessageMenu", "GMCommandMenu", "GUIWaitServerResponse", "PKBunkerMenu" })
+				"EventMenu ", "OptionMenu", "MessageMenu", "GMCommandMenu", "GUIWaitServerResponse", "PKBunkerMenu", "ShowInfoMenu" })
 				(Resources.Load("Prefabs/HUD/Menu/" + hidden) as GameObject).SetActive(false);
 			// The member command pop-ups of the rank and guild menus start hidden too (GetShow reads their frame).
 			foreach (GUIGuildMemberCommand command in new[] { rankMenu.m_CommandButton, guildMenu.m_GuildDetail.m_GuildMemberCommand,

@@ -180,8 +180,8 @@ namespace GameServer
 
 			// A PVP (or practice, revenge) battle: the rival's last logout time; the rival's data on the preview, and
 			// on an attack whose request carries another logout time (the client holds no or old data): its town and
-			// a gold house by the road; the rival's buildings but the teleport as combat data (no loot, no bonus);
-			// then "data done".
+			// a gold house by the road (in the practice, whose town is the player's own, between the road tutorial's roads by
+			// the castle); the rival's buildings but the teleport as combat data (no loot, no bonus); then "data done".
 			if (request is JSONPG_CtoS_PrepareCombat prepare && result is JSONPG_StoC_PrepareCombatResult prepared)
 			{
 				prepared.iAtkRoleDBID = ROLE_DBID;
@@ -191,7 +191,7 @@ namespace GameServer
 				if (prepare.iType == 0 || prepare.uiLastLogoutTime != RIVAL_LOGOUT_TIME)
 				{
 					answers.AddRange(Defender(prepare.iRivalRoleDBID, "Rival" + prepare.iRivalRoleDBID, ENUM_AccountType.ENUM_AccountType_Null));
-					answers.Insert(answers.Count - 1, Building(prepare.iRivalRoleDBID, RIVAL_GOLD_HOUSE, m_GoldHouse, 34, 8));
+					answers.Insert(answers.Count - 1, Building(prepare.iRivalRoleDBID, RIVAL_GOLD_HOUSE, m_GoldHouse, prepare.iRivalRoleDBID == ROLE_DBID ? 32 : 34, prepare.iRivalRoleDBID == ROLE_DBID ? 15 : 8));
 				}
 				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = 0 });
 				answers.Add(new JSONPG_StoC_DefBuildingCombatData { iBuildingGUID = RIVAL_GOLD_HOUSE });
@@ -351,11 +351,13 @@ namespace GameServer
 		}
 
 		// The other role's roads (2x2 each, anchored at their lower right tile), the way troops walk in a battle: from
-		// the teleport's exit (30,2), where the portal stands, along x 32 down to the castle's right side (31, 11..12).
+		// the teleport's exit (30,2), where the portal stands, along x 32 down to the castle's right side (31, 11..12);
+		// the player's own (the practice's town), the road tutorial's four, from the teleport's exit (28,15) past the castle.
 		static List<object> Roads(int roleDBID)
 		{
 			var packets = new List<object>();
-			int[,] at = { { 30, 2 }, { 32, 2 }, { 32, 4 }, { 32, 6 }, { 32, 8 }, { 32, 10 }, { 32, 12 } };
+			int[,] at = roleDBID == ROLE_DBID ? new[,] { { 28, 15 }, { 30, 15 }, { 34, 15 }, { 36, 15 } }
+				: new[,] { { 30, 2 }, { 32, 2 }, { 32, 4 }, { 32, 6 }, { 32, 8 }, { 32, 10 }, { 32, 12 } };
 			for (int i = 0; i < at.GetLength(0); i++)
 				packets.Add(new JSONPG_StoC_RoleSync_RoleRoadData { iRoleDBID = roleDBID, iIndex = ROAD_GUID + i, iGUID = ROAD_GUID + i, iRoadID = ROAD_ID, x = at[i, 0], y = at[i, 1] });
 			return packets;

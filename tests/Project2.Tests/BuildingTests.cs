@@ -649,7 +649,7 @@ namespace Project2.Tests
 		}
 
 		// J22: in a finished temple's menu, praying for the first god power queues one (first in the queue,
-		// its timer started) and tells the server.
+		// its timer started) and tells the server. After a turn of the wheel every ball takes a tap.
 		[Fact]
 		public void PraysForAGodPower()
 		{
@@ -669,6 +669,12 @@ namespace Project2.Tests
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate));
 			Assert.Contains("\"iPos\":0,\"iCount\":1", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate).Single());
 
+			Func<int, tk2dUIItem> ball = i => temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + i).GetComponent<tk2dUIItem>();
+			Press(ball(1));
+			GameFixture.Run(1);
+			Assert.All(Enumerable.Range(0, 5), i => Assert.True(ball(i).enabled, "ball " + i));
+			Press(ball(0));     // turned back, as the other tests find it
+			GameFixture.Run(1);
 			temple.Close();
 			Remove(guid);
 		}

@@ -271,9 +271,10 @@ namespace Project2.Tests
 			GameFixture.Run(0.3);
 		}
 
-		// J27: the barrack's practice button needs the practice tutorial done (guide 14) and a practice pass (item
-		// 13001); then it asks for a practice battle against the player's own town, which pays nothing, and ending it
-		// goes straight back to the town. The player's own role data is left as it was.
+		// J27: the barrack's practice button, open since the new-player guide's step 140 (its practice tip, which the
+		// fixture tapped), needs a practice pass (item 13001); then it asks for a practice battle against the player's own
+		// town, which the barrack's troop fights and wins (the gold house and the castle by the roads fall), paying nothing;
+		// the summary's back button goes straight to the town. The player's own role data is left as it was.
 		[Fact]
 		public void PractisesAgainstTheOwnTown()
 		{
@@ -281,23 +282,12 @@ namespace Project2.Tests
 			EnsureTroops();
 			GUIMessageBox message = Singleton<GUIMessageBox>.instance;
 			DismissMessages();
+			Assert.True(Guide.UserGuidePlayedCheckByGUID(14));
 			GUIHUD.instance.OpenBuildingMenu(50);
 			Transform refObj = Singleton<GUIBuilding>.instance.m_PractiseButtonRefObj.transform;
 			tk2dUIItem practise = refObj.parent.Find(refObj.name + "50").GetComponent<tk2dUIItem>();
 			Func<bool> asked = () => { GameFixture.Run(0.3); return SentLine(sent, "\"PKID\":2104") != null; };
 
-			Singleton<GUIUserGuide>.instance.SetUserGuideUnplayed(14);
-			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleItemData { iRoleDBID = Role.roleDBID, iIndex = 0, iItemDBFID = 13001, CreateTime = "", iCount = 1 });
-			GameFixture.RunUntil(() => Role.CheckItemEnough(13001, 1), 5);
-			practise.SimulateClick();
-			Assert.True(message.gameObject.activeInHierarchy);
-			Assert.False(asked());
-			DismissMessages();
-
-			// The practice tip, as the new-player guide shows it: its tap marks guide 14 played.
-			Guide.PlayByGUID(14);
-			Assert.Equal(140, Guide.GetNowGuideID());
-			Guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere").SimulateClick();
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleItemData { iRoleDBID = Role.roleDBID, iIndex = 0, iItemDBFID = 13001, CreateTime = "", iCount = 0 });
 			Assert.True(GameFixture.RunUntil(() => !Role.CheckItemEnough(13001, 1), 5));
 			practise.SimulateClick();
@@ -314,13 +304,24 @@ namespace Project2.Tests
 			CombatManager combat = GameFixture.App.combatManager;
 			Assert.True(combat.IsPractiseMode());
 			Assert.Equal(Role.roleDBID, combat.GetCombatData().defRoleDBID);
-			Assert.Equal(0, combat.GetCombatData().resGold);
 			GameFixture.Run(0.3);
 
 			GUIHUDFight.instance.m_FightButton.SimulateClick();
 			Assert.True(GameFixture.RunUntil(() => combat.GetCombatData().state == ENUM_CombatState.ENUM_CombatState_BattleConfirm, 5));
-			GUIHUDFight.instance.m_EndBattleButton.SimulateClick();
-			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			S_CombatData data = combat.GetCombatData();
+			Assert.True(GUIHUDFight.instance.BarrackSubMenus[0].citizenItems.First(c => c.guid == 941).citizenButton.SimulateClick());
+			Time.timeScale = 10;
+			try
+			{
+				Assert.True(GameFixture.RunUntil(() => data.state == ENUM_CombatState.ENUM_CombatState_End, 60), "the battle did not end");
+				Assert.Equal(100, data.gotedPercent);
+				Assert.Equal(0, data.resGold);
+				Assert.True(GameFixture.RunUntil(() => GUIHUDFight.instance.m_CSMBackToMapMenuButton.SimulateClick(), 10));
+			}
+			finally
+			{
+				Time.timeScale = 1;
+			}
 			Assert.True(GameFixture.RunUntil(() => InState<MainState>(), 10));
 			GameFixture.Run(0.3);
 			Assert.Equal(buildings, Role.buildingData.Count);

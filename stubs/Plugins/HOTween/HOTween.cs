@@ -1,5 +1,6 @@
 // Stand-in for HOTween (Holoville.HOTween): tweens of named fields/properties set by reflection, on the shared runner;
-// each moves linearly to its end value over its duration (after its delay) on Time.time, then runs OnComplete.
+// each moves linearly to its end value over its duration (after its delay) on Time.time, then runs OnComplete. A tween
+// killed by another's OnComplete still takes that update's step, so tweens that end in one update each run their OnComplete.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -110,6 +111,9 @@ namespace Holoville.HOTween
 		readonly List<PropTween> m_Props = new List<PropTween>();
 		float m_Elapsed;
 		bool m_Started;
+		// The frame whose OnComplete killed it (-1: none); it ends at its next step after that update.
+		internal int m_KillFrame = -1;
+		static bool s_Completing;
 
 		internal Tweener(object target, float duration, TweenParms parms)
 		{
@@ -161,6 +165,8 @@ namespace Holoville.HOTween
 
 		internal override bool Step(float dt)
 		{
+			if (m_KillFrame >= 0 && m_KillFrame != Time.frameCount)
+				return true;
 			m_Elapsed += dt;
 			float t = m_Elapsed - m_Parms.m_Delay;
 			if (t < 0f)
@@ -192,10 +198,26 @@ namespace Holoville.HOTween
 
 		void Complete()
 		{
-			if (m_Parms.m_OnComplete != null)
-				m_Parms.m_OnComplete();
-			if (m_Parms.m_OnCompleteWParms != null)
-				m_Parms.m_OnCompleteWParms(new TweenEvent(m_Parms.m_OnCompleteParms));
+			s_Completing = true;
+			try
+			{
+				if (m_Parms.m_OnComplete != null)
+					m_Parms.m_OnComplete();
+				if (m_Parms.m_OnCompleteWParms != null)
+					m_Parms.m_OnCompleteWParms(new TweenEvent(m_Parms.m_OnCompleteParms));
+			}
+			finally
+			{
+				s_Completing = false;
+			}
+		}
+
+		internal void Kill()
+		{
+			if (s_Completing)
+				m_KillFrame = Time.frameCount;
+			else
+				m_Killed = true;
 		}
 
 		// The value at k (0 start, 1 end; beyond 1 for incremental loops); a path plugin gives its waypoint.
@@ -242,7 +264,7 @@ namespace Holoville.HOTween
 			foreach (Job job in TweenRunner.Jobs)
 			{
 				Tweener t = job as Tweener;
-				if (t != null && !t.m_Killed && (match == null || match(t)))
+				if (t != null && !t.m_Killed && t.m_KillFrame < 0 && (match == null || match(t)))
 					list.Add(t);
 			}
 			return list;
@@ -256,10 +278,10 @@ namespace Holoville.HOTween
 			return list.Count;
 		}
 
-		public static int Kill() { return Each(null, t => t.m_Killed = true); }
-		public static int Kill(Tweener p_tweener) { return Each(t => t == p_tweener, t => t.m_Killed = true); }
-		public static int Kill(string p_id) { return Each(t => t.Id == p_id, t => t.m_Killed = true); }
-		public static int Kill(object p_target) { return Each(t => Equals(t.m_Target, p_target), t => t.m_Killed = true); }
+		public static int Kill() { return Each(null, t => t.Kill()); }
+		public static int Kill(Tweener p_tweener) { return Each(t => t == p_tweener, t => t.Kill()); }
+		public static int Kill(string p_id) { return Each(t => t.Id == p_id, t => t.Kill()); }
+		public static int Kill(object p_target) { return Each(t => Equals(t.m_Target, p_target), t => t.Kill()); }
 		public static int Pause(string p_id) { return Each(t => t.Id == p_id, t => t.m_Paused = true); }
 		public static int Play(string p_id) { return Each(t => t.Id == p_id, t => t.m_Paused = false); }
 		public static int Restart(string p_id) { return Each(t => t.Id == p_id, t => t.Restart()); }
