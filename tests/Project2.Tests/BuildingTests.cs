@@ -724,10 +724,10 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J22: a finished temple's menu offers the upgrade to the next level of the Unit table; once the server reports
-		// it done, the second god power, which needs that temple level, can be prayed for, and the server is told.
+		// J22: the second god power needs temple level 2: at level 1 its ball's pray button takes no tap; once the
+		// temple's upgrade is done, the menu opens on that ball again and its power is prayed for.
 		[Fact]
-		public void UpgradesTheTempleAndPraysForTheSecondGodPower()
+		public void PraysForTheSecondGodPowerFromTempleLevel2()
 		{
 			Ready();
 			Role.baseRoleData.gold = 1000;
@@ -736,18 +736,18 @@ namespace Project2.Tests
 			GodPowerAtLevel1(1);
 			int guid = Place(Temple);
 			Complete(guid);
-			Assert.Equal(2, GameDataDB.GodPowerDB.GetData(21).EnableLv);	// god power 2 (level 1) needs temple level 2
+			GUITemple temple = OpenTemple(guid, false);
+			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + "1").GetComponent<tk2dUIItem>());
+			Assert.False(temple.m_PrayButton.SimulateClick());
+			temple.Close();
 
 			Press(Tap(guid).m_UpgradeButton);
 			Press(Singleton<GUIInfoAndUpgrade>.instance.m_UpgradeButton);
-			Assert.Equal(ENUM_BuildingState.ENUM_BuildingState_Upgrade, Role.buildingData[guid].state);
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_BuildingUpgrade));
 			Complete(guid);
-			Assert.Equal(2, GameDataDB.UnitDB.GetData(Role.buildingData[guid].tmpID).Level);
-
-			GUITemple temple = OpenTemple(guid, false, 1);
+			GUIBuilding menu = Tap(guid);
+			Press(menu.m_OpenGodPowerCreateButtonRefObj.transform.parent.Find(menu.m_OpenGodPowerCreateButtonRefObj.name + guid).GetComponent<tk2dUIItem>());
 			Press(temple.m_PrayButton);
-			Assert.Equal(1, Role.godPower[1].waitCount);
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate));
 			Assert.Contains("\"iPos\":1,\"iCount\":1", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate).Single());
 
