@@ -140,7 +140,7 @@ namespace Project2.Tests
 				Tap(slot.m_JoinButton);
 				Assert.DoesNotContain(Sent(), s => s.Contains("\"PKID\":3022"));
 
-				App.roleSystem.UpdateRoleGuildDBID(OTHER_GUILD + 1);
+				InGuild(Enum_MemberTitle.Enum_MemberTitle_Member);
 				Push(new JSONPG_StoC_GetGuildListResult { emResult = ENUM_GetGuildListResult.ENUM_GetGuildListRs_Success });
 				Assert.False(slot.m_JoinButton.enabled);
 			}
@@ -534,7 +534,7 @@ namespace Project2.Tests
 			{
 				if (channel.gameObject.activeSelf)
 					Tap(channel.m_CloseButton, 0.7);
-				LeaveGuildModel();
+				CloseMenu(OpenMenu());
 			}
 		}
 
@@ -605,8 +605,10 @@ namespace Project2.Tests
 				CloseBox();
 				Assert.Single(Sent(), s => s.Contains("\"hi all\""));
 
-				// Not in a guild: the guild tab is refused.
-				LeaveGuildModel();
+				// Out of the guild: the guild tab is refused.
+				Tap(channel.m_CloseButton, 0.7);
+				CloseMenu(OpenMenu());
+				Tap(GUIHUD.instance.m_ChannelButton);
 				Tap(channel.m_ToggleButtonGroupTag.ToggleBtns[1].uiItem);
 				Assert.Equal(GameDataDB.StrID(166), Box.m_MessageText.UnwrappedText);
 				Assert.Equal(0, channel.m_ToggleButtonGroupTag.SelectedIndex);
@@ -616,7 +618,7 @@ namespace Project2.Tests
 			{
 				if (channel.gameObject.activeSelf)
 					Tap(channel.m_CloseButton, 0.7);
-				LeaveGuildModel();
+				CloseMenu(OpenMenu());
 			}
 		}
 
@@ -626,7 +628,7 @@ namespace Project2.Tests
 		{
 			CloseBox();
 			if (Guilds.m_MyGuildData == null)
-				LeaveGuildModel();
+				Guilds.m_SavedMemberList.Clear();
 			Role.baseRoleData.joinGuildCD = DateTime.UtcNow.AddHours(-1);
 			Role.buildingData[HALL_GUID] = new S_BuildingData { guid = HALL_GUID, tmpID = 1140001, state = ENUM_BuildingState.ENUM_BuildingState_Normal };
 			Guilds.ClearDefaultGuildList();
@@ -634,8 +636,6 @@ namespace Project2.Tests
 			Guilds.m_SavedGuildList.Clear();
 			Guilds.m_GetGuildType = ENUM_GET_GUILD_TYPE.DEFAULT;
 			GUIGuildMenu menu = Singleton<GUIGuildMenu>.instance;
-			// Not on the mercenary tab a test in a guild left it on (with no guild now, it has no slot of the player's).
-			menu.m_ToggleButtonGroupTag.SelectedIndex = 0;
 			// Time passed: the list's 10 minutes, the search's and the edit's 10 seconds.
 			SetField(menu, "m_CDTime_GetList", DateTime.MinValue);
 			SetField(menu.m_SearchGuildList, "m_CDTime", DateTime.MinValue);
@@ -659,18 +659,27 @@ namespace Project2.Tests
 				Tap(Singleton<GUIOKCancelBox>.instance.m_CancelButton);
 			if (GUIItemMallConfirmBox.m_IsAwake && Singleton<GUIItemMallConfirmBox>.instance.gameObject.activeSelf)
 				Tap(Singleton<GUIItemMallConfirmBox>.instance.m_CancelButton);
+			// A guild the test joined is left on the my-guild page (the list tab, then that one): its chief dismisses
+			// it, a member resigns.
+			if (Guilds.m_MyGuildData != null)
+			{
+				Tap(menu.m_ToggleButtonGroupTag.ToggleBtns[0].uiItem);
+				Tap(menu.m_ToggleButtonGroupTag.ToggleBtns[1].uiItem);
+				MyGuildDetail detail = menu.m_MyGuildDetail;
+				Tap(detail.m_DismissGuildButton.gameObject.activeSelf ? detail.m_DismissGuildButton : detail.m_ResignGuildButton);
+				Tap(Singleton<GUIOKCancelBox>.instance.m_OKButton);
+			}
 			menu.CloseEX();
 			GameFixture.RunUntil(() => !menu.gameObject.activeSelf, 2);
 			Role.buildingData.Remove(HALL_GUID);
 			Role.baseRoleData.gold = 5000;
-			LeaveGuildModel();
 		}
 
 		// The player in guild 7 "Knights" (two members: the player with that title and role 55), as the server sends it;
 		// role 55 lends the citizen template (if any) at that level.
 		void InGuild(Enum_MemberTitle title, int lentTmpID = 0, int lentLv = 0)
 		{
-			LeaveGuildModel();
+			Guilds.m_SavedMemberList.Clear();
 			App.roleSystem.UpdateRoleGuildDBID(OTHER_GUILD);
 			Push(Guild(OTHER_GUILD, 0xAB, "Knights", 2));
 			Push(Member(OTHER_GUILD, Role.roleDBID, title));
@@ -679,14 +688,6 @@ namespace Project2.Tests
 			other.iNormalLV = lentLv;
 			Push(other);
 			Assert.NotNull(Guilds.m_MyMemberData);
-		}
-
-		static void LeaveGuildModel()
-		{
-			App.roleSystem.UpdateRoleGuildDBID(0);
-			Guilds.SetMyGuildData(null);
-			Guilds.SetMyMemberData(null);
-			Guilds.m_SavedMemberList.Clear();
 		}
 
 		// The server's answer to the list request: guild 7 "Knights" (public ID AB, one member).
