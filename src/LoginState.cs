@@ -4,6 +4,7 @@ using GameFramework;
 
 /// <summary>
 /// 登入狀態(Login 場景)：
+/// 新存檔(開場戰鬥還沒播過)先播放開場戰鬥，播完後登出再回到登入狀態(CombatManager.EndCombat)，之後：
 /// 1. 開啟帳號登入介面(有存檔時自動登入；設定檔有帳號時用設定檔的帳號)
 /// 2. 連線 Policy Server 送出登入(PKID 5)，Policy Server 回傳 Game Server 資訊(PKID 51)
 /// 3. 比對版本後連線 Game Server 並登入，等待角色資料同步(RoleSync_Done)

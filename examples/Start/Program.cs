@@ -1,5 +1,5 @@
-// The host's part of the start (what the Unity player and the game's scenes provide): the scenes' root
-// objects and components that the code looks up, by name, with no art or layout; then the player loop.
+// The host's part of the start (what the Unity player and the game's scenes provide): the scenes' root objects and
+// components that the code looks up by name, and the prefabs' content that it indexes, as their art would; then the player loop.
 // The game's own start (GameApplication calling initialize(), the game states, config, data) is src code.
 using System;
 using System.Collections.Generic;
