@@ -298,6 +298,8 @@ namespace Start
 		static void MainScene()
 		{
 			GameObject sceneCamera = Player.Blank("tk2dCamera_Scene");
+			// Saved over the new role's castle and the road tutorial's cells, which the tutorial's overlay marks at the screen's middle.
+			sceneCamera.transform.position = new Vector3(-83, 792, -1000);
 			GameObject hud = HudCamera();
 			hud.AddComponent<GUIHUD>();
 			hud.AddComponent<GUIPingCheck>();

@@ -5,6 +5,7 @@ using System.Linq;
 using System.IO;
 using System.Threading;
 using GameFramework;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using Xunit.Abstractions;
@@ -63,7 +64,8 @@ namespace Project2.Tests
 
 		// The new-player guide, as a new role plays it in the town by taps: the name, the road tutorial (the road button,
 		// the build-road button, the four roads a finger lays on the tutorial's cells, the confirm), the first building
-		// (its construction cancelled again), the practice, gacha, barrack and intensify tips and the mission button.
+		// (its construction cancelled again by its menu's cancel), the practice, gacha, barrack and intensify tips and the
+		// mission button.
 		static void PlayTheGuide()
 		{
 			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
@@ -81,9 +83,7 @@ namespace Project2.Tests
 				Finger(x, 15);
 			Lift();
 			Tap(hud.m_RCConfirmButton);
-			Assert.True(RunUntil(() => Singleton<GUIOKCancelBox>.instance.gameObject.activeSelf, 2));
-			Run(0.1);
-			Tap(Singleton<GUIOKCancelBox>.instance.m_OKButton);
+			TapOK();
 			Assert.True(UntilStep(guide, 350), "the guide did not lead to the build menu");
 			Tap(hud.m_BuildButton);
 			Tap(Singleton<GUIBuildNew>.instance.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_BuildNewType.Soul].uiItem);
@@ -94,9 +94,9 @@ namespace Project2.Tests
 			Assert.True(UntilStep(guide, 140), "the guide did not lead to the practice");
 			Action tapTip = () => Tap(guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere"));
 			tapTip();
-			map.DeSelectSelectingUnit();
-			map.FindBuilding(guid).BuildCancel();
-			Run(0.3);
+			Tap(Singleton<GUIBuilding>.instance.m_BuildUpgradeCancelButton);	// its menu shows since it was placed
+			TapOK();
+			Assert.False(App.roleSystem.GetRoleData().buildingData.ContainsKey(guid), "the first building was not cancelled");
 			foreach (int step in new[] { 100, 110, 111 })	// the gacha, barrack and intensify tips
 			{
 				Assert.True(UntilStep(guide, step), "the guide did not show step " + step);
@@ -152,12 +152,43 @@ namespace Project2.Tests
 		}
 
 		// A finger as a player's, once no menu holds the map's input (as the wait for the server's answer does): put or
-		// slid on the map's tile (x, y), then lifted, and the frames after each.
+		// slid on the map's tile (x, y) wherever it is, then lifted, and the frames after each.
 		public static void Finger(uint x, uint y)
 		{
 			RunUntil(() => !App.mapManager.IsLockInputMenuOpen(), 5);
-			Player.Finger(App.mit2DSystem.GetMainCamera().camera.WorldToScreenPoint(App.mapManager.GetTile(x, y).transform.position));
+			Player.Finger(InView(x, y));
 			Run(0.1);
+		}
+
+		// The screen point of the map's tile (x, y), scrolled into view first where it is off the screen: the finger
+		// dragged across the screen's middle (at most a third of the screen a drag) and lifted, as a player does.
+		public static Vector2 InView(uint x, uint y)
+		{
+			Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2), at = Vector2.zero;
+			for (int drags = 0; drags < 10; drags++)
+			{
+				at = App.mit2DSystem.GetMainCamera().camera.WorldToScreenPoint(App.mapManager.GetTile(x, y).transform.position);
+				if (new Rect(80, 80, Screen.width - 160, Screen.height - 160).Contains(at))
+					return at;
+				Vector2 move = new Vector2(Mathf.Clamp(at.x, 160, Screen.width - 160), Mathf.Clamp(at.y, 160, Screen.height - 160)) - at;
+				move = move.normalized * Math.Min(move.magnitude, Screen.height / 3);
+				Drag(middle - move / 2, middle + move / 2);
+			}
+			Assert.Fail("the tile " + x + "," + y + " was not scrolled into view, at " + at);
+			return at;
+		}
+
+		// A finger, once no menu holds the map's input, put on the screen, slid to another point, held there a moment and
+		// lifted, and the frames after.
+		public static void Drag(Vector2 from, Vector2 to)
+		{
+			RunUntil(() => !App.mapManager.IsLockInputMenuOpen(), 5);
+			Player.Finger(from);
+			Run(0.1);
+			Player.Finger(to);
+			Run(0.2);
+			Lift();
+			Run(0.5);
 		}
 
 		public static void Lift()
@@ -174,15 +205,26 @@ namespace Project2.Tests
 			uint[] road = { teleport.GetY() + 2, teleport.GetY() + 4 };
 			if (!road.All(y => App.mapManager.IsRoadExist(x, y)))
 			{
+				foreach (uint y in road)
+					InView(x, y);	// the road editor holds the camera
 				GUIHUD.instance.m_RoadEditModeButton.SimulateClick();
 				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
 				foreach (uint y in road)
 					Finger(x, y);
 				Lift();
 				GUIHUD.instance.m_RCBuildRoadButton.SimulateClick();
-				App.mapManager.RoadEditConfirm(false);
+				Tap(GUIHUD.instance.m_RCConfirmButton);
+				TapOK();
 			}
 			return road;
+		}
+
+		// The confirm box's OK, once it shows.
+		public static void TapOK()
+		{
+			Assert.True(RunUntil(() => Singleton<GUIOKCancelBox>.instance.gameObject.activeSelf, 2), "the confirm box did not show");
+			Run(0.1);
+			Tap(Singleton<GUIOKCancelBox>.instance.m_OKButton);
 		}
 
 		// Typing: the text, then a frame for the field to lay it out.

@@ -138,7 +138,7 @@ namespace Project2.Tests
 		}
 
 		// J09: holding a selected building lifts it; a drop where it can't go puts it back where it was. The castle
-		// can't be moved. (The drop itself happens on the mouse-up, which can't be made here.)
+		// can't be moved.
 		[Fact]
 		public void MovingABuildingLiftsItAndACancelPutsItBack()
 		{
@@ -168,6 +168,18 @@ namespace Project2.Tests
 			Assert.False(Map.IsBuildingMoving());
 			Map.DeSelectSelectingUnit();
 			Assert.Empty(Sent(308));
+		}
+
+		// J08: once the guide is done, a finger's drag scrolls the town: the map follows the finger.
+		[Fact]
+		public void ADragScrollsTheTown()
+		{
+			UnityEngine.Camera camera = GameFixture.App.mit2DSystem.GetMainCamera().camera;
+			UnityEngine.Vector3 castle = Map.FindBuilding(0).transform.position, before = camera.WorldToScreenPoint(castle);
+			GameFixture.Drag(new UnityEngine.Vector2(500, 300), new UnityEngine.Vector2(700, 200));
+			UnityEngine.Vector3 after = camera.WorldToScreenPoint(castle);
+			Assert.Equal(before.x + 200, after.x, 1);
+			Assert.Equal(before.y - 100, after.y, 1);
 		}
 
 		// J10: in edit mode, roads are laid on from the guide's and one cleared by a finger, a building is stored and

@@ -20,6 +20,8 @@ namespace UnityEngine.StandIn
 		static readonly List<AsyncOperation> s_Loads = new List<AsyncOperation>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Messages = new Dictionary<(Type, string, int), MethodInfo>();
 		static bool s_QuitSent;
+		// A tap's press, lifted after the frame that reads it.
+		static bool s_Tap;
 		// Unity's fixed time step (Time.fixedDeltaTime) and the game time its FixedUpdates have reached.
 		const double FixedStep = 0.02;
 		static double s_FixedTime;
@@ -45,11 +47,10 @@ namespace UnityEngine.StandIn
 		public static void Frame()
 		{
 			Time.Advance();
-			Input.s_Tapped = Input.s_TapNext;
-			Input.s_TapNext = false;
 			Input.s_Pressed = Input.s_FingerOn && !Input.s_Held;
 			Input.s_Lifted = !Input.s_FingerOn && Input.s_Held;
 			Input.s_Held = Input.s_FingerOn;
+			if (s_Tap) Input.s_FingerOn = s_Tap = false;
 			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb.m_Started && Live(mb)) { mb.m_Started = true; Send(mb, "Start"); }
 			// FixedUpdate once for each fixed step the frame's time has passed (at most a third of a second's, as Unity's maximumDeltaTime).
@@ -69,10 +70,10 @@ namespace UnityEngine.StandIn
 			SendQuit();
 		}
 
-		/// <summary>A tap on the screen, as a player's: the next frame reads the mouse button's key down.</summary>
+		/// <summary>A tap on the screen where the finger was last, as a player's: the next frame reads the mouse button down, the one after it up.</summary>
 		public static void TapScreen()
 		{
-			Input.s_TapNext = true;
+			Input.s_FingerOn = s_Tap = true;
 		}
 
 		/// <summary>A finger put on the screen at the point, or moved there: from the next frame the mouse button is down there.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): input (nothing is pressed but what a test gives: a tap on the screen, Player.TapScreen, and a finger, Player.Finger/Lift), IMGUI events and immediate-mode GUI that draws nothing.
+// Stand-in for the Unity engine (UnityEngine.dll): input (nothing is pressed but what a test gives: a tap on the screen, Player.TapScreen, and a finger, Player.Finger/Lift, one mouse button 0), IMGUI events and immediate-mode GUI that draws nothing.
 using System;
 
 namespace UnityEngine
@@ -18,7 +18,8 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		// A finger (Player.Finger, Player.Lift) is the mouse's button 0 at the finger's position.
+		// A finger (Player.Finger, Player.Lift) and a tap (Player.TapScreen) are a press of the mouse's button 0 at the finger's
+		// position, read through the button and through its key (KeyCode.Mouse0) alike.
 		internal static Vector3 s_Finger;
 		internal static bool s_FingerOn, s_Held, s_Pressed, s_Lifted;
 		public static Vector3 mousePosition { get { return s_Finger; } }
@@ -27,11 +28,9 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 		// Unity throws for an index past touchCount; with no touches every index is past it.
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-		public static bool GetKey(KeyCode key) { return false; }
-		// A tap on the screen (Player.TapScreen) is the mouse button's key going down for one frame.
-		internal static bool s_Tapped, s_TapNext;
-		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 && s_Tapped; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 && s_Held; }
+		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 && s_Pressed; }
+		public static bool GetKeyUp(KeyCode key) { return key == KeyCode.Mouse0 && s_Lifted; }
 		public static bool GetMouseButton(int button) { return button == 0 && s_Held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_Pressed; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_Lifted; }
