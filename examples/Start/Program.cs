@@ -42,8 +42,11 @@ namespace Start
 					circle[i] = new Vector2(256f * Mathf.Cos(i * Mathf.PI / 10), 256f * Mathf.Sin(i * Mathf.PI / 10));
 				(Resources.Load(range) as GameObject).GetComponent<PolygonCollider2D>().points = circle;
 			}
-			// The map tile's outline, the diamond between its neighbours (MapManager lays them 35 px across, 24 px down a step).
-			(Resources.Load("Prefabs/Mit2D/Tile") as GameObject).GetComponent<PolygonCollider2D>().points = new[] { new Vector2(35f, 0f), new Vector2(0f, 24f), new Vector2(-35f, 0f), new Vector2(0f, -24f) };
+			// The map tile's outline, the diamond between its neighbours (MapManager lays them 35 px across, 24 px down a step),
+			// on the "BaseTile" layer (the code finds the tile under a point on it).
+			GameObject tile = Resources.Load("Prefabs/Mit2D/Tile") as GameObject;
+			tile.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(35f, 0f), new Vector2(0f, 24f), new Vector2(-35f, 0f), new Vector2(0f, -24f) };
+			tile.layer = LayerMask.NameToLayer("BaseTile");
 			// The guild menu's tabs (list, my guild, mercenaries), indexed with their "Text" labels, and
 			// its hired-mercenary slots (a guild hall level opens one; five levels).
 			GUIGuildMenu guildMenu = Menu<GUIGuildMenu>("Prefabs/HUD/Menu/GuildMenu");
@@ -261,20 +264,21 @@ namespace Start
 			Application.LoadLevel("Start");
 		}
 
-		// "Application" (kept across scenes by GameApplication) and the GUI camera.
+		// "Application" (kept across scenes by GameApplication) and the GUI camera. A scene's component is its blank
+		// object's part, as saved in the scene: GetComponent makes it with its fields filled (AddComponent fills none).
 		static void StartScene()
 		{
 			GameObject app = Player.Blank("Application");
 			// Project2App must wake first: the other components on it reach Project2App.instance in Awake.
 			app.SetActive(false);
-			Project2App project2App = app.AddComponent<Project2App>();
+			Project2App project2App = app.GetComponent<Project2App>();
 			// The ticker that Project2App refers to is hidden until it has a message.
 			if (project2App.m_BroadcastMessage != null)
 				project2App.m_BroadcastMessage.gameObject.SetActive(false);
-			app.AddComponent<BrabeRix>();
-			app.AddComponent<CharacterResourceManager>();
-			app.AddComponent<SoundResourceManager>();
-			app.AddComponent<TalkingDataManager>();
+			app.GetComponent<BrabeRix>();
+			app.GetComponent<CharacterResourceManager>();
+			app.GetComponent<SoundResourceManager>();
+			app.GetComponent<TalkingDataManager>();
 			app.SetActive(true);
 
 			Player.Blank("tk2dCamera");
@@ -290,8 +294,8 @@ namespace Start
 		{
 			Player.Blank("tk2dCamera");
 			GameObject gui = Player.Blank("GUI");
-			Child(gui, "GUILogin").AddComponent<GUILogin>();
-			Child(gui, "GUIAccountLogin").AddComponent<GUIAccountLogin>();
+			Child(gui, "GUILogin").GetComponent<GUILogin>();
+			Child(gui, "GUIAccountLogin").GetComponent<GUIAccountLogin>();
 		}
 
 		// Town: the map (MapManager and its managers), the map expansions, the scene effect, and the scene and HUD cameras.
@@ -299,8 +303,8 @@ namespace Start
 		{
 			GameObject sceneCamera = Player.Blank("tk2dCamera_Scene");
 			GameObject hud = HudCamera();
-			hud.AddComponent<GUIHUD>();
-			hud.AddComponent<GUIPingCheck>();
+			hud.GetComponent<GUIHUD>();
+			hud.GetComponent<GUIPingCheck>();
 			// The colosseum duel's combat tiles go under it (PKManager.InitCombatTile).
 			Player.Blank("PKCombatTile");
 
@@ -314,7 +318,7 @@ namespace Start
 			GameObject hud = HudCamera();
 			// The fight HUD wakes with its content below (its Awake lays out the summary's troop list).
 			hud.SetActive(false);
-			GUIHUDFight fight = hud.AddComponent<GUIHUDFight>();
+			GUIHUDFight fight = hud.GetComponent<GUIHUDFight>();
 			// The god powers' effects beside the HUD, one a god power on each side, shown while it is cast.
 			fight.m_GodPowerUIEffectLeft = Hidden(hud, "GodPowerUIEffectLeft", 5);
 			fight.m_GodPowerUIEffectRight = Hidden(hud, "GodPowerUIEffectRight", 5);
@@ -325,7 +329,7 @@ namespace Start
 			fight.m_CSMSandTroopsList.m_ScrollableArea.VisibleAreaLength = 300;
 			fight.m_RSMSandTroopsList.m_ScrollableArea.VisibleAreaLength = 300;
 			hud.SetActive(true);
-			hud.AddComponent<GUIPingCheck>();
+			hud.GetComponent<GUIPingCheck>();
 			Player.Blank("CombatTile");
 
 			Map(ENUM_GameMode.ENUM_GameMode_Combat, sceneCamera, hud);
@@ -334,13 +338,13 @@ namespace Start
 		static void DisconnectScene()
 		{
 			Player.Blank("tk2dCamera");
-			Player.Blank("GUI").AddComponent<GUIDisconnect>();
+			Player.Blank("GUI").GetComponent<GUIDisconnect>();
 		}
 
 		static void TransferScene()
 		{
 			Player.Blank("tk2dCamera");
-			Player.Blank("GUI").AddComponent<GUISceneTransfer>();
+			Player.Blank("GUI").GetComponent<GUISceneTransfer>();
 		}
 
 		static GameObject HudCamera()
@@ -364,16 +368,16 @@ namespace Start
 
 			GameObject map = Player.Blank("MapManager");
 			map.SetActive(false);
-			MapManager mapManager = map.AddComponent<MapManager>();
+			MapManager mapManager = map.GetComponent<MapManager>();
 			mapManager.m_GameMode = mode;
 			mapManager.m_MainCamera = sceneCamera;
 			mapManager.m_GUICamera = hudCamera;
 			// The tactical strike's range in the scene: a radius indicator (TacticalTargeting moves and scales it).
 			mapManager.m_TacticalRadiusIndicatorPrefab = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Selector/RadiusIndicator")) as GameObject;
-			map.AddComponent<UnitManager>();
-			map.AddComponent<AgentManager>();
-			map.AddComponent<SceneEffect>();
-			map.AddComponent<TouristPool>();
+			map.GetComponent<UnitManager>();
+			map.GetComponent<AgentManager>();
+			map.GetComponent<SceneEffect>();
+			map.GetComponent<TouristPool>();
 			map.SetActive(true);
 		}
 

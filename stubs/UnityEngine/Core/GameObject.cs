@@ -68,17 +68,20 @@ namespace UnityEngine
 			if (type == null) { Debug.LogError("AddComponent: class '" + className + "' not found"); return null; }
 			return AddComponent(type);
 		}
-		public Component AddComponent(Type componentType)
+		public Component AddComponent(Type componentType) { return AddComponent(componentType, false); }
+		// A component added at run time has only what its own code sets; a placeholder's part (made by GetComponent)
+		// gets its unset fields filled.
+		internal Component AddComponent(Type componentType, bool part)
 		{
 			if (componentType.IsAbstract || !typeof(Component).IsAssignableFrom(componentType)) return null;
 			if (componentType == typeof(Transform)) return transform;
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && FindComponent(t) == null) AddComponent(t);
+					if (t != null && FindComponent(t) == null) AddComponent(t, part);
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
 			m_Components.Add(c);
-			if (m_Placeholder) Placeholder.Fill(c);
+			if (part) Placeholder.Fill(c);
 			if (activeInHierarchy) Player.Activate(this, c);
 			return c;
 		}
@@ -95,7 +98,7 @@ namespace UnityEngine
 		{
 			Component c = FindComponent(type);
 			if (c == null && m_Placeholder && Placeholder.CanAdd(type) && !Placeholder.AddedByName(type) && !m_DestroyedTypes.Exists(type.IsAssignableFrom))
-				c = AddComponent(type);
+				c = AddComponent(type, true);
 			return c;
 		}
 		public Component GetComponent(string type)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): colliders, rigidbodies and the physics queries (there is no physics engine: the 3D scene-wide queries hit nothing; OverlapCircleAll tests the 2D colliders' boxes).
+// Stand-in for the Unity engine (UnityEngine.dll): colliders, rigidbodies and the physics queries (there is no physics engine: the 3D scene-wide queries hit nothing; OverlapPoint tests the 2D colliders' shapes, OverlapCircleAll their boxes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,16 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask) { return null; }
+		// The enabled 2D collider of an active object on the mask's layers that holds the point (the lowest z of several).
+		public static Collider2D OverlapPoint(Vector2 point, int layerMask)
+		{
+			Collider2D hit = null;
+			foreach (GameObject go in StandIn.Player.Objects())
+				if (go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
+					foreach (Component c in go.m_Components)
+						if (c is Collider2D col && col.enabled && col.OverlapPoint(point) && (hit == null || col.transform.position.z < hit.transform.position.z)) hit = col;
+			return hit;
+		}
 		// The enabled 2D colliders of active objects whose world box the circle touches.
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
 		{
