@@ -84,11 +84,15 @@ namespace Project2.Tests
 		}
 
 		// J33: the PVP menu lists the rival; its preview asks the server, shows the rival's town in the battle scene,
-		// and "back" returns to the menu (and the menu's close to the town).
+		// and "back" returns to the menu (and the menu's close to the town). J34: in the town loaded again, a finger's
+		// tap on a building that earns nothing (the barrack, a colosseum) selects it.
 		[Fact]
 		public void PreviewsAPvpRival()
 		{
+			const int COLOSSEUM = 53;
 			SetUpAttacker();
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = Role.roleDBID, iIndex = COLOSSEUM, iGUID = COLOSSEUM, iBuildingID = 1170001, x = 18, y = 26, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
+			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(COLOSSEUM), 5));
 			PickRival();
 			Assert.True(Pvp.m_BoxPreviewButton.SimulateClick());
 
@@ -109,6 +113,21 @@ namespace Project2.Tests
 			Assert.True(Hud.m_BackToMapMenuButton.SimulateClick());
 			Assert.Null(Combat.GetCombatData());
 			ClosePvpToTown();
+			try
+			{
+				foreach (Building building in new[] { GameFixture.App.mapManager.FindBuilding(50), GameFixture.App.mapManager.FindBuilding(COLOSSEUM) })
+				{
+					GameFixture.App.mapManager.DeSelectSelectingUnit();
+					GameFixture.Finger(building.LocatedTile.GetX(), building.LocatedTile.GetY());
+					GameFixture.Lift();
+					Assert.Same(building, GameFixture.App.mapManager.GetOnSelectUnit());
+				}
+			}
+			finally
+			{
+				GameFixture.App.mapManager.DeSelectSelectingUnit();
+				GameFixture.App.mapManager.DestroyBuildingForUtility(COLOSSEUM);
+			}
 		}
 
 		// J32: the preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
@@ -149,9 +168,11 @@ namespace Project2.Tests
 				Assert.True(Hud.m_GodPowerButtonRefObj.transform.parent.Find("GodPower1Button/SkillButton").GetComponent<tk2dUIItem>().SimulateClick());
 				Assert.Equal(ENUM_CombatState.ENUM_CombatState_Battling, Combat.GetCombatData().state);
 				Assert.True(Hud.m_GodPowerUIEffectLeft[0].activeSelf);
-				// Aimed at the gold house (through its replay entry: nothing is pressed), the stone rolls through it and takes its HP down.
-				Vector3 gold = GameFixture.App.mapManager.FindBuilding(GOLD_HOUSE).transform.position;
-				UnityEngine.Object.FindObjectOfType<GPFireStone>().CastGodPower(new ReplayKeyData { spot = gold, direction = gold + new Vector3(300, 0, 0) });
+				// Aimed by a finger put on the gold house and drawn along its row, the stone rolls through it and takes its HP down.
+				Tile gold = GameFixture.App.mapManager.FindBuilding(GOLD_HOUSE).LocatedTile;
+				GameFixture.Finger(gold.GetX(), gold.GetY());
+				GameFixture.Finger(gold.GetX() + 4, gold.GetY());
+				GameFixture.Lift();
 				Assert.True(GameFixture.RunUntil(() => UnityEngine.Object.FindObjectOfType<GPFireStone>() == null, 5));
 				Assert.Equal(750, Combat.GetBuildingCombatData(GOLD_HOUSE).hp);   // its skill hits once a cast, for 50
 				EndBattle();
@@ -473,6 +494,7 @@ namespace Project2.Tests
 		// J32: battle tactics. The advance is locked until a building falls. The targeting strike, cast on a
 		// building (the tap on it) with no troop near, is called off and not counted; cast with the swordsman near,
 		// it orders him to that building, is counted in the result and waits 10 s before it can be used again.
+		// Once a building has fallen, the advance moves the portal to a road it opened.
 		[Fact]
 		public void UsesTheTargetingTactic()
 		{
@@ -507,6 +529,15 @@ namespace Project2.Tests
 
 				GameFixture.App.mapManager.FindBuilding(GOLD_HOUSE).Kill();
 				Assert.True(Hud.m_AdvanceTacticalButton.button.enabled);
+				// The advance, aimed by a finger's tap on a road the fall has opened, moves the portal there.
+				Transform portal = GameObject.Find("Portal(Clone)").transform;
+				Tile road = null;
+				Assert.True(GameFixture.RunUntil(() => (road = Combat.DefenseSideRoleData.roadData.Values.Select(r => GameFixture.App.mapManager.GetTile((uint)r.x, (uint)r.y))
+					.FirstOrDefault(t => t.IsRoadOccupied() && t.transform.position.y + 48 != portal.position.y)) != null, 2));
+				Assert.True(Hud.m_AdvanceTacticalButton.button.SimulateClick());
+				GameFixture.Finger(road.GetX(), road.GetY());
+				GameFixture.Lift();
+				Assert.Equal(road.transform.position + new Vector3(0, 48, -0.1f), portal.position);
 				EndBattle();
 				Assert.True(GameFixture.RunUntil(() => Sent(2106).Count == 1 && Hud.m_CombatSummaryMenu.activeSelf, 10));
 				Assert.Equal(1, Field(Sent(2106)[0], "iTacticalCostA"));
@@ -519,17 +550,12 @@ namespace Project2.Tests
 			ClosePvpToTown();
 		}
 
-		// What a tap on a building does while the targeting strike is cast (TacticalTargeting.Update; the stand-in
-		// has no pointer): the strike's circle shows on the building, then the strike is cast on it.
+		// A finger's tap on a building while the targeting strike is cast: the strike's circle shows on it, then it is cast on it.
 		static void TapWithTheTactic(int building)
 		{
-			GameObject circle = GameFixture.App.mapManager.m_TacticalRadiusIndicatorPrefab;
-			Building target = GameFixture.App.mapManager.FindBuilding(building);
-			circle.SetActive(true);
-			target.ToggleTargetingIndicator(true);
-			Vector3 center = target.GetBuildingCenterPosition();
-			circle.transform.position = new Vector3(center.x, center.y, -50f);
-			UnityEngine.Object.FindObjectOfType<TacticalTargeting>().CastTactical(building, null);
+			Tile tile = GameFixture.App.mapManager.FindBuilding(building).LocatedTile;
+			GameFixture.Finger(tile.GetX(), tile.GetY());
+			GameFixture.Lift();
 		}
 	}
 
