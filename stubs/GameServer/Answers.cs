@@ -3,7 +3,7 @@
 // with the client's converter (SwdJsonCovertor, LitJson). A request is answered by its result packet,
 // success, with the request's fields copied onto the same-named fields; login by the role sync the client
 // needs to reach the town; the preview of a PVE, PVP or event battle and a visit also by the other role's data,
-// the creation of a guild also by the new guild's data.
+// the creation of a guild also by the new guild's data, a summon also by the citizens its Gacha row's dice draw.
 // No game rules of its own.
 using System;
 using System.Collections.Generic;
@@ -33,8 +33,12 @@ namespace GameServer
 		const int PVE_GOLD_HOUSE = 2;
 		// Every rival's and PVE stage's last logout time (PrepareCombat, StartPveGame).
 		const uint RIVAL_LOGOUT_TIME = 1;
-		// A starting role's PvP level.
+		// A starting role's PvP level, and its summons' gacha level.
 		const int PVP_LV = 1;
+		const int GACHA_LV = 1;
+		// The new role's barrack and summon tower (building index and GUID).
+		const int BARRACK = 50;
+		const int SUMMON_TOWER = 51;
 		// The guild the player creates.
 		const int GUILD_DBID = 1;
 		const string TIME_FORMAT = "yyyy/MM/dd HH:mm:ss";
@@ -49,7 +53,13 @@ namespace GameServer
 		readonly JsonData m_Castle;
 		readonly JsonData m_Teleport;
 		readonly JsonData m_GoldHouse;
+		readonly JsonData m_Barrack;
+		readonly JsonData m_SummonTower;
 		readonly List<int> m_PveStages = new List<int>();
+		readonly Dictionary<int, JsonData> m_Gacha = new Dictionary<int, JsonData>();	// Gacha rows by mall item
+		readonly Dictionary<int, List<JsonData>> m_CitizensByStar = new Dictionary<int, List<JsonData>>();
+		readonly System.Random m_Dice = new System.Random();
+		int m_NextCitizenGUID = 1;
 
 		static Answers()
 		{
@@ -72,7 +82,8 @@ namespace GameServer
 		}
 
 		/// <summary>Reads what the answers need from the game's data (Resources): the client version in Setting,
-		/// the castle and teleport rows of the Unit table, the stages of the Pve table.</summary>
+		/// the castle, teleport, barrack and summon tower rows of the Unit table, the stages of the Pve table, the Gacha
+		/// rows and the Citizen table's citizens by star.</summary>
 		public Answers(int gamePort, Action<string> log)
 		{
 			m_GamePort = gamePort;
@@ -85,8 +96,19 @@ namespace GameServer
 			m_Castle = FirstUnit(ENUM_UnitType.ENUM_UnitType_Castle);
 			m_GoldHouse = FirstUnit(ENUM_UnitType.ENUM_UnitType_Gold);
 			m_Teleport = FirstUnit(ENUM_UnitType.ENUM_UnitType_Teleport);
+			m_Barrack = FirstUnit(ENUM_UnitType.ENUM_UnitType_Barrack);
+			m_SummonTower = FirstUnit(ENUM_UnitType.ENUM_UnitType_SummonTower);
 			foreach (JsonData row in ReadTable("Pve"))
 				m_PveStages.Add(ToInt(row, "GUID"));
+			foreach (JsonData row in ReadTable("Gacha"))
+				m_Gacha[ToInt(row, "GUID")] = row;
+			foreach (JsonData row in ReadTable("Citizen"))
+			{
+				int star = ToInt(row, "StarLV");
+				if (!m_CitizensByStar.ContainsKey(star))
+					m_CitizensByStar[star] = new List<JsonData>();
+				m_CitizensByStar[star].Add(row);
+			}
 			if (m_Castle == null)
 				log?.Invoke("Resources/Assetbundles/DBF/Unit has no castle row: the client drops the starting castle");
 		}
@@ -146,6 +168,9 @@ namespace GameServer
 				answers.Add(Blank(new JSONPG_StoC_RoleLoginData { iAccountDBID = ACCOUNT_DBID, iRoleDBID = ROLE_DBID, strRoleName = login.Account, iWorldID = 1 }));
 				answers.Add(new JSONPG_StoC_RoleSync_OpenID { iRoleDBID = ROLE_DBID, strOpenID = "" });
 				answers.AddRange(StartingRole(ROLE_DBID, login.Account));
+				// The new role's barrack and summon tower, built, where the guide's summon and barrack tips lead.
+				answers.Add(Building(ROLE_DBID, BARRACK, m_Barrack, 22, 22));
+				answers.Add(Building(ROLE_DBID, SUMMON_TOWER, m_SummonTower, 26, 26));
 				answers.Add(EmptyBarrack(ROLE_DBID));
 				answers.Add(LoginBonus(ROLE_DBID));
 				answers.Add(Blank(new JSONPG_StoC_RoleSync_RolePveData_All { iRoleDBID = ROLE_DBID }));
@@ -245,6 +270,30 @@ namespace GameServer
 				}));
 			}
 
+			// A summon (a mall item with a Gacha row): for each one bought, a new citizen that the row's dice draw and its
+			// gacha result, before the purchase's result.
+			if (request is JSONPG_CtoS_ItemMallBuy buy && result != null && m_Gacha.TryGetValue(buy.iItemDBFID, out JsonData gacha))
+			{
+				for (int i = 0; i < buy.iCount; i++)
+				{
+					JsonData citizen = Draw(gacha);
+					if (citizen == null)
+						continue;
+					int guid = m_NextCitizenGUID++;
+					answers.Insert(answers.Count - 1, Blank(new JSONPG_StoC_RoleSync_RoleCitizenData
+					{
+						iRoleDBID = ROLE_DBID, iIndex = guid, iGUID = guid, iNameID = 1, iCitizenID = ToInt(citizen, "GUID"),
+						iNormalLV = 1, iBunkerGUID = -1, iBizGUID = -1,
+						iMaxHP = ToInt(citizen, "MaxHP"), iAttack = ToInt(citizen, "Attack"), iDefense = ToInt(citizen, "Defense"),
+					}));
+					answers.Insert(answers.Count - 1, new JSONPG_StoC_GachaResult
+					{
+						emResult = ENUM_GachaResult.ENUM_GachaRs_Success, emType = ENUM_GachaType.ENUM_GachaType_Citizen,
+						iGachaLv = GACHA_LV, iArgument = guid,
+					});
+				}
+			}
+
 			// A serial code: the stand-in holds no codes, so every code is one that doesn't exist.
 			if (result is JSONPG_StoC_GetSerialRewardResult serial)
 				serial.emResult = ENUM_GetSerialRewardResult.ENUM_GetSerialRewardRs_SerialNotExist;
@@ -284,6 +333,21 @@ namespace GameServer
 			packets.Add(Building(roleDBID, 0, m_Castle, at[0], at[1]));
 			packets.Add(Building(roleDBID, 1, m_Teleport, at[2], at[3]));
 			return packets;
+		}
+
+		// A Gacha row's draw: a roll of its dice (RandMin..RandMax) falls in one cell "star-n" by the cells' rates; the
+		// citizen is the n-th of that star in the Citizen table. Null when the roll falls in no cell.
+		JsonData Draw(JsonData gacha)
+		{
+			int roll = m_Dice.Next(ToInt(gacha, "RandMin"), ToInt(gacha, "RandMax") + 1);
+			for (int star = 1; star <= 6; star++)
+				for (int n = 1; n <= 20; n++)
+				{
+					int rate = ToInt(gacha, star + "-" + n);
+					if (rate > 0 && (roll -= rate) <= 0)
+						return m_CitizensByStar.TryGetValue(star, out List<JsonData> citizens) && n <= citizens.Count ? citizens[n - 1] : null;
+				}
+			return null;
 		}
 
 		// The player's empty barrack: every slot -1. (Another role's barrack would be a PVE stage's troops.)

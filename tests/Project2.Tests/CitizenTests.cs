@@ -101,7 +101,8 @@ namespace Project2.Tests
 			// A slot shows its citizen's attack a second: 30 attack at the skill's full power, a hit every half second.
 			Assert.Equal("60 /s", list.m_CitizenListDynamicListController.m_SlotList.First(slot => slot.m_GUID == 903).m_AttackText.text);
 
-			// Lock and unlock the selected citizen: the server's answer sets the flag.
+			// Lock and unlock a chosen citizen (not one of the guide's troops, locked as staff): the server's answer sets the flag.
+			list.m_CitizenListDynamicListController.m_SlotList.First(slot => slot.m_GUID == 902).m_Base.SimulateClick();
 			int guid = list.m_CitizenListDynamicListController.m_NowClickCitizenGUID;
 			S_CitizenData citizen = Role.citizenData[guid];
 			list.m_LockButton.SimulateClick();
@@ -142,7 +143,6 @@ namespace Project2.Tests
 			PushCitizen(914, 2000101, 1, 1);	// locked
 			Assert.True(GameFixture.RunUntil(() => Role.citizenData.ContainsKey(914), 5));
 			Role.baseRoleData.gold = 5000;
-			Singleton<GUIUserGuide>.instance.SetUserGuidePlayed(4);	// past the intensify tutorial (it locks the buttons for a while)
 
 			// As the roster's intensify button opens it.
 			GUICitizenIntensify intensify = Singleton<GUICitizenIntensify>.instance;
@@ -206,15 +206,6 @@ namespace Project2.Tests
 			RemoveCitizens(921);
 		}
 
-		// The barrack the combat tests use too (building index 50), as the server sends it.
-		void EnsureBarrack()
-		{
-			if (Role.buildingData.ContainsKey(50))
-				return;
-			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = Role.roleDBID, iIndex = 50, iGUID = 50, iBuildingID = 1100001, x = 22, y = 22, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
-			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(50), 5));
-		}
-
 		// J26: a barrack slot opens the citizen list; the chosen citizen is assigned to that slot (and locked as
 		// staff) or, when already there, removed; a citizen that would lift the barrack's stars over its cap (8 at
 		// level 1) is refused with a message. The add-star button opens the mall at the barrack star goods.
@@ -222,7 +213,6 @@ namespace Project2.Tests
 		public void ArrangesTroopsInTheBarrack()
 		{
 			var sent = Record();
-			EnsureBarrack();
 			for (int slot = 0; slot < 16; slot++)
 				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBarrackData { iRoleDBID = Role.roleDBID, iIndex = slot, iCitizenGUID = -1 });
 			Assert.True(GameFixture.RunUntil(() => Role.barrackData.citizenGUID.All(g => g == -1), 5));
@@ -281,28 +271,16 @@ namespace Project2.Tests
 		}
 
 		// J23: the summon tower's menu button opens the summon menu; a soul summon (item 300, 100 SP) asks the
-		// server, whose gacha result brings the new citizen (marked as newly summoned, listed on the result screen)
-		// and starts the summon animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
+		// server, whose gacha result brings the new citizen (of 1 or 2 stars, as its Gacha row draws; marked as newly
+		// summoned, listed on the result screen) and starts the summon animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
 		// more space or the roster; neither asks the server. The gem summon asks for item 200; the ticket tab lists
 		// item 100. Each slot shows its item's name and the star range of its Gacha row.
 		[Fact]
 		public void SummonsACitizen()
 		{
 			var sent = Record();
-			if (!Role.buildingData.ContainsKey(51))
-				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = Role.roleDBID, iIndex = 51, iGUID = 51, iBuildingID = 1110001, x = 26, y = 26, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
-			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(51), 5));
+			int[] before = Role.citizenData.Keys.ToArray();
 			Role.baseRoleData.sp = 5000;
-			// The server answers a summon with the citizen and the gacha result before the purchase's result.
-			m_Game.Server.Log = line =>
-			{
-				lock (sent) sent.Add(line);
-				if (line.StartsWith("game <- ") && line.Contains("\"iItemDBFID\":300,"))
-				{
-					PushCitizen(951, 2000101, 1);
-					m_Game.Server.Push(new JSONPG_StoC_GachaResult { emResult = ENUM_GachaResult.ENUM_GachaRs_Success, emType = ENUM_GachaType.ENUM_GachaType_Citizen, iGachaLv = 1, iArgument = 951 });
-				}
-			};
 			Func<string, bool> asked = part => { GameFixture.Run(0.3); return Sent(sent, part); };
 
 			GUIHUD.instance.OpenBuildingMenu(51);
@@ -310,6 +288,7 @@ namespace Project2.Tests
 			refObj.parent.Find(refObj.name + "51").GetComponent<tk2dUIItem>().SimulateClick();
 			GUISummon summon = Singleton<GUISummon>.instance;
 			Assert.True(summon.gameObject.activeInHierarchy);
+			summon.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_SummonType.Soul].uiItem.SimulateClick();	// the guide's summons left the gem tab on
 			GameFixture.Run(0.3);
 			Assert.Equal(new[] { 300 }, summon.m_SoulDynamicListController.m_DisplayData.Select(d => d.GUID).ToArray());
 			Func<Transform, int, string, bool> shows = (slot, item, stars) =>
@@ -339,10 +318,12 @@ namespace Project2.Tests
 			RemoveCitizens(fillers.ToArray());
 
 			soulSummon.SimulateClick();
-			Assert.True(GameFixture.RunUntil(() => Role.citizenData.ContainsKey(951) && GameFixture.App.m_GameDataManager.m_GameSystemData.IsInNewSummonCitizen(951), 5));
+			Assert.True(GameFixture.RunUntil(() => Role.citizenData.Keys.Except(before).Any(GameFixture.App.m_GameDataManager.m_GameSystemData.IsInNewSummonCitizen), 5));
+			int summoned = Role.citizenData.Keys.Except(before).Single();
+			Assert.InRange(GameDataDB.CitizenDB.GetData(Role.citizenData[summoned].tmpID).StarLV, 1, 2);
 			Assert.True(asked("\"iItemDBFID\":300,\"iCount\":1,"));
 			Assert.True(Singleton<GUISummonAni>.instance.gameObject.activeInHierarchy);
-			Assert.Contains(Singleton<GUISummonResult>.instance.m_DynamicListController.m_DisplayData, d => d.GUID == 951);
+			Assert.Contains(Singleton<GUISummonResult>.instance.m_DynamicListController.m_DisplayData, d => d.GUID == summoned);
 			Singleton<GUISummonAni>.instance.Close();
 			Singleton<GUISummonResult>.instance.Close();
 			summon.RefreshPos(true);
@@ -366,7 +347,7 @@ namespace Project2.Tests
 
 			summon.Close();
 			GUIHUD.instance.CloseBuildingMenu();
-			RemoveCitizens(951);
+			RemoveCitizens(Role.citizenData.Keys.Except(before).ToArray());
 		}
 
 	}

@@ -5,6 +5,7 @@ using System.Linq;
 using System.IO;
 using System.Threading;
 using GameFramework;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using Xunit.Abstractions;
@@ -63,7 +64,8 @@ namespace Project2.Tests
 
 		// The new-player guide, as a new role plays it in the town by taps: the name, the road tutorial (the road button,
 		// the build-road button, the four roads a finger lays on the tutorial's cells, the confirm), the first building
-		// (its construction cancelled again), the practice, gacha, barrack and intensify tips and the mission button.
+		// (its construction cancelled again), the practice, summon and barrack tips, the summon tower's gem summons, the
+		// barrack filled to its 8 stars and closed (flag 4), and the mission button.
 		static void PlayTheGuide()
 		{
 			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
@@ -97,14 +99,64 @@ namespace Project2.Tests
 			map.DeSelectSelectingUnit();
 			map.FindBuilding(guid).BuildCancel();
 			Run(0.3);
-			foreach (int step in new[] { 100, 110, 111 })	// the gacha, barrack and intensify tips
+			foreach (int step in new[] { 100, 110 })	// the summon and barrack tips
 			{
 				Assert.True(UntilStep(guide, step), "the guide did not show step " + step);
 				tapTip();
 			}
+			// The summon tower's gem summon, and again from its result, until the citizens can make the barrack's stars.
+			C_RoleDataEx role = App.roleSystem.GetRoleData();
+			Transform menuButton = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
+			hud.OpenBuildingMenu(51);
+			Tap(menuButton.parent.Find(menuButton.name + "51").GetComponent<tk2dUIItem>());
+			GUISummon summon = Singleton<GUISummon>.instance;
+			Tap(summon.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_SummonType.Gem].uiItem);
+			Tap(summon.m_DiamondListItemRefObj_Big.transform.parent.Find(summon.m_DiamondListItemRefObj_Big.name + "0").GetComponent<tk2dUIItem>());
+			tk2dUIItem summonAgain = summon.m_SummonButton[(int)ENUM_SummonType.Gem].m_SummonButton;
+			int[] troop;
+			while ((troop = Troop(role)) == null)
+			{
+				int citizens = role.citizenData.Count;
+				Tap(summonAgain);
+				Assert.True(RunUntil(() => role.citizenData.Count > citizens && Singleton<GUISummonAni>.instance.m_SkipAllButton.gameObject.activeInHierarchy, 5), "the summon brought no citizen");
+				Tap(Singleton<GUISummonAni>.instance.m_SkipAllButton, 1);
+				summonAgain = Singleton<GUISummonResult>.instance.m_AgainSummonButton;
+			}
+			Tap(summon.m_ReturnButton);
+			Tap(summon.m_CloseButton);
+			// The barrack holds the player until its troops make its 8 stars; its close then sets flag 4.
+			hud.OpenBuildingMenu(50);
+			Tap(menuButton.parent.Find(menuButton.name + "50").GetComponent<tk2dUIItem>());
+			GUIBarrack barrack = Singleton<GUIBarrack>.instance;
+			Tap(barrack.m_CloseButton);
+			Assert.True(Singleton<GUIMessageBox>.instance.gameObject.activeInHierarchy, "the barrack let the player go with no troops");
+			Tap(Singleton<GUIMessageBox>.instance.m_OKButton);
+			GUICitizenListNew_Mini list = Singleton<GUICitizenListNew_Mini>.instance;
+			for (int slot = 0; slot < troop.Length; slot++)
+			{
+				Tap(barrack.m_TeamRefObj.transform.parent.Find(barrack.m_TeamRefObj.name + "0/" + barrack.m_BarrackSlotRefObj.name + slot).GetComponent<tk2dUIItem>());
+				Tap(list.m_CitizenListDynamicListController.m_SlotList.First(s => s.m_GUID == troop[slot]).m_Base, 0.6);
+				Tap(list.m_RemoveButton);
+				Assert.True(RunUntil(() => role.barrackData.citizenGUID[slot] == troop[slot], 5), "the barrack did not take the troop");
+			}
+			Tap(barrack.m_CloseButton);
 			Assert.True(UntilStep(guide, 120), "the guide did not lead to the missions");
 			Tap(hud.m_AchievementButton);
 			Tap(Singleton<GUIMissionListMenu>.instance.m_CloseButton);
+		}
+
+		// The role's citizens, no more than the barrack's slots, whose stars make the barrack's cap; null when none do.
+		static int[] Troop(C_RoleDataEx role)
+		{
+			int[] guids = role.citizenData.Keys.ToArray();
+			for (int mask = 1; mask < 1 << guids.Length; mask++)
+			{
+				int[] troop = guids.Where((guid, i) => (mask >> i & 1) != 0).ToArray();
+				if (troop.Length <= role.GetResourceMaxNow(ENUM_ResourceMaxType.ENUM_ResourceMax_BarrackSize)
+					&& troop.Sum(guid => GameDataDB.CitizenDB.GetData(role.citizenData[guid].tmpID).StarLV) == role.GetResourceMaxNow(ENUM_ResourceMaxType.ENUM_ResourceMax_BarrackStarLv))
+					return troop;
+			}
+			return null;
 		}
 
 		// Runs frames until the guide shows the step, closing on the way the ad box and the login reward that the town's

@@ -278,9 +278,9 @@ namespace Project2.Tests
 
 		// J55, J56, J10: a new role's guide, as the fixture played it by taps in the town: the name (sent), the road
 		// button and the road tutorial, whose four roads on its cells ended it (guide 3, told to the server) and join the
-		// castle to the teleport; their confirm (MultiEdit); the first building (guide 35), the practice, gacha, barrack and
-		// intensify tips (14, 10, 11, 4) and the mission button (12). No step is left showing, the HUD menus are on, and
-		// roads go anywhere from now on (guide 3 is what the finger's tile code asks).
+		// castle to the teleport; their confirm (MultiEdit); the first building (guide 35), the practice, summon and barrack
+		// tips (14, 10, 11), the barrack's close once its troops make 8 stars (4) and the mission button (12). No step is
+		// left showing, the HUD menus are on, and roads go anywhere from now on (guide 3 is what the finger's tile code asks).
 		[Fact]
 		public void TheNewPlayerGuideLeadsThroughTheNameAndTheRoadTutorial()
 		{
@@ -514,7 +514,7 @@ namespace Project2.Tests
 	}
 
 	// J08: entering the town after a login sends a worker to the building the login's data has under construction; the
-	// finished castle and teleport get none.
+	// finished castle, teleport, barrack and summon tower get none.
 	[Collection("Restart")]
 	public class WorkerTests
 	{
@@ -533,12 +533,12 @@ namespace Project2.Tests
 			m_Game.Server.Log = line =>
 			{
 				if (line.StartsWith("game -> ") && System.Text.RegularExpressions.Regex.IsMatch(line, "\"PKID\":199[,}]"))
-					m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = 1, iIndex = 50, iGUID = 50, iBuildingID = 1210001, x = 26, y = 26, iHP = 800, CreateTime = System.DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm:ss"), BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Build });
+					m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = 1, iIndex = 52, iGUID = 52, iBuildingID = 1210001, x = 18, y = 26, iHP = 800, CreateTime = System.DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm:ss"), BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Build });
 			};
 			before.GameLogOut(true);
 			Assert.True(GameFixture.RunUntil(() => GameFixture.App != before && GameFixture.App != null && GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
 			m_Game.Server.Log = null;
-			Building site = GameFixture.App.mapManager.FindBuilding(50);
+			Building site = GameFixture.App.mapManager.FindBuilding(52);
 			Assert.NotNull(site);
 			Worker[] workers = UnityEngine.Object.FindObjectsOfType<Worker>();
 			Assert.Contains(workers, w => w.WorkingBuilding == site);
