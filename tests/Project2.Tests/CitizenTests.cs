@@ -156,7 +156,7 @@ namespace Project2.Tests
 			materials.m_SelectAllButton.SimulateClick();
 			Assert.Equal(new[] { 912, 913 }, materials.m_SelectCitizenGUID.Where(g => g >= 911 && g <= 914).OrderBy(g => g).ToArray());
 			Assert.True(intensify.m_IntensifyButton.enabled);
-			// Every citizen chosen (other tests' ones too) is fresh: exp 0, BaseExp 10; the target is at level 1.
+			// Every citizen chosen (the guide's summons and other tests' ones too) is fresh: exp 0, BaseExp 10; the target is at level 1.
 			Assert.Equal(200 + (int)(materials.m_SelectCitizenGUID.Count * 10 * 2.5f * 1.025f), materials.GetIntensifyCost());
 
 			intensify.m_IntensifyButton.SimulateClick();

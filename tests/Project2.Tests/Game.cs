@@ -5,7 +5,6 @@ using System.Linq;
 using System.IO;
 using System.Threading;
 using GameFramework;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using Xunit.Abstractions;
@@ -106,7 +105,7 @@ namespace Project2.Tests
 			}
 			// The summon tower's gem summon, and again from its result, until the citizens can make the barrack's stars.
 			C_RoleDataEx role = App.roleSystem.GetRoleData();
-			Transform menuButton = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
+			UnityEngine.Transform menuButton = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
 			hud.OpenBuildingMenu(51);
 			Tap(menuButton.parent.Find(menuButton.name + "51").GetComponent<tk2dUIItem>());
 			GUISummon summon = Singleton<GUISummon>.instance;
