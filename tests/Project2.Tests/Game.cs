@@ -63,8 +63,8 @@ namespace Project2.Tests
 
 		// The new-player guide, as a new role plays it in the town by taps: the name, the road tutorial (the road button,
 		// the build-road button, the four roads a finger lays on the tutorial's cells, the confirm), the first building
-		// (its construction cancelled again), the practice, summon and barrack tips, the summon tower's gem summons, the
-		// barrack filled to its 8 stars and closed (flag 4), and the mission button.
+		// (its construction cancelled again), the practice, summon and barrack tips, the summon tower's gem summons, a
+		// citizen's intensify and its tip, the barrack filled to its 8 stars and closed (flag 4), and the mission button.
 		static void PlayTheGuide()
 		{
 			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
@@ -113,7 +113,7 @@ namespace Project2.Tests
 			Tap(summon.m_DiamondListItemRefObj_Big.transform.parent.Find(summon.m_DiamondListItemRefObj_Big.name + "0").GetComponent<tk2dUIItem>());
 			tk2dUIItem summonAgain = summon.m_SummonButton[(int)ENUM_SummonType.Gem].m_SummonButton;
 			int[] troop;
-			while ((troop = Troop(role)) == null)
+			while ((troop = Troop(role)) == null || role.citizenData.Count == troop.Length)	// and one more, to intensify with
 			{
 				int citizens = role.citizenData.Count;
 				Tap(summonAgain);
@@ -121,8 +121,23 @@ namespace Project2.Tests
 				Tap(Singleton<GUISummonAni>.instance.m_SkipAllButton, 1);
 				summonAgain = Singleton<GUISummonResult>.instance.m_AgainSummonButton;
 			}
-			Tap(summon.m_ReturnButton);
-			Tap(summon.m_CloseButton);
+			// The result's citizen list, a troop's citizen's intensify with the one more: while flag 4 is unset the buttons
+			// lock, then the intensify tip (208) shows; the intensify's close closes the list too.
+			Tap(Singleton<GUISummonResult>.instance.m_CitizenListButton, 1);
+			GUICitizenListNew_Full roster = Singleton<GUICitizenListNew_Full>.instance;
+			Tap(roster.m_CitizenListDynamicListController.m_SlotList.First(s => s.m_GUID == troop[0]).m_Base);
+			Tap(roster.m_IntensifyButton);
+			GUICitizenIntensify intensify = Singleton<GUICitizenIntensify>.instance;
+			GUICitizenList_Min materials = Singleton<GUICitizenList_Min>.instance;
+			int material = role.citizenData.Keys.Except(troop).First();
+			Tap(materials.m_CitizenListDynamicListController.m_SlotList.First(s => s.m_GUID == material).m_ToggleControlSelect.uiItem);
+			Tap(intensify.m_IntensifyButton);
+			Tap(Singleton<GUIItemMallConfirmBox>.instance.m_OKButton);
+			Assert.True(RunUntil(() => materials.m_SelectCitizenGUID.Count == 0, 5), "the intensify was not answered");
+			Assert.False(intensify.m_CloseButton.SimulateClick(), "the intensify did not lock the buttons");
+			Assert.True(UntilStep(guide, 208), "the intensify did not show its tip");
+			tapTip();
+			Tap(intensify.m_CloseButton);
 			// The barrack holds the player until its troops make its 8 stars; its close then sets flag 4.
 			hud.OpenBuildingMenu(50);
 			Tap(menuButton.parent.Find(menuButton.name + "50").GetComponent<tk2dUIItem>());

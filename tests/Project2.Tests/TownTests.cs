@@ -279,8 +279,9 @@ namespace Project2.Tests
 		// J55, J56, J10: a new role's guide, as the fixture played it by taps in the town: the name (sent), the road
 		// button and the road tutorial, whose four roads on its cells ended it (guide 3, told to the server) and join the
 		// castle to the teleport; their confirm (MultiEdit); the first building (guide 35), the practice, summon and barrack
-		// tips (14, 10, 11), the barrack's close once its troops make 8 stars (4) and the mission button (12). No step is
-		// left showing, the HUD menus are on, and roads go anywhere from now on (guide 3 is what the finger's tile code asks).
+		// tips (14, 10, 11), an intensify's tip while 4 is unset (208), the barrack's close once its troops make 8 stars (4)
+		// and the mission button (12). No step is left showing, the HUD menus are on, and roads go anywhere from now on
+		// (guide 3 is what the finger's tile code asks).
 		[Fact]
 		public void TheNewPlayerGuideLeadsThroughTheNameAndTheRoadTutorial()
 		{
