@@ -234,7 +234,7 @@ namespace Project2.Tests
 			for (int drags = 0; drags < 10; drags++)
 			{
 				at = App.mit2DSystem.GetMainCamera().camera.WorldToScreenPoint(App.mapManager.GetTile(x, y).transform.position);
-				if (new Rect(80, 80, Screen.width - 160, Screen.height - 160).Contains(at))
+				if (new Rect(0, 0, Screen.width, Screen.height).Contains(at))
 					return at;
 				Vector2 move = new Vector2(Mathf.Clamp(at.x, 160, Screen.width - 160), Mathf.Clamp(at.y, 160, Screen.height - 160)) - at;
 				move = move.normalized * Math.Min(move.magnitude, Screen.height / 3);
