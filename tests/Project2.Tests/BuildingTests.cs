@@ -642,10 +642,16 @@ namespace Project2.Tests
 			Press(refButton.transform.parent.Find(refButton.name + guid).GetComponent<tk2dUIItem>());
 			GUITemple temple = Singleton<GUITemple>.instance;
 			// The player taps the god power's ball.
-			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + slot).GetComponent<tk2dUIItem>());
+			Press(Ball(temple, slot));
 			tk2dUIItem button = upgrade ? temple.m_UpgradeButton : temple.m_PrayButton;
 			Assert.True(GameFixture.RunUntil(() => button.enabled && button.gameObject.activeInHierarchy, 3));
 			return temple;
+		}
+
+		// The temple wheel's ball of a god power.
+		static tk2dUIItem Ball(GUITemple temple, int slot)
+		{
+			return temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + slot).GetComponent<tk2dUIItem>();
 		}
 
 		// J22: in a finished temple's menu, praying for the first god power queues one (first in the queue,
@@ -669,11 +675,10 @@ namespace Project2.Tests
 			Assert.True(WaitSent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate));
 			Assert.Contains("\"iPos\":0,\"iCount\":1", Sent(PacketID.ENUM_JSONPG_CtoS_GodPowerCreate).Single());
 
-			Func<int, tk2dUIItem> ball = i => temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + i).GetComponent<tk2dUIItem>();
-			Press(ball(1));
+			Press(Ball(temple, 1));
 			GameFixture.Run(1);
-			Assert.All(Enumerable.Range(0, 5), i => Assert.True(ball(i).enabled, "ball " + i));
-			Press(ball(0));     // turned back, as the other tests find it
+			Assert.All(Enumerable.Range(0, 5), i => Assert.True(Ball(temple, i).enabled, "ball " + i));
+			Press(Ball(temple, 0));     // turned back, as the other tests find it
 			GameFixture.Run(1);
 			temple.Close();
 			Remove(guid);
@@ -743,7 +748,7 @@ namespace Project2.Tests
 			int guid = Place(Temple);
 			Complete(guid);
 			GUITemple temple = OpenTemple(guid, false);
-			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + "1").GetComponent<tk2dUIItem>());
+			Press(Ball(temple, 1));
 			Assert.False(temple.m_PrayButton.SimulateClick());
 			temple.Close();
 
@@ -759,7 +764,7 @@ namespace Project2.Tests
 
 			// The wheel turned back to the first ball, as the other tests find it (a ball takes taps once a turn ends).
 			GameFixture.Run(0.5);
-			Press(temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + "0").GetComponent<tk2dUIItem>());
+			Press(Ball(temple, 0));
 			GameFixture.Run(0.5);
 			temple.Close();
 			GodPowerAtLevel1(1);

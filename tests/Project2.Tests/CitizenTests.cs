@@ -219,9 +219,7 @@ namespace Project2.Tests
 			PushCitizens(931, 2000101, 1, 932, 2000401, 1, 933, 2000401, 1);	// 1, 4 and 4 stars
 
 			// The barrack's menu button opens it.
-			GUIHUD.instance.OpenBuildingMenu(50);
-			Transform refObj = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
-			refObj.parent.Find(refObj.name + "50").GetComponent<tk2dUIItem>().SimulateClick();
+			GameFixture.OpenItsMenu(50);
 			GUIBarrack barrack = Singleton<GUIBarrack>.instance;
 			Assert.True(barrack.gameObject.activeInHierarchy);
 			GameFixture.Run(0.1);
@@ -283,9 +281,7 @@ namespace Project2.Tests
 			Role.baseRoleData.sp = 5000;
 			Func<string, bool> asked = part => { GameFixture.Run(0.3); return Sent(sent, part); };
 
-			GUIHUD.instance.OpenBuildingMenu(51);
-			Transform refObj = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
-			refObj.parent.Find(refObj.name + "51").GetComponent<tk2dUIItem>().SimulateClick();
+			GameFixture.OpenItsMenu(51);
 			GUISummon summon = Singleton<GUISummon>.instance;
 			Assert.True(summon.gameObject.activeInHierarchy);
 			summon.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_SummonType.Soul].uiItem.SimulateClick();	// the guide's summons left the gem tab on

@@ -105,9 +105,7 @@ namespace Project2.Tests
 			}
 			// The summon tower's gem summon, and again from its result, until the citizens can make the barrack's stars.
 			C_RoleDataEx role = App.roleSystem.GetRoleData();
-			UnityEngine.Transform menuButton = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
-			hud.OpenBuildingMenu(51);
-			Tap(menuButton.parent.Find(menuButton.name + "51").GetComponent<tk2dUIItem>());
+			OpenItsMenu(51);
 			GUISummon summon = Singleton<GUISummon>.instance;
 			Tap(summon.m_TagToggleButtonGroup.ToggleBtns[(int)ENUM_SummonType.Gem].uiItem);
 			Tap(summon.m_DiamondListItemRefObj_Big.transform.parent.Find(summon.m_DiamondListItemRefObj_Big.name + "0").GetComponent<tk2dUIItem>());
@@ -139,8 +137,7 @@ namespace Project2.Tests
 			tapTip();
 			Tap(intensify.m_CloseButton);
 			// The barrack holds the player until its troops make its 8 stars; its close then sets flag 4.
-			hud.OpenBuildingMenu(50);
-			Tap(menuButton.parent.Find(menuButton.name + "50").GetComponent<tk2dUIItem>());
+			OpenItsMenu(50);
 			GUIBarrack barrack = Singleton<GUIBarrack>.instance;
 			Tap(barrack.m_CloseButton);
 			Assert.True(Singleton<GUIMessageBox>.instance.gameObject.activeInHierarchy, "the barrack let the player go with no troops");
@@ -157,6 +154,14 @@ namespace Project2.Tests
 			Assert.True(UntilStep(guide, 120), "the guide did not lead to the missions");
 			Tap(hud.m_AchievementButton);
 			Tap(Singleton<GUIMissionListMenu>.instance.m_CloseButton);
+		}
+
+		// A building's own menu (the barrack's, the summon tower's), by the menu button of its building menu.
+		public static void OpenItsMenu(int guid)
+		{
+			GUIHUD.instance.OpenBuildingMenu(guid);
+			Transform menuButton = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
+			Tap(menuButton.parent.Find(menuButton.name + guid).GetComponent<tk2dUIItem>());
 		}
 
 		// The role's citizens, no more than the barrack's slots, whose stars make the barrack's cap; null when none do.
