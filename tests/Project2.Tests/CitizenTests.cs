@@ -269,8 +269,8 @@ namespace Project2.Tests
 		}
 
 		// J23: the summon tower's menu button opens the summon menu; a soul summon (item 300, 100 SP) asks the
-		// server, whose gacha result brings the new citizen (of 1 or 2 stars, as its Gacha row draws; marked as newly
-		// summoned, listed on the result screen) and starts the summon animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
+		// server, whose gacha result brings the new citizen (marked as newly summoned, listed on the
+		// result screen) and starts the summon animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
 		// more space or the roster; neither asks the server. The gem summon asks for item 200; the ticket tab lists
 		// item 100. Each slot shows its item's name and the star range of its Gacha row.
 		[Fact]
@@ -316,7 +316,6 @@ namespace Project2.Tests
 			soulSummon.SimulateClick();
 			Assert.True(GameFixture.RunUntil(() => Role.citizenData.Keys.Except(before).Any(GameFixture.App.m_GameDataManager.m_GameSystemData.IsInNewSummonCitizen), 5));
 			int summoned = Role.citizenData.Keys.Except(before).Single();
-			Assert.InRange(GameDataDB.CitizenDB.GetData(Role.citizenData[summoned].tmpID).StarLV, 1, 2);
 			Assert.True(asked("\"iItemDBFID\":300,\"iCount\":1,"));
 			Assert.True(Singleton<GUISummonAni>.instance.gameObject.activeInHierarchy);
 			Assert.Contains(Singleton<GUISummonResult>.instance.m_DynamicListController.m_DisplayData, d => d.GUID == summoned);

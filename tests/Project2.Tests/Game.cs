@@ -63,10 +63,10 @@ namespace Project2.Tests
 		public static readonly List<string> GuideSent = new List<string>();
 
 		// The new-player guide, as a new role plays it in the town by taps: the name, the road tutorial (the road button,
-		// the build-road button, the four roads a finger lays on the tutorial's cells, the confirm), the first building
-		// (its construction cancelled again by its menu's cancel), the practice, summon and barrack tips, the summon tower's
-		// gem summons, a citizen's intensify and its tip, the barrack filled to its 8 stars and closed (flag 4), and the
-		// mission button.
+		// the build-road button, the four roads a finger lays on the tutorial's cells, the confirm), the first building,
+		// the practice, summon and barrack tips, the summon tower's gem summons, a citizen's intensify and its tip, the
+		// barrack filled to its 8 stars and closed (flag 4), the mission button, and then the first building's
+		// construction cancelled again.
 		static void PlayTheGuide()
 		{
 			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
@@ -95,9 +95,6 @@ namespace Project2.Tests
 			Assert.True(UntilStep(guide, 140), "the guide did not lead to the practice");
 			Action tapTip = () => Tap(guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere"));
 			tapTip();
-			Tap(Singleton<GUIBuilding>.instance.m_BuildUpgradeCancelButton);	// its menu shows since it was placed
-			TapOK();
-			Assert.False(App.roleSystem.GetRoleData().buildingData.ContainsKey(guid), "the first building was not cancelled");
 			foreach (int step in new[] { 100, 110 })	// the summon and barrack tips
 			{
 				Assert.True(UntilStep(guide, step), "the guide did not show step " + step);
@@ -154,13 +151,28 @@ namespace Project2.Tests
 			Assert.True(UntilStep(guide, 120), "the guide did not lead to the missions");
 			Tap(hud.m_AchievementButton);
 			Tap(Singleton<GUIMissionListMenu>.instance.m_CloseButton);
+			// The first building's construction cancelled again, by a tap on it and its menu's cancel.
+			Tap(TapBuilding(guid).m_BuildUpgradeCancelButton);
+			TapOK();
+			Assert.False(App.roleSystem.GetRoleData().buildingData.ContainsKey(guid), "the first building was not cancelled");
 		}
 
-		// A building's own menu (the barrack's, the summon tower's), by the menu button of its building menu.
+		// A finger's tap on a building, as a player's, once no menu holds the map's input: put on its tile and lifted. It
+		// is selected and its building menu shows.
+		public static GUIBuilding TapBuilding(int guid)
+		{
+			Building building = App.mapManager.FindBuilding(guid);
+			Finger(building.LocatedTile.GetX(), building.LocatedTile.GetY());
+			Lift();
+			Assert.Same(building, App.mapManager.GetOnSelectUnit());
+			Assert.Equal(guid, Singleton<GUIBuilding>.instance.m_UnitGUID);
+			return Singleton<GUIBuilding>.instance;
+		}
+
+		// A building's own menu (the barrack's, the summon tower's), by a tap on it and the menu button of its building menu.
 		public static void OpenItsMenu(int guid)
 		{
-			GUIHUD.instance.OpenBuildingMenu(guid);
-			Transform menuButton = Singleton<GUIBuilding>.instance.m_OpenMenuButtonRefObj.transform;
+			Transform menuButton = TapBuilding(guid).m_OpenMenuButtonRefObj.transform;
 			Tap(menuButton.parent.Find(menuButton.name + guid).GetComponent<tk2dUIItem>());
 		}
 
@@ -194,11 +206,13 @@ namespace Project2.Tests
 
 		public static Project2App App { get { return GameApplication._instance as Project2App; } }
 
-		// Runs frames until the condition holds or the (real) time is up.
+		// Runs frames until the condition holds or the bound is up: the (real) time, and no fewer frames than the game
+		// runs in that time at its own 30 a second (Project2App's Application.targetFrameRate), so that the bound
+		// stretches with a busy machine.
 		public static bool RunUntil(Func<bool> done, double seconds = 20)
 		{
 			Stopwatch clock = Stopwatch.StartNew();
-			while (clock.Elapsed.TotalSeconds < seconds)
+			for (int frames = 0; clock.Elapsed.TotalSeconds < seconds || frames < seconds * 30; frames++)
 			{
 				Player.Frame();
 				if (done())
@@ -305,7 +319,7 @@ namespace Project2.Tests
 			Run(0.1);
 		}
 
-		// Runs frames for the given (real) time.
+		// Runs frames for the given time (a bound as RunUntil's).
 		public static void Run(double seconds)
 		{
 			RunUntil(() => false, seconds);
