@@ -75,9 +75,8 @@ namespace Project2.Tests
 			PushCitizens(901, 2000101, 5, 902, 2000201, 3, 903, 2000101, 8);	// swordsman (VocSort 1), archer (VocSort 2)
 			int[] mine = { 901, 902, 903 };
 
-			// The castle's menu button opens the roster.
-			GUIHUD.instance.OpenBuildingMenu(0);
-			GUIBuilding menu = Singleton<GUIBuilding>.instance;
+			// A tap on the castle opens its building menu, whose menu button opens the roster.
+			GUIBuilding menu = GameFixture.TapBuilding(0);
 			Transform refObj = menu.m_OpenCitizenIntensifyButtonRefObj.transform;
 			refObj.parent.Find(refObj.name + "0").GetComponent<tk2dUIItem>().SimulateClick();
 			GUICitizenListNew_Full list = Singleton<GUICitizenListNew_Full>.instance;

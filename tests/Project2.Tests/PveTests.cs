@@ -283,8 +283,8 @@ namespace Project2.Tests
 			GUIMessageBox message = Singleton<GUIMessageBox>.instance;
 			DismissMessages();
 			Assert.True(Guide.UserGuidePlayedCheckByGUID(14));
-			GUIHUD.instance.OpenBuildingMenu(50);
-			Transform refObj = Singleton<GUIBuilding>.instance.m_PractiseButtonRefObj.transform;
+			// The practice button of the barrack's building menu, which a tap on the barrack opens.
+			Transform refObj = GameFixture.TapBuilding(50).m_PractiseButtonRefObj.transform;
 			tk2dUIItem practise = refObj.parent.Find(refObj.name + "50").GetComponent<tk2dUIItem>();
 			Func<bool> asked = () => { GameFixture.Run(0.3); return SentLine(sent, "\"PKID\":2104") != null; };
 
