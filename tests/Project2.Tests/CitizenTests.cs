@@ -112,9 +112,12 @@ namespace Project2.Tests
 
 			// A refused lock shows a message and leaves the flag.
 			m_Game.Server.Push(new JSONPG_StoC_SetCitizenStaffLockResult { emResult = ENUM_SetCitizenStaffLockResult.ENUM_SetCitizenStaffLockRs_ParamError, iGUID = guid, iLock = 1 });
-			Assert.True(GameFixture.RunUntil(() => Singleton<GUIMessageBox>.instance.gameObject.activeInHierarchy, 5));
+			GUIMessageBox message = Singleton<GUIMessageBox>.instance;
+			Assert.True(GameFixture.RunUntil(() => message.gameObject.activeInHierarchy, 5));
 			Assert.False(citizen.optionFlag.StuffLock);
-			Singleton<GUIMessageBox>.instance.m_OKButton.SimulateClick();
+			GameFixture.Run(0.1);	// a box that a town newly entered shows for the first time takes a tap from its next frame on
+			GameFixture.Tap(message.m_OKButton);
+			Assert.False(message.gameObject.activeInHierarchy);
 
 			// Info shows the selected citizen.
 			list.m_InfoButton.SimulateClick();
