@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Project2.Tests
@@ -118,15 +119,52 @@ namespace Project2.Tests
 			GUIHUD.instance.CloseBuildingMenu();
 		}
 
-		// Taps a building on the map: its menu opens.
+		// Taps a building on the map with a finger: its menu opens. What is selected (as a building just placed is) is
+		// let go first by a tap on bare ground. The stand-in lays the HUD buttons' colliders on the screen's middle, where
+		// they take a tap: a building there (the camera turns to one) is dragged off it first. Where the building's
+		// harvest icon is up, the first tap on it harvests (the icon goes) and a second selects it.
 		static GUIBuilding Tap(int guid)
 		{
-			Map.DeSelectSelectingUnit();
-			Map.FindBuilding(guid).LocatedTile.OnSelect();
-			GameFixture.Run(0.05);
+			if (Map.GetOnSelectUnit() != null)
+				TapBareGround(guid);
+			Tile at = Map.FindBuilding(guid).LocatedTile;
+			Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
+			if ((GameFixture.InView(at.GetX(), at.GetY()) - middle).magnitude < 2)
+				GameFixture.Drag(middle - new Vector2(0, 120), middle - new Vector2(0, 60));
+			Building building = Map.FindBuilding(guid);
+			if (building.IsResourceIconActive())
+			{
+				GameFixture.Finger(at.GetX(), at.GetY());
+				GameFixture.Lift();
+				Assert.False(building.IsResourceIconActive(), "the first tap did not harvest");
+			}
+			GUIBuilding menu = GameFixture.TapBuilding(guid);
 			Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
-			Assert.Equal(guid, Singleton<GUIBuilding>.instance.m_UnitGUID);
-			return Singleton<GUIBuilding>.instance;
+			return menu;
+		}
+
+		// A finger's tap on bare ground near the building, below it on the screen (the move buttons of a selected
+		// building show above it): what is selected is let go, and its menu closes.
+		static void TapBareGround(int guid)
+		{
+			Camera camera = GameFixture.App.mit2DSystem.GetMainCamera().camera;
+			Tile at = Map.FindBuilding(guid).LocatedTile;
+			Vector2 building = GameFixture.InView(at.GetX(), at.GetY());
+			for (int ring = 2; ring < 8; ring++)
+				for (int dx = -ring; dx <= ring; dx++)
+					for (int dy = -ring; dy <= ring; dy++)
+					{
+						Tile tile = Map.GetTile((uint)(at.GetX() + dx), (uint)(at.GetY() + dy));
+						if (Math.Max(Math.Abs(dx), Math.Abs(dy)) != ring || tile == null || camera.WorldToScreenPoint(tile.transform.position).y > building.y - 24
+							|| (tile.GetTileType() != ENUM_UnitType.ENUM_UnitType_Null && tile.GetTileType() != ENUM_UnitType.ENUM_UnitType_Landform))
+							continue;
+						GameFixture.Finger(tile.GetX(), tile.GetY());
+						GameFixture.Lift();
+						Assert.Null(Map.GetOnSelectUnit());
+						Assert.False(GUIHUD.instance.IsBuildingMenuOpen());
+						return;
+					}
+			Assert.Fail("no bare ground near building " + guid);
 		}
 
 		// Opens the build menu on a tab and taps its first slot. Frames run first: a menu still closing
@@ -510,7 +548,7 @@ namespace Project2.Tests
 			Assert.True(info.m_CastleContent.activeSelf);
 			Assert.False(info.m_UpgradeContent.activeSelf);
 			info.Close();
-			GUIHUD.instance.CloseBuildingMenu();
+			TapBareGround(0);
 
 			// The castle upgraded from the same menu: once the server reports it done, it holds and shows the
 			// level 2 template's hit points.
@@ -526,7 +564,7 @@ namespace Project2.Tests
 			Press(Tap(0).m_InfoButton);
 			Assert.Equal(string.Format("{0:N0}", upgraded.Attr.MaxHP), info.m_HPValueText.text);
 			info.Close();
-			GUIHUD.instance.CloseBuildingMenu();
+			TapBareGround(0);
 
 			// Back to the level 1 castle the other tests take, by the upgrade cancel's own roll-back.
 			Map.FindBuilding(0).ChangeState(ENUM_BuildingState.ENUM_BuildingState_Upgrade);
@@ -871,7 +909,10 @@ namespace Project2.Tests
 			Singleton<GUICitizenListNew_Mini>.instance.Close();
 			Press(GUIHUD.instance.m_PKDefenseExitButton);
 
-			menu = Tap(guid);
+			// The exit turns back to the colosseum, selected, with its menu.
+			Assert.Same(Map.FindBuilding(guid), Map.GetOnSelectUnit());
+			Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
+			Assert.Equal(guid, menu.m_UnitGUID);
 			Press(menu.m_PKFightButtonRefObj.transform.parent.Find(menu.m_PKFightButtonRefObj.name + guid).GetComponent<tk2dUIItem>());
 			Press(pk.transform.Find("PKAttackBunkerButton0").GetComponent<tk2dUIItem>());
 			Press(bunker.m_AssignButtons[0]);
