@@ -84,15 +84,11 @@ namespace Project2.Tests
 		}
 
 		// J33: the PVP menu lists the rival; its preview asks the server, shows the rival's town in the battle scene,
-		// and "back" returns to the menu (and the menu's close to the town). J34: in the town loaded again, a finger's
-		// tap on a building that earns nothing (the barrack, a colosseum) selects it.
+		// and "back" returns to the menu (and the menu's close to the town).
 		[Fact]
 		public void PreviewsAPvpRival()
 		{
-			const int COLOSSEUM = 53;
 			SetUpAttacker();
-			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = Role.roleDBID, iIndex = COLOSSEUM, iGUID = COLOSSEUM, iBuildingID = 1170001, x = 18, y = 26, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
-			Assert.True(GameFixture.RunUntil(() => Role.buildingData.ContainsKey(COLOSSEUM), 5));
 			PickRival();
 			Assert.True(Pvp.m_BoxPreviewButton.SimulateClick());
 
@@ -113,21 +109,6 @@ namespace Project2.Tests
 			Assert.True(Hud.m_BackToMapMenuButton.SimulateClick());
 			Assert.Null(Combat.GetCombatData());
 			ClosePvpToTown();
-			try
-			{
-				foreach (Building building in new[] { GameFixture.App.mapManager.FindBuilding(50), GameFixture.App.mapManager.FindBuilding(COLOSSEUM) })
-				{
-					GameFixture.App.mapManager.DeSelectSelectingUnit();
-					GameFixture.Finger(building.LocatedTile.GetX(), building.LocatedTile.GetY());
-					GameFixture.Lift();
-					Assert.Same(building, GameFixture.App.mapManager.GetOnSelectUnit());
-				}
-			}
-			finally
-			{
-				GameFixture.App.mapManager.DeSelectSelectingUnit();
-				GameFixture.App.mapManager.DestroyBuildingForUtility(COLOSSEUM);
-			}
 		}
 
 		// J32: the preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
@@ -523,7 +504,7 @@ namespace Project2.Tests
 			Time.timeScale = 5;
 			try
 			{
-				GameFixture.Run(1.5);   // 7.5 s
+				Assert.True(GameFixture.RunUntil(() => Hud.m_TargetingTacticalButton.colddownProgressBar.Value >= 0.75f, 2));   // 7.5 s of its 10
 				Assert.False(Hud.m_TargetingTacticalButton.button.enabled);
 				Assert.True(GameFixture.RunUntil(() => Hud.m_TargetingTacticalButton.button.enabled, 2));
 

@@ -5,13 +5,14 @@ using Xunit;
 
 namespace Project2.Tests
 {
-	// Town jobs: select, move, edit mode, expansions, visit, tourists' gifts and ads, the wandering Ronin. Roads are
-	// laid and cleared by a finger (GameFixture.Finger); for other map taps a test calls what the tile's tap or drag
-	// handler calls (Tile.OnSelect, Tile.BeginMove, MapManager.UpdateMovingBuilding); buttons are tapped.
+	// Town jobs: select, move, edit mode, expansions, visit, tourists' gifts and ads, the wandering Ronin. Buildings are
+	// selected, held and dropped and roads laid and cleared by a finger (GameFixture.Finger, TapBuilding); to place a
+	// building a test calls what the tile's drag handler calls (MapManager.UpdateMovingBuilding); buttons are tapped.
 	[Collection("Game")]
 	public class TownTests
 	{
 		const int GOLD_HOUSE = 1210001;
+		const int COLOSSEUM = 1170001;
 
 		readonly GameFixture m_Game;
 		readonly List<string> m_Packets = new List<string>();
@@ -73,6 +74,21 @@ namespace Project2.Tests
 			return Map.FindBuilding(guid);
 		}
 
+		// A building of that kind through the build flow, where the build menu puts it, finished by the server's word.
+		int Built(int templeteID)
+		{
+			if (Role.tempRoleData.leftWorkerCount <= 0)
+				Role.tempRoleData.leftWorkerCount = 1;
+			int guid = Map.GenerateBuildingGUID();
+			Map.BulidNewBuilding(templeteID);
+			Map.m_btnUnitEditorOK.SimulateClick();
+			Assert.True(GameFixture.RunUntil(() => Map.FindBuilding(guid) != null && !Map.IsBuildingMoving(), 5));
+			m_Game.Server.Push(new JSONPG_StoC_BuildingCompleted { iGUID = guid });
+			Assert.True(GameFixture.RunUntil(() => Role.buildingData[guid].state == ENUM_BuildingState.ENUM_BuildingState_Normal, 5), "the building was not finished");
+			Map.DeSelectSelectingUnit();
+			return guid;
+		}
+
 		// A free 2x2 spot in the built-up area, away from the given one.
 		static uint FreeSpot(int awayX, int awayY)
 		{
@@ -115,30 +131,45 @@ namespace Project2.Tests
 			return Map.FindBuilding(guid);
 		}
 
-		// J08: tapping a building selects it and opens its menu; tapping another switches; tapping the ground closes it.
+		// J08: a finger's tap on a building selects it and opens its menu, also on one that earns nothing (the barrack, a
+		// colosseum built for it); a tap on another switches; a tap on bare ground closes it.
 		[Fact]
 		public void SelectingABuildingOpensItsMenu()
 		{
-			Building castle = Map.FindBuilding(0);
-			Building teleport = Map.FindBuilding(1);
+			int colosseum = Built(COLOSSEUM);
+			try
+			{
+				GameFixture.TapBuilding(0);
+				Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
+				GameFixture.TapBuilding(1);
+				Assert.True(Map.IsTeleportSelecting);
+				GameFixture.TapBuilding(50);
+				GameFixture.TapBuilding(colosseum);
 
-			castle.LocatedTile.OnSelect();
-			Assert.Same(castle, Map.GetOnSelectUnit());
-			Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
-			Assert.Equal(0, Singleton<GUIBuilding>.instance.m_UnitGUID);
-
-			teleport.LocatedTile.OnSelect();
-			Assert.Same(teleport, Map.GetOnSelectUnit());
-			Assert.Equal(1, Singleton<GUIBuilding>.instance.m_UnitGUID);
-			Assert.True(Map.IsTeleportSelecting);
-
-			teleport.LocatedTile.DeSelect();   // a tap on bare ground
-			Assert.Null(Map.GetOnSelectUnit());
-			Assert.False(GUIHUD.instance.IsBuildingMenuOpen());
+				Tile ground = TileInView(t => t.GetTileType() == ENUM_UnitType.ENUM_UnitType_Landform);
+				GameFixture.Finger(ground.GetX(), ground.GetY());
+				GameFixture.Lift();
+				Assert.Null(Map.GetOnSelectUnit());
+				Assert.False(GUIHUD.instance.IsBuildingMenuOpen());
+			}
+			finally
+			{
+				Map.DeSelectSelectingUnit();
+				Map.DestroyBuildingForUtility(colosseum);
+			}
 		}
 
-		// J09: holding a selected building lifts it; a drop where it can't go puts it back where it was. The castle
-		// can't be moved.
+		// A tile of that kind in the screen's middle (away from the HUD), where a finger needs no scroll: a held finger
+		// or a selected building would make a scroll's drag a move.
+		static Tile TileInView(System.Func<Tile, bool> kind)
+		{
+			UnityEngine.Camera camera = GameFixture.App.mit2DSystem.GetMainCamera().camera;
+			UnityEngine.Rect middle = new UnityEngine.Rect(UnityEngine.Screen.width / 4, UnityEngine.Screen.height / 4, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+			return UnityEngine.Object.FindObjectsOfType<Tile>().First(t => kind(t) && middle.Contains(camera.WorldToScreenPoint(t.transform.position)));
+		}
+
+		// J09: a finger held on a selected building lifts it; slid where it can't go and lifted, it goes back where it
+		// was. The castle can't be moved.
 		[Fact]
 		public void MovingABuildingLiftsItAndACancelPutsItBack()
 		{
@@ -148,12 +179,13 @@ namespace Project2.Tests
 			int x = data.x, y = data.y;
 			Tile tile = house.LocatedTile;
 
-			tile.OnSelect();
-			Assert.True(tile.BeginMove());
+			GameFixture.TapBuilding(guid);
+			GameFixture.Finger(tile.GetX(), tile.GetY());   // held
 			Assert.True(Map.IsBuildingMoving());
 			Assert.Equal(guid, Map.GetMovingBuildingGUID());
-			Map.UpdateMovingBuilding(FreeSpot(x, y));
-			Map.CancelMovingBuilding();
+			Tile taken = TileInView(t => !Map.CanPlacement(t.GetX(), t.GetY(), data.tmpID));
+			GameFixture.Finger(taken.GetX(), taken.GetY());
+			GameFixture.Lift();
 
 			Assert.False(Map.IsBuildingMoving());
 			Assert.Equal(x, data.x);
@@ -162,10 +194,11 @@ namespace Project2.Tests
 			Assert.Same(Map.FindBuilding(guid), Map.GetOnSelectUnit());
 			Map.DeSelectSelectingUnit();
 
+			GameFixture.TapBuilding(0);
 			Tile castle = Map.FindBuilding(0).LocatedTile;
-			castle.OnSelect();
-			Assert.False(castle.BeginMove());
+			GameFixture.Finger(castle.GetX(), castle.GetY());   // held
 			Assert.False(Map.IsBuildingMoving());
+			GameFixture.Lift();
 			Map.DeSelectSelectingUnit();
 			Assert.Empty(Sent(308));
 		}
@@ -194,12 +227,14 @@ namespace Project2.Tests
 			ENUM_UnitType type = GameDataDB.UnitDB.GetData(Role.buildingData[guid].tmpID).Type;
 			GUIHUD hud = GUIHUD.instance;
 
+			GameFixture.InView(house.LocatedTile.GetX(), house.LocatedTile.GetY());
 			hud.m_RoadEditModeButton.SimulateClick();
 			Assert.True(Map.RoadEditMode);
 			Assert.True(hud.m_RoadConstructionBottomPanel.activeSelf);
 
-			// Store, then cancel: the building is back.
-			house.LocatedTile.OnSelect();
+			// Store (selected by a finger's tap), then cancel: the building is back.
+			GameFixture.Finger(house.LocatedTile.GetX(), house.LocatedTile.GetY());
+			GameFixture.Lift();
 			Assert.False(hud.IsBuildingMenuOpen());
 			hud.m_RCStorageButton.SimulateClick();
 			Assert.False(Role.buildingData.ContainsKey(guid));
@@ -230,7 +265,9 @@ namespace Project2.Tests
 			Assert.True(hud.m_RCConfirmButton.enabled);
 
 			// Store the building and place it elsewhere (the storage slot's tap, the drag, the OK).
-			Map.FindBuilding(guid).LocatedTile.OnSelect();
+			Tile tile = Map.FindBuilding(guid).LocatedTile;
+			GameFixture.Finger(tile.GetX(), tile.GetY());
+			GameFixture.Lift();
 			hud.m_RCStorageButton.SimulateClick();
 			Assert.False(hud.m_RCConfirmButton.enabled);
 			GUIBuildingStorage storage = Singleton<GUIBuildingStorage>.instance;
