@@ -43,17 +43,17 @@ namespace Project2.Tests
 			return int.Parse(Regex.Match(packet, "\"" + name + "\":(-?\\d+)").Groups[1].Value);
 		}
 
-		// What the player needs to attack: a barrack with the swordsman, the rival in the PVP list (as the server
-		// syncs them).
-		void SetUpAttacker()
+		// What the player needs to attack: a barrack with the swordsman (of that attack), the rival in the PVP list (as
+		// the server syncs them).
+		void SetUpAttacker(int attack = 30)
 		{
 			int me = Role.roleDBID;
 			if (!Role.buildingData.ContainsKey(50))
 				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBuildingData { iRoleDBID = me, iIndex = 50, iGUID = 50, iBuildingID = 1100001, x = 22, y = 22, iHP = 1500, CreateTime = "", BuffEndTime = "", bRoadConnect = 1, emState = ENUM_BuildingState.ENUM_BuildingState_Normal });
-			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCitizenData { iRoleDBID = me, iIndex = CITIZEN, iGUID = CITIZEN, iCitizenID = 2000101, iNormalLV = 1, iMaxHP = 300, iAttack = 30, iDefense = 10, iBunkerGUID = -1, iBizGUID = -1 });
+			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleCitizenData { iRoleDBID = me, iIndex = CITIZEN, iGUID = CITIZEN, iCitizenID = 2000101, iNormalLV = 1, iMaxHP = 300, iAttack = attack, iDefense = 10, iBunkerGUID = -1, iBizGUID = -1 });
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleBarrackData { iRoleDBID = me, iIndex = 0, iCitizenGUID = CITIZEN });
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_RolePvpRivalData { iRoleDBID = me, iIndex = 0, iRivalRoleDBID = RIVAL, strRoleName = "Rival", strOpenID = "", strGuildName = "", iGameLv = 1 });
-			Assert.True(GameFixture.RunUntil(() => Role.pvpRivalData.ContainsKey(0) && Role.pvpRivalData[0].rivalRoleDBID == RIVAL && Role.barrackData.citizenGUID[0] == CITIZEN && Role.citizenData.ContainsKey(CITIZEN), 5));
+			Assert.True(GameFixture.RunUntil(() => Role.pvpRivalData.ContainsKey(0) && Role.pvpRivalData[0].rivalRoleDBID == RIVAL && Role.barrackData.citizenGUID[0] == CITIZEN && Role.citizenData.ContainsKey(CITIZEN) && Role.citizenData[CITIZEN].attack == attack, 5));
 			Role.baseRoleData.protectEndTime = DateTime.Now.AddDays(-1);   // no protection to give up
 
 			Project2App.GetGameSystemData().SetLastOpenPVPPVE(ENUM_PVPPVEType.PVP);
@@ -175,7 +175,7 @@ namespace Project2.Tests
 		[Fact]
 		public void RunsABattleToVictory()
 		{
-			SetUpAttacker();
+			SetUpAttacker(100);   // strong enough to win well within the 150 s also where frames are slow (its walk and blows lose time with each frame)
 			PickRival();
 			Assert.True(Pvp.m_BoxOKButton.SimulateClick());
 			Assert.True(GameFixture.RunUntil(() => InState(ENUM_CombatState.ENUM_CombatState_BattleConfirm), 10));
@@ -198,7 +198,7 @@ namespace Project2.Tests
 				Assert.True(GameFixture.RunUntil(() => Combat.GetBuildingCombatData(GOLD_HOUSE).hp < 800, 10));
 				var troop = (AIOffenseTroops)Combat.GetOffenseTroops()[0].ai;
 				Assert.Equal(GOLD_HOUSE, troop.m_TargetBuilding);
-				Assert.Equal(0, (800 - Combat.GetBuildingCombatData(GOLD_HOUSE).hp) % 30);   // 30 attack, no defence
+				Assert.Equal(0, (800 - Combat.GetBuildingCombatData(GOLD_HOUSE).hp) % 100);   // 100 attack, no defence
 				// The gold house falls first: every building but the castle shares 75%; 50% and 75% give a star each.
 				Assert.True(GameFixture.RunUntil(() => Combat.GetBuildingCombatData(GOLD_HOUSE).hp == 0, 30));
 				S_CombatData combat = Combat.GetCombatData();
