@@ -227,7 +227,7 @@ namespace Project2.Tests
 			ENUM_UnitType type = GameDataDB.UnitDB.GetData(Role.buildingData[guid].tmpID).Type;
 			GUIHUD hud = GUIHUD.instance;
 
-			GameFixture.InView(house.LocatedTile.GetX(), house.LocatedTile.GetY());
+			GameFixture.InView(house.LocatedTile.GetX(), house.LocatedTile.GetY());   // the road editor holds the camera
 			hud.m_RoadEditModeButton.SimulateClick();
 			Assert.True(Map.RoadEditMode);
 			Assert.True(hud.m_RoadConstructionBottomPanel.activeSelf);
