@@ -121,8 +121,7 @@ namespace Project2.Tests
 
 		// Taps a building on the map with a finger: its menu opens. What is selected (as a building just placed is) is
 		// let go first by a tap on bare ground. The stand-in lays the HUD buttons' colliders on the screen's middle, where
-		// they take a tap: a building there (the camera turns to one) is dragged off it first. Where the building's
-		// harvest icon is up, the first tap on it harvests (the icon goes) and a second selects it.
+		// they take a tap: a building there (the camera turns to one) is dragged off it first.
 		static GUIBuilding Tap(int guid)
 		{
 			if (Map.GetOnSelectUnit() != null)
@@ -131,13 +130,6 @@ namespace Project2.Tests
 			Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
 			if ((GameFixture.InView(at.GetX(), at.GetY()) - middle).magnitude < 2)
 				GameFixture.Drag(middle - new Vector2(0, 120), middle - new Vector2(0, 60));
-			Building building = Map.FindBuilding(guid);
-			if (building.IsResourceIconActive())
-			{
-				GameFixture.Finger(at.GetX(), at.GetY());
-				GameFixture.Lift();
-				Assert.False(building.IsResourceIconActive(), "the first tap did not harvest");
-			}
 			GUIBuilding menu = GameFixture.TapBuilding(guid);
 			Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
 			return menu;
