@@ -74,6 +74,9 @@ namespace Project2.Tests
 			GUIHUD hud = GUIHUD.instance;
 			NameInput naming = Singleton<NameInput>.instance;
 			Assert.True(RunUntil(() => naming.gameObject.activeSelf, 10), "the guide did not ask for a name");
+			// The town's entry shows the ad box and the login reward by the name dialog, on its own check's time; a player
+			// closes them before the name, as the guide's steps after it lock every other button.
+			Assert.True(RunUntil(() => !CloseAnEntryBox() && !map.IsInvoking("CheckUIAnchorCreated"), 10), "the town's entry did not end its ad and reward check");
 			Run(0.3);
 			Type(naming.m_textInput, "Newcomer");
 			Tap(naming.m_OKButton);
@@ -190,18 +193,22 @@ namespace Project2.Tests
 			return null;
 		}
 
-		// Runs frames until the guide shows the step, closing on the way the ad box and the login reward that the town's
-		// entry shows, as a player closes them.
+		// The ad box or the login reward that the town's entry shows, closed as a player closes it; whether one showed.
+		static bool CloseAnEntryBox()
+		{
+			if (GUIAdBox.m_IsAwake && Singleton<GUIAdBox>.instance.gameObject.activeSelf)
+				Tap(Singleton<GUIAdBox>.instance.m_CloseButton, 0.5);
+			else if (GUILoginReward.m_IsAwake && Singleton<GUILoginReward>.instance.gameObject.activeSelf)
+				Tap(Singleton<GUILoginReward>.instance.m_closeButton, 0.5);
+			else
+				return false;
+			return true;
+		}
+
+		// Runs frames until the guide shows the step.
 		static bool UntilStep(GUIUserGuide guide, int step)
 		{
-			return RunUntil(() =>
-			{
-				if (GUIAdBox.m_IsAwake && Singleton<GUIAdBox>.instance.gameObject.activeSelf)
-					Tap(Singleton<GUIAdBox>.instance.m_CloseButton, 0.5);
-				else if (GUILoginReward.m_IsAwake && Singleton<GUILoginReward>.instance.gameObject.activeSelf)
-					Tap(Singleton<GUILoginReward>.instance.m_closeButton, 0.5);
-				return guide.GetNowGuideID() == step;
-			}, 10);
+			return RunUntil(() => guide.GetNowGuideID() == step, 10);
 		}
 
 		public static Project2App App { get { return GameApplication._instance as Project2App; } }
