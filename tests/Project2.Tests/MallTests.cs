@@ -269,6 +269,7 @@ namespace Project2.Tests
 				Assert.True(redeem.gameObject.activeSelf);
 				Type(redeem.m_textInput, "GIFT2024");
 				Tap(redeem.m_OKButton, 0.5);
+				Assert.True(RunUntil(() => Box.gameObject.activeSelf, 5), "the server's answer did not show");
 				Assert.Contains("{\"strSerial\":\"GIFT2024\",\"PKID\":802}", Sent());
 				Assert.Equal(GameDataDB.StrID(7185), Box.m_MessageText.UnwrappedText);
 				Assert.False(Singleton<GUIWaitServerResponse>.instance.gameObject.activeSelf);
@@ -302,12 +303,11 @@ namespace Project2.Tests
 				// Sent (the stand-in holds no codes and refuses it), then redeemed: the mail list opens; back in the
 				// input at once, the next code waits.
 				Type(redeem.m_textInput, "GIFT2024");
-				Tap(redeem.m_OKButton, 0.5);
+				Tap(redeem.m_OKButton, 0);
+				Assert.True(RunUntil(() => Box.gameObject.activeSelf, 5), "the server's refusal did not show");
 				CloseBox();
 				Push(new JSONPG_StoC_GetSerialRewardResult { emResult = ENUM_GetSerialRewardResult.ENUM_GetSerialRewardRs_Success });
-				GameFixture.Run(0.3);
-				Assert.False(redeem.gameObject.activeSelf);
-				Assert.True(Singleton<GUIMessage>.instance.gameObject.activeSelf);
+				Assert.True(RunUntil(() => !redeem.gameObject.activeSelf && Singleton<GUIMessage>.instance.gameObject.activeSelf, 5), "the mail list did not open");
 				CloseMessages();
 				OpenLoginReward();
 				Tap(reward.m_RedeemButton, 0.5);
@@ -437,7 +437,7 @@ namespace Project2.Tests
 			if (GUIMessage.m_IsAwake && Singleton<GUIMessage>.instance.gameObject.activeSelf)
 			{
 				Singleton<GUIMessage>.instance.CloseEX();
-				GameFixture.Run(0.4);
+				GameFixture.RunUntil(() => !Singleton<GUIMessage>.instance.gameObject.activeSelf, 2);
 			}
 		}
 
