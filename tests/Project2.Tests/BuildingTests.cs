@@ -125,38 +125,12 @@ namespace Project2.Tests
 		static GUIBuilding Tap(int guid)
 		{
 			if (Map.GetOnSelectUnit() != null)
-				TapBareGround(guid);
+				GameFixture.TapBareGround(guid);
 			Tile at = Map.FindBuilding(guid).LocatedTile;
 			Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
 			if ((GameFixture.InView(at.GetX(), at.GetY()) - middle).magnitude < 2)
 				GameFixture.Drag(middle - new Vector2(0, 120), middle - new Vector2(0, 60));
-			GUIBuilding menu = GameFixture.TapBuilding(guid);
-			Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
-			return menu;
-		}
-
-		// A finger's tap on bare ground near the building, below it on the screen (the move buttons of a selected
-		// building show above it): what is selected is let go, and its menu closes.
-		static void TapBareGround(int guid)
-		{
-			Camera camera = GameFixture.App.mit2DSystem.GetMainCamera().camera;
-			Tile at = Map.FindBuilding(guid).LocatedTile;
-			Vector2 building = GameFixture.InView(at.GetX(), at.GetY());
-			for (int ring = 2; ring < 8; ring++)
-				for (int dx = -ring; dx <= ring; dx++)
-					for (int dy = -ring; dy <= ring; dy++)
-					{
-						Tile tile = Map.GetTile((uint)(at.GetX() + dx), (uint)(at.GetY() + dy));
-						if (Math.Max(Math.Abs(dx), Math.Abs(dy)) != ring || tile == null || camera.WorldToScreenPoint(tile.transform.position).y > building.y - 24
-							|| (tile.GetTileType() != ENUM_UnitType.ENUM_UnitType_Null && tile.GetTileType() != ENUM_UnitType.ENUM_UnitType_Landform))
-							continue;
-						GameFixture.Finger(tile.GetX(), tile.GetY());
-						GameFixture.Lift();
-						Assert.Null(Map.GetOnSelectUnit());
-						Assert.False(GUIHUD.instance.IsBuildingMenuOpen());
-						return;
-					}
-			Assert.Fail("no bare ground near building " + guid);
+			return GameFixture.TapBuilding(guid);
 		}
 
 		// Opens the build menu on a tab and taps its first slot. Frames run first: a menu still closing
@@ -540,7 +514,7 @@ namespace Project2.Tests
 			Assert.True(info.m_CastleContent.activeSelf);
 			Assert.False(info.m_UpgradeContent.activeSelf);
 			info.Close();
-			TapBareGround(0);
+			GameFixture.TapBareGround(0);
 
 			// The castle upgraded from the same menu: once the server reports it done, it holds and shows the
 			// level 2 template's hit points.
@@ -556,7 +530,7 @@ namespace Project2.Tests
 			Press(Tap(0).m_InfoButton);
 			Assert.Equal(string.Format("{0:N0}", upgraded.Attr.MaxHP), info.m_HPValueText.text);
 			info.Close();
-			TapBareGround(0);
+			GameFixture.TapBareGround(0);
 
 			// Back to the level 1 castle the other tests take, by the upgrade cancel's own roll-back.
 			Map.FindBuilding(0).ChangeState(ENUM_BuildingState.ENUM_BuildingState_Upgrade);

@@ -168,8 +168,33 @@ namespace Project2.Tests
 			Finger(building.LocatedTile.GetX(), building.LocatedTile.GetY());
 			Lift();
 			Assert.Same(building, App.mapManager.GetOnSelectUnit());
+			Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
 			Assert.Equal(guid, Singleton<GUIBuilding>.instance.m_UnitGUID);
 			return Singleton<GUIBuilding>.instance;
+		}
+
+		// A finger's tap on bare ground near the building, below it on the screen (the move buttons of a selected
+		// building show above it): what is selected is let go, and its menu closes.
+		public static void TapBareGround(int guid)
+		{
+			Camera camera = App.mit2DSystem.GetMainCamera().camera;
+			Tile at = App.mapManager.FindBuilding(guid).LocatedTile;
+			Vector2 building = InView(at.GetX(), at.GetY());
+			for (int ring = 2; ring < 8; ring++)
+				for (int dx = -ring; dx <= ring; dx++)
+					for (int dy = -ring; dy <= ring; dy++)
+					{
+						Tile tile = App.mapManager.GetTile((uint)(at.GetX() + dx), (uint)(at.GetY() + dy));
+						if (Math.Max(Math.Abs(dx), Math.Abs(dy)) != ring || tile == null || camera.WorldToScreenPoint(tile.transform.position).y > building.y - 24
+							|| (tile.GetTileType() != ENUM_UnitType.ENUM_UnitType_Null && tile.GetTileType() != ENUM_UnitType.ENUM_UnitType_Landform))
+							continue;
+						Finger(tile.GetX(), tile.GetY());
+						Lift();
+						Assert.Null(App.mapManager.GetOnSelectUnit());
+						Assert.False(GUIHUD.instance.IsBuildingMenuOpen());
+						return;
+					}
+			Assert.Fail("no bare ground near building " + guid);
 		}
 
 		// A building's own menu (the barrack's, the summon tower's), by a tap on it and the menu button of its building menu.

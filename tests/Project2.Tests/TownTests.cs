@@ -140,17 +140,11 @@ namespace Project2.Tests
 			try
 			{
 				GameFixture.TapBuilding(0);
-				Assert.True(GUIHUD.instance.IsBuildingMenuOpen());
 				GameFixture.TapBuilding(1);
 				Assert.True(Map.IsTeleportSelecting);
 				GameFixture.TapBuilding(50);
 				GameFixture.TapBuilding(colosseum);
-
-				Tile ground = TileInView(t => t.GetTileType() == ENUM_UnitType.ENUM_UnitType_Landform);
-				GameFixture.Finger(ground.GetX(), ground.GetY());
-				GameFixture.Lift();
-				Assert.Null(Map.GetOnSelectUnit());
-				Assert.False(GUIHUD.instance.IsBuildingMenuOpen());
+				GameFixture.TapBareGround(colosseum);
 			}
 			finally
 			{
