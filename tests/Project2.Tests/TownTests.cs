@@ -64,18 +64,11 @@ namespace Project2.Tests
 				if (found != null && data.x >= 0 && GameDataDB.UnitDB.GetData(data.tmpID).CantEdit == 0)
 					return found;
 			}
-			if (Role.tempRoleData.leftWorkerCount <= 0)
-				Role.tempRoleData.leftWorkerCount = 1;
-			int guid = Map.GenerateBuildingGUID();
-			Map.BulidNewBuilding(GOLD_HOUSE);
-			Map.m_btnUnitEditorOK.SimulateClick();
-			Assert.True(GameFixture.RunUntil(() => Map.FindBuilding(guid) != null && !Map.IsBuildingMoving(), 5));
-			Map.DeSelectSelectingUnit();
-			return Map.FindBuilding(guid);
+			return Map.FindBuilding(Placed(GOLD_HOUSE));
 		}
 
-		// A building of that kind through the build flow, where the build menu puts it, finished by the server's word.
-		int Built(int templeteID)
+		// A building of that kind through the build flow, where the build menu puts it, under construction.
+		static int Placed(int templeteID)
 		{
 			if (Role.tempRoleData.leftWorkerCount <= 0)
 				Role.tempRoleData.leftWorkerCount = 1;
@@ -83,9 +76,16 @@ namespace Project2.Tests
 			Map.BulidNewBuilding(templeteID);
 			Map.m_btnUnitEditorOK.SimulateClick();
 			Assert.True(GameFixture.RunUntil(() => Map.FindBuilding(guid) != null && !Map.IsBuildingMoving(), 5));
+			Map.DeSelectSelectingUnit();
+			return guid;
+		}
+
+		// A building of that kind placed, then finished by the server's word.
+		int Built(int templeteID)
+		{
+			int guid = Placed(templeteID);
 			m_Game.Server.Push(new JSONPG_StoC_BuildingCompleted { iGUID = guid });
 			Assert.True(GameFixture.RunUntil(() => Role.buildingData[guid].state == ENUM_BuildingState.ENUM_BuildingState_Normal, 5), "the building was not finished");
-			Map.DeSelectSelectingUnit();
 			return guid;
 		}
 
