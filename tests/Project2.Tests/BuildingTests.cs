@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Project2.Tests
@@ -120,16 +119,11 @@ namespace Project2.Tests
 		}
 
 		// Taps a building on the map with a finger: its menu opens. What is selected (as a building just placed is) is
-		// let go first by a tap on bare ground. The stand-in lays the HUD buttons' colliders on the screen's middle, where
-		// they take a tap: a building there (the camera turns to one) is dragged off it first.
+		// let go first by a tap on bare ground.
 		static GUIBuilding Tap(int guid)
 		{
 			if (Map.GetOnSelectUnit() != null)
 				GameFixture.TapBareGround(guid);
-			Tile at = Map.FindBuilding(guid).LocatedTile;
-			Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
-			if ((GameFixture.InView(at.GetX(), at.GetY()) - middle).magnitude < 2)
-				GameFixture.Drag(middle - new Vector2(0, 120), middle - new Vector2(0, 60));
 			return GameFixture.TapBuilding(guid);
 		}
 

@@ -161,10 +161,14 @@ namespace Project2.Tests
 		}
 
 		// A finger's tap on a building, as a player's, once no menu holds the map's input: put on its tile and lifted. It
-		// is selected and its building menu shows.
+		// is selected and its building menu shows. The stand-in lays the HUD buttons' colliders on the screen's middle,
+		// where they take a tap: a building there (the camera turns to one) is dragged off it first.
 		public static GUIBuilding TapBuilding(int guid)
 		{
 			Building building = App.mapManager.FindBuilding(guid);
+			Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
+			if ((InView(building.LocatedTile.GetX(), building.LocatedTile.GetY()) - middle).magnitude < 2)
+				Drag(middle - new Vector2(0, 120), middle - new Vector2(0, 60));
 			Finger(building.LocatedTile.GetX(), building.LocatedTile.GetY());
 			Lift();
 			Assert.Same(building, App.mapManager.GetOnSelectUnit());

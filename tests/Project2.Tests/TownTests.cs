@@ -67,13 +67,15 @@ namespace Project2.Tests
 			return Map.FindBuilding(Placed(GOLD_HOUSE));
 		}
 
-		// A building of that kind through the build flow, where the build menu puts it, under construction.
-		static int Placed(int templeteID)
+		// A building of that kind through the build flow, at the spot, or where the build menu puts it, under construction.
+		static int Placed(int templeteID, uint? spot = null)
 		{
 			if (Role.tempRoleData.leftWorkerCount <= 0)
 				Role.tempRoleData.leftWorkerCount = 1;
 			int guid = Map.GenerateBuildingGUID();
 			Map.BulidNewBuilding(templeteID);
+			if (spot.HasValue)
+				Map.UpdateMovingBuilding(spot.Value);
 			Map.m_btnUnitEditorOK.SimulateClick();
 			Assert.True(GameFixture.RunUntil(() => Map.FindBuilding(guid) != null && !Map.IsBuildingMoving(), 5));
 			Map.DeSelectSelectingUnit();
@@ -81,9 +83,9 @@ namespace Project2.Tests
 		}
 
 		// A building of that kind placed, then finished by the server's word.
-		int Built(int templeteID)
+		int Built(int templeteID, uint? spot = null)
 		{
-			int guid = Placed(templeteID);
+			int guid = Placed(templeteID, spot);
 			m_Game.Server.Push(new JSONPG_StoC_BuildingCompleted { iGUID = guid });
 			Assert.True(GameFixture.RunUntil(() => Role.buildingData[guid].state == ENUM_BuildingState.ENUM_BuildingState_Normal, 5), "the building was not finished");
 			return guid;
@@ -118,17 +120,7 @@ namespace Project2.Tests
 					if (spot == 0 && Map.CanPlacement(x, ry, GOLD_HOUSE))
 						spot = Map.TileIndex(x, ry);
 			Assert.NotEqual(0u, spot);
-			if (Role.tempRoleData.leftWorkerCount <= 0)
-				Role.tempRoleData.leftWorkerCount = 1;
-			int guid = Map.GenerateBuildingGUID();
-			Map.BulidNewBuilding(GOLD_HOUSE);
-			Map.UpdateMovingBuilding(spot);
-			Map.m_btnUnitEditorOK.SimulateClick();
-			Assert.True(GameFixture.RunUntil(() => Map.FindBuilding(guid) != null, 5));
-			m_Game.Server.Push(new JSONPG_StoC_BuildingCompleted { iGUID = guid });
-			Assert.True(GameFixture.RunUntil(() => Role.buildingData[guid].state == ENUM_BuildingState.ENUM_BuildingState_Normal, 5), "the shop is not open");
-			Map.DeSelectSelectingUnit();
-			return Map.FindBuilding(guid);
+			return Map.FindBuilding(Built(GOLD_HOUSE, spot));
 		}
 
 		// J08: a finger's tap on a building selects it and opens its menu, also on one that earns nothing (the barrack, a
