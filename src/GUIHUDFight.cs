@@ -3196,6 +3196,7 @@ public class GUIHUDFight : MonoBehaviour
 
     public void PrepareStartReplay() {
         // The opening battle waits 19 s for the story before replaying. Other replays wait 2 s.
+        // Either waits on until the map is made and its replayer attached.
         if (m_CombatData.state == ENUM_CombatState.ENUM_CombatState_OpenningBattle) {
             //開戰前立刻播放開場劇情
             m_OpenningBattleStory.SetActive(true);
@@ -3208,6 +3209,7 @@ public class GUIHUDFight : MonoBehaviour
     }
 
     private void StartReplay() {                
+        if (Project2App.instance.combatManager.CombatReplayer == null) { Invoke("StartReplay", 0f); return; }
         if (m_CombatData.state == ENUM_CombatState.ENUM_CombatState_OpenningBattle)
             Destroy(m_OpenningBattleStory);
         Project2App.instance.combatManager.CombatReplayer.Replay();

@@ -433,6 +433,7 @@ namespace Project2.Tests
 				Assert.Contains("\"uiCombatDBID\":\"9101\"", Sent(2040).Single());
 				Assert.False(JsonSlot_Combat.GetReplay(9101));   // 10 s to wait
 				PushReplay(9101);
+				UnityEngine.StandIn.Player.Run(3);   // its first seconds at the game's own 30 frames a second, as the program's start runs them
 				Assert.True(GameFixture.RunUntil(() => GameFixture.App.GetCurrentGameState() is FightState && Hud != null && Combat.IsReplayMode, 10));
 			}
 			finally
