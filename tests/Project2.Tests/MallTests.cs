@@ -98,7 +98,7 @@ namespace Project2.Tests
 				Tap(mall.m_GoodsBuyButton);
 				Assert.Equal(GameDataDB.StrID(1407), Box.m_MessageText.UnwrappedText);
 				CloseBox();
-				Assert.Empty(Sent());
+				Assert.DoesNotContain(Sent(), s => !s.Contains("\"PKID\":32,"));   // nothing but the watchdog's ping (its timer may fire meanwhile)
 				Role.itemData.Remove(90);
 
 				// Bought three times: gone from the list.
