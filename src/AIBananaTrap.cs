@@ -243,7 +243,7 @@ public class AIBananaTrap : AITrap
                 break;
 
             default:
-                break;
+                return endTile;
         }
 
         S_PathNode tryNode = nowNode;
