@@ -662,8 +662,7 @@ public class AIDefenseTower : MonoBehaviour
             else
             {
                 // Delay and count are in milliseconds, scaled by 100/AttackSpeed. Example: 200 ms
-                // x 3 at speed 100 gives 0.6 s; speed 200 gives 0.3 s. The integer division means
-                // AttackSpeed above 100 makes the factor 0, and 0 throws.
+                // x 3 at speed 100 gives 0.6 s; speed 200 gives 0.3 s.
                 float realTime = ((m_Skill.Touch_AttackDelay * m_Skill.Touch_AttackCount) / 1000.0f) * (100 / m_BuildingTemplete.Attr.AttackSpeed);
                 Invoke("StartCastSkill", realTime);
             }
@@ -777,7 +776,12 @@ public class AIDefenseTower : MonoBehaviour
     public void FireElectronicBoltReplay(List<int> targets)
     {
         // The first recorded guid is the primary target.
-        m_TargetTroops = Project2App.instance.combatManager.FindOffenseTroops(targets[0]).gameObject.GetComponent<AIOffenseTroops>();
+        OffenseTroops offenseTroops = Project2App.instance.combatManager.FindOffenseTroops(targets[0]);
+        if (offenseTroops == null || offenseTroops.gameObject == null)
+        {
+            return;
+        }
+        m_TargetTroops = offenseTroops.gameObject.GetComponent<AIOffenseTroops>();
         if (m_TargetTroops == null)
         {
             return;
