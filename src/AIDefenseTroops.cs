@@ -566,7 +566,10 @@ public class AIDefenseTroops : AITroops{
 		}
 		
 		// 掃射攻擊
-		RangeAttack(skillTemplete);
+		if(m_TargetTroops != null)
+		{
+			RangeAttack(skillTemplete);
+		}
 
 		// 造成傷害
 		if(skillTemplete.Touch_Target == 3)
@@ -595,7 +598,10 @@ public class AIDefenseTroops : AITroops{
 			{
 				if(m_TargetTroops.m_Side == ENUM_SIDE.ENUM_SIDE_DEFENSE)
 				{
-					m_LastTargetTroops = m_TargetTroops;
+					if(m_AIType == ENUM_AIType.ENUM_AIType_Assist)
+					{
+						m_LastTargetTroops = m_TargetTroops;
+					}
 					m_TargetTroops = FindLowestHPTroops();
 				}
 				
@@ -671,7 +677,29 @@ public class AIDefenseTroops : AITroops{
 			// 2. The original scale is put back after the loop.
 			m_AttackRangeCollider.transform.localScale = new Vector3(skillTemplete.Touch_Range / 8f, skillTemplete.Touch_Range / 8f, 1);
 			
-			List<OffenseTroops> aliveTargetTroops = Project2App.instance.combatManager.GetOffenseTroops();
+			List<GameObject> aliveTargetTroops = new List<GameObject>();
+			if(skillTemplete.Touch_Target == 1 || skillTemplete.Touch_Target == 0)
+			{
+				List<DefenseTroops> defenseTroops = Project2App.instance.combatManager.GetDefenseTroops();
+				for(int i = 0; i < defenseTroops.Count; i++)
+				{
+					if(defenseTroops[i].gameObject != null)
+					{
+						aliveTargetTroops.Add(defenseTroops[i].gameObject);
+					}
+				}
+			}
+			else
+			{
+				List<OffenseTroops> offenseTroops = Project2App.instance.combatManager.GetOffenseTroops();
+				for(int i = 0; i < offenseTroops.Count; i++)
+				{
+					if(offenseTroops[i].gameObject != null)
+					{
+						aliveTargetTroops.Add(offenseTroops[i].gameObject);
+					}
+				}
+			}
 			for(int n = 0; n < aliveTargetTroops.Count; n++)
 			{
 				// The main target is skipped here because it has already been handled by
@@ -946,9 +974,9 @@ public class AIDefenseTroops : AITroops{
 	public void Pause(float duration)
 	{
 		m_Pause = true;
-		// DOTogglePause flips the paused state instead of setting it, so every Pause must be
-		// followed by exactly one DePause. Otherwise the tweens end up in the wrong state.
-		transform.DOTogglePause();
+		// DOPause sets the paused state, so repeated Pause calls keep the tweens paused until
+		// DePause plays them again.
+		transform.DOPause();
 		m_Animator.Pause();
 		m_State = ENUM_DefenseTroopsState.ENUM_DefenseTroopsState_Pause;
 		// Every pending attack, move and colour callback is cancelled so nothing acts while
@@ -976,7 +1004,7 @@ public class AIDefenseTroops : AITroops{
 	public void DePause()
 	{
 		m_Pause = false;
-		transform.DOTogglePause();
+		transform.DOPlay();
 		m_Animator.Resume();
 		m_State = ENUM_DefenseTroopsState.ENUM_DefenseTroopsState_Seeking;
 		StartSeeking ();

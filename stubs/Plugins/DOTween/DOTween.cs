@@ -331,14 +331,15 @@ namespace DG.Tweening
 			return list;
 		}
 
-		internal static int TogglePause(object target)
+		// Sets the paused state of target's live tweens, or flips it where paused is null; returns how many.
+		internal static int SetPaused(object target, bool? paused)
 		{
 			int count = 0;
 			foreach (Tween t in Live())
 			{
 				if (Equals(t.m_Target, target))
 				{
-					t.m_Paused = !t.m_Paused;
+					t.m_Paused = paused ?? !t.m_Paused;
 					count++;
 				}
 			}
@@ -462,6 +463,8 @@ namespace DG.Tweening
 		}
 
 		public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
-		public static int DOTogglePause(this Component target) { return DOTween.TogglePause(target); }
+		public static int DOTogglePause(this Component target) { return DOTween.SetPaused(target, null); }
+		public static int DOPause(this Component target) { return DOTween.SetPaused(target, true); }
+		public static int DOPlay(this Component target) { return DOTween.SetPaused(target, false); }
 	}
 }
