@@ -1517,7 +1517,10 @@ public class AIOffenseTroops : AITroops
 			return;
 		}
 
-		RangeAttack(attackSkillTemplete);
+		if (m_TargetTroops != null)
+		{
+			RangeAttack(attackSkillTemplete);
+		}
 
 		if (attackSkillTemplete.Touch_Target == 3)
 		{
