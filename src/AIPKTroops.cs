@@ -378,6 +378,14 @@ public class AIPKTroops : AITroops {
         {
             this.m_RepeatAttackCount = 0;
             this.EndAttackTargetTroops();
+            if (this.m_AIType == ENUM_AIType.ENUM_AIType_Assist)
+            {
+                this.StartSeekingPartner();
+            }
+            else
+            {
+                this.StartSeeking();
+            }
             return;
         }
         
