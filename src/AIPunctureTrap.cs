@@ -23,6 +23,7 @@ public class AIPunctureTrap : AITrap
         {
             float repeatRate = m_Templete.TriggerInterval / 1000.0f;
             InvokeRepeating("Trigger", repeatRate, repeatRate);
+            m_TrigerTime = Time.time;
         }
 
         m_State = ENUM_TrapState.ENUM_Trap_Active;
