@@ -229,7 +229,7 @@ public class AStar
         {
             for (int x = parentXval - 1; x <= parentXval + 1; x++)
             {
-                if (x < 0 || y < 0 || x >= m_iMapWidth || y >= m_iMapHeight)
+                if (x < 0 || y < 0 || x >= m_iMapHeight || y >= m_iMapWidth)
                     continue;
 
                 // The parent cell itself is already closed here, so this check also skips it.
@@ -296,7 +296,7 @@ public class AStar
         int Temp = 0;
 
         Middle = pos;
-        while ((Middle*2 < m_numOfOpenListItems))
+        while ((Middle*2 <= m_numOfOpenListItems))
         {
             Small = Middle;
             if ( (2*Small+1 <= m_numOfOpenListItems) )//has two child
