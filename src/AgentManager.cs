@@ -258,9 +258,9 @@ public class AgentManager : MonoBehaviour
 
 			// 防呆
 			if(_CitizenData == null){
-				// Unlike GetPreLoadCitizenCount, which skips a missing template, this returns and
-				// stops queuing the remaining citizens.
-				return;
+				// Like GetPreLoadCitizenCount, a missing template is skipped and the remaining
+				// citizens are still queued.
+				continue;
 			}
 
 			// 資源員不走動
@@ -1166,13 +1166,13 @@ public class AgentManager : MonoBehaviour
 
 			// 2. 遊戲重置時間的前一小時
 			int gameResethour = Project2App.instance.m_GameSysDailyResetHour - 1;
-			// When the reset hour is 0 this branch only remaps the hour and skips the random roll,
-			// so control falls through to the delayed roll below.
+			// When the reset hour is 0 this branch remaps the hour to 23 before the random roll
+			// check below.
 			if (gameResethour == -1)
 			{
 				gameResethour = 23; // 例外 : 0點開始的情況會是-1, 調整到23
 			}
-			else if (distantminRand >= 60)
+			if (distantminRand >= 60)
 			{
 				// 距離上次隨機判定已超過一小時, 且當下不在遊戲重置的前一小時, 直接進行浪人出場判定
 				if (DateTime.UtcNow.Hour != gameResethour)
