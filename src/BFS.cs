@@ -55,7 +55,7 @@ public class BFS
         m_MapDoorY = mapDoorY;
 
         // Tiles are indexed [x, y] with x below the width. SetStartPoint and the searches bound x
-        // by the height instead.
+        // by the width as well.
         m_MapInfo = new BFSTileInfo[m_MapWidth,m_MapHeight];
         for (int i=0; i<m_MapWidth; i++)
         {
@@ -134,7 +134,7 @@ public class BFS
     public bool SetStartPoint(int x, int y)
     {
         // The start must be a road tile (type 1).
-        if (x < 0 || x >= m_MapHeight || y < 0 || y >= m_MapWidth)
+        if (x < 0 || x >= m_MapWidth || y < 0 || y >= m_MapHeight)
         {
             return false;
         }
@@ -224,7 +224,7 @@ public class BFS
 			{
 				for (int tileY = StartY; tileY <= EndY; tileY++)
 				{
-					if (tileX < 0 || tileX >= m_MapHeight || tileY < 0 || tileY >= m_MapWidth)
+					if (tileX < 0 || tileX >= m_MapWidth || tileY < 0 || tileY >= m_MapHeight)
 					{
 						continue;
 					}
@@ -378,7 +378,7 @@ public class BFS
             {
                 for (int y = StartY; y <= EndY; y++)
                 {
-                    if (x < 0 || x >= m_MapHeight || y < 0 || y >= m_MapWidth)
+                    if (x < 0 || x >= m_MapWidth || y < 0 || y >= m_MapHeight)
                     {
                         continue;
                     }
