@@ -123,6 +123,7 @@ public class BroadcastMessage : Singleton<BroadcastMessage>
             m_MessageText2.gameObject.SetActive(false);
             Open();
             m_Index = 0;
+            CancelInvoke("UpdateMessage");
             InvokeRepeating("UpdateMessage", 0.0f, m_ShowTime);
         }
     }
@@ -146,7 +147,7 @@ public class BroadcastMessage : Singleton<BroadcastMessage>
 
         if (nextRemovedData == null)
         {
-            now = DateTime.UtcNow;
+            now = DateTime.MaxValue;
             for (int i = 0; i < m_MsgDataList.Count; i++)
             {
                 if (m_MsgDataList[i].createTime < now)
