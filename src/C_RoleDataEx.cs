@@ -635,7 +635,7 @@ public class C_RoleDataEx : S_RoleData
             // star 5, to find how far the citizen can still grow.
             for (int i = citizenTmp.StarLV + 1; i < 6; i++)
             {
-                var citizenTmp2 = GameDataDB.CitizenDB.GetData(citizenTmp.GUID + (i - 1));
+                var citizenTmp2 = GameDataDB.CitizenDB.GetData(citizenTmp.GUID + (i - citizenTmp.StarLV));
                 if (citizenTmp2 == null)
                     break;
 
@@ -1117,6 +1117,7 @@ public class C_RoleDataEx : S_RoleData
         for (int i = 0; i < pveCondCount; i++)
         {
             int posCond = condList[i];
+            condBool = false;
             S_PveLevelData pveData = GetPveLevelData_ByPos(posCond);
             if (pveData == null)
                 return false;
