@@ -92,7 +92,7 @@ public class ChannelScrollableArea : MonoBehaviour
 
         // The panel is switched on for a moment while building the slot and set back to hidden
         // afterwards.
-        if (!gameObject.activeInHierarchy)
+        if (!gameObject.activeSelf)
         {
             gameobjOff = true;
             gameObject.SetActive(true);            
@@ -143,7 +143,7 @@ public class ChannelScrollableArea : MonoBehaviour
     {
         bool gameobjOff = false;
 
-        if (!gameObject.activeInHierarchy)
+        if (!gameObject.activeSelf)
         {
             gameobjOff = true;
             gameObject.SetActive(true);
