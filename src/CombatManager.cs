@@ -1668,7 +1668,7 @@ public class CombatManager
 			// when NotifyServerSendTroops reports the dispatch.
 			if (m_CombatData.combatMode == ENUM_CombatSysType.ENUM_CombatSys_Pve && !m_IsReplayMode && m_CombatData.mode != ENUM_PrepareCombatMode.ENUM_PrepareCombatMode_Practice)
 			{
-				JsonSlot_Combat.UseGuildMercenary(ENUM_CombatSysType.ENUM_CombatSys_Pvp, tempTroops.guid - 1000 );
+				JsonSlot_Combat.UseGuildMercenary(ENUM_CombatSysType.ENUM_CombatSys_Pve, tempTroops.guid - 1000 );
 				Project2App.instance.roleSystem.GetRoleData().mercenaryIn.Remove(tempTroops.guid - 1000);
 			}
 
