@@ -61,7 +61,7 @@ public class ElectronicAttack : MonoBehaviour
 		// The first target is hit only after every primary bolt has finished.
 		if (m_BoltCounter >= electronicBolts.GetLength (0))
 		{
-			HitTarget(m_Target.GetComponent<AIOffenseTroops>());
+			HitTarget(m_Target != null ? m_Target.GetComponent<AIOffenseTroops>() : null);
 		}
 	}
 
@@ -95,6 +95,11 @@ public class ElectronicAttack : MonoBehaviour
 				Project2App.instance.combatManager.AssignTargetsToReplayKeyData(m_FireTime, m_TargetsList);
 				Destroy(gameObject);
 			}
+		}
+		else
+		{
+			Project2App.instance.combatManager.AssignTargetsToReplayKeyData(m_FireTime, m_TargetsList);
+			Destroy(gameObject);
 		}
 	}
 
