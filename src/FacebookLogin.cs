@@ -179,9 +179,11 @@ static public class FacebookLogin
 		else{
 			DebugMsg("玩家Profile:" + result.Text , true);
 			FB_RoleProfile info = LitJson.JsonMapper.ToObject<FB_RoleProfile>(result.Text);
-			// The profile is reset before the new values are assigned. AppInstalled is always true
-			// for the player, since they are running the app.
+			// The profile is reset before the new values are assigned, keeping any stored picture.
+			// AppInstalled is always true for the player, since they are running the app.
+			var pPicture = m_pPlayerProfile.Picture;
 			m_pPlayerProfile.Reset();
+			m_pPlayerProfile.Picture = pPicture;
 			m_pPlayerProfile.Id = info.id;
 			m_pPlayerProfile.Name = info.name;
 			m_pPlayerProfile.AppInstalled = true;
