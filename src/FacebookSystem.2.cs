@@ -322,6 +322,9 @@ public class FacebookSystem{
 			// Every failure goes to ShowFBError. Picture failures return there without a message
 			// box.
 			ShowFBError(emCmd);
+			if((emCmd == ENUM_FaceBookCmd.Init || emCmd == ENUM_FaceBookCmd.Login) && m_LoginFailCB != null){
+				m_LoginFailCB();
+			}
 			return;
 		}
 		
