@@ -93,7 +93,8 @@ public class GPAngelHeal_Angel : MonoBehaviour {
                                                 "easetype", iTween.EaseType.easeOutCubic ));
 
         // 提前關閉軌跡
-        Invoke("EndHeal", 0.2f);
+        Invoke("CloseTrailEffect", 0.2f);
+        Invoke("EndHeal", m_LiveTime);
     }
 
     private void UpdatePosition() {
