@@ -668,9 +668,9 @@ public class GUIBuildNew : Singleton<GUIBuildNew>
 		m_BuilingListDynamicListController.RefreshSelectContent();
 
 		S_Unit_Tmp unitTemplete = m_BuilingListDynamicListController.m_SlotList[m_BuilingListDynamicListController.m_NowClickID].m_UnitTemplete;
-		if (unitTemplete != null)
+		if (unitTemplete != null && GUIInfoAndUpgrade.instance.gameObject.activeInHierarchy)
 		{
-			GUIInfoAndUpgrade.instance.SetDataByBuildingGUID(unitTemplete.GUID);
+			GUIInfoAndUpgrade.instance.SetDataByUnitTempleteID(unitTemplete.GUID);
 		}
 	}
 
