@@ -184,6 +184,20 @@ public class GUIBuilding : Singleton<GUIBuilding>
 		}
 		m_OpenMenuButtons.Clear();
 		
+		foreach(GameObject go in m_AssignJobButtons)
+		{
+			GUIHUD.instance.m_EatInputUIItems.Remove(go.GetComponent<tk2dUIItem>());
+			Destroy(go);
+		}
+		m_AssignJobButtons.Clear();
+		
+		foreach(GameObject go in m_GuardButtons)
+		{
+			GUIHUD.instance.m_EatInputUIItems.Remove(go.GetComponent<tk2dUIItem>());
+			Destroy(go);
+		}
+		m_GuardButtons.Clear();
+		
 		// The info button is recreated on every Open and named after the building GUID. It sits at
 		// x = 0, so its half extent is taken off LeftButtonWidth again before centring.
 		DeleteInstantiateObject(m_InfoButton);
@@ -858,7 +872,7 @@ public class GUIBuilding : Singleton<GUIBuilding>
 					return;
 				}
 	
-				if(nowSlotIndex>m_AssignJobButtons.Count)
+				if(nowSlotIndex>=m_AssignJobButtons.Count)
 				{
 					return;
 				}
@@ -877,7 +891,7 @@ public class GUIBuilding : Singleton<GUIBuilding>
 					return;
 				}
 	
-				if(nowSlotIndex > m_GuardButtons.Count)
+				if(nowSlotIndex >= m_GuardButtons.Count)
 				{
 					return;
 				}
@@ -914,9 +928,9 @@ public class GUIBuilding : Singleton<GUIBuilding>
 		}
 		if(roleBuildingData != null && C_RoleDataEx.IsBizBuildingUnit(tmpUnitTemplate.Type))
 		{
-			// Indexes m_AssignJobButtons by slot up to MaxCitizen, so it expects the buttons built
-			// by Open for this same building.
-			for(int i = 0 ; i < tmpUnitTemplate.MaxCitizen ; i++)
+			// Indexes m_AssignJobButtons by slot up to MaxCitizen, but no further than the buttons
+			// that Open built.
+			for(int i = 0 ; i < tmpUnitTemplate.MaxCitizen && i < m_AssignJobButtons.Count ; i++)
 			{
 				int citizenGUID = roleBuildingData.business.citizenGUID[i];
 				
