@@ -222,7 +222,7 @@ public partial class GUIBuildingList : Singleton<GUIBuildingList>
 			// If the click is not under any cached item, tSelectIndex stays -1 and the index lands
 			// one before the first visible row.
 			m_NowClickID = m_FirstCachedItem + tSelectIndex;
-			if(m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count)
+			if(m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count)
 			{
 				return;
 			}
