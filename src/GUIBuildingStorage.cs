@@ -307,6 +307,7 @@ public class GUIBuildingStorage : Singleton<GUIBuildingStorage>
         // The filtered list is cleared on open. Storage data is then gathered again from the
         // role's trap and building data before the list is drawn.
         m_TempUBuindingStorageList.Clear();
+        m_BuildingStorageList.RemoveAll(x => x.Tmp.Type == ENUM_UnitType.ENUM_UnitType_Trap || x.Tmp.Type == ENUM_UnitType.ENUM_UnitType_Deco);
         //readTrapData
         CollectTrapData();
         CollectDecoData();
