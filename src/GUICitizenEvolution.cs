@@ -585,7 +585,8 @@ public class GUICitizenEvolution : Singleton<GUICitizenEvolution> {
 
 
         //進化經驗 & 等級
-        int currentEvolutionLvExp = GameDataDB.IntensifyDB.GetData(evolutionCitizenTmp.StarLV * 100 + citizenData.normalLV - 1).MaxLvExp;
+        S_Intensify_Tmp currentEvolutionLvTmp = GameDataDB.IntensifyDB.GetData(evolutionCitizenTmp.StarLV * 100 + citizenData.normalLV - 1);
+        int currentEvolutionLvExp = currentEvolutionLvTmp != null ? currentEvolutionLvTmp.MaxLvExp : 0;
         int nextEvolutionLvExp = GameDataDB.IntensifyDB.GetData(evolutionCitizenTmp.StarLV * 100 + citizenData.normalLV).MaxLvExp;
         int needExp = citizenData.exp - currentEvolutionLvExp;
 
@@ -820,10 +821,10 @@ public class GUICitizenEvolution : Singleton<GUICitizenEvolution> {
         float finalAtk = (int)(citizenTemplete.Attr.Attack * (1 + citizenData.quility_Attack / 100f));
         float finalDef = (int)(citizenTemplete.Attr.Defense * (1 + citizenData.quility_Defense / 100f));
 
-        int returnValue = 0;
+        int returnValue = type == 0 ? (int)finalHP : type == 1 ? (int)finalAtk : type == 2 ? (int)finalDef : 0;
         S_Intensify_Tmp tmp2 = null;
         // Growth is applied for rows from level 1 up to finalLv - 1, one multiplication per level.
-        // If finalLv is 1, no row is applied and returnValue stays 0.
+        // If finalLv is 1, no row is applied and the base stat after the quality bonus is returned.
         for (int i = startID; i < endID; i++)
         {
             tmp2 = GameDataDB.IntensifyDB.GetData(i);
