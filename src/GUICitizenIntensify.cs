@@ -414,12 +414,13 @@ public class GUICitizenIntensify : Singleton<GUICitizenIntensify>
 			m_LvLimitationText.gameObject.SetActive(true);
 			m_LvLimitationText.text = GameDataDB.StrID(3615);
 			m_ReachLvLimitation = true;
+			m_ReachStarLvLimitation = false;
 		}
 		else
 		{
 			m_LvLimitationText.gameObject.SetActive(false);
-			// Only this branch clears the flags. The two capped branches each set one flag and
-			// leave the other as it was.
+			// Only this branch clears both flags. The star branch sets its flag and leaves the
+			// other as it was; the account branch also clears the star flag.
 			m_ReachStarLvLimitation = m_ReachLvLimitation = false;
 		}
 
