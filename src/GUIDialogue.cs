@@ -165,9 +165,9 @@ public class GUIDialogue : Singleton<GUIDialogue>
 
     private void Update()
     {
-        if (m_EndTimer <= 0.0f) return;
-        // The tap cooldown counts down only while the auto-advance timer is running.
+        // The tap cooldown counts down every frame.
         this.m_NextDialogueTimer -= Time.deltaTime;
+        if (m_EndTimer <= 0.0f) return;
 
         m_EndTimer -= Time.deltaTime;
         if ( m_EndTimer <= 0 ) this.EndDialogue();
@@ -236,15 +236,15 @@ public class GUIDialogue : Singleton<GUIDialogue>
 
         // Integer division drops the last three digits, e.g. GUID 12345 gives 12.
         int vocGUID = citizenTmp.GetGUID() / 1000;
-        int citizenDialogueIndex = m_CitizenDialogueList.FindIndex(r => (r.Equals(vocGUID)));
-        if (citizenDialogueIndex != -1 )
-        {
-            return;
-        }
         S_CitizenDialogueNo_Tmp citizenDialogueData = GameDataDB.CitizenDialogueNoDB.GetData(vocGUID);
         if (citizenDialogueData == null)
         {
             Debug.LogWarning("AddCitizenDialogue:找不到居民GUID:[" + citizenTmp.GetGUID() + "]的居民劇情:[" + vocGUID + "]的樣版");
+            return;
+        }
+        int citizenDialogueIndex = m_CitizenDialogueList.FindIndex(r => (r.Equals(citizenDialogueData.DialogueID)));
+        if (citizenDialogueIndex != -1 )
+        {
             return;
         }
 
