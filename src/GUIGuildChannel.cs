@@ -257,7 +257,7 @@ public class GUIGuildChannel : Singleton<GUIGuildChannel>
 			// GetResourceBuyPrice. Its OK button sends the message.
 			if (Project2App.instance.roleSystem.GetRoleData().GetItemMallPoint() < zoneDiamondPrice) {
 				//黃金
-				int lessGold = zoneDiamondPrice - Project2App.instance.roleSystem.m_PlayerRoleData.baseRoleData.gold;
+				int lessGold = zoneDiamondPrice - (int)Project2App.instance.roleSystem.GetRoleData().GetItemMallPoint();
 				Singleton<GUIItemMallConfirmBox>.instance.SetTitle(GameDataDB.StrID(3575));
 				int needCash = 0;
 				C_RoleDataEx.GetResourceBuyPrice(ENUM_ResourceBuyType.ENUM_ResourceBuy_Gold, lessGold, ref needCash);      //購買黃金需要的價格
