@@ -167,12 +167,12 @@ public class GUIGuildChannel : Singleton<GUIGuildChannel>
 	{
 		bool hasSetActive = false;
 		bool hasGuild = false;
-		if (!this.gameObject.activeInHierarchy)
+		if (!this.gameObject.activeSelf)
 		{
 			hasSetActive = true;
 			this.gameObject.SetActive(true);
 		}
-		if (!m_GuildChannel.activeInHierarchy)
+		if (!m_GuildChannel.activeSelf)
 		{
 			hasGuild = true;
 			m_GuildChannel.SetActive(true);
@@ -195,13 +195,13 @@ public class GUIGuildChannel : Singleton<GUIGuildChannel>
 	public void AddZoneMessage(S_ZoneMessageData message)
 	{
 		bool hasSetActive = false;
-		if (!this.gameObject.activeInHierarchy)
+		if (!this.gameObject.activeSelf)
 		{
 			hasSetActive = true;
 			this.gameObject.SetActive(true);
 		}
 		bool hasZone = false;
-		if (!m_ZoneChannel.activeInHierarchy)
+		if (!m_ZoneChannel.activeSelf)
 		{
 			hasZone = true;
 			m_ZoneChannel.SetActive(true);
