@@ -459,6 +459,7 @@ public class GUIHUDFight : MonoBehaviour
             Singleton<GUIOKCancelBox>.instance.SetTitle(string.Format(GameDataDB.StrID(103), ""));
             Singleton<GUIOKCancelBox>.instance.SetMessage(string.Format(GameDataDB.StrID(4106), Project2App.instance.combatManager.DefenseSideRoleData.baseRoleData.roleName));
             Singleton<GUIOKCancelBox>.instance.SetOKButtonOnClick(IsGoldEnoughDoCombat);
+            Singleton<GUIOKCancelBox>.instance.SetCancelButtonOnClick(OnBuyGoldThenAttackConfirmCancelClick);
             Singleton<GUIOKCancelBox>.instance.OpenEX();
         }
         else
@@ -2069,9 +2070,9 @@ public class GUIHUDFight : MonoBehaviour
                    
                 godPower.castingTime = 0;
                 
-                // This lookup needs godPowerData for every unlocked position. A missing record
-                // only gets a count of 0 above, and godPowerData.lv would then throw here.
-                S_GodPower_Tmp godPowerLvTemplete = GameDataDB.GodPowerDB.GetData((i + 1) * 10 + godPowerData.lv);
+                // This lookup uses the skill level of each unlocked position. A missing record
+                // gets a count of 0 above and is read at level 1 here.
+                S_GodPower_Tmp godPowerLvTemplete = GameDataDB.GodPowerDB.GetData((i + 1) * 10 + (godPowerData != null ? godPowerData.lv : 1));
                 int godPowerMaxHeap = godPowerLvTemplete.MaxHeap;
 
                 if (m_CombatData.mode == ENUM_PrepareCombatMode.ENUM_PrepareCombatMode_Practice)
@@ -2212,7 +2213,7 @@ public class GUIHUDFight : MonoBehaviour
 
     public void SetGodPowerCasting(ENUM_GodPowerID godPowerID) {
         S_GodPower godPowerData = Project2App.instance.combatManager.OffenseSideRoleData.GetGodPower_ByPos((int)godPowerID);
-        S_GodPower_Tmp godPowerLvTemplete = GameDataDB.GodPowerDB.GetData(((int)godPowerID + 1) * 10 + godPowerData.lv);
+        S_GodPower_Tmp godPowerLvTemplete = GameDataDB.GodPowerDB.GetData(((int)godPowerID + 1) * 10 + (godPowerData != null ? godPowerData.lv : 1));
         
         // castingTime is set before the count check, so both the paid and free paths start the
         // cooldown.
@@ -2333,10 +2334,11 @@ public class GUIHUDFight : MonoBehaviour
         for (int i = 0; i < m_GodPowerButtons.Count; i++)
         {
             S_GodPower godPower = Project2App.instance.roleSystem.GetRoleData().GetGodPower_ByPos(i);
-            S_GodPower_Tmp godPowerTemplete = GameDataDB.GodPowerDB.GetData(((i + 1) * 10) + godPower.lv);
+            S_GodPower_Tmp godPowerTemplete = GameDataDB.GodPowerDB.GetData(((i + 1) * 10) + (godPower != null ? godPower.lv : 1));
             m_GodPowerButtons[i].count = godPowerTemplete.MaxHeap;
             // The local role data is also set to full, so later reads agree with the HUD.
-            godPower.nowCount = godPowerTemplete.MaxHeap;
+            if (godPower != null)
+                godPower.nowCount = godPowerTemplete.MaxHeap;
             m_GodPowerButtons[i].timesText.text = m_GodPowerButtons[i].count.ToString() + "<sub>/</sub>" + godPowerTemplete.MaxHeap.ToString();
             m_GodPowerButtons[i].itemMallButton.gameObject.SetActive(false);
         }
@@ -2684,9 +2686,9 @@ public class GUIHUDFight : MonoBehaviour
         }
 
         // The rank-up check parses the PvP labels. The gain label must keep a one-character sign
-        // in front: "+5" gives 5. A negative label like "-3" gives 3, so a loss is added here too.
+        // in front: "+5" gives 5. A negative label like "-3" gives -3, so a loss is subtracted.
         int oriPvp = Convert.ToInt32(m_CSMPVPPointText.text);
-        int oriPlusPvp = oriPvp + Convert.ToInt32(m_CSMGetPVPPointText.text.Substring(1));
+        int oriPlusPvp = oriPvp + (m_CSMGetPVPPointText.text.StartsWith("-") ? -1 : 1) * Convert.ToInt32(m_CSMGetPVPPointText.text.Substring(1));
         m_CSMPVPPointIcon.SetSpriteByExp(oriPlusPvp);
         int oriPvpLv = Mit2DUtility.GetTrophyIndex(oriPvp);
         int newPvpLv = Mit2DUtility.GetTrophyIndex(oriPlusPvp);
