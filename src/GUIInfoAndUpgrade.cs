@@ -2213,6 +2213,10 @@ public class GUIInfoAndUpgrade : Singleton<GUIInfoAndUpgrade>
     // 顯示 攻擊爭 文字
     void OnAttackSpriteClick(tk2dUIItem uiItem)
     {
+        if (m_BuildingData == null)
+        {
+            return;
+        }
         if (!m_tipScript.GetShow())
         {
             S_Tip_Tmp tempData = GameDataDB.TipDB.GetData(10101);
@@ -2267,6 +2271,10 @@ public class GUIInfoAndUpgrade : Singleton<GUIInfoAndUpgrade>
     // 顯示 生產速率 文字
     void OnProduceSpeedSpriteClick(tk2dUIItem uiItem)
     {
+        if (m_BuildingData == null)
+        {
+            return;
+        }
         if (!m_tipScript.GetShow())
         {
             S_Tip_Tmp tempData = GameDataDB.TipDB.GetData(10103);
@@ -2290,6 +2298,10 @@ public class GUIInfoAndUpgrade : Singleton<GUIInfoAndUpgrade>
 	// 顯示 生產產量 文字
     void OnProduceMaxSpriteClick(tk2dUIItem uiItem)
     {
+        if (m_BuildingData == null)
+        {
+            return;
+        }
         if (!m_tipScript.GetShow())
         {
             S_Tip_Tmp tempData = GameDataDB.TipDB.GetData(10104);
@@ -2311,6 +2323,10 @@ public class GUIInfoAndUpgrade : Singleton<GUIInfoAndUpgrade>
 	// 顯示 最大存放容量 文字
     void OnProduceStoreSpriteClick(tk2dUIItem uiItem)
     {
+        if (m_BuildingData == null)
+        {
+            return;
+        }
         
         if (!m_tipScript.GetShow())
         {
