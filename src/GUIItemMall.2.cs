@@ -324,6 +324,7 @@ public class cUI_ItemMallGoodsSlot : cUI_ItemMallBaseSlot
 			m_LimitTimeContent.SetActive( true );	
 			DateTime bTime = sData.GetBeginTime();
 			m_LimitTimeText.text = TextMeshHelper.WarpWord(string.Format("{0}/{1}/{2}~", bTime.Year, bTime.Month, bTime.Day), 12);					
+			m_RemainTimeText.gameObject.SetActive(false);
 		}
 		else if (sData.BeginTime == "-1" &&
 		         sData.EndTime != "-1")
@@ -557,7 +558,8 @@ public class cUI_ItemMallIAPSlot : cUI_ItemMallBaseSlot
 		string[] priceSplit = localizedPriceString.Split('.');
 		if (priceSplit.Length >= 2)
 		{
-			if (Int32.Parse(priceSplit[1]) == 0)
+			int fraction;
+			if (Int32.TryParse(priceSplit[1], out fraction) && fraction == 0)
 			{
 				localizedPriceString = localizedPriceString.Replace(".00", string.Empty);
 			}
@@ -604,7 +606,8 @@ public class cUI_ItemMallIAPSlot : cUI_ItemMallBaseSlot
 			string priceUnit = null;
 			if (priceSplit.Length >= 2)
 			{
-				if (Int32.Parse(priceSplit[1]) == 0)
+				int fraction;
+				if (Int32.TryParse(priceSplit[1], out fraction) && fraction == 0)
 				{
 					priceUnit = String.Format("{0:N0}", priceInLocalCurrency);
 				}
