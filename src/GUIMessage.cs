@@ -655,8 +655,8 @@ public class GUIMessage : Singleton<GUIMessage>
                         }
                         break;
                     // For citizen rewards, neither button claims the bonus. Cancel sends the
-                    // player to the store and OK to the citizen list, both by closing the mission
-                    // list menu.
+                    // player to the store and OK to the citizen list, both by closing the message
+                    // menu.
                     case ENUM_GiftType.ENUM_GiftType_Citizen:
                         Singleton<GUIOKCancelBox>.instance.SetTitle(GameDataDB.StrID(7015));
                         Singleton<GUIOKCancelBox>.instance.SetMessage(GameDataDB.StrID(7016));
@@ -725,14 +725,14 @@ public class GUIMessage : Singleton<GUIMessage>
 
         public void SetCallStore(tk2dUIItem uiItem)
         {
-            GUIMissionListMenu.instance.m_callStore = true;
-            GUIMissionListMenu.instance.CloseEX();
+            Singleton<GUIMessage>.instance.m_callStore = true;
+            Singleton<GUIMessage>.instance.CloseEX();
         }
 
         public void SetCallCitizenList(tk2dUIItem uiItem)
         {
-            GUIMissionListMenu.instance.m_callCitizenList = true;
-            GUIMissionListMenu.instance.CloseEX();
+            Singleton<GUIMessage>.instance.m_callCitizenList = true;
+            Singleton<GUIMessage>.instance.CloseEX();
         }
 
         public int GetFirstCachedItem()
