@@ -160,6 +160,7 @@ public class GUIMessageBar : Singleton<GUIMessageBar>
 
     public void CloseDlg()
     {
+        CancelInvoke("CloseDlg");
         Close();
     }
 
