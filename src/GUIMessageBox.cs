@@ -30,6 +30,7 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
         public string m_Message;
         public ENUM_MessageBoxType  m_Type;
         public Action<tk2dUIItem> m_Action;
+        public bool m_NeedDisconnect;
     }
     public event Action<tk2dUIItem> m_OKActionStore;
 
@@ -48,6 +49,7 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
 		// The corner close button routes to the same handler as OK, so both dismiss the box the
 		// same way.
 		m_CloseButton.OnClickUIItem += OnOKButtonClick;
+        m_InputItemCollider.OnClickUIItem += OnOKButtonClick;
         m_OKButtonText.text = GameDataDB.StrID(101);
 
 		
@@ -98,6 +100,8 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
         base.Close();
 
 		m_InputMaskCollider.GetComponent<tk2dSlicedSprite>().color = new Color(1, 1, 1, 1); 
+        bool disconnect = m_DisconnectOnClose;
+        m_DisconnectOnClose = false;
         // Pending callbacks must be run and detached before the next message opens, or they would
         // carry over to it.
         ClearAllAction();
@@ -106,9 +110,8 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
         if (Project2App.instance.GetCurrentGameState().name == "MainState")
             Project2App.instance.mapManager.RemoveLockInputMenuList(this.gameObject);
 
-        // Read after OpenDlg; a Show call made from a callback resets this flag before it is
-        // checked.
-        if (m_DisconnectOnClose)
+        // Captured before the callbacks run, so a Show call made from a callback cannot change it.
+        if (disconnect)
         {
             Project2App.instance.serverSevice.DisconnectGameServer();
         }
@@ -200,9 +203,7 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
     }
     public void Show(string message, string caption, ENUM_MessageBoxType type , Action<tk2dUIItem> action )
     {
-        // Any Show clears the disconnect request, so only the overload taking needDisconnect can
-        // set it, after queuing.
-        m_DisconnectOnClose = false;
+        // Each message carries its own disconnect request, applied when OpenDlg shows it.
         MessageData data = new MessageData();
 
         data.m_Caption = caption;
@@ -220,8 +221,12 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
 
     public void Show(string message, string caption, ENUM_MessageBoxType type, Action<tk2dUIItem> action, bool needDisconnect)
     {
+       bool queued = this.gameObject.activeInHierarchy;
        Show( message,  caption,  type,  action);
-       m_DisconnectOnClose = needDisconnect;
+       if (queued)
+           m_MessageDataList[m_MessageDataList.Count - 1].m_NeedDisconnect = needDisconnect;
+       else
+           m_DisconnectOnClose = needDisconnect;
     }
 
     public void OpenDlg()
@@ -230,6 +235,7 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
         {
             MessageData data = m_MessageDataList[0];
             m_MessageDataList.RemoveAt(0);
+            m_DisconnectOnClose = data.m_NeedDisconnect;
 
             m_CaptionText.text = data.m_Caption;
 			// Captions are wrapped at 24 by WarpWord.
