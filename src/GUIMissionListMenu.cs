@@ -55,9 +55,13 @@ public class GUIMissionListMenu : Singleton<GUIMissionListMenu>
                 if (topPriorityX < topPriorityY)
                 {
                     // A lower TopPriority on x returns 1, placing it after y, so higher
-                    // TopPriority values sort first; only when x's TopPriority is not lower does
-                    // SortValue decide, smaller Order first.
+                    // TopPriority values sort first; only when both TopPriority values are equal
+                    // does SortValue decide, smaller Order first.
                     retInt = 1;
+                }
+                else if (topPriorityX > topPriorityY)
+                {
+                    retInt = -1;
                 }
                 else if (sortValueX < sortValueY)
                 {
@@ -534,11 +538,15 @@ public class GUIMissionListMenu : Singleton<GUIMissionListMenu>
         public void RemoveSlotWithTransform(Transform tempTransform)
         {
             int index = -1;
-            // The slot's position among cached items is used directly as the m_ShowData index,
-            // with no m_FirstCachedItem offset.
+            // The slot's position among cached items plus m_FirstCachedItem gives the m_ShowData
+            // index.
             index = m_CachedContentItems.FindIndex(r => r == tempTransform);
+            if (index < 0)
+            {
+                return;
+            }
 
-            m_ShowData.RemoveAt(index);
+            m_ShowData.RemoveAt(index + m_FirstCachedItem);
 
             UpdateListGraphics();
             RefreshAllListObject();
