@@ -936,7 +936,7 @@ public class GUIPVP : Singleton<GUIPVP> {
 		// list would divide by zero here, and a negative id gives a negative index that the check
 		// below skips.
 		int nTexIdx = (pvpRivalData.rivalRoleDBID % m_RefBallNameList.Count);
-		if( nTexIdx < m_RefBallNameList.Count )
+		if( nTexIdx >= 0 && nTexIdx < m_RefBallNameList.Count )
 			useSlot.m_MainSprite.SetSprite(m_RefBallNameList[nTexIdx]);
 		
 		// 如果攻打次數為-1，這該slot不顯示，並且按鈕不能按
