@@ -433,6 +433,10 @@ public class GUIRankMenu : Singleton<GUIRankMenu>
         m_EventRewardTitle.text = string.Format("-{0}-", GameDataDB.StrID(3918));
         
         //取得活動(GUID 尾數為段位 index 且 showOnTip = 1)
+        for (int i = 0; i < m_EventRewardText.Length; i++)
+        {
+            m_EventRewardText[i].text = string.Empty;
+        }
         GameDataDB.EventDB.ResetByOrder();
         int size = GameDataDB.EventDB.GetDataSize();
         int eventTipIndex = 0;
