@@ -44,12 +44,12 @@ public class GUIShowInfo : Singleton<GUIShowInfo> {
 				Ray l_Ray = Project2App.instance.mit2DSystem.GetGUICamera().camera.ScreenPointToRay(Input.mousePosition);
 				RaycastHit l_Hit;
 				// Each Raycast tests only that one collider, so overlapping scene objects do not
-				// count as hits. All four objects need a BoxCollider, and the chosen object must
-				// have been given through SetPos first.
+				// count as hits. The first three objects need a BoxCollider; a chosen object without
+				// one never counts as hit. The chosen object must have been given through SetPos first.
 				if(m_DragContent.GetComponent<BoxCollider>().Raycast(l_Ray, out l_Hit, Mathf.Infinity) == false &&
 				   m_ButtonShowInfo.GetComponent<BoxCollider>().Raycast(l_Ray, out l_Hit, Mathf.Infinity) == false &&
 				   m_ScrollableAreaShowInfo.GetComponent<BoxCollider>().Raycast(l_Ray, out l_Hit, Mathf.Infinity) == false && 
-				   m_refGameObject.GetComponent<BoxCollider>().Raycast(l_Ray, out l_Hit, Mathf.Infinity) == false){
+				   (m_refGameObject.GetComponent<BoxCollider>() == null || m_refGameObject.GetComponent<BoxCollider>().Raycast(l_Ray, out l_Hit, Mathf.Infinity) == false)){
 					Close();
 				}
 			}
