@@ -370,6 +370,7 @@ public class GUISlideEffect
 		if (pLabel == null)
 		{
 			Debug.LogWarning("RunEffect_Text,無法設定文字,因為無法取得TextMesh Label元件");
+			return;
 		}
 		TweenParams tweenParam = new TweenParams();
 		tweenParam.SetId("TweenText").OnComplete(pElement.pEffectFinishScript.OnEffectFinish).SetUpdate(true);
