@@ -427,7 +427,7 @@ public class GUISlotReward : Singleton<GUISlotReward>
 							spinning = false;
 						}
 					}
-					spinButton.GetComponent<BoxCollider> ().enabled = availableItem.Count > 0;
+					spinButton.GetComponent<BoxCollider> ().enabled = !spinning && availableItem.Count > 0;
 				}
 			}
 		}
