@@ -323,8 +323,7 @@ public class GUISummon : Singleton<GUISummon>
             }
 
             m_NowClickID = m_FirstCachedItem + theItemIndex;
-            // Bound allows index == Count, which would throw on the next line.
-            if (m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count)
+            if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count)
             {
                 return;
             }
@@ -348,7 +347,7 @@ public class GUISummon : Singleton<GUISummon>
             }
 
             int idToUpgrade = m_FirstCachedItem + theItemIndex;
-            if (idToUpgrade < 0 || idToUpgrade > m_DisplayData.Count)
+            if (idToUpgrade < 0 || idToUpgrade >= m_DisplayData.Count)
             {
                 return;
             }
@@ -391,7 +390,7 @@ public class GUISummon : Singleton<GUISummon>
 
         protected void OnUpgradeOKClick(tk2dUIItem uiItem)
         {
-            if (m_NowUpgradeClickID < 0 || m_NowUpgradeClickID > m_DisplayData.Count)
+            if (m_NowUpgradeClickID < 0 || m_NowUpgradeClickID >= m_DisplayData.Count)
             {
                 return;
             }
@@ -674,7 +673,7 @@ public class GUISummon : Singleton<GUISummon>
             }
 
             m_NowClickID = m_FirstCachedItem + theItemIndex;
-            if (m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count)
+            if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count)
             {
                 return;
             }
@@ -983,9 +982,11 @@ public class GUISummon : Singleton<GUISummon>
             int iBuyCount = Mit2DUtility.GetItemMallBuyCount(pItemMallTemplate);
             pDiamondSlot.SetData(pItemMallTemplate);
             pDiamondSlot.m_Base.gameObject.SetActive(true);
-            // Click handlers are added each time a slot is taken from the pool, so a reused slot
-            // may carry several subscriptions of the same handler.
+            // Click handlers are removed before being added, so a slot taken from the pool keeps a
+            // single subscription of each handler.
+            pDiamondSlot.m_Base.OnClickUIItem -= OnDiamondSlotButtonClick;
             pDiamondSlot.m_Base.OnClickUIItem += OnDiamondSlotButtonClick;
+            pDiamondSlot.m_UpgradeButton.OnClickUIItem -= DiamondOnSlotUpgradeButtonClick;
             pDiamondSlot.m_UpgradeButton.OnClickUIItem += DiamondOnSlotUpgradeButtonClick;
 
             m_DiamondListItems.Add(pDiamondSlot);
@@ -1321,8 +1322,7 @@ public class GUISummon : Singleton<GUISummon>
 
     protected void OnDiamondUpgradeOKClick(tk2dUIItem uiItem)
     {
-        // The upper bound check allows index == Count, which would throw on the next line.
-        if (m_DiamondNowUpgradeClickID < 0 || m_DiamondNowUpgradeClickID > m_SummonData[(int)ENUM_SummonType.Gem].m_TempShowData.Count)
+        if (m_DiamondNowUpgradeClickID < 0 || m_DiamondNowUpgradeClickID >= m_SummonData[(int)ENUM_SummonType.Gem].m_TempShowData.Count)
         {
             return;
         }
