@@ -613,6 +613,7 @@ public class GUISummonAni : Singleton<GUISummonAni>
     void CancelAllCitizenSoundEffect()
     {
         CancelInvoke("CitizenShowUpSoundEffect");
+        CancelInvoke("StarShowUpSoundEffect");
     }
 
     public void OnSummonAniComplete()
@@ -638,6 +639,8 @@ public class GUISummonAni : Singleton<GUISummonAni>
         // Stopping the countdown keeps an oncomplete from opening the next reveal after the
         // results screen is already up.
         iTween.Stop(gameObject);
+        CancelInvoke();
+        StopLoopSoundEffect();
 
         int RemainTimes = 0;
         // Zero remaining draws marks the run as finished.
@@ -687,6 +690,7 @@ public class GUISummonAni : Singleton<GUISummonAni>
 
         CancelAllCitizenSoundEffect();
         CancelGiftBoxEffectInvoke();
+        CancelInvoke("OnCitizenAniComplete");
 
         m_SkipAllButton.enabled = false;
 
