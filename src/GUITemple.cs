@@ -1499,7 +1499,7 @@ public class GUITemple : Singleton<GUITemple>
                 nextGod.createTime = DateTime.UtcNow + Project2App.instance.CorrectionTime - ts;
 
                 //let GodPowerCreateComplete in next frame
-                var ms = (godPower.CreateTime - Mathf.FloorToInt((float)ts.TotalSeconds)) * 1000;
+                var ms = (nextGodPower.CreateTime - Mathf.FloorToInt((float)ts.TotalSeconds)) * 1000;
                 if (ms <= 0)
                 {
                     GodPowerCreateComplete(ts);
