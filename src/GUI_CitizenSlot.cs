@@ -810,9 +810,10 @@ public class cUI_GodPowerPraySlot {
         m_RemainTimeProgressBar.gameObject.SetActive(false);
         m_RemainTimeText.gameObject.SetActive(false);
 
+        if (godPowerData == null) { return; }
+
         // A positive createOrder means production is queued and waitCount is shown; otherwise the
-        // slot shows either an upgrade or nothing. godPowerData is used here even when
-        // GetGodPower_ByPos returned null.
+        // slot shows either an upgrade or nothing.
         if (godPowerData.createOrder > 0)
         {
             m_PrayNumText.text = string.Format("x{0:N0}", godPowerData.waitCount);
