@@ -484,17 +484,18 @@ public class GameDataDB
                 LoadPath = m_LanguagePath;
                 break;
             case ENUM_ResourceType.RunTime:
-                // In RunTime mode it always fetches the Traditional Chinese file, whatever
-                // NowLanguageType is.
-                LoadPath = m_WebLanguagePath.GetPath("Client_TC.xml");
+                // In RunTime mode it fetches the English file for EN and the Traditional Chinese
+                // file otherwise.
+                string LangFile = (C_ResourceControl.NowLanguageType == ENUM_LanguageType.ENUM_LanguageType_EN) ? "Client_EN.xml" : "Client_TC.xml";
+                LoadPath = m_WebLanguagePath.GetPath(LangFile);
                 if (null == LoadPath || LoadPath.Length == 0)
                 {
-                    Debug.LogWarning("無法在DBF網路資源檔中找到[Client_TC.xml]的對映目錄");
+                    Debug.LogWarning("無法在DBF網路資源檔中找到[" + LangFile + "]的對映目錄");
                 }
                 else
                 {
                     //如果Language的檔案要判斷版本 一定要跟著RC File一起組合
-                    string strTime = m_WebLanguagePath.GetTime("Client_TC.xml");
+                    string strTime = m_WebLanguagePath.GetTime(LangFile);
                     LoadPath = C_ResourceControl.TransferURL_ForVerion(LoadPath, strTime);
                 }
                 break;
