@@ -210,7 +210,7 @@ public class GameDefine
     public const int IM_BUYSINGLEGP_BUY_MAX = 100;    // 非神力等級, 購買單個神力技金數可累積最大次數
     public const int IM_BUYSINGLEGP_COST_MAX = 999;    // 非神力等級, 購買單個神力技貴最高要花=N個靈魂召喚點數付一個
     public const int IM_UPGRADEGACHALV = 4;    // 打3次+4次=就要畫面通知有提升召喚石
-    public const int IM_GACHALVGROUP_SOUL = 3;    // GachaLv有2大群, 1:IM 2:SP
+    public const int IM_GACHALVGROUP_SOUL = 2;    // GachaLv有2大群, 1:IM 2:SP
     public const int IM_GACHALVGROUP_ITEMMALL = 1;    // GachaLv有2大群, 1:IM 2:SP
     #endregion
     #region GuildSys
