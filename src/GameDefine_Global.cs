@@ -124,7 +124,7 @@ public class MessageQueueSystem
 
 	/// <summary>
 	/// Clearing also drops the message on screen, so nextMessage sends IS_EMPTY; a close arriving
-	/// afterwards would dequeue from an empty queue.
+	/// afterwards finds an empty queue and removes nothing.
 	/// </summary>
 	public void removeAll()
 	{
@@ -162,8 +162,9 @@ public class MessageQueueSystem
 	private void closeUIHandler( Message message )
 	{
 		// The message shown is only peeked in nextMessage, so it is removed here when its UI
-		// closes; a close with an empty queue throws.
-		messageQueue.Dequeue();
+		// closes; a close with an empty queue removes nothing.
+		if ( messageQueue.Count > 0 )
+			messageQueue.Dequeue();
 		currentMessage = null;
 		this.nextMessage();
 	}
