@@ -268,8 +268,8 @@ namespace GameFramework
 
             try
             {
-                // Unlike WriteToSocket, errors here are only reported and do not disconnect. Only
-                // null-reference and socket exceptions are caught.
+                // Unlike WriteToSocket, null-reference and socket errors here are only reported and
+                // do not disconnect. An IOException is reported and disconnects.
                 StreamWriter writer = new StreamWriter(m_networkStream);
                 byte[] _data = new byte[BufferLength];
                 Buffer.BlockCopy(bodyBuffer, 0, _data, 0, BufferLength);
@@ -285,6 +285,11 @@ namespace GameFramework
             catch (SocketException ex)
             {
                 FireIOErrorEvent(ex.Message);
+            }
+            catch (IOException ex)
+            {
+                FireIOErrorEvent(ex.Message);
+                Disconnect();
             }
         }
         #endregion
@@ -394,6 +399,7 @@ namespace GameFramework
 
                 // Init Threads
                 m_networkStream = m_socketConnection.GetStream();
+                ClearMessageBuffer();
 
                 if (this.m_bEncodeHeader)
                 {
