@@ -49,7 +49,7 @@ namespace GameFramework
             // enumerating it would throw.
             List<string> removeSchedules = new List<string>();
             DateTime nowTime = DateTime.Now;
-            foreach (Schedule schedule in schedules.Values)
+            foreach (Schedule schedule in new List<Schedule>(schedules.Values))
             {
                 schedule.run(nowTime);
                 if (schedule.isFinishSchedule())
