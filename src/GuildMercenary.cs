@@ -188,7 +188,10 @@ public class GuildMercenary : MonoBehaviour {
                 slot.SetLockTextLv(i + 1);
             }
 
-            // Handlers are added on every call, and Show calls this each time the screen opens.
+            // Handlers are removed before being added, since Show calls this each time the screen opens.
+            slot.m_ItemButton.OnClickUIItem -= OnMercenarySlotClick;
+            slot.m_ItemButton.OnDropUIItem -= OnMercenarySlotDrop;
+            slot.m_ItemButton.OnDragUIItem -= OnMercenarySlotDrag;
             slot.m_ItemButton.OnClickUIItem += OnMercenarySlotClick;
             slot.m_ItemButton.OnDropUIItem += OnMercenarySlotDrop;
             slot.m_ItemButton.OnDragUIItem += OnMercenarySlotDrag;
