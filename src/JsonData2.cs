@@ -26,7 +26,7 @@ public class JsonData2
 
                 reader.Read();
 
-                string value = reader.Value.ToString();
+                string value = reader.Value != null ? reader.Value.ToString() : string.Empty;
 
                 // Indexer assignment, so a repeated key overwrites the earlier value instead of
                 // throwing.
