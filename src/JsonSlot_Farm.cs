@@ -1012,14 +1012,15 @@ public class JsonSlot_Farm : BaseHandler
                 }
 
                 int iNowAmount = pair.Value.nowCount + pair.Value.waitCount;
-                if (iNowAmount >= godPower_Tmp.MaxHeap)
+                int iMaxHeap = Math.Min(godPower_Tmp.MaxHeap, 20);
+                if (iNowAmount >= iMaxHeap)
                 {
                     continue;
                 }
 
-                // The top-up amount is the room left under MaxHeap. With MaxHeap 10, nowCount 4
-                // and waitCount 3, 3 more are queued.
-                int iDiffAmount = godPower_Tmp.MaxHeap - iNowAmount;
+                // The top-up amount is the room left under MaxHeap, capped at 20. With MaxHeap 10,
+                // nowCount 4 and waitCount 3, 3 more are queued.
+                int iDiffAmount = iMaxHeap - iNowAmount;
                 if (GodPowerCreateForClient(pair.Key, iDiffAmount, true) == false)
                 {
                     return false;
