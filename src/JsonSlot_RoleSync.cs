@@ -254,13 +254,14 @@ public class JsonSlot_RoleSync : BaseHandler
         if (st.ProtectCD.Length == 0) st.ProtectCD = "1900/01/01";
         if (st.PvpRivalListCD.Length == 0) st.PvpRivalListCD = "1900/01/01";
         if (st.JoinGuildCD.Length == 0) st.JoinGuildCD = "1900/01/01";
+        if (st.LastDailyResetTime.Length == 0) st.LastDailyResetTime = "1900/01/01";
 
         S_BaseRoleData baseRoleData = new S_BaseRoleData();
         baseRoleData.roleName = st.strRoleName;
         baseRoleData.createTime = DateTime.Parse(st.CreateTime);
         baseRoleData.lastLoginTime = DateTime.Parse(st.LastLoginTime);
         baseRoleData.lastLogoutTime = DateTime.Parse(st.LastLogoutTime);
-        // LastDailyResetTime is parsed as it arrives, with no empty-string default like the fields
+        // LastDailyResetTime gets the same empty-string default as the fields
         // above.
         baseRoleData.lastDailyResetTime = DateTime.Parse(st.LastDailyResetTime);
         baseRoleData.lastRefreshDailyRTime = DateTime.Parse(st.LastRefreshDailyRTime);
