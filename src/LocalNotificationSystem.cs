@@ -63,8 +63,7 @@ public class LocalNotificationData
     // 建築物建造完成
     private void NotificationForBuildingComplete()
     {
-        // i is never incremented, so every building reminder uses ID 100. Each one scheduled
-        // replaces the one before it.
+        // i moves to the next building ID after each reminder, up to BuildingBuildAndUpgrade5.
         int i = 0;
         foreach (var building in Project2App.instance.roleSystem.GetRoleData().buildingData)
         {
@@ -84,6 +83,9 @@ public class LocalNotificationData
                     string Message = string.Format(GameDataDB.StrID(500), baseTmp.Level, baseTmp.Name_CH);
                     Project2App.instance.LocalNotificationSys.AddNotification(GameDataDB.StrID(0), Message, (int)remainTime.TotalSeconds + 1, (int)ENUM_LocalNotificationType.BuildingBuildAndUpgrade1 + i);
                     Debug.Log("設定本地推播, 在" + ((int)remainTime.TotalSeconds + 1) + "秒後, 顯示: " + Message);
+                    i++;
+                    if ((int)ENUM_LocalNotificationType.BuildingBuildAndUpgrade1 + i > (int)ENUM_LocalNotificationType.BuildingBuildAndUpgrade5)
+                        break;
                 }
             }
         }
