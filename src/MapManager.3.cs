@@ -300,6 +300,7 @@ public partial class MapManager : MonoBehaviour
 				int temp = m_MovingBuildingGUID;
 				PlaceUnit(m_MovingBuildingGUID, m_MovingBuildingTempleteID, TileX(m_BeginMoveTileIndex),TileY(m_BeginMoveTileIndex));
 			}
+			m_UnitEditorPanel.transform.parent = Project2App.instance.transform;
 			Destroy(m_MovingBuilding);
 			m_MovingBuilding = null;
 			m_LocatingMark.SetActive(false);
