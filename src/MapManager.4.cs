@@ -10,11 +10,12 @@ public partial class MapManager : MonoBehaviour
 	/// </summary>
 	public void ExitDeployMode()
 	{		
+		int bunkerGUID = operateBunkerGUID;
 		HideDeployInfo();		
 		ClearDeployInfo();
 		GUIHUD.instance.EnableHUDForDeploy();
 		// 隱藏碉保攻擊範圍
-		m_UnitManager.HideBunkerDeployInfo(operateBunkerGUID);
+		m_UnitManager.HideBunkerDeployInfo(bunkerGUID);
 		// 隱藏砲台攻擊範圍
 		m_UnitManager.HideTowerAttackRange();
 		
@@ -81,12 +82,13 @@ public partial class MapManager : MonoBehaviour
 		{
 			// Mirrors ShowDeployPoint: only filled slots got a "Guard<GUID>" child under their
 			// tile's DeployMarker, and Find returns null if one was never created.
-			if (buildingData.bunker.citizenGUID[i] == -1)
+			if (buildingData.bunker.citizenGUID[i] == -1 || buildingData.bunker.defPosIndex[i] == -1)
 				continue;
 			
 			Transform tileTransform = GetTile((uint)(buildingData.bunker.defPosIndex[i])).transform;
-			GameObject guardObject = tileTransform.Find("DeployMarker(Clone)/Guard" + buildingData.bunker.citizenGUID[i]).gameObject;
-			GameObject.Destroy(guardObject);
+			Transform guardTransform = tileTransform.Find("DeployMarker(Clone)/Guard" + buildingData.bunker.citizenGUID[i]);
+			if (guardTransform != null)
+				GameObject.Destroy(guardTransform.gameObject);
 		}
 		// Cleared after the guard lookup above, which still needs operateBunkerGUID.
 		operateBunkerGUID = -1;
