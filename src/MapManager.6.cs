@@ -316,6 +316,10 @@ public partial class MapManager :  MonoBehaviour
             {
                 PlaceTrap(m_MovingBuildingGUID, m_BeginMoveTileIndex);
             }
+            else
+            {
+                m_UnitEditorPanel.transform.parent = Project2App.instance.transform;
+            }
 
             Destroy(m_MovingBuilding);
             m_MovingBuilding = null;
