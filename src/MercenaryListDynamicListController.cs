@@ -32,7 +32,7 @@ public class MercenaryListDynamicListController : DynamicListController
         if (m_DisplayData == null || m_DisplayData.Count == 0)
             return;
 
-        if (m_NowClickID >= m_DisplayData.Count)
+        if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count)
             m_NowClickID = 0;
 
         MercenaryData data = m_DisplayData[m_NowClickID];
@@ -96,9 +96,9 @@ public class MercenaryListDynamicListController : DynamicListController
         cUI_GuildMercenaryListSlot slotComponent = contentRoot.gameObject.GetComponent<cUI_GuildMercenaryListSlot>();
         slotComponent.SetData(m_DisplayData[itemId]);
 
-        // Every slot is cleared each time one is filled, and then only the selected data index is
-        // highlighted again, because pooled slots get reused for other entries.
-        UnselectAll();
+        // This slot is cleared each time it is filled, and then highlighted again only if it shows
+        // the selected data index, because pooled slots get reused for other entries.
+        slotComponent.m_SelectContent.SetActive(false);
 
         if (m_NowClickID != -1)
         {
