@@ -1603,10 +1603,9 @@ public class MinoLinUtility
 
         if (isFind)
         {
-            // The closing bracket is found with IndexOf from the start of the string, not from j.
-            // This only removes the intended tag when no '>' appears earlier in the string than
-            // the tag found at j.
-            int targetIndex = originalString.IndexOf(">");
+            // The closing bracket is found with IndexOf starting from j, so the first '>' after
+            // the tag found at j ends the removed span.
+            int targetIndex = originalString.IndexOf(">", j);
             if (targetIndex >= 0)
             {
                 string removedString = originalString.Remove(j, targetIndex - j + 1);
