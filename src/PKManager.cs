@@ -410,6 +410,9 @@ public class PKManager : MonoBehaviour {
 		// across slots would throw on Add.
 		m_DefenseSideRoleData = new C_RoleDataEx();
 		foreach(KeyValuePair<int, S_PKDefCitizen> kp in m_DefenseSideCitizenData){
+			if(kp.Value.citizenGUID == -1){
+				continue;
+			}
 			S_CitizenData _citizen = new S_CitizenData();
 			_citizen.guid = kp.Value.citizenGUID;
 			_citizen.tmpID = kp.Value.tmpID;
