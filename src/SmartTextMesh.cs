@@ -322,7 +322,7 @@ public class SmartTextMesh : MonoBehaviour
 			{
 				breakLinePos = finalString.IndexOf(Environment.NewLine);
 				
-				if (breakLinePos > 0 && breakLinePos < posData.m_Pos)
+				if (breakLinePos >= 0 && breakLinePos < posData.m_Pos)
 				{
 					deleteBreakLinePos.Add(breakLinePos);
 					finalString = finalString.Remove(breakLinePos, Environment.NewLine.Length);
