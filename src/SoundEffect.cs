@@ -56,9 +56,10 @@ public static class SoundEffect
 		if ( clip == null )
 			return;
 		
-		// PlayClipAtPoint makes its own temporary source, so mute on the shared source does not
-		// apply here, while the shared volume does.
-		AudioSource.PlayClipAtPoint(clip,Vector3.zero,m_EffectSoundVolum);
+		// PlayClipAtPoint makes its own temporary source, so mute on the shared source is
+		// checked here, while the shared volume is passed on.
+		if ( !m_AudioSource.mute )
+			AudioSource.PlayClipAtPoint(clip,Vector3.zero,m_EffectSoundVolum);
 	}
 	public static void PlaySoundEffect(string SoundName , Vector3 Pos )
 	{
@@ -69,7 +70,8 @@ public static class SoundEffect
 		if ( clip == null )
 			return;
 			
-		AudioSource.PlayClipAtPoint(clip,Pos,m_EffectSoundVolum);
+		if ( !m_AudioSource.mute )
+			AudioSource.PlayClipAtPoint(clip,Pos,m_EffectSoundVolum);
 	}
 	
 	public static void Play(string SoundName)
