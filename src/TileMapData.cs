@@ -30,10 +30,11 @@ public class TileMapData
 
     public void ParseJson(string JsonString)
     {
-        // Deserializes into a temporary instance and copies only clears; buildings and roads keep
-        // their current lists.
+        // Deserializes into a temporary instance and copies clears, buildings and roads from it.
         TileMapData mapData = LitJson.JsonMapper.ToObject<TileMapData>(JsonString);
         this.clears = mapData.clears;
+        this.buildings = mapData.buildings;
+        this.roads = mapData.roads;
     }
 
     public bool SaveToFile()
