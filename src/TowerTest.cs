@@ -69,6 +69,10 @@ public class TowerTest : MonoBehaviour
 
 		if(m_OldAngle == m_TargetAngle)
 		{
+			if(!IsInvoking("FireProjectile"))
+			{
+				Invoke("FireProjectile", 0.5f);
+			}
 			return m_TargetAngle;
 		}
 
