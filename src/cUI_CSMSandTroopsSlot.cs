@@ -71,10 +71,12 @@ public class cUI_CSMSandTroopsSlot {
 				}
 			}
 	
-			// This position and scale are set even when the template lookup failed, so the later
-			// tmp.GUID reads still run against a null tmp.
+			// This position and scale are set even when the template lookup failed; the rest of
+			// the slot is then left as it was.
 			m_Portrait.gameObject.transform.localPosition = new Vector3(-2f, 2f, m_Portrait.gameObject.transform.localPosition.z);
 			m_Portrait.scale = new Vector3(0.95f, 0.95f, 1.0f);
+			if(tmp == null)
+				return;
 			
 			// Level is the template id with its first digit dropped, e.g. 123 gives 23 and 110
 			// gives 10; a remainder of zero, as in 20, shows as level 10.
