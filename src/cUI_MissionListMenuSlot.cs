@@ -142,10 +142,10 @@ public class cUI_MissionListMenuSlot : MonoBehaviour
 		{
 			m_TimeText.gameObject.SetActive(true);
 			m_MissionDeadLine = Convert.ToDateTime(data.MissionDeadLine);
-			UpdateMissionDeadLine();
-			// Updated once straight away so the text is right before the first one-second repeat.
-			InvokeRepeating("UpdateMissionDeadLine", 1, 1);
 			m_RemoveSlotCallBack = data.RemoveSlotCallBack;
+			// The first update runs at the next invoke, not inside SetData: a passed deadline removes
+			// the row, which must not happen while the list is being filled.
+			InvokeRepeating("UpdateMissionDeadLine", 0, 1);
 		}
 		else
 		{
@@ -216,7 +216,7 @@ public class cUI_MissionListMenuSlot : MonoBehaviour
 		}
 		else
 		{
-			m_StatusIcon.SetSprite("StatusIcon_02");
+			m_StatusIcon.SetSprite(resourceCommonUIElementSprite, "StatusIcon_02");
 		}
 
 		m_Button.enabled = false;
