@@ -77,7 +77,7 @@ public class cUI_PVEBallSlot : cUI_BallBaseSlot
 		{
             //@LocalNote 
 			clear = Mathf.Min (data.score, 3);
-			clear = Mathf.Max (0, data.score);
+			clear = Mathf.Max (0, clear);
 
 			for (var n = 0; n < clear; n++)
 			{
