@@ -58,7 +58,7 @@ public class cUI_PVEMapSlot
 			if(score > 0)
 			{
 				m_ClearSprite.SetSprite("ToggleButton_Star_On");
-				for(int i=0; i < score-1; i++)
+				for(int i=0; i < score; i++)
 				{
 					m_StarSprite[i].SetSprite(string.Format("Pic_{0}StarSolid", i+1));
 				}
