@@ -261,8 +261,11 @@ public class cUI_SummonByMoneySlot : cUI_SummonBaseSlot
 
                     timerSpan = resetTime - currentTime;
                     string strTime = string.Format("{0} {1}", GameDataDB.StrID(3124), Mit2DUtility.TimeSpanToMixMinuteString(timerSpan));
-                    m_CountdownText.text = strTime;
-                    m_CountdownText.gameObject.SetActive(true);
+                    if (m_CountdownText != null)
+                    {
+                        m_CountdownText.text = strTime;
+                        m_CountdownText.gameObject.SetActive(true);
+                    }
                 }
                 // Item-mall slots never show the triangle, whichever branch ran.
                 m_TriangleSprite.gameObject.SetActive(false);
