@@ -457,7 +457,10 @@ public class AIPKTroops : AITroops {
                 break;
         }
         
-        this.RangeAttack(skill);
+        if (this.m_TargetTroops != null)
+        {
+            this.RangeAttack(skill);
+        }
         // The area damage above may already have killed the main target; a heal skill then falls
         // back to the saved enemy target.
         if (this.m_TargetTroops == null || this.m_TargetTroops.m_TempCitizenData.hp <= 0)
@@ -550,6 +553,12 @@ public class AIPKTroops : AITroops {
         else if (this.m_Side == ENUM_SIDE.ENUM_SIDE_OFFENSE)
         {
             targetList = Project2App.instance.pkManager.DefenseTroops;
+        }
+        
+        // Heals (Touch_Target 1 and 0) act on the unit's own side.
+        if (skillTemplete.Touch_Target == 1 || skillTemplete.Touch_Target == 0)
+        {
+            targetList = this.m_Side == ENUM_SIDE.ENUM_SIDE_DEFENSE ? Project2App.instance.pkManager.DefenseTroops : Project2App.instance.pkManager.OffenseTroops;
         }
         
         for (int i = 0; i < targetList.Count; i++)
