@@ -2700,7 +2700,7 @@ public class Building : Unit
         // 移除邊境圖示板
         for (int i = 0; i < 3; i++)
         {
-            if (buildingData.bunker.citizenGUID[i] != -1)
+            if (buildingData.bunker.citizenGUID[i] != -1 && buildingData.bunker.defPosIndex[i] != -1)
             {
                 Transform guardTrans = Project2App.instance.mapManager.GetTile((uint)buildingData.bunker.defPosIndex[i]).transform.Find("DeployMarker(Clone)/Guard" + buildingData.bunker.citizenGUID[i]);
                 if (guardTrans != null)
