@@ -842,7 +842,7 @@ namespace Project2.Tests
 		// J34: a colosseum's defence button shows its bunkers; a citizen dragged onto a defence slot asks the server to
 		// post him there (2600). Its attack button: a citizen dragged onto an attack slot, the refresh asks the server for
 		// a rival (2602), whose defenders it syncs; the PK button starts the duel, the player's citizen beats the rival's
-		// weaker one, and the summary shows the win.
+		// weaker one, and the summary shows the win. The rival's other defence slots are empty (citizen -1).
 		[Fact]
 		public void FightsAnArenaDuel()
 		{
@@ -882,7 +882,11 @@ namespace Project2.Tests
 			m_Game.Server.Log = line =>
 			{
 				if (line.StartsWith("game <- ") && line.Contains("\"PKID\":2602"))
+				{
 					m_Game.Server.Push(new JSONPG_StoC_RoleSync_RolePKDefCitizen { iRoleDBID = rival, iIndex = 0, iCitizenGUID = 1, iTmpID = 2000101, iDefPos = 0, iNormalLV = 1, iMaxHP = 30, iAttack = 3, iDefense = 1 });
+					for (int i = 1; i <= 2; i++)
+						m_Game.Server.Push(new JSONPG_StoC_RoleSync_RolePKDefCitizen { iRoleDBID = rival, iIndex = i, iCitizenGUID = -1, iDefPos = i });
+				}
 			};
 			try
 			{
