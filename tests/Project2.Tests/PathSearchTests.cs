@@ -39,5 +39,21 @@ namespace Project2.Tests
 			Assert.Equal(AStar.PATH_NONEXISTENT, search.FindPath());
 			Assert.False(search.SetTarget(2, 1));	// a blocked tile is no target
 		}
+
+		// A path is a shortest one: across this map from corner to corner it takes 8 steps (9 tiles), no detour.
+		[Fact]
+		public void FindsAShortestPath()
+		{
+			string[] rows = { "....#", ".....", "##...", "...##", "#...." };
+			AStar search = OpenMap(5);
+			for (int x = 0; x < 5; x++)
+				for (int z = 0; z < 5; z++)
+					if (rows[x][z] == '#')
+						search.SetPathMap(x, z, 1);
+			Assert.True(search.SetStart(0, 0));
+			Assert.True(search.SetTarget(4, 4));
+			Assert.Equal(AStar.PATH_FOUND, search.FindPath());
+			Assert.Equal(9, search.GetPath().Count);
+		}
 	}
 }
