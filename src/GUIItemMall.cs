@@ -2332,7 +2332,7 @@ public class GUIItemMall : Singleton<GUIItemMall> {
                 c++;
             }
             m_NowClickDataIndex = m_FirstCachedItem + fReturnKey;
-            if (m_NowClickDataIndex < 0 || m_NowClickDataIndex > m_DisplayData.Count) {
+            if (m_NowClickDataIndex < 0 || m_NowClickDataIndex >= m_DisplayData.Count) {
                 return;
             }
             S_ItemMall_Tmp pItemMallTemplate = m_DisplayData[m_NowClickDataIndex];
@@ -2509,7 +2509,7 @@ public class GUIItemMall : Singleton<GUIItemMall> {
                 c++;
             }
             m_NowClickID = m_FirstCachedItem + fReturnKey;
-            if (m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count) {
+            if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count) {
                 return;
             }
             S_ItemMall_Tmp pItemMallTemplate = m_DisplayData[m_NowClickID];
@@ -2678,7 +2678,7 @@ public class GUIItemMall : Singleton<GUIItemMall> {
                 c++;
             }
             m_NowClickID = m_FirstCachedItem + fReturnKey;
-            if (m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count) {
+            if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count) {
                 return;
             }
             S_ItemMall_Tmp pItemMallTemplate = m_DisplayData[m_NowClickID];
