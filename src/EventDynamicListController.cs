@@ -133,9 +133,7 @@ public class EventDynamicListController : DynamicListController
         // the range check below returns.
         m_NowClickID = i + m_FirstCachedItem;
 
-        // The upper test uses ">" rather than ">=", so an index equal to Count still reaches the
-        // callback.
-        if (m_NowClickID < 0 || m_NowClickID > m_DataToShow.Count)
+        if (m_NowClickID < 0 || m_NowClickID >= m_DataToShow.Count)
         {
             return;
         }
