@@ -208,6 +208,31 @@ namespace Project2.Tests
 			RemoveCitizens(921);
 		}
 
+		// J25: a normal evolution with little experience leaves the citizen at level 1 of its new star (the server syncs
+		// it so before its answer): the result shows level 1 instead of the prediction.
+		[Fact]
+		public void EvolvesACitizenBackToLevel1()
+		{
+			PushCitizens(922, 2000101, 20);
+			Role.baseRoleData.evolutionPoint[1] = 20;
+			Role.baseRoleData.gold = 60000;
+
+			GUICitizenEvolution evolution = Singleton<GUICitizenEvolution>.instance;
+			evolution.SetCitizneGUID(922);
+			evolution.Open();
+			GameFixture.Run(0.1);
+			evolution.m_NormalEvolutionData.m_Button.SimulateClick();
+			Singleton<GUIOKCancelBox>.instance.m_OKButton.SimulateClick();
+			Role.citizenData[922].tmpID = 2000102;      // as the server syncs it before its answer
+			Role.citizenData[922].normalLV = 1;
+			Assert.True(GameFixture.RunUntil(() => !evolution.m_RightFrame.gameObject.activeSelf, 5));
+			Assert.Equal("1", evolution.m_LVText.text);
+
+			Role.baseRoleData.evolutionPoint[1] = 0;
+			evolution.Close();
+			RemoveCitizens(922);
+		}
+
 		// J26: a barrack slot opens the citizen list; the chosen citizen is assigned to that slot (and locked as
 		// staff) or, when already there, removed; a citizen that would lift the barrack's stars over its cap (8 at
 		// level 1) is refused with a message. The add-star button opens the mall at the barrack star goods.
