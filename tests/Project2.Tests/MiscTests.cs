@@ -658,6 +658,23 @@ namespace Project2.Tests
 			m_Game.Server.Push(new JSONPG_SimplePacketData { PKID = 42 });
 			Assert.True(Wait(() => !wait.gameObject.activeSelf));
 		}
+
+		// The ticker holds ten messages and holds gacha news back 8 s: an eleventh gacha news while ten wait takes the
+		// oldest one's place and shows first, and the ticker moves on only after its 5 s.
+		[Fact]
+		public void TickerTakesAnEleventhWaitingGachaNewsAndMovesOnEveryFiveSeconds()
+		{
+			BroadcastMessage ticker = GameFixture.App.m_BroadcastMessage;
+			for (int i = 1; i <= 11; i++)
+			{
+				ticker.AddMessage("news " + i, ENUM_FixSystemMsgType.ENUM_FixSysMsg_Gacha);
+				GameFixture.Run(0.2);
+			}
+			Assert.True(Wait(() => ticker.m_MessageText1.text == "news 11" || ticker.m_MessageText2.text == "news 11", 20));
+			string[] shown = { ticker.m_MessageText1.text, ticker.m_MessageText2.text };
+			GameFixture.Run(3);
+			Assert.Equal(shown, new[] { ticker.m_MessageText1.text, ticker.m_MessageText2.text });
+		}
 	}
 
 	// J58: the GM window's /playOpenningBattle plays the opening battle on the client, nothing sent; its skip button ends
