@@ -177,7 +177,8 @@ public class ElectronicAttack : MonoBehaviour
 		{
 			if (m_ReplayTargetIndex < m_ReplayTargets.Count)
 			{
-				AIOffenseTroops target = Project2App.instance.combatManager.FindOffenseTroops(m_ReplayTargets[m_ReplayTargetIndex]).gameObject.GetComponent<AIOffenseTroops>();
+				OffenseTroops offenseTroops = Project2App.instance.combatManager.FindOffenseTroops(m_ReplayTargets[m_ReplayTargetIndex]);
+				AIOffenseTroops target = offenseTroops != null && offenseTroops.gameObject != null ? offenseTroops.gameObject.GetComponent<AIOffenseTroops>() : null;
 				if (target != null)
 				{
 					CreateChainBolt(transfer, target);
