@@ -1644,8 +1644,8 @@ public class AIOffenseTroops : AITroops
 			// IsTargetInAttackRange uses skill reach only inside this block.
 			m_AttackRangeCollider.transform.localScale = new Vector3(skillTemplete.Touch_Range / 8.0f, skillTemplete.Touch_Range / 8.0f, 1);
 
-			//守方部隊運算
-			List<DefenseTroops> defenseTroops = Project2App.instance.combatManager.GetDefenseTroops();
+			//守方部隊運算; heals (Touch_Target 1 and 0) go over the unit's own side instead
+			List<Troops> defenseTroops = (skillTemplete.Touch_Target == 1 || skillTemplete.Touch_Target == 0) ? Project2App.instance.combatManager.GetOffenseTroops().ConvertAll<Troops>(t => t) : Project2App.instance.combatManager.GetDefenseTroops().ConvertAll<Troops>(t => t);
 
 			for (int i = 0; i < defenseTroops.Count; ++i) 
 			{
