@@ -901,10 +901,9 @@ S_PveLevelData s_PveLevelData=null;
 Project2App.instance.roleSystem.GetRoleData().pveLevelData.TryGetValue(pveTemplete.GUID, out s_PveLevelData);
 if (s_PveLevelData!=null)
 {
-// The clamp to 3 is overwritten by the next line, so score is only floored at 0. The star loop
-// indexes arrays of length 3.
+// The score is clamped to 0..3, since the star loop indexes arrays of length 3.
 int num3=Mathf.Min(s_PveLevelData.score, 3);
-num3 = Mathf.Max(0, s_PveLevelData.score);
+num3 = Mathf.Max(0, num3);
 GUIPVE.m_PreviousScore = num3;
 for (int j=0; j < num3; j++)
 {
