@@ -596,6 +596,10 @@ namespace Project2.Tests
 				Assert.False(channel.m_ZoneFreeEnterButton.gameObject.activeSelf);
 				Tap(channel.m_ZoneDiamondEnterButton);
 				Assert.DoesNotContain(Sent(), s => s.Contains("\"hi all\""));
+				// The box names the 2 gems missing, whatever gold the player holds, and a price for them.
+				GUIItemMallConfirmBox confirm = Singleton<GUIItemMallConfirmBox>.instance;
+				Assert.True(confirm.m_Price > 0);
+				Assert.Equal(string.Format(GameDataDB.StrID(4601), 2, GameDataDB.StrID(901), confirm.m_Price, GameDataDB.StrID(903)), confirm.m_MessageText.UnwrappedText);
 				Tap(Singleton<GUIItemMallConfirmBox>.instance.m_OKButton);
 				Assert.Contains(Sent(), s => s.Contains("\"hi all\""));
 				Role.baseRoleData.zoneMsgFreeCount = 1;
