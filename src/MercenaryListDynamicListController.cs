@@ -165,7 +165,7 @@ public class MercenaryListDynamicListController : DynamicListController
 
         m_NowClickID = m_FirstCachedItem + cachedContentItemIndex;
 
-        if (m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count)
+        if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count)
         {
             return;
         }
@@ -202,7 +202,7 @@ public class MercenaryListDynamicListController : DynamicListController
 
         int nowClickID = m_FirstCachedItem + cachedContentItemIndex;
 
-        if (nowClickID < 0 || nowClickID > m_DisplayData.Count)
+        if (nowClickID < 0 || nowClickID >= m_DisplayData.Count)
         {
             return;
         }
