@@ -328,7 +328,7 @@ public class GUIMissionListMenu : Singleton<GUIMissionListMenu>
 
             // Visible slot position plus the first cached data index gives the m_ShowData index.
             int dataIndex = m_FirstCachedItem + clickedIndex;
-            if (dataIndex < 0 || dataIndex > m_ShowData.Count)
+            if (dataIndex < 0 || dataIndex >= m_ShowData.Count)
             {
                 return;
             }
@@ -804,7 +804,7 @@ public class GUIMissionListMenu : Singleton<GUIMissionListMenu>
             }
 
             int dataIndex = m_FirstCachedItem + clickedIndex;
-            if (dataIndex < 0 || dataIndex > m_ShowData.Count)
+            if (dataIndex < 0 || dataIndex >= m_ShowData.Count)
             {
                 return;
             }
