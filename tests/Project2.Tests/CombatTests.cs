@@ -111,6 +111,38 @@ namespace Project2.Tests
 			ClosePvpToTown();
 		}
 
+		// J33: under protection, the preview's fight button first asks whether to give it up; cancelled, the button takes
+		// taps again and asks again.
+		[Fact]
+		public void FightButtonWorksAgainAfterTheProtectionBoxIsCancelled()
+		{
+			SetUpAttacker();
+			Role.baseRoleData.protectEndTime = DateTime.Now.AddDays(1);
+			try
+			{
+				PickRival();
+				Assert.True(Pvp.m_BoxPreviewButton.SimulateClick());
+				Assert.True(GameFixture.RunUntil(() => InState(ENUM_CombatState.ENUM_CombatState_BattlePreview), 10));
+				GUIOKCancelBox box = Singleton<GUIOKCancelBox>.instance;
+				for (int i = 0; i < 2; i++)
+				{
+					Assert.True(Hud.m_FightButton.SimulateClick(), "the fight button takes no tap");
+					Assert.True(box.gameObject.activeSelf);
+					Assert.Equal(string.Format(GameDataDB.StrID(4106), "Rival" + RIVAL), box.m_MessageText.UnwrappedText);
+					GameFixture.Run(0.1);
+					Assert.True(box.m_CancelButton.SimulateClick());
+					GameFixture.Run(0.5);
+				}
+				Assert.Single(Sent(2104));   // the preview's only
+			}
+			finally
+			{
+				Role.baseRoleData.protectEndTime = DateTime.Now.AddDays(-1);
+			}
+			Assert.True(Hud.m_BackToMapMenuButton.SimulateClick());
+			ClosePvpToTown();
+		}
+
 		// J32: the preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
 		// missing god powers for gems (item 2104); in a battle a god power's button casts it, and the fire stone hits a gold house it rolls through. J33: with the free refreshes used up, the PVP menu offers a
 		// refresh of the rival list for gems (item 2106).
