@@ -641,6 +641,31 @@ namespace Project2.Tests
 			Assert.Equal(new[] { 0, 1 }, new[] { ok, cancel });
 		}
 
+		// J60: a tap on the screen beside a message box's OK closes it as OK does, running its callback once. A message bar
+		// closed by a tap leaves the next one in its queue its own full time.
+		[Fact]
+		public void TapsOnTheScreenCloseMessageBoxesAndBars()
+		{
+			GUIMessageBox box = Singleton<GUIMessageBox>.instance;
+			int ok = 0;
+			box.Show("first", "One", ENUM_MessageBoxType.OK, item => ok++);
+			Assert.True(Wait(() => box.m_InputItemCollider.enabled));
+			Assert.True(box.m_InputItemCollider.SimulateClick());
+			Assert.Equal(1, ok);
+			Assert.False(box.gameObject.activeSelf);
+
+			GUIMessageBar bar = Singleton<GUIMessageBar>.instance;
+			bar.Show("first", 2.0f);
+			bar.Show("second", 2.0f);
+			Assert.True(Wait(() => bar.m_InputItemCollider.enabled));
+			GameFixture.Run(0.5);
+			Assert.True(bar.m_InputItemCollider.SimulateClick());
+			Assert.Equal("second", bar.m_MessageOnlyText.UnwrappedText);
+			GameFixture.Run(1.8);   // past the first's 2 s
+			Assert.True(bar.gameObject.activeSelf, "the first message's timer closed the second");
+			Assert.True(Wait(() => !bar.gameObject.activeSelf, 2));
+		}
+
 		// J60: the server's message box (40) opens with its strings and closes the wait panel; CloseWaitPanel (42) closes it too.
 		[Fact]
 		public void ServerMessageBoxAndCloseWaitPanel()
