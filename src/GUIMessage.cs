@@ -552,9 +552,7 @@ public class GUIMessage : Singleton<GUIMessage>
             // m_FirstCachedItem - 1.
             m_NowClickID = m_FirstCachedItem + resultIndex;
 
-            // The upper test uses >, so an id equal to Count gets past this check, and the
-            // indexing below would then throw.
-            if (m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count)
+            if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count)
             {
                 return;
             }
@@ -575,7 +573,7 @@ public class GUIMessage : Singleton<GUIMessage>
         {
             // m_NowClickID is reused when the confirm box reports OK, so the row remembered at
             // click time is the one revenged, even if the list has scrolled since then.
-            if (m_NowClickID < 0 || m_NowClickID > m_DisplayData.Count)
+            if (m_NowClickID < 0 || m_NowClickID >= m_DisplayData.Count)
             {
                 return;
             }
@@ -610,7 +608,7 @@ public class GUIMessage : Singleton<GUIMessage>
 
             int tempID = m_FirstCachedItem + resultIndex;
 
-            if (tempID < 0 || tempID > m_DisplayData.Count)
+            if (tempID < 0 || tempID >= m_DisplayData.Count)
             {
                 return;
             }
