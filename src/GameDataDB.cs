@@ -844,12 +844,12 @@ public class GameDataDB
         // "\r\n" line end therefore yields an empty piece between them, and the empty check drops
         // it. Example: "a\r\nb" splits into "a", "", "b", which leaves two objects.
         string[] txtList = txt.Split(strSplit.ToCharArray());
-        foreach (string Acha in txtList)
+        foreach (string line in txtList)
         {
-            if (Acha == string.Empty)
+            if (line == string.Empty)
                 continue;
 
-            object info = CovertDataToObject<T>(FileName, Acha);
+            object info = CovertDataToObject<T>(FileName, line);
             if (null == info) continue;
 
             objList.Add(info);
@@ -893,12 +893,12 @@ public class GameDataDB
         // "", "", and only "x" and "y" are kept. Each kept line is later treated as one record by
         // AddDataFromString.
         string[] txtList = txt.Split(strSplit.ToCharArray());
-        foreach (string Acha in txtList)
+        foreach (string line in txtList)
         {
-            if (0 == Acha.Length)
+            if (0 == line.Length)
                 continue;
 
-            LineList.Add(Acha);
+            LineList.Add(line);
         }
 
         return LineList;
