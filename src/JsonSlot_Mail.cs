@@ -111,12 +111,12 @@ public class JsonSlot_Mail : BaseHandler
             }
 
             // 取得趴趴跳訊息
-            List<RewardItemData> gottas = Mit2DUtility.GetRewardItemList(mailData);
+            List<RewardItemData> rewardItems = Mit2DUtility.GetRewardItemList(mailData);
 
-            for (int i = 0; i < gottas.Count; ++i)
+            for (int i = 0; i < rewardItems.Count; ++i)
             {
-                var gottaa = gottas[i];
-                GUIHUD.instance.AddPopMessage(gottaa.m_GiftType, gottaa.m_GiftID, gottaa.m_Amount);
+                var rewardItem = rewardItems[i];
+                GUIHUD.instance.AddPopMessage(rewardItem.m_GiftType, rewardItem.m_GiftID, rewardItem.m_Amount);
             }
         }
     }
