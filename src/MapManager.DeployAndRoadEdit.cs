@@ -152,9 +152,9 @@ public partial class MapManager : MonoBehaviour
 					// Adjacent roads share no tiles, but a tile counted from two overlapping
 					// anchors would be added twice.
 					Tile tile = GetTile(TileIndex((uint)(item.Value.x - x), (uint)(item.Value.y - y)));
-					Vector2 facktPosition = new Vector2(tile.gameObject.transform.position.x, tile.gameObject.transform.position.y);
-					facktPosition.y += 24f;
-					if (m_RadiusIndicator.collider2D.OverlapPoint(facktPosition))
+					Vector2 tileCenter = new Vector2(tile.gameObject.transform.position.x, tile.gameObject.transform.position.y);
+					tileCenter.y += 24f;
+					if (m_RadiusIndicator.collider2D.OverlapPoint(tileCenter))
 					{
 						deployTiles.Add(tile);
 					}
@@ -429,9 +429,9 @@ public partial class MapManager : MonoBehaviour
 				for (int y = 0; y < 2; y++)
 				{					
 					Tile tile = GetTile(TileIndex((uint)(item.Value.x - x), (uint)(item.Value.y - y)));
-					Vector2 facktPosition = new Vector2(tile.gameObject.transform.position.x, tile.gameObject.transform.position.y);
-					facktPosition.y += 24f;
-					if (radiusIndicatorForCD.collider2D.OverlapPoint(facktPosition))
+					Vector2 tileCenter = new Vector2(tile.gameObject.transform.position.x, tile.gameObject.transform.position.y);
+					tileCenter.y += 24f;
+					if (radiusIndicatorForCD.collider2D.OverlapPoint(tileCenter))
 					{
 						result.Add(tile);
 					}
