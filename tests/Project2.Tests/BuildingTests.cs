@@ -6,7 +6,7 @@ using Xunit;
 namespace Project2.Tests
 {
 	// Buildings in the town: placing, traps, upgrading, cancelling and finishing, information, upkeep,
-	// staff and the temple (J15-J22).
+	// staff and the temple.
 	[Collection("Game")]
 	public class BuildingTests
 	{
@@ -158,7 +158,7 @@ namespace Project2.Tests
 			Assert.True(button.SimulateClick(), button.name);
 		}
 
-		// J15: the build menu's soul slot picks up a soul shrine; confirming it on the map takes the table's
+		// The build menu's soul slot picks up a soul shrine; confirming it on the map takes the table's
 		// cost and a worker, starts the construction and tells the server.
 		[Fact]
 		public void PlacesANewBuilding()
@@ -185,7 +185,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J15 (decorations): the build menu's decoration tab lists the table's decorations; its first slot picks one
+		// Decorations: the build menu's decoration tab lists the table's decorations; its first slot picks one
 		// up, and confirming it on the map takes the table's cost, finishes it at once and tells the server.
 		[Fact]
 		public void PlacesADecoration()
@@ -209,7 +209,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J15 rules: short of gold, the slot offers the missing gold for gems (priced by the table) and picks
+		// Rules: short of gold, the slot offers the missing gold for gems (priced by the table) and picks
 		// nothing up; a building the castle level allows no more of gets a message; with no free worker,
 		// confirming on the map offers to finish the construction with the least time left for the time table's
 		// gems and places nothing, and OK buys item 2100 for that building.
@@ -259,7 +259,7 @@ namespace Project2.Tests
 			Remove(temple);
 		}
 
-		// J16: the build menu's trap slot asks for the trap table's price in gold; OK buys the trap: the
+		// The build menu's trap slot asks for the trap table's price in gold; OK buys the trap: the
 		// server is told, and the trap waits in storage (on no road yet) to be placed.
 		[Fact]
 		public void BuysATrap()
@@ -284,7 +284,7 @@ namespace Project2.Tests
 			Role.trapData.Remove(guid);
 		}
 
-		// J16 rules: a trap the castle level allows no more of gets a message and no offer; short of gold the
+		// Rules: a trap the castle level allows no more of gets a message and no offer; short of gold the
 		// offer is in gems, and short of gems too, OK leads to the shop and buys nothing.
 		[Fact]
 		public void RefusesATrapOverTheLimitOrWithoutMoney()
@@ -318,7 +318,7 @@ namespace Project2.Tests
 			Role.baseRoleData.itemMallPointG = gemsG;
 		}
 
-		// J16: a level 2 castle allows a second trap of a kind, at the trap table's second price; bought, it waits in
+		// A level 2 castle allows a second trap of a kind, at the trap table's second price; bought, it waits in
 		// storage, and in road editing its storage slot puts it on a road, which the server is told on confirming.
 		[Fact]
 		public void BuysASecondTrapAtCastleLevel2AndPlacesIt()
@@ -366,7 +366,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J17: a finished gold house's menu offers the upgrade; the upgrade view's button starts it: the
+		// A finished gold house's menu offers the upgrade; the upgrade view's button starts it: the
 		// building takes the next level's template, is under construction with a worker, and the server is
 		// told; when the server reports it done, it is a finished level 2 building and the worker is back.
 		[Fact]
@@ -393,7 +393,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J17 rules: the upgrade view shows the next level's price from the table; short of gold its button
+		// Rules: the upgrade view shows the next level's price from the table; short of gold its button
 		// offers the missing gold for gems and starts nothing; a building under construction cannot be
 		// upgraded.
 		[Fact]
@@ -424,7 +424,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J18: the menu of a building under construction offers cancelling; on OK the server is told, the
+		// The menu of a building under construction offers cancelling; on OK the server is told, the
 		// building is gone, half its cost comes back and so does the worker.
 		[Fact]
 		public void CancelsAConstruction()
@@ -446,7 +446,7 @@ namespace Project2.Tests
 			Assert.Contains("\"iGUID\":" + guid, Sent(PacketID.ENUM_JSONPG_CtoS_UnitCreateCancel).Single());
 		}
 
-		// J18 rules: cancelling an upgrade goes back to the old level, returns half the new level's cost and
+		// Rules: cancelling an upgrade goes back to the old level, returns half the new level's cost and
 		// the worker; finishing now costs the time table's gems for the time left and buys item 2100 for the
 		// building, and the server's word then finishes it. The upgrade view's Complete buys the next level at once
 		// (item 2107): the building holds that level's full hit points.
@@ -493,7 +493,7 @@ namespace Project2.Tests
 			Role.baseRoleData.itemMallPointP = gems;
 		}
 
-		// J19: the building menu's info button shows the building's name and hit points from its template,
+		// The building menu's info button shows the building's name and hit points from its template,
 		// and no upgrade part.
 		[Fact]
 		public void ShowsBuildingInformation()
@@ -536,7 +536,7 @@ namespace Project2.Tests
 			Role.baseRoleData.gold = gold;
 		}
 
-		// J20: a gold house on the road to the teleport produces; after ten minutes its gold icon shows, and
+		// A gold house on the road to the teleport produces; after ten minutes its gold icon shows, and
 		// tapping it banks a gold a minute (no staff, teleport level 1), tells the server the minutes and
 		// starts counting again.
 		[Fact]
@@ -560,7 +560,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J20 rules: a harvest takes at most the template's store of minutes, and no more gold than the cap;
+		// Rules: a harvest takes at most the template's store of minutes, and no more gold than the cap;
 		// what the cap leaves stays in the building (its start time goes back by those minutes).
 		[Fact]
 		public void HarvestIsCappedByTheStoreAndTheGoldCap()
@@ -590,7 +590,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J20 rules: on entering the town, a building the server finished offline has its hit points back
+		// Rules: on entering the town, a building the server finished offline has its hit points back
 		// and shows as done; a building destroyed in an attack is rebuilt, gets its hit points back, and the
 		// repair is sent to the server.
 		[Fact]
@@ -652,7 +652,7 @@ namespace Project2.Tests
 			return temple.m_SlotRefObj.transform.parent.Find(temple.m_SlotRefObj.name + slot).GetComponent<tk2dUIItem>();
 		}
 
-		// J22: in a finished temple's menu, praying for the first god power queues one (first in the queue,
+		// In a finished temple's menu, praying for the first god power queues one (first in the queue,
 		// its timer started) and tells the server. After a turn of the wheel every ball takes a tap.
 		[Fact]
 		public void PraysForAGodPower()
@@ -682,7 +682,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J22 rules: upgrading a god power starts its timer and tells the server; while a god power is being
+		// Rules: upgrading a god power starts its timer and tells the server; while a god power is being
 		// made, the upgrade offers to finish the making for the time table's gems instead, and sends nothing. A
 		// running upgrade can be finished for gems, and the level 2 power can be prayed for.
 		[Fact]
@@ -733,7 +733,7 @@ namespace Project2.Tests
 			Remove(guid);
 		}
 
-		// J22: the second god power needs temple level 2: at level 1 its ball's pray button takes no tap; once the
+		// The second god power needs temple level 2: at level 1 its ball's pray button takes no tap; once the
 		// temple's upgrade is done, the menu opens on that ball again and its power is prayed for.
 		[Fact]
 		public void PraysForTheSecondGodPowerFromTempleLevel2()
@@ -793,7 +793,7 @@ namespace Project2.Tests
 			Assert.Fail("the citizen list does not show citizen " + citizen);
 		}
 
-		// J21: a finished gold house's menu has a job slot; tapping it opens the citizen list, and dragging a
+		// A finished gold house's menu has a job slot; tapping it opens the citizen list, and dragging a
 		// citizen from the list onto the slot asks the server to put him there and to lock him as staff; the
 		// server's answer marks him as staff.
 		[Fact]
@@ -802,7 +802,7 @@ namespace Project2.Tests
 			AssignsFromTheCitizenList(GoldHouse, 7001, menu => menu.m_AssignJobButtonRefObj.transform.parent.Find("AssignJobButton0").GetComponent<tk2dUIItem>());
 		}
 
-		// J21: a finished bunker's menu has a guard slot for each of its guards; dragging a citizen from the list onto
+		// A finished bunker's menu has a guard slot for each of its guards; dragging a citizen from the list onto
 		// one asks the server to post him there and locks him as staff.
 		[Fact]
 		public void PostsAGuardInABunker()
@@ -839,7 +839,7 @@ namespace Project2.Tests
 			Role.citizenData.Remove(citizen);
 		}
 
-		// J34: a colosseum's defence button shows its bunkers; a citizen dragged onto a defence slot asks the server to
+		// A colosseum's defence button shows its bunkers; a citizen dragged onto a defence slot asks the server to
 		// post him there (2600). Its attack button: a citizen dragged onto an attack slot, the refresh asks the server for
 		// a rival (2602), whose defenders it syncs; the PK button starts the duel, the player's citizen beats the rival's
 		// weaker one, and the summary shows the win. The rival's other defence slots are empty (citizen -1).

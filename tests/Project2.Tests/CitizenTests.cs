@@ -64,7 +64,7 @@ namespace Project2.Tests
 				return lines.FirstOrDefault(l => l.StartsWith("game <- ") && l.Contains(part));
 		}
 
-		// J24: the castle's button opens the roster, each citizen with his attack a second; a tap on each toggle of its sort
+		// The castle's button opens the roster, each citizen with his attack a second; a tap on each toggle of its sort
 		// panel sorts by that attribute (by type: higher VocSort, then level, first; by level); the lock button asks the
 		// server to lock or unlock the chosen citizen and its answer sets the flag (a refusal shows a message and changes
 		// nothing); the info button shows the chosen citizen.
@@ -135,7 +135,7 @@ namespace Project2.Tests
 			RemoveCitizens(mine);
 			RemoveCitizens(904);
 		}
-		// J25: intensify. The materials list leaves out the target and locked citizens; the gold cost is
+		// Intensify. The materials list leaves out the target and locked citizens; the gold cost is
 		// 200 + material exp * 2.5 * (1 + 0.025 * level); the request names target and materials.
 		[Fact]
 		public void IntensifiesWithTheChosenMaterials()
@@ -175,7 +175,7 @@ namespace Project2.Tests
 			RemoveCitizens(911, 912, 913, 914);
 		}
 
-		// J25: evolve. A citizen at its star's level cap (20 a star) with enough star chips (20 at one star) and gold
+		// Evolve. A citizen at its star's level cap (20 a star) with enough star chips (20 at one star) and gold
 		// asks the server to evolve it; the success answer shows the result instead of the prediction.
 		[Fact]
 		public void EvolvesACitizenAtItsLevelCap()
@@ -208,7 +208,7 @@ namespace Project2.Tests
 			RemoveCitizens(921);
 		}
 
-		// J25: a normal evolution with little experience leaves the citizen at level 1 of its new star (the server syncs
+		// A normal evolution with little experience leaves the citizen at level 1 of its new star (the server syncs
 		// it so before its answer): the result shows level 1 instead of the prediction.
 		[Fact]
 		public void EvolvesACitizenBackToLevel1()
@@ -233,7 +233,7 @@ namespace Project2.Tests
 			RemoveCitizens(922);
 		}
 
-		// J26: a barrack slot opens the citizen list; the chosen citizen is assigned to that slot (and locked as
+		// A barrack slot opens the citizen list; the chosen citizen is assigned to that slot (and locked as
 		// staff) or, when already there, removed; a citizen that would lift the barrack's stars over its cap (8 at
 		// level 1) is refused with a message. The add-star button opens the mall at the barrack star goods.
 		[Fact]
@@ -295,7 +295,7 @@ namespace Project2.Tests
 			RemoveCitizens(931, 932, 933);
 		}
 
-		// J23: the summon tower's menu button opens the summon menu; a soul summon (item 300, 100 SP) asks the
+		// The summon tower's menu button opens the summon menu; a soul summon (item 300, 100 SP) asks the
 		// server, whose gacha result brings the new citizen (marked as newly summoned, listed on the
 		// result screen) and starts the summon animation. Without enough SP the game offers to pay the rest in gems; without citizen space it offers
 		// more space or the roster; neither asks the server. The gem summon asks for item 200; the ticket tab lists

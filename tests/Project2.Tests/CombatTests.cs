@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Project2.Tests
 {
-	// Battles (J31-J37): the player attacks the rival the server lists (2001: castle, teleport, a gold house and roads),
+	// Battles: the player attacks the rival the server lists (2001: castle, teleport, a gold house and roads),
 	// with one swordsman (citizen 1) in the barrack. A test that enters a battle brings the game back to the town.
 	[Collection("Game")]
 	public class CombatTests
@@ -83,7 +83,7 @@ namespace Project2.Tests
 			Assert.Equal(ENUM_GameMode.ENUM_GameMode_Manage, GameFixture.App.mapManager.GameMode);
 		}
 
-		// J33: the PVP menu lists the rival; its preview asks the server, shows the rival's town in the battle scene,
+		// The PVP menu lists the rival; its preview asks the server, shows the rival's town in the battle scene,
 		// and "back" returns to the menu (and the menu's close to the town).
 		[Fact]
 		public void PreviewsAPvpRival()
@@ -111,7 +111,7 @@ namespace Project2.Tests
 			ClosePvpToTown();
 		}
 
-		// J33: under protection, the preview's fight button first asks whether to give it up; cancelled, the button takes
+		// Under protection, the preview's fight button first asks whether to give it up; cancelled, the button takes
 		// taps again and asks again.
 		[Fact]
 		public void FightButtonWorksAgainAfterTheProtectionBoxIsCancelled()
@@ -143,8 +143,8 @@ namespace Project2.Tests
 			ClosePvpToTown();
 		}
 
-		// J32: the preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
-		// missing god powers for gems (item 2104); in a battle a god power's button casts it, and the fire stone hits a gold house it rolls through. J33: with the free refreshes used up, the PVP menu offers a
+		// The preview of a player who owns a temple sets up the god power buttons; the fill-up button buys the
+		// missing god powers for gems (item 2104); in a battle a god power's button casts it, and the fire stone hits a gold house it rolls through. With the free refreshes used up, the PVP menu offers a
 		// refresh of the rival list for gems (item 2106).
 		[Fact]
 		public void RefreshesRivalsAndFillsUpGodPowersForGems()
@@ -200,7 +200,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J31: an attack straight from the PVP menu (the client holds no preview, so the server sends the rival's
+		// An attack straight from the PVP menu (the client holds no preview, so the server sends the rival's
 		// town again); a tap on the swordsman starts the battle and sends him through the portal; he walks to a
 		// building and hits it until both buildings fall; three stars end the battle, the result goes to the server
 		// and the summary shows; "back" returns to the PVP menu and the town.
@@ -263,7 +263,7 @@ namespace Project2.Tests
 			ClosePvpToTown();
 		}
 
-		// J31: ending a battle. Ended before anything was sent, cast or destroyed, it is given up: the server is told
+		// Ending a battle. Ended before anything was sent, cast or destroyed, it is given up: the server is told
 		// to quit, no result is sent. With the castle alone destroyed (worth 25%, no star) the battle is lost: the
 		// result goes to the server and the summary shows the loss.
 		[Fact]
@@ -346,7 +346,7 @@ namespace Project2.Tests
 			GameFixture.Run(0.4);
 		}
 
-		// J36: the defence log lists a rival's attack; its bonus is collected once (the server's answer marks it
+		// The defence log lists a rival's attack; its bonus is collected once (the server's answer marks it
 		// taken, a second tap sends nothing); revenge is offered only when the rival won a star and it is not
 		// taken yet, and it starts a preview of the rival's town, whose "back" leads to the town.
 		[Fact]
@@ -389,7 +389,7 @@ namespace Project2.Tests
 			Assert.Null(Combat.GetCombatData());
 		}
 
-		// J36: a defence log longer than its view scrolls to its end and back, each row shown in turn (the rows older than
+		// A defence log longer than its view scrolls to its end and back, each row shown in turn (the rows older than
 		// the other tests', which stay in view at the top).
 		[Fact]
 		public void DefenceLogScrollsThroughAllItsRows()
@@ -450,7 +450,7 @@ namespace Project2.Tests
 			return new JSONPG_StoC_ReplayKeyData { fTime = time, iType = (int)type, iSourceID = source, strTargetID = "" };
 		}
 
-		// J35: the replay button of a defence asks the server for the record (not again within 10 s); the record
+		// The replay button of a defence asks the server for the record (not again within 10 s); the record
 		// plays in the battle scene as a PVP battle with nothing sent to the server: the swordsman comes out, the castle falls,
 		// three stars; the speed button cycles 1x, 2x, 4x; the summary's "back" returns to the town.
 		[Fact]
@@ -505,7 +505,7 @@ namespace Project2.Tests
 			Assert.True(Role.buildingData.ContainsKey(CASTLE));
 		}
 
-		// J32: battle tactics. The advance is locked until a building falls. The targeting strike, cast on a
+		// Battle tactics. The advance is locked until a building falls. The targeting strike, cast on a
 		// building (the tap on it) with no troop near, is called off and not counted; cast with the swordsman near,
 		// it orders him to that building, is counted in the result and waits 10 s before it can be used again.
 		// Once a building has fallen, the advance moves the portal to a road it opened.
@@ -573,7 +573,7 @@ namespace Project2.Tests
 		}
 	}
 
-	// J37: the opening battle. On a fresh save (the fixture's start skips it at once, by its skip button) it plays before
+	// The opening battle. On a fresh save (the fixture's start skips it at once, by its skip button) it plays before
 	// the login: the story, then the recorded battle (the swordsmen come through the portal) with nothing sent.
 	[Collection("Restart")]
 	public class OpeningBattleTests

@@ -7,7 +7,7 @@ using static Project2.Tests.GameFixture;
 
 namespace Project2.Tests
 {
-	// Guilds (J38-J42): the guild menu, its list, detail, edit and member pages, the mercenaries and the channel.
+	// Guilds: the guild menu, its list, detail, edit and member pages, the mercenaries and the channel.
 	[Collection("Game")]
 	public class GuildTests
 	{
@@ -29,7 +29,7 @@ namespace Project2.Tests
 		static GuildSystem Guilds { get { return App.m_GuildSystem; } }
 		static GUIMessageBox Box { get { return Singleton<GUIMessageBox>.instance; } }
 
-		// J38: the list comes when the menu opens; a guild's detail asks for its members; its join button asks to join.
+		// The list comes when the menu opens; a guild's detail asks for its members; its join button asks to join.
 		[Fact]
 		public void FindsViewsAndJoinsAGuild()
 		{
@@ -67,7 +67,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J38: a guild with more members than its detail's list shows: the list scrolls to its end and back, each member
+		// A guild with more members than its detail's list shows: the list scrolls to its end and back, each member
 		// shown in turn.
 		[Fact]
 		public void GuildDetailScrollsThroughItsMembers()
@@ -91,7 +91,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J38: a search takes 8 hex digits, finds a known guild without asking, asks for another, then waits 10 s.
+		// A search takes 8 hex digits, finds a known guild without asking, asks for another, then waits 10 s.
 		[Fact]
 		public void SearchTakesAGuildIDAndWaitsBetweenRequests()
 		{
@@ -120,7 +120,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J38: no join while the rejoin cooldown runs, without a guild hall, or while in a guild.
+		// No join while the rejoin cooldown runs, without a guild hall, or while in a guild.
 		[Fact]
 		public void JoinNeedsTheCooldownOverAGuildHallAndNoGuild()
 		{
@@ -150,7 +150,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J39: the founder's form sends the name, and the server's new guild becomes the player's, with the chief's buttons.
+		// The founder's form sends the name, and the server's new guild becomes the player's, with the chief's buttons.
 		[Fact]
 		public void CreatesAGuild()
 		{
@@ -180,7 +180,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J39: a name is needed, the PvP limit is 0..99999, the rejoin cooldown blocks, short gold is bought with gems.
+		// A name is needed, the PvP limit is 0..99999, the rejoin cooldown blocks, short gold is bought with gems.
 		[Fact]
 		public void CreationChecksNameLimitCooldownAndCost()
 		{
@@ -235,7 +235,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J39: the chief's edit sends only a change, checks the PvP limit and then waits 10 s.
+		// The chief's edit sends only a change, checks the PvP limit and then waits 10 s.
 		[Fact]
 		public void EditSendsChangesOnlyAndWaitsBetweenEdits()
 		{
@@ -277,7 +277,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J40: a member leaves from the my-guild page; the guild is gone from the model and the menu shows the list.
+		// A member leaves from the my-guild page; the guild is gone from the model and the menu shows the list.
 		[Fact]
 		public void LeavesAGuild()
 		{
@@ -315,7 +315,7 @@ namespace Project2.Tests
 			Assert.True(menu.m_GuildList.activeSelf);
 		}
 
-		// J40: the chief promotes (up to 5 elders) and kicks a member from the member list, and may dismiss (the guild is
+		// The chief promotes (up to 5 elders) and kicks a member from the member list, and may dismiss (the guild is
 		// gone and the menu shows the list); others may not.
 		[Fact]
 		public void ChiefManagesMembersAndDismisses()
@@ -378,7 +378,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J41: an empty slot opens the guild's mercenaries; the picked one is hired for its fee and fills the slot.
+		// An empty slot opens the guild's mercenaries; the picked one is hired for its fee and fills the slot.
 		[Fact]
 		public void HiresAGuildMercenary()
 		{
@@ -418,7 +418,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J41: a guild hall of level 2 opens two mercenary slots (one a level); a hired mercenary dragged from the first
+		// A guild hall of level 2 opens two mercenary slots (one a level); a hired mercenary dragged from the first
 		// onto the second asks the server to move it there.
 		[Fact]
 		public void ArrangesMercenariesInALevel2Hall()
@@ -453,7 +453,7 @@ namespace Project2.Tests
 				m_Game.Server.Push(new JSONPG_StoC_RoleSync_RoleMercenaryIn { iRoleDBID = Role.roleDBID, iIndex = 0, iGUID = 1, iFromRoleDBID = OTHER_ROLE, iTmpID = 2000102, iNormalLV = 10 });
 		}
 
-		// J41: a mercenary is hired once, short gold is offered for gems, the bonus is collected once there is one,
+		// A mercenary is hired once, short gold is offered for gems, the bonus is collected once there is one,
 		// and the player's own citizen is lent out at most every 2 s.
 		[Fact]
 		public void MercenaryHireOnceBonusAndLending()
@@ -507,7 +507,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J42: a guild message goes out from the guild tab and clears the input; a pushed one lands in the channel.
+		// A guild message goes out from the guild tab and clears the input; a pushed one lands in the channel.
 		[Fact]
 		public void SendsAndReceivesGuildChat()
 		{
@@ -538,7 +538,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J42: a zone message the server pushes shows in the open zone tab.
+		// A zone message the server pushes shows in the open zone tab.
 		[Fact]
 		public void ReceivesZoneChat()
 		{
@@ -562,7 +562,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J42: empty input sends nothing, a second message within 2 s waits, the guild tab needs a guild, zone chat
+		// Empty input sends nothing, a second message within 2 s waits, the guild tab needs a guild, zone chat
 		// costs a free send or gems.
 		[Fact]
 		public void ChatChecksInputCooldownGuildAndZoneCost()

@@ -64,7 +64,7 @@ namespace Project2.Tests
 			input.OnTextChange(input);
 		}
 
-		// J02: a start with no account in the settings shows the login screen; the account and password typed there are
+		// A start with no account in the settings shows the login screen; the account and password typed there are
 		// sent as typed, and the game logs in as that account.
 		[Fact]
 		public void RestartOnTheLoginScreenAndLogInAsTyped()
@@ -89,7 +89,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J03: the register form checks the e-mail and the passwords; a bad form sends nothing.
+		// The register form checks the e-mail and the passwords; a bad form sends nothing.
 		[Fact]
 		public void RegisterChecksTheForm()
 		{
@@ -114,7 +114,7 @@ namespace Project2.Tests
 			register.Close();
 		}
 
-		// J03: on the login screen, Register opens the form; a good form creates the account on the login server
+		// On the login screen, Register opens the form; a good form creates the account on the login server
 		// (1, answered by 2) and logs it in (5) to the town.
 		[Fact]
 		public void RestartOnTheLoginScreenAndRegister()
@@ -143,7 +143,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J04: on the login screen, Facebook sign-in is never logged in: the tap ends in the error box, nothing is sent.
+		// On the login screen, Facebook sign-in is never logged in: the tap ends in the error box, nothing is sent.
 		[Fact]
 		public void RestartOnTheLoginScreenAndFacebookLoginFails()
 		{
@@ -165,7 +165,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.RunUntil(() => GameFixture.App.GetCurrentGameState() is MainState, 60), "the town was not entered");
 		}
 
-		// J04: a "no progress for this Facebook ID" answer to a retrieve shows its box and keeps the account; a found
+		// A "no progress for this Facebook ID" answer to a retrieve shows its box and keeps the account; a found
 		// role is offered in the retrieve prompt.
 		[Fact]
 		public void FacebookRetrieveFailsWithABox()
@@ -215,7 +215,7 @@ namespace Project2.Tests
 			File.WriteAllText(SettingPath, m_Setting);
 		}
 
-		// J06: the ping (32) is answered (33) and the watchdog stands down; a server ping with a code gets the code back.
+		// The ping (32) is answered (33) and the watchdog stands down; a server ping with a code gets the code back.
 		[Fact]
 		public void PingIsAnsweredAndTheWatchdogStandsDown()
 		{
@@ -237,7 +237,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.App.serverSevice.IsConnectToGameServer());
 		}
 
-		// J06: a ping left unanswered drops the connection: the disconnect box, and its OK restarts the game,
+		// A ping left unanswered drops the connection: the disconnect box, and its OK restarts the game,
 		// which logs in again and comes back to the town.
 		[Fact]
 		public void LostConnectionShowsTheBoxAndRestartReturnsToTheTown()

@@ -7,7 +7,7 @@ using static Project2.Tests.GameFixture;
 
 namespace Project2.Tests
 {
-	// The item mall and the rewards (J43-J48): goods, protection, gems, the daily login reward, serial codes, the ad box.
+	// The item mall and the rewards: goods, protection, gems, the daily login reward, serial codes, the ad box.
 	[Collection("Game")]
 	public class MallTests
 	{
@@ -33,7 +33,7 @@ namespace Project2.Tests
 		static GUIMessageBox Box { get { return Singleton<GUIMessageBox>.instance; } }
 		static GUIOKCancelBox Ask { get { return Singleton<GUIOKCancelBox>.instance; } }
 
-		// J43: the mall button opens the goods; a picked item is bought after the player confirms the price.
+		// The mall button opens the goods; a picked item is bought after the player confirms the price.
 		[Fact]
 		public void BuysGoodsInTheMall()
 		{
@@ -58,7 +58,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J43: short gold is bought with gems first (then the goods), without the gems the mall's gem page is offered;
+		// Short gold is bought with gems first (then the goods), without the gems the mall's gem page is offered;
 		// a held-up-to-the-limit item is refused, and an item bought up to its limit leaves the list.
 		[Fact]
 		public void GoodsCostGoldOrGemsAndHaveLimits()
@@ -116,7 +116,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J43: protection is bought with gems only while none is running; without the gems the gem page is offered.
+		// Protection is bought with gems only while none is running; without the gems the gem page is offered.
 		[Fact]
 		public void ProtectionNeedsNoneRunningAndTheGems()
 		{
@@ -149,7 +149,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J44: the gem button opens the mall's gem page with the store's gem products; Buy goes to the store, which
+		// The gem button opens the mall's gem page with the store's gem products; Buy goes to the store, which
 		// refuses (billing answers unpaid) on a later frame: the wait panel closes, the failure is shown, no order stays pending.
 		[Fact]
 		public void BuyingGemsGoesToTheStoreWhichRefuses()
@@ -183,7 +183,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J44: the server's purchase result counts a limited gem pack, or shows why it failed.
+		// The server's purchase result counts a limited gem pack, or shows why it failed.
 		[Fact]
 		public void ServerPurchaseResultCountsThePackOrShowsTheError()
 		{
@@ -205,7 +205,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J45: the login reward button opens the week's rewards; today's is claimed and marked as got.
+		// The login reward button opens the week's rewards; today's is claimed and marked as got.
 		[Fact]
 		public void ClaimsTheDailyLoginReward()
 		{
@@ -225,7 +225,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J45: at the gold cap the player is asked first; only today's reward takes a tap, once; a refusal is shown.
+		// At the gold cap the player is asked first; only today's reward takes a tap, once; a refusal is shown.
 		[Fact]
 		public void LoginRewardOnceAskingAtTheCap()
 		{
@@ -256,7 +256,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J46: the redeem button opens the code input; a typed code is sent and the server's refusal (no such code) is shown.
+		// The redeem button opens the code input; a typed code is sent and the server's refusal (no such code) is shown.
 		[Fact]
 		public void SendsASerialCodeAndShowsTheRefusal()
 		{
@@ -284,7 +284,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J46: only letters and digits are sent; a redeemed code (the server's success) opens the mail list; a second
+		// Only letters and digits are sent; a redeemed code (the server's success) opens the mail list; a second
 		// code waits 10 s.
 		[Fact]
 		public void SerialCodeChecksInputRedeemsAndWaits()
@@ -326,7 +326,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J47: the ad button shows the running ads (the ad table's two); OK on the first goes to the advertised mall
+		// The ad button shows the running ads (the ad table's two); OK on the first goes to the advertised mall
 		// item, on the second to its page; "don't show again" keeps each away.
 		[Fact]
 		public void AdBoxLeadsToTheMallItemAndCanBeHidden()
@@ -378,7 +378,7 @@ namespace Project2.Tests
 			}
 		}
 
-		// J48 (slot-machine bonus): nothing opens GUISlotReward and JsonSlot_SlotBonus is never registered, so there
+		// The slot-machine bonus: nothing opens GUISlotReward and JsonSlot_SlotBonus is never registered, so there
 		// is no way in to test.
 
 		#region set-up

@@ -7,7 +7,7 @@ using Xunit;
 namespace Project2.Tests
 {
 	// Mail, quests, achievements, the ranking list, options, Facebook binding, the role name, the guide, the GM window,
-	// data look-ups and message boxes (jobs J49-J60).
+	// data look-ups and message boxes.
 	[Collection("Game")]
 	public class MiscTests : IDisposable
 	{
@@ -95,7 +95,7 @@ namespace Project2.Tests
 			}));
 		}
 
-		// J49: a mail the server sends shows in the mail tab; its Get button claims the attachment and the gift box pops up.
+		// A mail the server sends shows in the mail tab; its Get button claims the attachment and the gift box pops up.
 		[Fact]
 		public void MailAttachmentIsClaimedFromTheMailTab()
 		{
@@ -129,7 +129,7 @@ namespace Project2.Tests
 			Assert.True(Wait(() => !Role.mailData.ContainsKey(7) && !menu.gameObject.activeSelf));
 		}
 
-		// J49: a mail with nothing attached sends no claim; a refused claim shows the server's code.
+		// A mail with nothing attached sends no claim; a refused claim shows the server's code.
 		[Fact]
 		public void MailClaimErrors()
 		{
@@ -148,7 +148,7 @@ namespace Project2.Tests
 			Assert.Empty(Sent(800));
 		}
 
-		// J50: a finished quest is claimed from the mission list: the claim goes to the server and its gift box pops up.
+		// A finished quest is claimed from the mission list: the claim goes to the server and its gift box pops up.
 		[Fact]
 		public void FinishedQuestRewardIsClaimed()
 		{
@@ -175,7 +175,7 @@ namespace Project2.Tests
 			Assert.True(Wait(() => !Role.questData.ContainsKey(3)));
 		}
 
-		// J50: a quest still running cannot be claimed; only a daily random quest can be refreshed; a refused claim shows its code.
+		// A quest still running cannot be claimed; only a daily random quest can be refreshed; a refused claim shows its code.
 		[Fact]
 		public void QuestRules()
 		{
@@ -209,7 +209,7 @@ namespace Project2.Tests
 			Assert.True(Wait(() => !Role.questData.ContainsKey(4) && !Role.questData.ContainsKey(5)));
 		}
 
-		// J50: a daily random mission not refreshed since the day changed shows the refresh button in the daily tab;
+		// A daily random mission not refreshed since the day changed shows the refresh button in the daily tab;
 		// its tap asks first, OK sends the refresh, and the answer slides the mission out of the daily list.
 		[Fact]
 		public void DailyMissionIsRefreshedFromItsButton()
@@ -246,7 +246,7 @@ namespace Project2.Tests
 			m_Game.Server.Push(new JSONPG_StoC_RoleSync_Value { iRoleDBID = Role.roleDBID, emType = ENUM_RoleSyncType.ENUM_RoleSyncType_LastRefreshDailyRTime, tValue = time.ToString("yyyy/MM/dd HH:mm:ss") });
 		}
 
-		// J51: a reached achievement stage is claimed from the achievement tab and its gift box pops up.
+		// A reached achievement stage is claimed from the achievement tab and its gift box pops up.
 		[Fact]
 		public void AchievementRewardIsClaimed()
 		{
@@ -284,7 +284,7 @@ namespace Project2.Tests
 			Assert.True(Wait(() => Role.achievement.rewardStage[2] == 0 && Role.achievement.finishStage[2] == 0));
 		}
 
-		// J52: with PVP open the ranking button downloads the chart; the rows the server sends fill the list, the menu opens,
+		// With PVP open the ranking button downloads the chart; the rows the server sends fill the list, the menu opens,
 		// and for ten minutes (while the PVP score stays) the list is shown again without asking. With PVP locked: a notice only.
 		[Fact]
 		public void RankingListIsDownloadedAndCached()
@@ -331,7 +331,7 @@ namespace Project2.Tests
 			Role.baseRoleData.pvpExp = pvpExp;
 		}
 
-		// J53: the options show the saved sound settings; turning the music off mutes it at once and closing saves the
+		// The options show the saved sound settings; turning the music off mutes it at once and closing saves the
 		// settings (no language change, so no logout). Log out is shown only in a development build.
 		[Fact]
 		public void OptionsChangeAndSaveTheSoundSettings()
@@ -387,7 +387,7 @@ namespace Project2.Tests
 			return list.m_ScrollableArea.contentContainer.transform.Find(list.m_SlotRefObj.name + index).GetComponent<cUI_ScrollDownMenuSlot>().m_BG_Button;
 		}
 
-		// J54: binding Facebook from the options asks first; sign-in is never available, so it ends in the Facebook
+		// Binding Facebook from the options asks first; sign-in is never available, so it ends in the Facebook
 		// login error: nothing is bound and no bind request goes out.
 		[Fact]
 		public void FacebookBindEndsInTheSignInError()
@@ -410,7 +410,7 @@ namespace Project2.Tests
 			Close(option, option.m_CloseButton);
 		}
 
-		// J54: with Facebook bound but its session gone, opening the options offers to remove the binding; OK removes it
+		// With Facebook bound but its session gone, opening the options offers to remove the binding; OK removes it
 		// on the server and in the local save.
 		[Fact]
 		public void LostFacebookSessionOffersToUnbind()
@@ -427,7 +427,7 @@ namespace Project2.Tests
 			Close(option, option.m_CloseButton);
 		}
 
-		// J55: the welcome dialogue's end leads to the guide that opens the name dialog (as the new-player guide does); the
+		// The welcome dialogue's end leads to the guide that opens the name dialog (as the new-player guide does); the
 		// dialog offers a random name from the name table; a new name goes to the server and, accepted, becomes the
 		// role's name on the HUD and marks the role named (guide 0). A refused name keeps the dialog open with its
 		// error; an unchanged name closes it without asking.
@@ -470,7 +470,7 @@ namespace Project2.Tests
 			GUIHUD.instance.m_PlayerNameText.text = oldName;
 		}
 
-		// J56: a guide step shows over the town; tapping its "click here" marks the guide
+		// A guide step shows over the town; tapping its "click here" marks the guide
 		// played (also on the server) and goes on to the linked step; the last step hands over to its story dialogue.
 		// A played guide does not show again.
 		[Fact]
@@ -495,7 +495,7 @@ namespace Project2.Tests
 			// Shown again, Skip ends it.
 			dialogue.ShowDialogue(9101);
 			Assert.True(Wait(() => { dialogue.m_SkipBtn.SimulateClick(); return !dialogue.gameObject.activeSelf; }));
-			// Its end leads on to the naming guide (J55): the name dialog it opens is closed here.
+			// Its end leads on to the naming guide: the name dialog it opens is closed here.
 			NameInput naming = Singleton<NameInput>.instance;
 			Assert.True(Wait(() => naming.gameObject.activeSelf));
 			naming.Close();
@@ -511,7 +511,7 @@ namespace Project2.Tests
 			return guide.m_UserGuideContent.GetComponentsInChildren<tk2dUIItem>().First(i => i.name == "ClickHere");
 		}
 
-		// J58: the GM window runs the commands the client does itself without the server (/showdialogue opens the story
+		// The GM window runs the commands the client does itself without the server (/showdialogue opens the story
 		// dialogue, /GetStr logs the language string, /reloadobjc reloads the tables) and sends any other "/" command to
 		// the server (/setlanguage too); text without "/" goes nowhere. "resetall" also clears the local quest marks.
 		[Fact]
@@ -564,7 +564,7 @@ namespace Project2.Tests
 			Assert.False(gm.gameObject.activeSelf);
 		}
 
-		// J59: language strings by id in the loaded language (a missing id gives an empty string); table rows by GUID
+		// Language strings by id in the loaded language (a missing id gives an empty string); table rows by GUID
 		// with their texts in the loaded language (a missing row is null); the reward helpers the mail, quest and
 		// achievement claims use: a box's and a mail's rewards, and the store limit they are checked against.
 		[Fact]
@@ -595,7 +595,7 @@ namespace Project2.Tests
 			Role.baseRoleData.gold = gold;
 		}
 
-		// J60: music by GUID: the sound table names the clip, which loads from its file and plays, looping.
+		// Music by GUID: the sound table names the clip, which loads from its file and plays, looping.
 		[Fact]
 		public void MusicByGuidPlaysItsClip()
 		{
@@ -610,7 +610,7 @@ namespace Project2.Tests
 			Assert.True(music.isPlaying);
 		}
 
-		// J60: message boxes queue: a second message waits until the first is closed, and OK runs the shown message's
+		// Message boxes queue: a second message waits until the first is closed, and OK runs the shown message's
 		// callback once. The OK/cancel box runs only the pressed button's handler, and drops its handlers when it closes.
 		[Fact]
 		public void MessageBoxesQueueAndRunTheirCallbacks()
@@ -641,7 +641,7 @@ namespace Project2.Tests
 			Assert.Equal(new[] { 0, 1 }, new[] { ok, cancel });
 		}
 
-		// J60: a tap on the screen beside a message box's OK closes it as OK does, running its callback once. A message bar
+		// A tap on the screen beside a message box's OK closes it as OK does, running its callback once. A message bar
 		// closed by a tap leaves the next one in its queue its own full time.
 		[Fact]
 		public void TapsOnTheScreenCloseMessageBoxesAndBars()
@@ -666,7 +666,7 @@ namespace Project2.Tests
 			Assert.True(Wait(() => !bar.gameObject.activeSelf, 2));
 		}
 
-		// J60: the server's message box (40) opens with its strings and closes the wait panel; CloseWaitPanel (42) closes it too.
+		// The server's message box (40) opens with its strings and closes the wait panel; CloseWaitPanel (42) closes it too.
 		[Fact]
 		public void ServerMessageBoxAndCloseWaitPanel()
 		{
@@ -702,7 +702,7 @@ namespace Project2.Tests
 		}
 	}
 
-	// J58: the GM window's /playOpenningBattle plays the opening battle on the client, nothing sent; its skip button ends
+	// The GM window's /playOpenningBattle plays the opening battle on the client, nothing sent; its skip button ends
 	// it, which logs out into the login, and the game logs in and enters the town again.
 	[Collection("Restart")]
 	public class GMOpeningBattleTests

@@ -71,7 +71,7 @@ namespace Project2.Tests
 			return pve.m_SlotRefObj.transform.parent.Find(pve.m_SlotRefObj.name + stage).GetComponent<tk2dUIItem>();
 		}
 
-		// J28: the attack button opens the PVE map; a stage's ball opens its confirm box (a stage whose
+		// The attack button opens the PVE map; a stage's ball opens its confirm box (a stage whose
 		// prerequisite has no star can't be fought); the preview shows the stage's town, its fight button starts
 		// the battle; ending it before sending troops goes back to the map, and the map's close button to the town.
 		[Fact]
@@ -113,7 +113,7 @@ namespace Project2.Tests
 			GameFixture.Run(0.3);
 		}
 
-		// J28, J31: a stage fought to its end: the troop sent from the barrack walks to the stage's buildings and hits
+		// A stage fought to its end: the troop sent from the barrack walks to the stage's buildings and hits
 		// them (on its attack clip's frame) until they fall, the battle ends, the reward is asked for and the summary
 		// shows it; no exception is logged.
 		[Fact]
@@ -154,7 +154,7 @@ namespace Project2.Tests
 			GameFixture.Run(0.3);
 		}
 
-		// J28 rules: a role with no troops in its barrack is sent to the barrack instead of a battle; a stage
+		// Rules: a role with no troops in its barrack is sent to the barrack instead of a battle; a stage
 		// attacked straight from its confirm box loads the stage's town and goes to the battle confirm.
 		[Fact]
 		public void AttacksAStageOnlyWithTroops()
@@ -208,7 +208,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.RunUntil(() => Role.pveLevelData[last].score == score, 5));
 		}
 
-		// J29: a map whose eight stages all have a star and more than 15 stars in all can be raised a difficulty
+		// A map whose eight stages all have a star and more than 15 stars in all can be raised a difficulty
 		// level (up to the map's MaxHardLv): the server's answer clears the map's stage records. Otherwise the game
 		// asks nothing of the server. Its last stage won in battle (the castle falls, three stars), the map shown after
 		// the battle offers its raise button, which asks the server.
@@ -271,7 +271,7 @@ namespace Project2.Tests
 			GameFixture.Run(0.3);
 		}
 
-		// J27: the barrack's practice button, open since the new-player guide's step 140 (its practice tip, which the
+		// The barrack's practice button, open since the new-player guide's step 140 (its practice tip, which the
 		// fixture tapped), needs a practice pass (item 13001); then it asks for a practice battle against the player's own
 		// town, which the barrack's troop fights and wins (the gold house and the castle by the roads fall), paying nothing;
 		// the summary's back button goes straight to the town. The player's own role data is left as it was.
@@ -343,7 +343,7 @@ namespace Project2.Tests
 			return combat;
 		}
 
-		// J57: the first battle of stage 2 plays guide 211, which starts the targeting tutorial: its two steps strike
+		// The first battle of stage 2 plays guide 211, which starts the targeting tutorial: its two steps strike
 		// the stage's building 2 and record guide 13. In stage 3, the fall of building 3 starts the advance tutorial:
 		// guide 215, whose tap opens its two steps; they cast the advance and record guide 36. Neither plays again.
 		[Fact]
@@ -413,7 +413,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.RunUntil(() => Role.eventData.tmpID[0] == tmpID && Role.eventData.progress[0] == progress, 5));
 		}
 
-		// J30: with a limited-time event running, the map's activity button opens the event menu listing it; its
+		// With a limited-time event running, the map's activity button opens the event menu listing it; its
 		// preview loads the event's town, the fight button starts the battle; ending it before sending troops tells
 		// the server the event battle was quit and goes back to the map. With no event the button only shows a
 		// message; a finished event (progress at its MaxHardLv, 3) can be neither previewed nor attacked.
@@ -464,7 +464,7 @@ namespace Project2.Tests
 			PushEvent(-1, -1);
 		}
 
-		// J30: an event battle won (the troop sent, the castle down): its summary shows the gold looted, the troops sent
+		// An event battle won (the troop sent, the castle down): its summary shows the gold looted, the troops sent
 		// and the castle's bonus (gift box 200010 of event 1: 10 item mall points).
 		[Fact]
 		public void EventBattleSummaryShowsItsLoot()

@@ -12,7 +12,7 @@ namespace Project2.Tests
 			m_Game = game;
 		}
 
-		// J01, J02, J05, J07: boot, log in through the login and game servers, role sync, the town entered.
+		// Boot, log in through the login and game servers, role sync, the town entered.
 		[Fact]
 		public void StartsLogsInAndEntersTheTown()
 		{

@@ -123,7 +123,7 @@ namespace Project2.Tests
 			return Map.FindBuilding(Built(GOLD_HOUSE, spot));
 		}
 
-		// J08: a finger's tap on a building selects it and opens its menu, also on one that earns nothing (the barrack, a
+		// A finger's tap on a building selects it and opens its menu, also on one that earns nothing (the barrack, a
 		// colosseum built for it); a tap on another switches; a tap on bare ground closes it.
 		[Fact]
 		public void SelectingABuildingOpensItsMenu()
@@ -154,7 +154,7 @@ namespace Project2.Tests
 			return UnityEngine.Object.FindObjectsOfType<Tile>().First(t => kind(t) && middle.Contains(camera.WorldToScreenPoint(t.transform.position)));
 		}
 
-		// J09: a finger held on a selected building lifts it; slid where it can't go and lifted, it goes back where it
+		// A finger held on a selected building lifts it; slid where it can't go and lifted, it goes back where it
 		// was. The castle can't be moved.
 		[Fact]
 		public void MovingABuildingLiftsItAndACancelPutsItBack()
@@ -189,7 +189,7 @@ namespace Project2.Tests
 			Assert.Empty(Sent(308));
 		}
 
-		// J08: once the guide is done, a finger's drag scrolls the town: the map follows the finger.
+		// Once the guide is done, a finger's drag scrolls the town: the map follows the finger.
 		[Fact]
 		public void ADragScrollsTheTown()
 		{
@@ -201,7 +201,7 @@ namespace Project2.Tests
 			Assert.Equal(before.y - 100, after.y, 1);
 		}
 
-		// J10: in edit mode, roads are laid on from the guide's and one cleared by a finger, a building is stored and
+		// In edit mode, roads are laid on from the guide's and one cleared by a finger, a building is stored and
 		// placed again elsewhere; confirming sends the roads and the new position (MultiEdit) and leaves edit mode.
 		// While a building is still stored the confirm button is off; cancel puts everything back.
 		[Fact]
@@ -285,7 +285,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.App.serverSevice.IsConnectToGameServer());
 		}
 
-		// J10: in edit mode a road marked for clearing goes when the finger is lifted; Cancel, off while the mark is
+		// In edit mode a road marked for clearing goes when the finger is lifted; Cancel, off while the mark is
 		// down, is on again and puts the road back.
 		[Fact]
 		public void ClearingARoadLeavesCancelOn()
@@ -311,7 +311,7 @@ namespace Project2.Tests
 			Assert.True(Map.IsRoadExist(x, y));
 		}
 
-		// J55, J56, J10: a new role's guide, as the fixture played it by taps in the town: the name (sent), the road
+		// A new role's guide, as the fixture played it by taps in the town: the name (sent), the road
 		// button and the road tutorial, whose four roads on its cells ended it (guide 3, told to the server) and join the
 		// castle to the teleport; their confirm (MultiEdit); the first building (guide 35), the practice, summon and barrack
 		// tips (14, 10, 11), an intensify's tip while 4 is unset (208), the barrack's close once its troops make 8 stars (4)
@@ -334,7 +334,7 @@ namespace Project2.Tests
 			Assert.True(GUIHUD.instance.m_BuildButton.enabled && GUIHUD.instance.m_AchievementButton.enabled);
 		}
 
-		// J12: visiting a player from the ranking shows the host's town; the back button returns to the own town and
+		// Visiting a player from the ranking shows the host's town; the back button returns to the own town and
 		// reopens the ranking on the same tab. A failed visit shows a box and stays home.
 		[Fact]
 		public void VisitFromTheRankingAndBack()
@@ -372,7 +372,7 @@ namespace Project2.Tests
 			Assert.Equal(ENUM_GameMode.ENUM_GameMode_Manage, Map.GameMode);
 		}
 
-		// J14: the wandering Ronin: the first tap introduces it (its row's dialogue), whose end opens the hire menu;
+		// The wandering Ronin: the first tap introduces it (its row's dialogue), whose end opens the hire menu;
 		// hire it for its price in gems; the server's answer sends it to the castle. Without the gems the hire goes to
 		// the shop offer and nothing is sent.
 		[Fact]
@@ -418,7 +418,7 @@ namespace Project2.Tests
 			Assert.True(GameFixture.RunUntil(() => !menu.gameObject.activeSelf, 2));
 		}
 
-		// J11: the build menu's expansions: buying the bigger town sends the item mall buy (2350) and the server's
+		// The build menu's expansions: buying the bigger town sends the item mall buy (2350) and the server's
 		// new expansion level widens the map; the road expansion goes out the same way. Without the gold or the
 		// gems for it, the buy ends in the shop offer and nothing is sent.
 		[Fact]
@@ -478,7 +478,7 @@ namespace Project2.Tests
 			menu.Close();
 		}
 
-		// J13: a tourist that has shopped turns happy (here every roll after shopping is the gift) and shows its
+		// A tourist that has shopped turns happy (here every roll after shopping is the gift) and shows its
 		// icon; tapping it gives the gift and tells the server (GetVisitorGift). An ad offer fails, as ads are never
 		// ready: the error box, no reward, nothing sent, and the next offer goes to the other ad network, which fails
 		// the same way.
@@ -549,7 +549,7 @@ namespace Project2.Tests
 		}
 	}
 
-	// J08: entering the town after a login sends a worker to the building the login's data has under construction; the
+	// Entering the town after a login sends a worker to the building the login's data has under construction; the
 	// finished castle, teleport, barrack and summon tower get none.
 	[Collection("Restart")]
 	public class WorkerTests
