@@ -181,7 +181,7 @@ static public class FacebookLogin
 			FB_RoleProfile info = LitJson.JsonMapper.ToObject<FB_RoleProfile>(result.Text);
 			// The profile is reset before the new values are assigned, keeping any stored picture.
 			// AppInstalled is always true for the player, since they are running the app.
-			var pPicture = m_pPlayerProfile.Picture;
+			Texture pPicture = m_pPlayerProfile.Picture;
 			m_pPlayerProfile.Reset();
 			m_pPlayerProfile.Picture = pPicture;
 			m_pPlayerProfile.Id = info.id;
