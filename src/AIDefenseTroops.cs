@@ -677,29 +677,8 @@ public class AIDefenseTroops : AITroops{
 			// 2. The original scale is put back after the loop.
 			m_AttackRangeCollider.transform.localScale = new Vector3(skillTemplete.Touch_Range / 8f, skillTemplete.Touch_Range / 8f, 1);
 			
-			List<GameObject> aliveTargetTroops = new List<GameObject>();
-			if(skillTemplete.Touch_Target == 1 || skillTemplete.Touch_Target == 0)
-			{
-				List<DefenseTroops> defenseTroops = Project2App.instance.combatManager.GetDefenseTroops();
-				for(int i = 0; i < defenseTroops.Count; i++)
-				{
-					if(defenseTroops[i].gameObject != null)
-					{
-						aliveTargetTroops.Add(defenseTroops[i].gameObject);
-					}
-				}
-			}
-			else
-			{
-				List<OffenseTroops> offenseTroops = Project2App.instance.combatManager.GetOffenseTroops();
-				for(int i = 0; i < offenseTroops.Count; i++)
-				{
-					if(offenseTroops[i].gameObject != null)
-					{
-						aliveTargetTroops.Add(offenseTroops[i].gameObject);
-					}
-				}
-			}
+			// Heals (Touch_Target 1 and 0) go over the unit's own side, other skills over the attackers.
+			List<Troops> aliveTargetTroops = (skillTemplete.Touch_Target == 1 || skillTemplete.Touch_Target == 0) ? Project2App.instance.combatManager.GetDefenseTroops().ConvertAll<Troops>(t => t) : Project2App.instance.combatManager.GetOffenseTroops().ConvertAll<Troops>(t => t);
 			for(int n = 0; n < aliveTargetTroops.Count; n++)
 			{
 				// The main target is skipped here because it has already been handled by
