@@ -2334,7 +2334,7 @@ public class GUIHUDFight : MonoBehaviour
         for (int i = 0; i < m_GodPowerButtons.Count; i++)
         {
             S_GodPower godPower = Project2App.instance.roleSystem.GetRoleData().GetGodPower_ByPos(i);
-            S_GodPower_Tmp godPowerTemplete = GameDataDB.GodPowerDB.GetData(((i + 1) * 10) + (godPower != null ? godPower.lv : 1));
+            S_GodPower_Tmp godPowerTemplete = GUITemple.GetGodPowerTemplate(i);
             m_GodPowerButtons[i].count = godPowerTemplete.MaxHeap;
             // The local role data is also set to full, so later reads agree with the HUD.
             if (godPower != null)
