@@ -184,19 +184,7 @@ public class GUIBuilding : Singleton<GUIBuilding>
 		}
 		m_OpenMenuButtons.Clear();
 		
-		foreach(GameObject go in m_AssignJobButtons)
-		{
-			GUIHUD.instance.m_EatInputUIItems.Remove(go.GetComponent<tk2dUIItem>());
-			Destroy(go);
-		}
-		m_AssignJobButtons.Clear();
-		
-		foreach(GameObject go in m_GuardButtons)
-		{
-			GUIHUD.instance.m_EatInputUIItems.Remove(go.GetComponent<tk2dUIItem>());
-			Destroy(go);
-		}
-		m_GuardButtons.Clear();
+		ClearSlotButtons();
 		
 		// The info button is recreated on every Open and named after the building GUID. It sits at
 		// x = 0, so its half extent is taken off LeftButtonWidth again before centring.
@@ -719,7 +707,8 @@ public class GUIBuilding : Singleton<GUIBuilding>
 		}
 	}
 	
-	public override void Close()
+	// Destroys the job and guard slot buttons that Open built.
+	private void ClearSlotButtons()
 	{
 		foreach(GameObject go in m_AssignJobButtons)
 		{
@@ -734,6 +723,11 @@ public class GUIBuilding : Singleton<GUIBuilding>
 			Destroy(go);
 		}
 		m_GuardButtons.Clear();
+	}
+	
+	public override void Close()
+	{
+		ClearSlotButtons();
 		
 		// The deploy button is only unregistered here, not destroyed, because it belongs to the
 		// prefab and is reused.
