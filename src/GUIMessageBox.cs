@@ -159,13 +159,11 @@ public class GUIMessageBox : Singleton<GUIMessageBox>
             foreach( Delegate action in m_OKActionStore.GetInvocationList())
             {
                 Action<tk2dUIItem> actionInterface = (Action<tk2dUIItem>)action;
-                // Each callback runs twice here, once with the OK button and once with the screen
-                // collider as sender, so it can tell the two apart.
+                // Each callback runs once here, with the OK button as sender, as an OK tap runs it.
                 actionInterface(m_OKButton);
 				m_OKButton.OnClickUIItem -= actionInterface;
 				m_CloseButton.OnClickUIItem -= actionInterface;
 
-                actionInterface(m_InputItemCollider);
                 m_InputItemCollider.OnClickUIItem -= actionInterface;
 
                 removeList.Add(action);

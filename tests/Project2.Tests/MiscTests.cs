@@ -666,6 +666,19 @@ namespace Project2.Tests
 			Assert.True(Wait(() => !bar.gameObject.activeSelf, 2));
 		}
 
+		// A message box closed from outside its buttons (CloseDlg, which a pop-up's timer runs) runs its callback once.
+		[Fact]
+		public void MessageBoxClosedFromOutsideRunsItsCallbackOnce()
+		{
+			GUIMessageBox box = Singleton<GUIMessageBox>.instance;
+			int ok = 0;
+			box.Show("first", "One", ENUM_MessageBoxType.OK, item => ok++);
+			GameFixture.Run(0.1);
+			box.CloseDlg();
+			Assert.Equal(1, ok);
+			Assert.False(box.gameObject.activeSelf);
+		}
+
 		// The server's message box (40) opens with its strings and closes the wait panel; CloseWaitPanel (42) closes it too.
 		[Fact]
 		public void ServerMessageBoxAndCloseWaitPanel()
