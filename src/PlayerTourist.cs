@@ -91,16 +91,16 @@ public class PlayerTourist : Agent {
 
         m_State = ENUM_PlayerTouristState.ENUM_PlayerTouristState_None;
         
+        // Start time for the stay timer, which StartIdle recomputes after each CancelInvoke.
+        m_InitTime = Time.time;
+
+        Invoke("Exit", PlayerTourist.EXIST_TIME);
+
         if(onMap) {
             StartTakeWalk();
         }else{
             Enter();
         }
-
-        // Start time for the stay timer, which StartIdle recomputes after each CancelInvoke.
-        m_InitTime = Time.time;
-
-        Invoke("Exit", PlayerTourist.EXIST_TIME);
     }
 
     public override void Hide() {
