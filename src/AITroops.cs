@@ -2203,7 +2203,23 @@ public class AITroops : MonoBehaviour
         int LowestHP = 999999;
         AITroops lowestHPTroopsAI = null;
 
-        if (this.m_Side == ENUM_SIDE.ENUM_SIDE_OFFENSE)
+        if (m_IsPKTroops)
+        {
+            List<Troops> tmpTroops = this.m_Side == ENUM_SIDE.ENUM_SIDE_OFFENSE ? Project2App.instance.pkManager.OffenseTroops : Project2App.instance.pkManager.DefenseTroops;
+            for (int i = 0; i < tmpTroops.Count; i++)
+            {
+                if (tmpTroops[i].gameObject != null)
+                {
+                    AIPKTroops tmpAITroops = tmpTroops[i].gameObject.GetComponent<AIPKTroops>();
+                    if (tmpAITroops.m_TempCitizenData.hp > 0 && IsTargetInAttackRange(tmpAITroops) && tmpAITroops.m_TempCitizenData.hp < LowestHP && tmpAITroops.m_TempCitizenData.hp < tmpAITroops.m_TempCitizenData.citizenAttr.final.maxHP)
+                    {
+                        LowestHP = tmpAITroops.m_TempCitizenData.hp;
+                        lowestHPTroopsAI = tmpAITroops;
+                    }
+                }
+            }
+        }
+        else if (this.m_Side == ENUM_SIDE.ENUM_SIDE_OFFENSE)
         {
             List<OffenseTroops> tmpTroops = Project2App.instance.combatManager.GetOffenseTroops();
             for (int i = 0; i < tmpTroops.Count; i++)
