@@ -2450,8 +2450,10 @@ public class AITroops : MonoBehaviour
                     extraTileNum++;
                 }
 
-                // Tiles are always read from the combat manager, even for PK units.
-                tile = Project2App.instance.combatManager.GetCombatTile(m_PathNodes[index].x, m_PathNodes[index].y);
+                if (!m_IsPKTroops)
+                    tile = Project2App.instance.combatManager.GetCombatTile(m_PathNodes[index].x, m_PathNodes[index].y);
+                else
+                    tile = Project2App.instance.pkManager.GetCombatTile(m_PathNodes[index].x, m_PathNodes[index].y);
                 pos = tile.transform.position;
                 pos.y += m_APCenter.localPosition.y - m_APFeet.localPosition.y;
                 pos.z += m_APCenter.localPosition.z;
