@@ -1051,8 +1051,8 @@ public class GUIUserGuide : Singleton<GUIUserGuide>
     private void OnClickHereForButtonBtn_Click(tk2dUIItem uiItem)
     {
         uiItem.SetIgnoreLock(ignoreLock: false);
-        this.OnDeviceReturnBtnPress();
         this.m_BaseGUI.gameObject.SetActive(true);
+        this.OnDeviceReturnBtnPress();
         uiItem.OnClickUIItem -= this.OnClickHereForButtonBtn_Click;
     }
 }

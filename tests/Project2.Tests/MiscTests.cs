@@ -505,6 +505,27 @@ namespace Project2.Tests
 			Assert.False(guide.gameObject.activeSelf);
 		}
 
+		// A step that waits on a button (the road button) leads on at its tap to one that waits on the next (the build-road
+		// button): the guide's full-screen base, which would take the tap, stays down under it. That tap ends the guide and
+		// starts the road tutorial, ended here as its roads end it, and the road editor is left.
+		[Fact]
+		public void AButtonStepLeadsToTheNextButtonStep()
+		{
+			GUIUserGuide guide = Singleton<GUIUserGuide>.instance;
+			GUIHUD hud = GUIHUD.instance;
+			guide.ShowUserGuide(300);
+			Assert.True(hud.m_RoadEditModeButton.SimulateClick());
+			Assert.Equal(301, guide.GetNowGuideID());
+			Assert.False(guide.m_BaseGUI.gameObject.activeSelf);
+
+			Assert.True(hud.m_RCBuildRoadButton.SimulateClick());
+			Assert.Equal(0, guide.GetNowGuideID());
+			hud.EndRoadTutorial();
+			Assert.True(hud.m_RCBuildRoadButton.SimulateClick());
+			Assert.True(hud.m_RCCancelButton.SimulateClick());
+			Assert.False(GameFixture.App.mapManager.RoadEditMode);
+		}
+
 		// The "click here" button of the guide step now showing.
 		static tk2dUIItem ClickHere(GUIUserGuide guide)
 		{
