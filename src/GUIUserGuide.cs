@@ -919,6 +919,10 @@ public class GUIUserGuide : Singleton<GUIUserGuide>
                 {
                     Mit2DCamera.MoveToBuilding(buildingGUID, (TweenCallback)null);
                 }
+                else
+                {
+                    this.m_ClickNextGuideID = 0;
+                }
             }
         }
     }
